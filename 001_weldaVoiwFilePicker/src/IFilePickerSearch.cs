@@ -1,0 +1,7 @@
+namespace weldaVo.iwFilePicker
+{
+    public interface IFilePickerSearch
+    {
+        global::weldaVo.iwFilePicker.SearchPanel.SearchItem SearchItem { get; }
+    }
+}

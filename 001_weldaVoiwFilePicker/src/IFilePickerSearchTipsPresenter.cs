@@ -1,0 +1,7 @@
+namespace weldaVo.iwFilePicker
+{
+    public interface IFilePickerSearchTipsPresenter
+    {
+        bool? ShowDialog(object owner);
+    }
+}

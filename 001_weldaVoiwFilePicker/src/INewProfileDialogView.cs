@@ -1,0 +1,21 @@
+using System.ComponentModel;
+
+namespace weldaVo.iwFilePicker
+{
+    /// <summary>
+    /// New profile dialog; Closing can be cancelled to keep the dialog open.
+    /// </summary>
+    public interface INewProfileDialogView : IFilePickerProfilesView, IFilePickerCtrl
+    {
+        // Events 
+
+        event CancelEventHandler Closing;
+
+        // Methods
+        bool? ShowDialog(object owner);
+        /// <summary>
+        /// Puts the dialog into its error state.
+        /// </summary>
+        void SetDialogToErrorState();
+    }
+}

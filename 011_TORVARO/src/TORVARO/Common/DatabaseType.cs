@@ -1,0 +1,8 @@
+namespace TORVARO.Common
+{
+    public enum DatabaseType
+    {
+        Suggestion,
+        WCS
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices.ComTypes;
+using System.Reflection;
+namespace Microsoft.Office.Core
+{
+	/// <summary>
+	/// This is an embedded interop type, and Value is its default member.
+	/// </summary>
+	[ComImport]
+	[TypeIdentifier]
+	[Guid("2DF8D04E-5BFA-101B-BDE5-00AA0044DE52")]
+	[DefaultMember("Value")]
+	public interface DocumentProperty
+	{
+		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+		void Delete();
+
+		/// <summary>
+		/// The value is marshalled as a VARIANT, so its runtime type depends on the property kind.
+		/// </summary>
+		[DispId(0)]
+		object Value
+		{
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[LCIDConversion(0)]
+			[return: MarshalAs(UnmanagedType.Struct)]
+			get;
+			[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[LCIDConversion(0)]
+			[param: In]
+			[param: MarshalAs(UnmanagedType.Struct)]
+			set;
+		}
+	}
+}
