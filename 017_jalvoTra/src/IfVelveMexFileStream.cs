@@ -1,0 +1,10 @@
+namespace jalvoTra
+{
+	/// <summary>
+	/// An open file as WorkFileStream wraps it.
+	/// </summary>
+	public interface IfVelveMexFileStream
+	{
+		void Close();
+	}
+}
