@@ -194,7 +194,7 @@ namespace lordeTo.Tab
         public static readonly DependencyProperty weldaVoNoContentTabCloseButtonSeparatorVisibilityProperty =
             DependencyProperty.Register("weldaVoNoContentTabCloseButtonSeparatorVisibility",
                                         typeof(Visibility),
-                                        typeof(weldaVoTextBox),
+                                        typeof(weldaVoNoContentTab),
                                         new PropertyMetadata(Visibility.Collapsed));
 
         /// <summary>
