@@ -245,7 +245,7 @@ namespace telveTo
             WLogger.Info($"Uninstall: \"{fileName}\" {parameters} /s /f1\"{IssUninstFile}\" /f2\"{IssOutputFile}\"");
             using (Process myProcess = new Process())
             {
-                myProcess.StartInfo.FileName = $"\"{fileName}\"";
+                myProcess.StartInfo.FileName = fileName;
                 myProcess.StartInfo.Arguments = $" {parameters} /s /f1\"{IssUninstFile}\" /f2\"{IssOutputFile}\"";
                 myProcess.StartInfo.ErrorDialog = false;
                 myProcess.StartInfo.UseShellExecute = false;
@@ -484,7 +484,7 @@ namespace telveTo
 
             using (Process cleanProcess = new Process())
             {
-                cleanProcess.StartInfo.FileName = $"\"{execName}\"";
+                cleanProcess.StartInfo.FileName = execName;
                 cleanProcess.StartInfo.Arguments = $" {cleanupCmdParams} /l \"{WLogger.LogFile}\" {bUninstallCmd} {locationParam}";
                 cleanProcess.StartInfo.ErrorDialog = false;
                 cleanProcess.StartInfo.UseShellExecute = false;

@@ -178,7 +178,7 @@ namespace lanviBex
             var env = Path.GetDirectoryName(u.LocalPath);
 
             var markFiles = Path.Combine(env, "mark files");
-            WorkDirectoryInfo d = WorkDirectoryInfo.CreateInstance(markFiles);
+            var d = WorkDirectoryInfo.CreateInstance(markFiles);
             var files = d.GetFiles();
             if (files == null || files.Length == 0)
                 return false;
@@ -300,7 +300,7 @@ namespace lanviBex
             var markFiles = Path.Combine(work10Env, "mark files");
             if (!VelveMexDirectory.Exists(markFiles))
                 return false;
-            WorkDirectoryInfo d = WorkDirectoryInfo.CreateInstance(markFiles);
+            var d = WorkDirectoryInfo.CreateInstance(markFiles);
             var files = d.GetFiles();
             if (files == null || files.Length == 0)
                 return false;

@@ -1,0 +1,11 @@
+namespace imInstallerInterface
+{
+	/// <summary>
+	/// The installer action a log file belongs to.
+	/// </summary>
+	public enum winstallstate
+	{
+		uninstall,
+		cleanup,
+	}
+}
