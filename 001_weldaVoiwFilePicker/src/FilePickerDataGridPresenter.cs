@@ -292,7 +292,7 @@ namespace weldaVo.iwFilePicker
             {
                 // Failures are logged and not rethrown, so a bad item cannot break the grid's
                 // event chain.
-                Log.PublishException(ExceptionType.Client, ex);
+                Log.PublishException(ExceptionType.Error, ex);
             }
         }
 
@@ -451,7 +451,7 @@ namespace weldaVo.iwFilePicker
             }
             catch (Exception ex)
             {
-                Log.PublishException(ExceptionType.Client, ex);
+                Log.PublishException(ExceptionType.Error, ex);
             }
             finally
             {
@@ -520,7 +520,7 @@ namespace weldaVo.iwFilePicker
             }
             catch (Exception ex)
             {
-                Log.PublishException(ExceptionType.Client, ex);
+                Log.PublishException(ExceptionType.Error, ex);
             }
             finally
             {
@@ -617,7 +617,7 @@ namespace weldaVo.iwFilePicker
             }
             catch (Exception ex)
             {
-                Log.PublishException(ExceptionType.Client, ex);
+                Log.PublishException(ExceptionType.Error, ex);
             }
         }
         private IFilePickerGridColumn TransFormedColumn(IFilePickerGridColumn oColumn)

@@ -30,7 +30,7 @@ namespace weldaVo.iwFilePicker
 
         string SearchText { get; set; }
 
-        void ToolBarOpenFormViewModel(OpenFormCallerType openFormType);
+        void ToolBarOpenFormViewModel(IWInterfaces.OpenFormCallerType openFormType);
 
         ObservableCollection<IFilePickerToolBarBreadCrumbTreeViewItemModel> BreadCrumbTreeViewData { get; set; }
         string SearchByTextUserLabelText { get; set; }

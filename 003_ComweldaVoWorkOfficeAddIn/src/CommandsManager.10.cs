@@ -79,7 +79,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, ex, "TaskPanelEditProfile");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "TaskPanelEditProfile");
                 string msg = String.Format(resx.LocalizableResources.ERROR_WORKSITEACTION, "EditProfile");
 
                 using (new EnableThemingInScope(true))
@@ -264,7 +264,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, ex, string.Empty);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, string.Empty);
                 string msg = string.Format(resx.LocalizableResources.ERROR_WORKSITEACTION, rid);
                 using (new EnableThemingInScope(true))
                 {
@@ -311,7 +311,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, ex, string.Empty);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, string.Empty);
                 string msg = string.Format(resx.LocalizableResources.ERROR_WORKSITEACTION, rid);
                 using (new EnableThemingInScope(true))
                 {
@@ -352,7 +352,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, ex, string.Empty);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, string.Empty);
                 string msg = string.Format(resx.LocalizableResources.ERROR_WORKSITEACTION, rid);
                 using (new EnableThemingInScope(true))
                 {
@@ -447,7 +447,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, ex, "");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "");
             }
             Log.TraceExit();
         }
@@ -706,7 +706,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 // error is logged and shown to the user.
                 if (compEx.ErrorCode != -2146827284)
                 {
-                    WProdCloudLog.PublishException(ExceptionType.ERROR, compEx, string.Empty);
+                    WProdCloudLog.PublishException(ExceptionType.Error, compEx, string.Empty);
                     using (new EnableThemingInScope(true))
                     {
                         iwErrorBox.Show(String.Format(resx.LocalizableResources.ERROR_OFFICEACTION, "OnCloseDocument"), compEx);
@@ -715,7 +715,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, ex, string.Empty);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, string.Empty);
                 using (new EnableThemingInScope(true))
                 {
                     iwErrorBox.Show(String.Format(resx.LocalizableResources.ERROR_OFFICEACTION, "OnCloseDocument"), ex);
@@ -761,7 +761,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, ex, ex.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message);
             }
         }
 
@@ -786,7 +786,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                         return false;
                     }
 
-                    if (wServer.LastReachableStatus == ServerStatus.ServerUnreachable)
+                    if (wServer.LastReachableStatus == IWEnumLastReachableStatus.ServerUnreachable)
                     {
                         // Server is not reachable, so we cannot provide a dialog listing required fields.  Instead, we will handle this check on the next close
                         //     when we have the info about the unreachable server.

@@ -752,7 +752,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
 				catch (Exception exc)
 				{
-					WProdCloudLog.PublishException(ExceptionType.Application, exc, string.Format("InvalidateRibbonControl: {0}", x));
+					WProdCloudLog.PublishException(ExceptionType.Error, exc, string.Format("InvalidateRibbonControl: {0}", x));
 				}
 			});
 		}
@@ -784,7 +784,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			}
 			catch (Exception exc)
 			{
-				WProdCloudLog.PublishException(ExceptionType.Application, exc, ("InvalidateRibbonControl: " + ribbonID));
+				WProdCloudLog.PublishException(ExceptionType.Error, exc, ("InvalidateRibbonControl: " + ribbonID));
 			}
 			return false;
 		}

@@ -406,7 +406,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 var wDocument = wNgcFile.GetWDocument();
 
                 var handle = OfficeApplication.GetActiveWindowHandle();
-                var objOwner = handle != IntPtr.Zero ? new WindowToken(handle) : null;
+                var objOwner = handle != IntPtr.Zero ? new Win32Window(handle) : null;
 
                 var errMessage = GetWarningMessage(baseObject);
 
@@ -462,7 +462,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     Utils.HideWaitCursor();
 
                     handle = OfficeApplication.GetActiveWindowHandle();
-                    objOwner = handle != IntPtr.Zero ? new WindowToken(handle) : null;
+                    objOwner = handle != IntPtr.Zero ? new Win32Window(handle) : null;
                     NgcUtility.ShowLockWarningMessage(objOwner, errMessage);
 
                     using (NgCoAuthoringContext.Create(true))
@@ -493,7 +493,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                PublishException(ExceptionType.LogAndDisplay, ex);
+                PublishException(ExceptionType.Error, ex);
             }
             finally
             {
@@ -575,7 +575,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                PublishException(ExceptionType.LogAndDisplay, ex);
+                PublishException(ExceptionType.Error, ex);
             }
             finally
             {

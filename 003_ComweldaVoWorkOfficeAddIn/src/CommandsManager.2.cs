@@ -400,7 +400,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     // Failures are logged and swallowed so that the ribbon callback never throws
                     // back into Office. The caller then receives whatever label was already set,
                     // often empty.
-                    WProdCloudLog.PublishException(ExceptionType.GetWControlLabel, exp, "GetWControlLabel : " + ribbonID);
+                    WProdCloudLog.PublishException(ExceptionType.Error, exp, "GetWControlLabel : " + ribbonID);
                 }
             }
 
@@ -581,7 +581,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 catch (Exception exp)
                 {
 
-                    WProdCloudLog.PublishException(ExceptionType.GetWControlLabel, exp, "GetWControlContent");
+                    WProdCloudLog.PublishException(ExceptionType.Error, exp, "GetWControlContent");
                 }
                 // The fixed items and the closing tag are appended outside the try. This keeps the
                 // menu well-formed even when listing servers throws partway through.
@@ -662,7 +662,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception exp)
             {
-                WProdCloudLog.PublishException(ExceptionType.BuildFields, exp, "BuildFields");
+                WProdCloudLog.PublishException(ExceptionType.Error, exp, "BuildFields");
             }
 
             fields.Append(@"</menu>");

@@ -709,7 +709,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
         {
             // Skips servers that are already connected or last reported as unreachable. An unknown
             // reachability status is still tried.
-            if ((server != null) && (!server.Connected) && (server.LastReachableStatus != IWEnumReachableStatus.IWReachableStatusFalse))
+            if ((server != null) && (!server.Connected) && (server.LastReachableStatus != IWEnumLastReachableStatus.ServerUnreachable))
             {
                 IWAddinBaseInterface3 objCommand = GetCommandByID("SnapConnectOnDemand", true);
                 if (objCommand == null)

@@ -14,6 +14,8 @@ using weldaVo.iwObjects;
 
 namespace Com.weldaVo.WorkOfficeAddIn
 {
+    using weldaVo = global::weldaVo;
+
     public partial class CommandsManager : IWAddinInterfaces.IWAddinCommon, IW.IWTaskPanelActionHandler
     {
         #region IWAddinCommon

@@ -159,7 +159,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExceptionCaughtAndHandled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
                 // Errors are shown to the user and swallowed, so the method still returns true
                 // after a failure inside the try block.
                 string errMsg = string.Format(LocalizableResources.ERROR_FILEHANDLER, filesHandler.Name);
@@ -417,7 +417,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 }
                 catch (Exception ex)
                 {
-                    WProdCloudLog.PublishException(ExceptionType.ExceptionCaughtAndHandled, ex);
+                    WProdCloudLog.PublishException(ExceptionType.Warning, ex);
                     string errMsg = string.Format(LocalizableResources.ERROR_FILEHANDLER, fileHandler.Name);
                     using (new EnableThemingInScope(true))
                     {
@@ -502,7 +502,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 }
                 catch (Exception ex)
                 {
-                    WProdCloudLog.PublishException(ExceptionType.ExceptionCaughtAndHandled, ex);
+                    WProdCloudLog.PublishException(ExceptionType.Warning, ex);
                     string errMsg = string.Format(LocalizableResources.ERROR_FILEHANDLER, footerHandler.Name);
                     using (new EnableThemingInScope(true))
                     {

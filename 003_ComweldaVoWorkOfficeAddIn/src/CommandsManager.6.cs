@@ -191,7 +191,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             {
                 // Exceptions are logged and not rethrown, so a failing command never propagates to
                 // the ribbon callback.
-                WProdCloudLog.PublishException(ExceptionType.weldaVo_Application, ex,
+                WProdCloudLog.PublishException(ExceptionType.Error, ex,
                     string.Format("OnFileEmailAsPdfEmailAttachment : name : {0}",
                         wFile?.FullName
                         )
@@ -258,7 +258,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.weldaVo_Application, ex,
+                WProdCloudLog.PublishException(ExceptionType.Error, ex,
                     string.Format("OnActionConvert : name : {0}",
                         wFile?.FullName
                         )
@@ -325,7 +325,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.weldaVo_Application, ex,
+                WProdCloudLog.PublishException(ExceptionType.Error, ex,
                     string.Format("OnFileSendAsAttachment : name : {0}",
                         wFile?.FullName
                         )
@@ -569,7 +569,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.weldaVo_Internal, ex,
+                WProdCloudLog.PublishException(ExceptionType.Error, ex,
                     $"id : {controlId}, methodName : {methodName}, viewFilter: {viewFilter}."
                 );
             }
@@ -604,7 +604,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 }
                 catch (Exception ex)
                 {
-                    WProdCloudLog.PublishException(ExceptionType.weldaVo_Internal, ex,
+                    WProdCloudLog.PublishException(ExceptionType.Error, ex,
                         $"id : {controlId}, filter: {filter}."
                     );
                 }
@@ -690,7 +690,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     }
                     catch (Exception ex)
                     {
-                        WProdCloudLog.PublishException(ExceptionType.weldaVo_Internal, ex,
+                        WProdCloudLog.PublishException(ExceptionType.Error, ex,
                             $"id : {ribbonControl.Id}."
                         );
                     }
@@ -801,7 +801,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.weldaVo_Internal, ex, $"id : {ribbonControl?.Id}.");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, $"id : {ribbonControl?.Id}.");
             }
             return result;
         }
@@ -873,7 +873,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.weldaVo_Internal, ex,
+                WProdCloudLog.PublishException(ExceptionType.Error, ex,
                     $"id : {ribbonControlID}, IWEnumAttemptFileOperation : {ops}."
                 );
             }

@@ -312,7 +312,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             {
                 // Exceptions are logged together with the control ID and its state, and are not
                 // passed back to the ribbon callback.
-                WProdCloudLog.PublishException(ExceptionType.CONTROL, ex, $"id : {ribbonControl.Id}, pressed : {pressed}.");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, $"id : {ribbonControl.Id}, pressed : {pressed}.");
             }
         }
 
@@ -388,7 +388,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             {
                 // On an exception, an empty string is returned. The flags keep whatever
                 // HandleOnFileSave had set before it threw.
-                WProdCloudLog.PublishException(ExceptionType.SAVE, ex, $"OnFileSave : name : {((wAddinFile != null) ? wAddinFile.FullName : "")}");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, $"OnFileSave : name : {((wAddinFile != null) ? wAddinFile.FullName : "")}");
             }
             finally
             {

@@ -252,7 +252,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			catch (Exception ex)
 			{
 				g_objWSExtensibility.Fire_CommandPostExecuteFailed(wsOpenFiles, ex, ref UI, ref status);
-				WProdCloudLog.PublishException(ExceptionType.OpenDocOnDesktopFailed, ex, string.Empty);
+				WProdCloudLog.PublishException(ExceptionType.Error, ex, string.Empty);
 				if (uiVisible)
 				{
 					string strError = string.Format(LocalizableResources.ERROR_FILEHANDLER, wsOpenFiles != null ? wsOpenFiles.Name : "wsOpenFiles");

@@ -127,7 +127,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 var key2FilePath = enumAFilesNeed2CloseByApp.Current;
                 // Entries whose file no longer exists are skipped and stay in the collection; only
                 // files found on disk are closed, dropped from the recent-files list and removed.
-                if (FileUtil.FileExists(key2FilePath.Value) == FileExistsResult.Exists)
+                if (FileUtil.FileExists(key2FilePath.Value) == FileUtil.FileExistsResult.Exists)
                 {
                     this.OfficeApplication.CloseFile(key2FilePath.Value);
                     this.OfficeApplication.RemoveFromFileMRU(key2FilePath.Value, false);
@@ -391,7 +391,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
 
             // If WFile Doesn't Work, may be it doesn't exist, try WDOpen
-            if (wDocument == null && FileUtil.FileExists(strDocumentFullName) == FileExistsResult.Exists)
+            if (wDocument == null && FileUtil.FileExists(strDocumentFullName) == FileUtil.FileExistsResult.Exists)
             {
                 wDocument = GetOnlineDocument(strDocumentFullName);
             }
@@ -492,7 +492,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             {
                 // Non-Office files can throw here; the exception is logged and not rethrown so the
                 // caption update can continue.
-                WProdCloudLog.PublishException(ExceptionType.IWEX_ACTIVE_API, e, "UpdateCustomDocumentProperties - " + fileName);
+                WProdCloudLog.PublishException(ExceptionType.Error, e, "UpdateCustomDocumentProperties - " + fileName);
                 //If file is non-MS ignore the exception. This exception should be handled in the command that updates custom doc properties
             }
 
@@ -558,7 +558,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             if (imanServer.Connected) return true;
 
             //In case of connection is reachable yet AutoSignin active, we still need to have the ticket made
-            if (refreshToken && imanServer.LastReachableStatus != iManReachableLastKnownStatusEnum.NotSet)
+            if (refreshToken && imanServer.LastReachableStatus != IWEnumLastReachableStatus.NotSet)
             {
                 SnapConnect(imanServer);
             }
@@ -719,7 +719,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                Log.PublishException(ExceptionType.IWEX_INTERFACE, ex);
+                Log.PublishException(ExceptionType.Error, ex);
             }
         }
         #endregion

@@ -337,7 +337,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
         {
             // Returns null for an empty name or a path that is not on disk, before any cache entry
             // is created for it.
-            if (string.IsNullOrEmpty(file) || FileUtil.FileExists(file) != EFILE_STATUS.FILE_EXISTS)
+            if (string.IsNullOrEmpty(file) || FileUtil.FileExists(file) != FileUtil.FileExistsResult.Exists)
             {
                 return null;
             }
@@ -453,7 +453,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     // Wrapping the all operation under this for safety.
                     // Noted that, if the following grouping scope, once it fell into an unhandled exception. 
                     // It would break the other grouping scopes. 
-                    WProdCloudLog.PublishException(ExceptionType.Addin104, ex, nameof(FireChangeEvent));
+                    WProdCloudLog.PublishException(ExceptionType.Error, ex, nameof(FireChangeEvent));
                 }
                 finally
                 {
@@ -486,7 +486,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     // Only files that still exist on disk are queued. A name that is missing, or
                     // whose file is gone, is not added.
                     if (!string.IsNullOrEmpty(addinFile.FullName)
-                    && FileUtil.FileExists(addinFile.FullName) == EFILE_STATUS.FILE_EXISTS)
+                    && FileUtil.FileExists(addinFile.FullName) == FileUtil.FileExistsResult.Exists)
                     {
                         Log.Debug("Monitor " + addinFile.FullName + " => close!");
                         // Keys are lower-cased with the invariant culture, so paths that differ

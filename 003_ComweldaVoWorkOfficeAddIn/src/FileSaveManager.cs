@@ -188,7 +188,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			}
 			catch (Exception ex)
 			{
-				WProdCloudLog.PublishException(ExceptionType.SHOW_ALWAYS, ex);
+				WProdCloudLog.PublishException(ExceptionType.Error, ex);
 				string message = string.Format(LocalizableResources.ERROR_FILEHANDLER, wSaveFile.Name);
 				using (new EnableThemingInScope(enable: true))
 				{
@@ -260,7 +260,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			}
 			catch (Exception ex)
 			{
-				WProdCloudLog.PublishException(ExceptionType.SHOW_ALWAYS, ex);
+				WProdCloudLog.PublishException(ExceptionType.Error, ex);
 				string message = string.Format(LocalizableResources.ERROR_FILEHANDLER, wCurrentFile.Name);
 				using (new EnableThemingInScope(enable: true))
 				{
@@ -399,7 +399,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				// and shown to the user.
 				if (ex.ErrorCode != -2146827284)
 				{
-					WProdCloudLog.PublishException(ExceptionType.SHOW_ALWAYS, ex);
+					WProdCloudLog.PublishException(ExceptionType.Error, ex);
 					string message = string.Format(LocalizableResources.ERROR_SAVETOWORKSITE, (wCurrentFile != null) ? wCurrentFile.FullName : "");
 					using (new EnableThemingInScope(enable: true))
 					{
@@ -409,7 +409,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			}
 			catch (Exception ex2)
 			{
-				WProdCloudLog.PublishException(ExceptionType.SHOW_ALWAYS, ex2);
+				WProdCloudLog.PublishException(ExceptionType.Error, ex2);
 				string message2 = string.Format(LocalizableResources.ERROR_SAVETOWORKSITE, (wCurrentFile != null) ? wCurrentFile.FullName : "");
 				using (new EnableThemingInScope(enable: true))
 				{
@@ -570,7 +570,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 		{
 			// A file already at the current document's path counts as saved. A missing file or a
 			// different path triggers a real local save.
-			bool saved = FileUtil.FileExists(virtualDoc.FilePath) == SEARCH_RESULT.RESULT_FILE_EXIST;
+			bool saved = FileUtil.FileExists(virtualDoc.FilePath) == FileUtil.FileExistsResult.Exists;
 			if (!saved || string.Compare(virtualDoc.FilePath, wCurrentFile.FullName, StringComparison.OrdinalIgnoreCase) != 0)
 			{
 				saved = SavingVirtualDocumentLocally(virtualDoc, wCurrentFile, exportAsFixedFormatParameters, ref Cancel);
@@ -818,7 +818,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					// The local copy is deleted only if it exists, no process has it locked and
 					// Office does not have it open. It must also be portable, or unmodified while
 					// "keep only the latest version" is on (that option defaults to true).
-					if ((isPortable || (keepLatestOnly && !isModified)) && FileUtil.FileExists(wFile.FullName) == SEARCH_RESULT.RESULT_FILE_EXIST && !FileUtil.IsInUse(wFile.FullName) && BaseOfficeAppPatcher.GetOfficeObjectByFileName(_cmdMgr.Application, wFile.FullName) == null)
+					if ((isPortable || (keepLatestOnly && !isModified)) && FileUtil.FileExists(wFile.FullName) == FileUtil.FileExistsResult.Exists && !FileUtil.IsInUse(wFile.FullName) && BaseOfficeAppPatcher.GetOfficeObjectByFileName(_cmdMgr.Application, wFile.FullName) == null)
 					{
 						deleteLocalFile = true;
 						NotifyFileDeleted(wFile);
@@ -909,7 +909,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			{
 				result = IWEnumFileLockOption.iwFileLockOption_DoNotDoAnything;
 			}
-			else if (FileUtil.FileExists(filePath) == SEARCH_RESULT.RESULT_FILE_EXIST && !IsFileOpened(filePath))
+			else if (FileUtil.FileExists(filePath) == FileUtil.FileExistsResult.Exists && !IsFileOpened(filePath))
 			{
 				result = IWEnumFileLockOption.iwFileLockOption_DoNotDoAnything;
 			}
@@ -1035,7 +1035,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				}
 				// The profile is written whenever the file is on disk, even if the save call
 				// reported failure.
-				if (saved || FileUtil.FileExists(virtualDoc.FilePath) == SEARCH_RESULT.RESULT_FILE_EXIST)
+				if (saved || FileUtil.FileExists(virtualDoc.FilePath) == FileUtil.FileExistsResult.Exists)
 				{
 					WDocProfileManager.WriteDocumentProfile(virtualDoc, virtualDoc.FilePath);
 					WDocProfileManager.RestoreDocumentProfile(virtualDoc.FilePath);

@@ -1094,7 +1094,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             {
                 status = "Online";
             }
-            else if (preferredServer != null && preferredServer.LastReachableStatus == (int)IWEnumReachability.Reachable)
+            else if (preferredServer != null && preferredServer.LastReachableStatus == IWEnumLastReachableStatus.IW_REACH_SERVER_LAST_ONLINE)
             {
                 status = "Available";
             }

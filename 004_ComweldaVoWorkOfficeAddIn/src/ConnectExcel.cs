@@ -136,7 +136,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
 			{
-				weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.General, e);
+				weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Critical, e);
             }
             sw.Stop();
             weldaVo.Utilities.Log.TraceExit($@"Automation: OnStartup, time : {sw.ElapsedMilliseconds} ms");
@@ -221,7 +221,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.General, e, "HandleOpenedDocumentOnStartup");
+                weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Critical, e, "HandleOpenedDocumentOnStartup");
             }
             finally
             {
@@ -280,7 +280,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			}
 			catch (Exception e)
 			{
-				weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.General, e, "OnShutdown");
+				weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Critical, e, "OnShutdown");
 			}
 
 			_updateUITimer?.Stop();
@@ -381,7 +381,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
 			catch (Exception e)
 			{
-				weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.General, e, $@"WorkbookOpen : {fileFullName}");
+				weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Critical, e, $@"WorkbookOpen : {fileFullName}");
 				using (new weldaVo.Utilities.EnableThemingInScope(true))
 				{
 					weldaVo.iwObjects.iwErrorBox.Show(string.Format(weldaVo.Common.Properties.LocalizableResources.ERROR_DOCOPEN, fileFullName), e);
@@ -735,7 +735,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
 			catch (Exception e)
 			{
-				weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.General, e, string.Empty);
+				weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Critical, e, string.Empty);
 
 				using (new weldaVo.Utilities.EnableThemingInScope(true))
 				{
@@ -1226,7 +1226,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			}
 			catch (Exception e)
 			{
-				weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.General, e, $@"BeforeClose : {fileFullName}");
+				weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Critical, e, $@"BeforeClose : {fileFullName}");
 				using (new weldaVo.Utilities.EnableThemingInScope(true))
 				{
 					weldaVo.iwObjects.iwErrorBox.Show(string.Format(weldaVo.Common.Properties.LocalizableResources.ERROR_DOCCLOSE, fileFullName), e);
@@ -1370,7 +1370,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.General, e, "ProtectedViewWindowOpen");
+                weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Critical, e, "ProtectedViewWindowOpen");
                 using (new weldaVo.Utilities.EnableThemingInScope(true))
                 {
                     weldaVo.iwObjects.iwErrorBox.Show(e);
@@ -1468,7 +1468,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (System.Runtime.InteropServices.COMException e)
             {
-                weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.General, e, string.Empty);
+                weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Critical, e, string.Empty);
                 using (new weldaVo.Utilities.EnableThemingInScope(true))
                 {
                     weldaVo.iwObjects.iwErrorBox.Show(e);
@@ -1476,7 +1476,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.General, e, string.Empty);
+                weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Critical, e, string.Empty);
                 using (new weldaVo.Utilities.EnableThemingInScope(true))
                 {
                     weldaVo.iwObjects.iwErrorBox.Show(e);
@@ -1612,7 +1612,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Close_File_Failure, e);
+                weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Error, e);
             }
             finally
             {
@@ -1660,7 +1660,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.General, e, "OnOnlineProtectedViewWindowBeforeClose");
+                weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Critical, e, "OnOnlineProtectedViewWindowBeforeClose");
             }
         }
 
@@ -1765,7 +1765,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					}
 					catch (Exception e)
 					{
-						weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.General, e, "InternalWorkbookBeforeClose");
+						weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Critical, e, "InternalWorkbookBeforeClose");
 					}
 				}
 
@@ -1780,7 +1780,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					}
 					catch (Exception e)
 					{
-						weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.General, e, "InternalWorkbookBeforeClose");
+						weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Critical, e, "InternalWorkbookBeforeClose");
 					}
 				}
 
@@ -1917,7 +1917,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					}
 					catch (Exception e)
 					{
-						weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.General, e, string.Empty);
+						weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Critical, e, string.Empty);
 						autoRecoverFileExisted = IsAutoRecoveredFileExisted(Wb, ref wDoc);
 						// If the owner-window prompt fails, it is shown again without an owner.
 						// _miscUtils was set before the failure point unless the fetch itself
@@ -2032,7 +2032,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				}
 				catch (Exception e)
 				{
-					weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.General, e, "SaveDirtyWorkbooks");
+					weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Critical, e, "SaveDirtyWorkbooks");
 				}
 
 				if (should_handle_after_close)
@@ -2223,7 +2223,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 }
                 else
                 {
-                    weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.General, e, string.Empty);
+                    weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Critical, e, string.Empty);
 
                     using (new weldaVo.Utilities.EnableThemingInScope(true))
                     {
@@ -2233,7 +2233,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
 			{
-				weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.General, e, string.Empty);
+				weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Critical, e, string.Empty);
 
 				using (new weldaVo.Utilities.EnableThemingInScope(true))
 				{
@@ -2266,7 +2266,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			}
 			catch (System.Runtime.InteropServices.COMException e)
 			{
-				weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.General, e, "HandleSave2Itself");
+				weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Critical, e, "HandleSave2Itself");
 			}
 			finally
 			{
@@ -2446,7 +2446,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			}
 			catch (Exception e)
 			{
-				weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.General, e);
+				weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Critical, e);
 			}
 			weldaVo.Utilities.Log.TraceExit($@"return: {result}, enableEventsWhenEmbedded: {_EnableEventsWhenEmbedded}, isEmbedded: {tmpBool} for file: {BaseOfficeAppPatcher.GetDocumentFullName(_xlThisAddin.Application, null, Wb)}");
 			return result;
@@ -2547,7 +2547,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			}
 			catch (Exception e)
 			{
-				weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.General, e);
+				weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Critical, e);
 			}
 			finally
 			{
@@ -2764,7 +2764,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     }
                     catch (System.Exception ex)
                     {
-                        weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.General, ex);
+                        weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Critical, ex);
                     }
                 }
 

@@ -193,7 +193,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Log, ex);
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex);
             }
             finally
             {
@@ -364,7 +364,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Log, ex, "imageID : " + imageID);
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, "imageID : " + imageID);
             }
 
             return pic;
@@ -397,7 +397,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Log, ex, string.Format("GetWControlImage: id: {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("GetWControlImage: id: {0}", ribbonControl.Id));
             }
 
             return retPictureDisp;
@@ -528,7 +528,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Log, ex, "OnBackStageHide");
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, "OnBackStageHide");
             }
             Log.TraceExit();
         }
@@ -554,7 +554,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Log, ex, "OnBackStageShow");
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, "OnBackStageShow");
             }
             Log.TraceExit();
         }
@@ -630,7 +630,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Log, ex, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("id : {0}", ribbonControl.Id));
             }
         }
 
@@ -750,7 +750,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Log, ex, "Error on adding task pane");
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, "Error on adding task pane");
                 string strMessage = string.Format(UtilityRes.ERROR_ADD_TASKPANE, "");
                 using (new EnableThemingInScope(true))
                     iwErrorBox.Show(strMessage, ex);
@@ -785,7 +785,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                Log.PublishException(ExceptionType.Log, ex, string.Empty);
+                Log.PublishException(ExceptionType.Critical, ex, string.Empty);
             }
         }
         private bool UpgradeDocument(string ribbonID)
@@ -828,7 +828,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Log, ex, "Error on upgrading document");
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, "Error on upgrading document");
                 string strMessage = string.Format(UtilityRes.ERROR_UPGRADE_DOCUMENT, "");
                 using (new EnableThemingInScope(true))
                     iwErrorBox.Show(strMessage, ex);
@@ -898,7 +898,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Log, ex, "UpdateAppCustomTaskPane");
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, "UpdateAppCustomTaskPane");
             }
         }
 
@@ -918,7 +918,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Log, ex, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("id : {0}", ribbonControl.Id));
             }
             return bEnable;
 
@@ -932,7 +932,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Log, ex, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("id : {0}", ribbonControl.Id));
             }
             return bVisible;
 
@@ -946,7 +946,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Log, ex, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("id : {0}", ribbonControl.Id));
             }
             return bPressed;
         }
@@ -959,7 +959,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Log, ex, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("id : {0}", ribbonControl.Id));
             }
             return bValue;
         }
@@ -974,7 +974,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Log, ex, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("id : {0}", ribbonControl.Id));
             }
             return bValue;
         }
@@ -988,7 +988,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Log, ex, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("id : {0}", ribbonControl.Id));
             }
             return bValue;
         }
@@ -1007,7 +1007,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Log, ex, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("id : {0}", ribbonControl.Id));
             }
             return null;
         }
@@ -1020,7 +1020,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Log, ex, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("id : {0}", ribbonControl.Id));
             }
             Log.Debug(string.Format("id : {0}, return : {1}", ribbonControl.Id, bValue));
             return bValue;
@@ -1037,7 +1037,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Log, ex, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("id : {0}", ribbonControl.Id));
             }
         }
         public void OnWBSControlPressed(IRibbonControl ribbonControl, bool pressed)
@@ -1048,7 +1048,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Log, ex, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("id : {0}", ribbonControl.Id));
             }
         }
         #endregion Controls Callbacks
@@ -1285,7 +1285,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Log, ex, "Error on adding task pane: id: " + id + ", file : " + officeDoc?.FullName);
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, "Error on adding task pane: id: " + id + ", file : " + officeDoc?.FullName);
                 string strMessage = string.Format(UtilityRes.ERROR_ADD_TASKPANE, officeDoc?.FullName);
                 using (new EnableThemingInScope(true))
                     iwErrorBox.Show(strMessage, ex);
@@ -1355,7 +1355,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Log, ex, $"Error on adding task pane: id: {id}, file : {officeDoc?.FullName}");
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, $"Error on adding task pane: id: {id}, file : {officeDoc?.FullName}");
                 string strMessage = string.Format(UtilityRes.ERROR_ADD_TASKPANE, officeDoc?.FullName);
                 using (new EnableThemingInScope(true))
                     iwErrorBox.Show(strMessage, ex);
@@ -1425,7 +1425,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Log, ex);
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex);
             }
         }
 
@@ -1569,7 +1569,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Log, ex, string.Format("Error on updating the task pane : file : {0}", Wb.FullName));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("Error on updating the task pane : file : {0}", Wb.FullName));
             }
             finally
             {
@@ -1869,7 +1869,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Log, ex, "Error on removing task pane");
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, "Error on removing task pane");
             }
             finally
             {

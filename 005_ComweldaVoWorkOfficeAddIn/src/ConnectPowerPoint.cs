@@ -295,7 +295,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             {
                 // Errors are logged and swallowed so one bad presentation does not stop start-up
                 // or the open handler.
-                WProdCloudLog.PublishException(ExceptionType.EXCEPTYPE_EXCELADDIN, exc, string.Concat("HandleOpenedPresentation"));
+                WProdCloudLog.PublishException(ExceptionType.Critical, exc, string.Concat("HandleOpenedPresentation"));
             }
             finally
             {
@@ -480,7 +480,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.EXCEPTYPE_POWERPOINTADDIN, exc, string.Empty);
+                WProdCloudLog.PublishException(ExceptionType.Critical, exc, string.Empty);
                 return;
             }
 
@@ -530,7 +530,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.EXCEPTYPE_POWERPOINTADDIN, exc, string.Format("PresentationOpen : {0}", FullName));
+                WProdCloudLog.PublishException(ExceptionType.Critical, exc, string.Format("PresentationOpen : {0}", FullName));
                 // The error box is shown, but the handler continues so the cleanup below still
                 // runs.
                 using (new EnableThemingInScope(true))
@@ -893,7 +893,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.EXCEPTYPE_POWERPOINTADDIN, exc, string.Empty);
+                WProdCloudLog.PublishException(ExceptionType.Critical, exc, string.Empty);
                 using (new EnableThemingInScope(true))
                 {
                     iwErrorBox.Show(string.Format(LocalizableResources.ERROR_DOCPRINT, Pres.FullName), exc);
@@ -1056,7 +1056,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.EXCEPTYPE_POWERPOINTADDIN, exc, string.Empty);
+                WProdCloudLog.PublishException(ExceptionType.Critical, exc, string.Empty);
                 using (new EnableThemingInScope(true))
                 {
                     iwErrorBox.Show(string.Format(LocalizableResources.ERROR_DOCSAVE, Pres.FullName), exc);
@@ -1316,7 +1316,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.EXCEPTYPE_POWERPOINTADDIN, exc, string.Format("BeforeClose : {0}", Pres.FullName));
+                WProdCloudLog.PublishException(ExceptionType.Critical, exc, string.Format("BeforeClose : {0}", Pres.FullName));
             }
             finally
             {
@@ -1735,7 +1735,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.EXCEPTYPE_POWERPOINTADDIN, exc, string.Concat("Application_ProtectedViewWindowOpen"));
+                WProdCloudLog.PublishException(ExceptionType.Critical, exc, string.Concat("Application_ProtectedViewWindowOpen"));
             }
             finally
             {
@@ -1841,7 +1841,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (COMException exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.EXCEPTYPE_POWERPOINTADDIN, exc, string.Empty);
+                WProdCloudLog.PublishException(ExceptionType.Critical, exc, string.Empty);
                 using (new EnableThemingInScope(true))
                 {
                     iwErrorBox.Show(exc);
@@ -1849,7 +1849,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.EXCEPTYPE_POWERPOINTADDIN, exc, string.Empty);
+                WProdCloudLog.PublishException(ExceptionType.Critical, exc, string.Empty);
                 using (new EnableThemingInScope(true))
                 {
                     iwErrorBox.Show(exc);
@@ -2008,7 +2008,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.EXCEPTYPE_POWERPOINTADDIN, exc, string.Concat("OnOnlineProtectedViewWindowBeforeClose"));
+                WProdCloudLog.PublishException(ExceptionType.Critical, exc, string.Concat("OnOnlineProtectedViewWindowBeforeClose"));
             }
         }
 
@@ -2145,7 +2145,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                         }
                         catch (Exception err)
                         {
-                            WProdCloudLog.PublishException(ExceptionType.EXCEPTYPE_POWERPOINTADDIN, err, string.Concat("InternalPresentationBeforeClose", ""));
+                            WProdCloudLog.PublishException(ExceptionType.Critical, err, string.Concat("InternalPresentationBeforeClose", ""));
                         }
                     }
                     // Unsaved presentations allowed to close are recorded so their Saved flag can
@@ -2159,7 +2159,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                         }
                         catch (Exception err)
                         {
-                            WProdCloudLog.PublishException(ExceptionType.EXCEPTYPE_POWERPOINTADDIN, err, string.Concat("InternalPresentationBeforeClose", ""));
+                            WProdCloudLog.PublishException(ExceptionType.Critical, err, string.Concat("InternalPresentationBeforeClose", ""));
                         }
                     }
                     // Marks the presentation saved when the helper reports it as saved (which
@@ -2307,7 +2307,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 }
                 catch (Exception err)
                 {
-                    WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.EXCEPTYPE_POWERPOINTADDIN, err, string.Empty);
+                    WProdCloudLog.PublishException(ExceptionType.Critical, err, string.Empty);
                     if (!isAutoRecovered)
                     {
                         isAutoRecovered = IsAutoRecoveredFileExisted(Pres, wDoc);
@@ -2638,7 +2638,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 }
                 else
                 {
-                    WProdCloudLog.PublishException(ExceptionType.EXCEPTYPE_POWERPOINTADDIN, COMExcptn, string.Empty);
+                    WProdCloudLog.PublishException(ExceptionType.Critical, COMExcptn, string.Empty);
                     using (new EnableThemingInScope(true))
                     {
                         iwErrorBox.Show(string.Format(LocalizableResources.ERROR_DOCSAVE, Pres == null ? string.Empty : Pres.FullName), COMExcptn);
@@ -2647,7 +2647,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.EXCEPTYPE_POWERPOINTADDIN, exc, string.Empty);
+                WProdCloudLog.PublishException(ExceptionType.Critical, exc, string.Empty);
                 using (new EnableThemingInScope(true))
                 {
                     iwErrorBox.Show(string.Format(LocalizableResources.ERROR_DOCSAVE, Pres == null ? string.Empty : Pres.FullName), exc);
@@ -2866,7 +2866,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 }
                 catch (Exception exc)
                 {
-                    WProdCloudLog.PublishException(ExceptionType.EXCEPTYPE_POWERPOINTADDIN, exc, string.Concat("_sdTimer_Tick"));
+                    WProdCloudLog.PublishException(ExceptionType.Critical, exc, string.Concat("_sdTimer_Tick"));
                 }
             }
             Log.TraceExit();
@@ -3140,7 +3140,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 {
                     // A failure leaves the entry queued, so it is retried while the timer keeps
                     // running.
-                    WProdCloudLog.PublishException(ExceptionType.EXCEPTYPE_POWERPOINTADDIN, exc, string.Empty);
+                    WProdCloudLog.PublishException(ExceptionType.Critical, exc, string.Empty);
                 }
             }
             foreach (object doc in closed)

@@ -69,7 +69,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             {
                 // Failures are logged and swallowed so the ribbon built so far is still returned
                 // to Office, which may be null if construction itself threw.
-                WProdCloudLog.PublishException(ExceptionType.unhandled, ex, "CreateRibbonExtensibilityObject");
+                WProdCloudLog.PublishException(ExceptionType.Unknown, ex, "CreateRibbonExtensibilityObject");
             }
             return _ribbon;
         }

@@ -223,7 +223,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             catch (Exception e)
             {
                 // W-230609-36230 Chain all exceptions else it can get lost
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, e);
+                WProdCloudLog.PublishException(ExceptionType.Critical, e);
             }
             return customPane;
         }
@@ -411,7 +411,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             catch (Exception ex)
             {
                 // W-230609-36230 Chain all exceptions else it can get lost
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, ex,
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex,
                     $"imageID : {imageID}");
             }
 
@@ -611,7 +611,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             catch (Exception e)
             {
                 // W-230609-36230 Chain all exceptions else it can get lost
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, e, "OnBackStageHide");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, "OnBackStageHide");
             }
 
             Log.TraceExit();
@@ -636,7 +636,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             catch (Exception e)
             {
                 // W-230609-36230 Chain all exceptions else it can get lost
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, e, "OnBackStageShow");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, "OnBackStageShow");
             }
 
             Log.TraceExit();
@@ -717,7 +717,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             catch (Exception e)
             {
                 // W-230609-36230 Chain all exceptions else it can get lost
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, e, $"id : {ribbonControl.Id}");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, $"id : {ribbonControl.Id}");
             }
         }
 
@@ -776,7 +776,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             catch (Exception e)
             {
                 // W-230609-36230 Chain all exceptions else it can get lost
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, e, $"id : {ribbonControl.Id}");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, $"id : {ribbonControl.Id}");
             }
         }
         #endregion IRibbonCallbacks
@@ -793,7 +793,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             catch (Exception e)
             {
                 // W-230609-36230 Chain all exceptions else it can get lost
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, e, "ShowOfflinePaneOnStartup");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, "ShowOfflinePaneOnStartup");
             }
 
             Log.TraceExit();
@@ -889,7 +889,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             // W-191121-15464 Updated for IW-TASK: 58199
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, e, "Error on adding task pane");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, "Error on adding task pane");
 
                 // The empty argument fills the message's placeholder with no file name.
                 string msg = string.Format(LocalizableResources.ERROR_ADD_TASKPANE, "");
@@ -968,7 +968,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 // handler runs afterwards.
                 ret = false;
 
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, e, "Error on upgrading document");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, "Error on upgrading document");
 
                 string msg = string.Format(LocalizableResources.ERROR_UPGRADE_DOCUMENT, "");
 
@@ -1042,7 +1042,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             catch (Exception e)
             {
                 // W-230609-36230 Chain all exceptions else it can get lost
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, e, "UpdateAppCustomTaskPane");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, "UpdateAppCustomTaskPane");
                 Log.TraceExit();
             }
         }
@@ -1057,7 +1057,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             catch (Exception e)
             {
                 // W-230609-36230 Chain all exceptions else it can get lost
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, e, $"id : {ribbonControl.Id}");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, $"id : {ribbonControl.Id}");
             }
             return ret;
         }
@@ -1072,7 +1072,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             catch (Exception e)
             {
                 // W-230609-36230 Chain all exceptions else it can get lost
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, e, $"id : {ribbonControl.Id}");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, $"id : {ribbonControl.Id}");
             }
             return ret;
         }
@@ -1087,7 +1087,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             catch (Exception e)
             {
                 // W-230609-36230 Chain all exceptions else it can get lost
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, e, $"id : {ribbonControl.Id}");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, $"id : {ribbonControl.Id}");
             }
             return ret;
         }
@@ -1102,7 +1102,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             catch (Exception e)
             {
                 // W-230609-36230 Chain all exceptions else it can get lost
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, e, $"id : {ribbonControl.Id}");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, $"id : {ribbonControl.Id}");
             }
             return ret;
         }
@@ -1117,7 +1117,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             catch (Exception e)
             {
                 // W-230609-36230 Chain all exceptions else it can get lost
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, e, $"id : {ribbonControl.Id}");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, $"id : {ribbonControl.Id}");
             }
             return ret;
         }
@@ -1132,7 +1132,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             catch (Exception e)
             {
                 // W-230609-36230 Chain all exceptions else it can get lost
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, e, $"id : {ribbonControl.Id}");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, $"id : {ribbonControl.Id}");
             }
             return ret;
         }
@@ -1177,7 +1177,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             catch (Exception e)
             {
                 // W-230609-36230 Chain all exceptions else it can get lost
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, e, $"id : {ribbonControl.Id}");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, $"id : {ribbonControl.Id}");
             }
             return null;
         }
@@ -1192,7 +1192,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             catch (Exception e)
             {
                 // W-230609-36230 Chain all exceptions else it can get lost
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, e, $"id : {ribbonControl.Id}");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, $"id : {ribbonControl.Id}");
             }
             Log.Debug($"id : {ribbonControl.Id}, return : {ret}");
 
@@ -1212,7 +1212,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             catch (Exception e)
             {
                 // W-230609-36230 Chain all exceptions else it can get lost
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, e, $"id : {ribbonControl.Id}");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, $"id : {ribbonControl.Id}");
             }
         }
 
@@ -1382,7 +1382,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, e, $"Error on adding task pane: id: {fileName}, file : {activeDoc?.FullName}");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, $"Error on adding task pane: id: {fileName}, file : {activeDoc?.FullName}");
 
                 string msg = string.Format(LocalizableResources.ERROR_ADD_TASKPANE, activeDoc?.FullName);
 
@@ -1460,7 +1460,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, e, $"Error on adding task pane: id: {docKey}, file : {activeDoc?.FullName}");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, $"Error on adding task pane: id: {docKey}, file : {activeDoc?.FullName}");
 
                 string msg = string.Format(LocalizableResources.ERROR_ADD_TASKPANE, activeDoc?.FullName);
 
@@ -1568,7 +1568,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, e);
+                WProdCloudLog.PublishException(ExceptionType.Critical, e);
             }
         }
         /// <summary>
@@ -1725,7 +1725,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, e, $"Error on updating the task pane : file : {Pres.FullName}");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, $"Error on updating the task pane : file : {Pres.FullName}");
             }
             finally
             {
@@ -1823,7 +1823,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_ERROR_MINOR, e, $"Error on removing task pane: {fileName}");
+                WProdCloudLog.PublishException(ExceptionType.Warning, e, $"Error on removing task pane: {fileName}");
             }
             finally
             {
@@ -1911,7 +1911,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, ex, "Error on updating ribbon ui");
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, "Error on updating ribbon ui");
             }
         }
         public void ReplaceTaskPaneWithNewFileName(string strOldSaveAsFilename, string fileFullName)
@@ -2040,7 +2040,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.APPLICATION_UNHANDLED_EXCEPTION, e);
+                WProdCloudLog.PublishException(ExceptionType.Critical, e);
             }
         }
 

@@ -142,7 +142,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			}
 			catch (Exception e)
 			{
-				WProdCloudLog.PublishException(ExceptionType.ExceptionAIPowerShellExecution, e, "HandleOpenedDocumentOnStartup");
+				WProdCloudLog.PublishException(ExceptionType.Critical, e, "HandleOpenedDocumentOnStartup");
 			}
 			Log.TraceExit(0);
 		}
@@ -178,7 +178,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			}
 			catch (Exception e)
 			{
-				WProdCloudLog.PublishException(ExceptionType.ExceptionAIPowerShellExecution, e, "OnShutdown");
+				WProdCloudLog.PublishException(ExceptionType.Critical, e, "OnShutdown");
 			}
 			if (this._wsCmdMgr != null)
 			{
@@ -337,7 +337,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			}
 			catch (Exception e)
 			{
-				WProdCloudLog.PublishException(ExceptionType.ExceptionAIPowerShellExecution, e, string.Format("BeforeClose : {0}", fullName));
+				WProdCloudLog.PublishException(ExceptionType.Critical, e, string.Format("BeforeClose : {0}", fullName));
 				using (new EnableThemingInScope(true))
 				{
 					iwErrorBox.Show(string.Format(LocalizableResources.ERROR_DOCCLOSE, fullName), e, null, null, true);
@@ -431,7 +431,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			}
 			catch (Exception e)
 			{
-				WProdCloudLog.PublishException(ExceptionType.ExceptionLogFileErr, e, "ShouldHandleFileOnClose: mailMerge");
+				WProdCloudLog.PublishException(ExceptionType.Error, e, "ShouldHandleFileOnClose: mailMerge");
 			}
 			// wAddinFile can still be null at this point if the checks above threw; any error that
 			// follows is caught and logged below.
@@ -452,7 +452,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			}
 			catch (Exception e2)
 			{
-				WProdCloudLog.PublishException(ExceptionType.ExceptionAIPowerShellExecution, e2, string.Empty);
+				WProdCloudLog.PublishException(ExceptionType.Critical, e2, string.Empty);
 			}
 			Log.TraceExit(string.Format("return : {0} for file: {1}", result, (pj != null) ? pj.FullName : null), 0);
 			return result;
@@ -612,7 +612,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			}
 			catch (Exception e)
 			{
-				WProdCloudLog.PublishException(ExceptionType.ExceptionAIPowerShellExecution, e, string.Format("ProjectOpen : {0}", documentFullName));
+				WProdCloudLog.PublishException(ExceptionType.Critical, e, string.Format("ProjectOpen : {0}", documentFullName));
 				using (new EnableThemingInScope(true))
 				{
 					iwErrorBox.Show(string.Format(LocalizableResources.ERROR_DOCOPEN, documentFullName), e, null, null, true);
@@ -710,7 +710,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			}
 			catch (Exception e)
 			{
-				WProdCloudLog.PublishException(ExceptionType.ExceptionAIPowerShellExecution, e, string.Empty);
+				WProdCloudLog.PublishException(ExceptionType.Critical, e, string.Empty);
 				using (new EnableThemingInScope(true))
 				{
 					iwErrorBox.Show(string.Format(LocalizableResources.ERROR_DOCPRINT, fullName), e, null, null, true);
@@ -1067,7 +1067,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			}
 			catch (Exception e)
 			{
-				WProdCloudLog.PublishException(ExceptionType.ExceptionAIPowerShellExecution, e, string.Empty);
+				WProdCloudLog.PublishException(ExceptionType.Critical, e, string.Empty);
 			}
 			Log.TraceExit(string.Format("return : {0}, for file: {1}", result, (pj != null) ? BaseOfficeAppPatcher.GetDocumentFullName(this._pjThisAddIn.Application, null, pj) : ""), 0);
 			return result;

@@ -111,7 +111,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, ex, "OnShutdown");
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, "OnShutdown");
             }
         }
 
@@ -215,7 +215,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, e);
+                WProdCloudLog.PublishException(ExceptionType.Critical, e);
             }
             return customTaskPane;
         }
@@ -306,7 +306,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, ex, string.Format("imageID : {0}", imageID));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("imageID : {0}", imageID));
             }
 
             return pictDisp;
@@ -343,7 +343,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, e, string.Format("GetWControlImage: id: {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, string.Format("GetWControlImage: id: {0}", ribbonControl.Id));
             }
 
             return imgpParent;
@@ -502,7 +502,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, e, "OnBackStageHide");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, "OnBackStageHide");
             }
             Log.TraceExit();
         }
@@ -533,7 +533,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, e, "OnBackStageShow");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, "OnBackStageShow");
             }
             Log.TraceExit();
         }
@@ -601,7 +601,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, e, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, string.Format("id : {0}", ribbonControl.Id));
             }
         }
 
@@ -647,7 +647,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, e, "ShowOfflinePaneOnStartup");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, "ShowOfflinePaneOnStartup");
             }
 
             Log.TraceExit();
@@ -742,7 +742,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, e, "Error on adding task pane");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, "Error on adding task pane");
 
                 string msg = string.Format(LocalizableResources.ERROR_ADD_TASKPANE, "");
 
@@ -787,7 +787,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, e, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, string.Format("id : {0}", ribbonControl.Id));
             }
             return wbsControlEnabled;
         }
@@ -812,7 +812,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, e, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, string.Format("id : {0}", ribbonControl.Id));
             }
             return wbsControlVisible;
         }
@@ -831,7 +831,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, e, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, string.Format("id : {0}", ribbonControl.Id));
             }
             return wbsControlPressed;
         }
@@ -850,7 +850,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, e, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, string.Format("id : {0}", ribbonControl.Id));
             }
             return wbsControlSupertip;
         }
@@ -869,7 +869,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, e, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, string.Format("id : {0}", ribbonControl.Id));
             }
             return wbsControlScreentip;
         }
@@ -888,7 +888,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, e, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, string.Format("id : {0}", ribbonControl.Id));
             }
             return wbsControlLabel;
         }
@@ -919,7 +919,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, e, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, string.Format("id : {0}", ribbonControl.Id));
             }
 
             return null;
@@ -939,7 +939,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, e, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, string.Format("id : {0}", ribbonControl.Id));
             }
 
             Log.Debug(string.Format("id : {0}, return : {1}", ribbonControl.Id, helperText));
@@ -962,7 +962,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, e, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, string.Format("id : {0}", ribbonControl.Id));
             }
         }
 
@@ -979,7 +979,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, e, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, string.Format("id : {0}", ribbonControl.Id));
             }
         }
         #endregion All callback functions.
@@ -1036,7 +1036,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, e, this.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, this.ToString());
             }
 
             Log.TraceExit(string.Format("Automation: InitializeAddInObjects, time : {0} ms", (DateTime.Now - startTime).TotalMilliseconds));
@@ -1080,7 +1080,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     }
                     catch (Exception ex)
                     {
-                        WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, ex, "CmdMgr_OnFileUpdated");
+                        WProdCloudLog.PublishException(ExceptionType.Critical, ex, "CmdMgr_OnFileUpdated");
                     }
                 }
             }
@@ -1251,7 +1251,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, e, string.Format("Error on adding task pane: file : {0}", currDoc?.FullName));
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, string.Format("Error on adding task pane: file : {0}", currDoc?.FullName));
 
                 string msg = string.Format(LocalizableResources.ERROR_ADD_TASKPANE, currDoc?.FullName);
 
@@ -1287,7 +1287,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, ex);
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex);
             }
         }
 
@@ -1410,7 +1410,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, e, string.Format("Error on updating the task pane : file : {0}", pj.FullName));
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, string.Format("Error on updating the task pane : file : {0}", pj.FullName));
             }
             finally
             {
@@ -1479,7 +1479,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, e, "UpdateAppCustomTaskPane");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, "UpdateAppCustomTaskPane");
             }
         }
 
@@ -1523,7 +1523,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.HANDLED_BY_PANEL, ex, "Error on updating ribbon ui");
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, "Error on updating ribbon ui");
             }
         }
 

@@ -1165,7 +1165,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			}
 			catch (Exception ex)
 			{
-				WProdCloudLog.PublishException(ExceptionType.Major, ex,
+				WProdCloudLog.PublishException(ExceptionType.Critical, ex,
 					"ShouldHandleFileOnClose");
 			}
 

@@ -293,7 +293,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Expected, ex, string.Format("imageID : {0}", imageID));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("imageID : {0}", imageID));
             }
             return image;
         }
@@ -318,7 +318,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Expected, ex, string.Format("GetWControlImage: id: {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("GetWControlImage: id: {0}", ribbonControl.Id));
             }
             return image;
         }
@@ -407,7 +407,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Expected, ex, "OnBackStageHide");
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, "OnBackStageHide");
             }
             Log.TraceExit();
         }
@@ -431,7 +431,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Expected, ex, "OnBackStageShow");
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, "OnBackStageShow");
             }
             Log.TraceExit();
         }
@@ -490,7 +490,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Expected, ex, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("id : {0}", ribbonControl.Id));
             }
         }
 
@@ -592,7 +592,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Expected, ex, "Error on upgrading document");
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, "Error on upgrading document");
                 string mess = string.Format(LocalizableResources.ERROR_UPGRADE_DOCUMENT, "");
                 // Theming is enabled only for the span of the error dialog.
                 using (EnableThemingInScope enableThemingInScope = new EnableThemingInScope(true))
@@ -623,7 +623,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Expected, ex, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("id : {0}", ribbonControl.Id));
             }
             return bEnabled;
         }
@@ -637,7 +637,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Expected, ex, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("id : {0}", ribbonControl.Id));
             }
 
             return bVisible;
@@ -652,7 +652,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Expected, ex, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("id : {0}", ribbonControl.Id));
             }
 
             return bPressed;
@@ -667,7 +667,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Expected, ex, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("id : {0}", ribbonControl.Id));
             }
             return supertip;
         }
@@ -681,7 +681,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Expected, ex, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("id : {0}", ribbonControl.Id));
             }
             return screenTip;
         }
@@ -695,7 +695,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Expected, ex, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("id : {0}", ribbonControl.Id));
             }
             return label;
         }
@@ -717,7 +717,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Expected, ex, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("id : {0}", ribbonControl.Id));
             }
             return null;
         }
@@ -731,7 +731,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Expected, ex, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("id : {0}", ribbonControl.Id));
             }
             Log.Debug(string.Format("id : {0}, return : {1}", ribbonControl.Id, helperText));
             return helperText;
@@ -749,7 +749,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Expected, ex, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("id : {0}", ribbonControl.Id));
             }
         }
 
@@ -761,7 +761,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Expected, ex, string.Format("id : {0}", ribbonControl.Id));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("id : {0}", ribbonControl.Id));
             }
         }
         #endregion
@@ -806,7 +806,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Expected, ex, "InitializeAddInObjects");
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, "InitializeAddInObjects");
             }
             Log.TraceExit(String.Format("Automation: InitializeAddInObjects, time : {0} ms", (DateTime.Now - startTime).TotalMilliseconds));
         }
@@ -862,7 +862,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 }
                 catch (Exception ex)
                 {
-                    WProdCloudLog.PublishException(ExceptionType.Expected, ex, ex.Message);
+                    WProdCloudLog.PublishException(ExceptionType.Critical, ex, ex.Message);
                 }
             }
             _currentTaskPane = newWindow;
@@ -931,7 +931,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Expected, ex, "Error on adding task pane: file : " + doc?.FullName);
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, "Error on adding task pane: file : " + doc?.FullName);
                 string mess = string.Format(LocalizableResources.ERROR_ADD_TASKPANE, doc?.FullName);
                 using (EnableThemingInScope enableThemingInScope = new EnableThemingInScope(true))
                 {
@@ -1033,7 +1033,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Expected, ex, "GetweldaVoView");
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, "GetweldaVoView");
             }
             return null;
         }
@@ -1104,7 +1104,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Expected, ex, "Error on adding task pane");
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, "Error on adding task pane");
                 string mess = string.Format(LocalizableResources.ERROR_ADD_TASKPANE, "");
                 using (EnableThemingInScope enableThemingInScope = new EnableThemingInScope(true))
                 {
@@ -1190,7 +1190,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Expected, ex, string.Format("Error on updating the task pane : file : {0}", Doc.FullName));
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, string.Format("Error on updating the task pane : file : {0}", Doc.FullName));
             }
             finally
             {
@@ -1253,7 +1253,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Expected, ex, "UpdateAppCustomTaskPane");
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, "UpdateAppCustomTaskPane");
             }
         }
 
@@ -1425,7 +1425,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Expected, ex, "RemoveCustomTaskPane");
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, "RemoveCustomTaskPane");
             }
         }
         #endregion

@@ -61,7 +61,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception exc)
             {
-                global::weldaVo.iwObjects.WProdCloudLog.PublishException(global::weldaVo.Utilities.ExceptionType.iMAddin, exc, "CreateRibbonExtensibilityObject");
+                global::weldaVo.iwObjects.WProdCloudLog.PublishException(global::weldaVo.Utilities.ExceptionType.Unknown, exc, "CreateRibbonExtensibilityObject");
             }
             return _ribbon;
         }

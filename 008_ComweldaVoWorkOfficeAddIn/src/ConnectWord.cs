@@ -110,7 +110,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }  
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.VSTO3, e);
+                WProdCloudLog.PublishException(ExceptionType.Critical, e);
             }
 
             // This is set even if startup failed, so the open and protected-view handlers do not
@@ -225,7 +225,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.VSTO3, e, "HandleOpenedDocumentOnStartup");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, "HandleOpenedDocumentOnStartup");
             }
 
             Log.TraceExit();
@@ -321,7 +321,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.VSTO3, e, "OnShutdown");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, "OnShutdown");
             }
             finally
             {
@@ -424,7 +424,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception exception)
             {
-                WProdCloudLog.PublishException(ExceptionType.VSTO3, exception, "filename: " + doc.FullName);
+                WProdCloudLog.PublishException(ExceptionType.Critical, exception, "filename: " + doc.FullName);
             }
             finally
             {
@@ -765,7 +765,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                                     return;
                                 }
                             }
-                            else if (doc.IsVisible == false || FileUtil.FileExists(doc.FullName) != FileExistsState.Exists)
+                            else if (doc.IsVisible == false || FileUtil.FileExists(doc.FullName) != FileUtil.FileExistsResult.Exists)
                             {
                                 //set _lastActiveDocument to be null, otherwise the same document at <FullName> can't be edited
                                 //after delete it.
@@ -871,7 +871,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 // save-as (or file open) at this stage. Whenever save-as is successfully done, Document.Saved
                 // should be true and we have a non-empty Document.Path for each virgin or already saved
                 // document, so it can be used to prevent the event from firing twice
-                if (string.IsNullOrEmpty(Doc?.Path) || FileUtil.FileExists(docFullName) != FileExistsState.Exists
+                if (string.IsNullOrEmpty(Doc?.Path) || FileUtil.FileExists(docFullName) != FileUtil.FileExistsResult.Exists
                       || addinFile.FileType == EnumFileType.NotDefined || addinFile.FileType == EnumFileType.NativeOffice)
                 {
                     Log.TraceExit("abort, reason: empty Doc.Path or file not exist");
@@ -898,7 +898,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception exception)
             {
-                WProdCloudLog.PublishException(ExceptionType.VSTO3, exception);
+                WProdCloudLog.PublishException(ExceptionType.Critical, exception);
             }
             finally
             {
@@ -1008,7 +1008,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.VSTO3, ex);
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex);
                 string msg = string.Format(LocalizableResources.ERROR_DOCPRINT, docFullName);
                 using (new EnableThemingInScope(true))
                     iwErrorBox.Show(msg, ex, null, null, true);
@@ -1255,7 +1255,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.VSTO3, ex);
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex);
                 string msg = string.Format(LocalizableResources.ERROR_DOCCLOSE, docFullName);
                 using (new EnableThemingInScope(true))
                     iwErrorBox.Show(msg, ex, null, null, true);
@@ -1443,7 +1443,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.VSTO3, ex, "OnOnlineProtectedViewWindowBeforeClose");
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, "OnOnlineProtectedViewWindowBeforeClose");
             }
         }
 
@@ -1499,13 +1499,13 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     }
                     catch (System.Runtime.InteropServices.COMException comException)
                     {
-                        WProdCloudLog.PublishException(ExceptionType.VSTO3, comException);
+                        WProdCloudLog.PublishException(ExceptionType.Critical, comException);
                         using (new EnableThemingInScope(true))
                             iwErrorBox.Show(comException, null, null, true);
                     }
                     catch (Exception ex)
                     {
-                        WProdCloudLog.PublishException(ExceptionType.VSTO3, ex);
+                        WProdCloudLog.PublishException(ExceptionType.Critical, ex);
                         using (new EnableThemingInScope(true))
                             iwErrorBox.Show(ex, null, null, true);
                     }
@@ -1653,7 +1653,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.VSTO3, ex, "ProtectedViewWindowOpen");
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex, "ProtectedViewWindowOpen");
             }
 
             ComUtil.PopCheckpoint(doc);
@@ -1754,7 +1754,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.VSTO3, e, "Application_NewDocument");
+                WProdCloudLog.PublishException(ExceptionType.Critical, e, "Application_NewDocument");
             }
             finally
             {
@@ -2043,7 +2043,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.VSTO1, ex, "SaveDirtyDocuments::Activate current document");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "SaveDirtyDocuments::Activate current document");
             }
 
             //check opened workdocuments
@@ -2104,7 +2104,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                             bCoautheredNoCheckoutDocument = true;
                         }
 
-                        if (FileUtil.FileExists(docFullName) == FileExistsState.Exists
+                        if (FileUtil.FileExists(docFullName) == FileUtil.FileExistsResult.Exists
                           || _wsCmdMgr.GetWDocumentByPath(docFullName) != null)
                         {
                             Log.Debug("Handle file close");
@@ -2481,7 +2481,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.VSTO3, ex);
+                WProdCloudLog.PublishException(ExceptionType.Critical, ex);
                 string msg = String.Format(LocalizableResources.ERROR_DOCSAVE, (doc == null ? String.Empty : doc.FullName));
                 using (new EnableThemingInScope(true))
                     iwErrorBox.Show(msg, ex, null, null, true);
@@ -2770,7 +2770,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.VSTO1, ex, "ShouldHandleFileOnClose: mailMerge");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "ShouldHandleFileOnClose: mailMerge");
             }
 
             try
@@ -2811,7 +2811,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception exception)
             {
-                WProdCloudLog.PublishException(ExceptionType.VSTO3, exception);
+                WProdCloudLog.PublishException(ExceptionType.Critical, exception);
             }
             finally
             {
@@ -2868,7 +2868,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
                 // A file that is gone from disk, or has no server profile at its path, can never
                 // finish here, so it leaves the list.
-                if (FileUtil.FileExists(fileFullName) != FileExistsState.Exists
+                if (FileUtil.FileExists(fileFullName) != FileUtil.FileExistsResult.Exists
                     || _wsCmdMgr.GetWDocumentByPath(fileFullName) == null)
                 {
                     proceed = false;
@@ -3072,7 +3072,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                                 }
                                 catch (Exception domainException)
                                 {
-                                    WProdCloudLog.PublishException(ExceptionType.VSTO3, domainException);
+                                    WProdCloudLog.PublishException(ExceptionType.Critical, domainException);
                                 }
                                 openedFiles.Add(filename);
                             }
@@ -3081,7 +3081,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 }
                 catch (Exception ex)
                 {
-                    WProdCloudLog.PublishException(ExceptionType.VSTO3, ex);
+                    WProdCloudLog.PublishException(ExceptionType.Critical, ex);
                 }
             }
             foreach (Object filename in openedFiles)

@@ -220,7 +220,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                 }
                 catch (Exception ex)
                 {
-                    WProdCloudLog.PublishException(ExceptionType.GENERAL, ex, string.Empty);
+                    WProdCloudLog.PublishException(ExceptionType.Error, ex, string.Empty);
                 }
                 #endregion
             }
@@ -278,7 +278,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.GENERAL, ex, "GetActiveDocumentName");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "GetActiveDocumentName");
             }
             finally
             {
@@ -358,7 +358,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.GENERAL, ex, "GetActiveDocumentNameWithoutExtension");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "GetActiveDocumentNameWithoutExtension");
             }
             Log.TraceExit();
             return docNameWithoutExtension;
@@ -496,7 +496,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.STACK_TRACE, ex, "GetDocumentCount");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "GetDocumentCount");
             }
             Log.TraceExit(string.Format("return : {0}", iRet));
             return iRet;
@@ -539,7 +539,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.STACK_TRACE, ex, "GetDocumentDefaultLinkText");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "GetDocumentDefaultLinkText");
             }
             Log.TraceExit(string.Format("return : {0}, shoeLinkText : {1}", defaultText,
                 boolShowDefaultLinkText));
@@ -596,7 +596,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.STACK_TRACE, ex, "GetDocumentFullName");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "GetDocumentFullName");
             }
             Log.TraceExit(docFullName ?? "");
             return docFullName;
@@ -772,7 +772,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.STACK_TRACE, ex, "GetOfficeObjectByFileNameTryCatch: "
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "GetOfficeObjectByFileNameTryCatch: "
                     + fileName);
             }
             return null;
@@ -1569,7 +1569,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
             }
             catch (COMException ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, ex, "SaveDocumentAsCopy");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "SaveDocumentAsCopy");
                 using (EnableThemingInScope enableThemingScope = new EnableThemingInScope(true))
                 {
                     iwErrorBox.Show(ex.Message, ex, "WordO15Patcher::SaveDocumentAsCopy");
@@ -1577,7 +1577,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, ex, "SaveDocumentAsCopy");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "SaveDocumentAsCopy");
                 using (EnableThemingInScope enableThemingScope = new EnableThemingInScope(true))
                 {
                     iwErrorBox.Show(ex, "WordO15Patcher::SaveDocumentAsCopy");
@@ -1613,7 +1613,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.GENERAL, ex, "GetLastSaveTime");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "GetLastSaveTime");
             }
             finally
             {
@@ -1677,7 +1677,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, ex, "IsActiveDocument");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "IsActiveDocument");
             }
             Log.TraceExit(string.Format("{0}", bRet));
             return bRet;
@@ -1712,7 +1712,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.GENERAL, ex, "IsAnyweldaVoFiles");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "IsAnyweldaVoFiles");
             }
             Log.TraceExit(string.Format("return : {0}", bRet));
             return bRet;
@@ -1779,7 +1779,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.GENERAL, ex, "IsFileReadOnly");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "IsFileReadOnly");
             }
             Log.TraceExit("false");
             return false;
@@ -1907,7 +1907,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                     }
                     else
                     {
-                        WProdCloudLog.PublishException(ExceptionType.STACK_TRACE, ex, string.Empty);
+                        WProdCloudLog.PublishException(ExceptionType.Error, ex, string.Empty);
                         using (EnableThemingInScope enableThemingScope = new EnableThemingInScope(true))
                         {
                             iwErrorBox.Show(string.Format(LocalizableResources.ERROR_DOCOPEN, fileName), ex);
@@ -2040,7 +2040,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
             }
             catch (COMException ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.STACK_TRACE, ex, string.Empty);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, string.Empty);
                 using (EnableThemingInScope enableThemingScope = new EnableThemingInScope(true))
                 {
                     iwErrorBox.Show(string.Format(LocalizableResources.ERROR_DOCOPEN, fileName), ex);
@@ -2059,7 +2059,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.STACK_TRACE, ex, "BuildweldaVoStream: CloseFile.");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "BuildweldaVoStream: CloseFile.");
             }
             if (needReleaseObj)
             {
@@ -2192,7 +2192,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, ex, "CloseFile");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "CloseFile");
             }
             Log.TraceExit(String.Format("{0}", ret));
             return ret;
@@ -2225,7 +2225,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, ex, "CloseMailMergeSource");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "CloseMailMergeSource");
             }
             Log.TraceExit();
         }
@@ -2348,7 +2348,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                     // report the missing converter.
                     if (!wdApp.Options.ConfirmConversions)
                     {
-                        WProdCloudLog.PublishException(ExceptionType.GENERAL, ex, string.Empty);
+                        WProdCloudLog.PublishException(ExceptionType.Error, ex, string.Empty);
                         string ErrorText = LocalizableResources.IDS_MISSING_CONVERTER.Replace
                         ("\\r", "\r").Replace("\\n", "\n");
                         using (EnableThemingInScope enableThemingScope = new EnableThemingInScope(true))
@@ -2369,7 +2369,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                 }
                 else
                 {
-                    WProdCloudLog.PublishException(ExceptionType.STACK_TRACE, ex, string.Empty);
+                    WProdCloudLog.PublishException(ExceptionType.Error, ex, string.Empty);
                     using (EnableThemingInScope enableThemingScope = new EnableThemingInScope(true))
                     {
                         iwErrorBox.Show(string.Format(LocalizableResources.ERROR_DOCOPEN, fileName), ex);
@@ -2379,7 +2379,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.STACK_TRACE, ex, string.Empty);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, string.Empty);
                 using (EnableThemingInScope enableThemingScope = new EnableThemingInScope(true))
                 {
                     iwErrorBox.Show(string.Format(LocalizableResources.ERROR_DOCOPEN, fileName), ex);
@@ -2427,7 +2427,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
             catch (Exception exception)
             {
                 opt.ConfirmConversions = origValue;
-                WProdCloudLog.PublishException(ExceptionType.STACK_TRACE, exception, "OpenPreserveConfirmConversions");
+                WProdCloudLog.PublishException(ExceptionType.Error, exception, "OpenPreserveConfirmConversions");
                 throw new Exception(exception.Message);
             }
             Log.TraceExit(string.Format("fileName : {0}, return : wordDocument is {1}", strActiveDocumentFullName,
@@ -2763,7 +2763,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                 }
                 catch (Exception ex)
                 {
-                    WProdCloudLog.PublishException(ExceptionType.ERROR, ex, "SaveWordDocumentWatchFormatInstalled");
+                    WProdCloudLog.PublishException(ExceptionType.Error, ex, "SaveWordDocumentWatchFormatInstalled");
                     using (EnableThemingInScope enableThemingScope = new EnableThemingInScope(true))
                     {
                         iwErrorBox.Show(ex, "WordO15Patcher::SetIWLinFile");
@@ -2818,7 +2818,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                 }
                 catch (Exception ex)
                 {
-                    WProdCloudLog.PublishException(ExceptionType.GENERAL, ex, "SavingDocument");
+                    WProdCloudLog.PublishException(ExceptionType.Error, ex, "SavingDocument");
                 }
             }
             Log.TraceExit(string.Format("return : {0}, file is saved: {1}", ret, saved));
@@ -2920,7 +2920,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                 }
                 catch (Exception ex)
                 {
-                    WProdCloudLog.PublishException(ExceptionType.STACK_TRACE, ex, string.Empty);
+                    WProdCloudLog.PublishException(ExceptionType.Error, ex, string.Empty);
                     using (EnableThemingInScope enableThemingScope = new EnableThemingInScope(true))
                     {
                         iwErrorBox.Show(ex, "WordO15Patcher::InsertPicture");
@@ -3015,7 +3015,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                     }
                     else
                     {
-                        WProdCloudLog.PublishException(ExceptionType.STACK_TRACE, ex, string.Empty);
+                        WProdCloudLog.PublishException(ExceptionType.Error, ex, string.Empty);
                         using (EnableThemingInScope enableThemingScope = new EnableThemingInScope(true))
                         {
                             iwErrorBox.Show(string.Format(LocalizableResources.ERROR_INSERTFILE, wsFile.FullName), ex);
@@ -3025,7 +3025,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                 catch (Exception ex)
                 {
                     opt.ConfirmConversions = origValue;
-                    WProdCloudLog.PublishException(ExceptionType.STACK_TRACE, ex, string.Empty);
+                    WProdCloudLog.PublishException(ExceptionType.Error, ex, string.Empty);
                     using (EnableThemingInScope enableThemingScope = new EnableThemingInScope(true))
                     {
                         iwErrorBox.Show(string.Format(LocalizableResources.ERROR_INSERTFILE, wsFile.FullName), ex);
@@ -3117,7 +3117,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                     }
                     else
                     {
-                        WProdCloudLog.PublishException(ExceptionType.STACK_TRACE, ex, string.Empty);
+                        WProdCloudLog.PublishException(ExceptionType.Error, ex, string.Empty);
                         using (EnableThemingInScope enableThemingScope = new EnableThemingInScope(true))
                         {
                             iwErrorBox.Show(string.Format(LocalizableResources.ERROR_INSERTLINK, wsFile.FullName), ex);
@@ -3157,14 +3157,14 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
             if (orig == null)
             {
                 orig = InternalOpenDocument(wdApp, options.OriginalDocument.FullName, options.OriginalDocument.ReadOnly,
-                    false, options.destination == WordCompareDestination.COMPARE_ORIGINAL, false);
+                    false, options.destination == WordCompareDestination.wdCompareDestinationOriginal, false);
                 openOrig = true;
             }
             Revd = GetOfficeObjectByFileNameTryCatch(wdApp, options.RevisedDocument.FullName) as Word.Document;
             if (Revd == null)
             {
                 Revd = InternalOpenDocument(wdApp, options.RevisedDocument.FullName, options.RevisedDocument.ReadOnly,
-                    false, options.destination == WordCompareDestination.COMPARE_REVISED_DOCUMENT, false);
+                    false, options.destination == WordCompareDestination.wdCompareDestinationRevised, false);
                 openRev = true;
             }
         }
@@ -3206,13 +3206,13 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                     Log.TraceExit("null");
                     return null;
                 }
-                doc = wdApp.CompareDocuments(orig, Revd, options.destination, options.GranularityLevel, options.CompareFormatting,
+                doc = wdApp.CompareDocuments(orig, Revd, (WdCompareDestination)options.destination, options.GranularityLevel, options.CompareFormatting,
                     options.CompareCaseChanges, options.CompareWhiteSpace, options.CompareTables, options.CompareHeaders, options.CompareFootnotes,
                     options.CompareTextboxes, options.CompareFields, options.CompareComments, options.CompareMoves, options.RevisedAuthor, options.ignoreAllComparisonWarnings);
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.STACK_TRACE, ex, string.Empty);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, string.Empty);
                 using (EnableThemingInScope enableThemingScope = new EnableThemingInScope(true))
                 {
                     iwErrorBox.Show(string.Format(LocalizableResources.ERROR_DOCCOMPARE, options.RevisedDocument.FullName), ex);
@@ -3337,7 +3337,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.STACK_TRACE, ex, String.Empty);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, String.Empty);
                 using (EnableThemingInScope enableThemingScope = new EnableThemingInScope(true))
                 {
                     iwErrorBox.Show(string.Format(LocalizableResources.ERROR_DOCCOMPARE, wsFile.FullName), ex);
@@ -3388,7 +3388,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
 
                 if (orig != null && Revd != null)
                 {
-                    combdoc = wdApp.MergeDocuments(orig, Revd, options.destination, options.GranularityLevel, options.CompareFormatting,
+                    combdoc = wdApp.MergeDocuments(orig, Revd, (WdCompareDestination)options.destination, options.GranularityLevel, options.CompareFormatting,
                         options.CompareCaseChanges, options.CompareWhiteSpace, options.CompareTables, options.CompareHeaders, options.CompareFootnotes,
                         options.CompareTextboxes, options.CompareFields, options.CompareComments, options.CompareMoves, options.OriginalAuthor,
                         options.RevisedAuthor, options.FormatForm);
@@ -3396,7 +3396,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.STACK_TRACE, ex, string.Empty);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, string.Empty);
                 using (EnableThemingInScope enableThemingScope = new EnableThemingInScope(true))
                 {
                     iwErrorBox.Show(string.Format(LocalizableResources.ERROR_DOCCOMPARE, options.RevisedDocument.FullName), ex);
@@ -3576,7 +3576,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.GENERAL, ex, "RemoveFromFileMRU");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "RemoveFromFileMRU");
                 b = false;
             }
             Log.TraceExit(string.Format("return: {0}", b));

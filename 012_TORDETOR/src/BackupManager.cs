@@ -104,13 +104,13 @@ namespace TORDETOR
 					}
 					catch (Exception ex)
 					{
-						WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.ToString());
+						WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.ToString());
 					}
 				}
 			}
 			catch (Exception ex)
 			{
-				WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.ToString());
+				WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.ToString());
 			}
 		}
 

@@ -114,7 +114,7 @@ namespace TORDETOR
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.Message); //Nothing can be done but to log
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message); //Nothing can be done but to log
             }
 
             return nRetVal;
@@ -140,7 +140,7 @@ namespace TORDETOR
 			}
 			catch (Exception ex)
 			{
-                WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.Message); //Nothing can be done but to log
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message); //Nothing can be done but to log
 			}
 			return bRetVal;
 		}
@@ -165,7 +165,7 @@ namespace TORDETOR
 			}
 			catch (Exception ex)
 			{
-                WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.Message); //Nothing can be done but to log
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message); //Nothing can be done but to log
 			}
 			return ds;
 		}
@@ -204,14 +204,14 @@ namespace TORDETOR
 						}
 						catch (Exception ex)
 						{
-                            WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.Message); //Nothing can be done but to log
+                            WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message); //Nothing can be done but to log
 						}
 					}
 				}
 			}
 			catch (Exception ex)
 			{
-                WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.Message); //Nothing can be done but to log
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message); //Nothing can be done but to log
 			}
 
 			// True only when at least one row gave every requested property.
@@ -276,7 +276,7 @@ namespace TORDETOR
 			}
 			catch (Exception ex)
 			{
-                WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.Message); //Nothing can be done but to log
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message); //Nothing can be done but to log
 			}
 			return sRetVal;
 		}
@@ -309,7 +309,7 @@ namespace TORDETOR
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.Message); //Nothing can be done but to log
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message); //Nothing can be done but to log
             }
             return sRetVal;
         }

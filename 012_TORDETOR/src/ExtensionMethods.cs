@@ -46,7 +46,7 @@ namespace TORDETOR
             }
             catch (Exception exception)
             {
-                WProdCloudLog.PublishException(ExceptionType.FileProcessingFail, exception, exception.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exception, exception.Message);
             }
 
             return iRecordsAffected;

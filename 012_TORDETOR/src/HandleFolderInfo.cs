@@ -57,7 +57,7 @@ namespace TORDETOR
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.Message); //Nothing can be done but to log
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message); //Nothing can be done but to log
             }
             finally
             {
@@ -82,7 +82,7 @@ namespace TORDETOR
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.Message); //Nothing can be done but to log
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message); //Nothing can be done but to log
             }
             finally
             {
@@ -136,7 +136,7 @@ namespace TORDETOR
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.Message); //Nothing can be done but to log
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message); //Nothing can be done but to log
             }
             finally
             {

@@ -53,7 +53,7 @@ namespace TORDETOR
 			}
 			catch (Exception ex)
 			{
-                WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.Message); //Nothing can be done but to log
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message); //Nothing can be done but to log
 			}
 			finally
 			{
@@ -84,7 +84,7 @@ namespace TORDETOR
 			}
 			catch (Exception ex)
 			{
-                WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.Message); //Nothing can be done but to log
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message); //Nothing can be done but to log
 			}
 			finally
 			{
@@ -116,7 +116,7 @@ namespace TORDETOR
 			}
 			catch (Exception ex)
 			{
-                WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.Message); //Nothing can be done but to log
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message); //Nothing can be done but to log
 			}
 			finally
 			{
@@ -141,7 +141,7 @@ namespace TORDETOR
 			}
 			catch (Exception ex)
 			{
-                WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.Message); //Nothing can be done but to log
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message); //Nothing can be done but to log
 			}
 			finally
 			{
@@ -181,7 +181,7 @@ namespace TORDETOR
 			}
 			catch (Exception ex)
 			{
-                WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.Message); //Nothing can be done but to log
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message); //Nothing can be done but to log
 			}
 			finally
 			{

@@ -48,7 +48,7 @@ namespace TORDETOR
                 }
                 catch (Exception ex)
                 {
-                    WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.Message); //Nothing can be done but to log
+                    WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message); //Nothing can be done but to log
                 }
                 finally
                 {

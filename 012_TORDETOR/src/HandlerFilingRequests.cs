@@ -39,7 +39,7 @@ namespace TORDETOR
             }
             catch (Exception exception)
             {
-                WProdCloudLog.PublishException(ExceptionType.FileProcessingFail, exception, exception.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exception, exception.Message);
             }
             finally
             {
@@ -66,7 +66,7 @@ namespace TORDETOR
             }
             catch (Exception exception)
             {
-                WProdCloudLog.PublishException(ExceptionType.FileProcessingFail, exception, exception.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exception, exception.Message);
             }
             finally
             {
@@ -89,7 +89,7 @@ namespace TORDETOR
             }
             catch (Exception exception)
             {
-                WProdCloudLog.PublishException(ExceptionType.FileProcessingFail, exception, exception.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exception, exception.Message);
             }
             finally
             {
@@ -118,7 +118,7 @@ namespace TORDETOR
             }
             catch (Exception exception)
             {
-                WProdCloudLog.PublishException(ExceptionType.FileProcessingFail, exception, exception.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exception, exception.Message);
             }
             finally
             {
@@ -142,7 +142,7 @@ namespace TORDETOR
             }
             catch (Exception exception)
             {
-                WProdCloudLog.PublishException(ExceptionType.FileProcessingFail, exception, exception.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exception, exception.Message);
             }
             finally
             {
@@ -163,7 +163,7 @@ namespace TORDETOR
             }
             catch (Exception exception)
             {
-                WProdCloudLog.PublishException(ExceptionType.FileProcessingFail, exception, exception.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exception, exception.Message);
             }
             finally
             {
@@ -186,7 +186,7 @@ namespace TORDETOR
             }
             catch (Exception exception)
             {
-                WProdCloudLog.PublishException(ExceptionType.FileProcessingFail, exception, exception.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exception, exception.Message);
             }
             finally
             {

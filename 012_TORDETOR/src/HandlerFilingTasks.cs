@@ -48,7 +48,7 @@ namespace TORDETOR
 			}
 			catch (Exception ex)
 			{
-                WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.Message); //Nothing can be done but to log
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message); //Nothing can be done but to log
 			}
 			finally
 			{
@@ -74,7 +74,7 @@ namespace TORDETOR
 			}
 			catch (Exception ex)
 			{
-                WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.Message); //Nothing can be done but to log
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message); //Nothing can be done but to log
 			}
 			finally
 			{
@@ -101,7 +101,7 @@ namespace TORDETOR
 			}
 			catch (Exception ex)
 			{
-                WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.Message); //Nothing can be done but to log
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message); //Nothing can be done but to log
 			}
 			finally
 			{
@@ -128,7 +128,7 @@ namespace TORDETOR
 			}
 			catch (Exception ex)
 			{
-                WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.Message); //Nothing can be done but to log
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message); //Nothing can be done but to log
 			}
 			finally
 			{
@@ -156,7 +156,7 @@ namespace TORDETOR
 			}
 			catch (Exception ex)
 			{
-                WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.Message); //Nothing can be done but to log
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message); //Nothing can be done but to log
 			}
 			finally
 			{
@@ -181,7 +181,7 @@ namespace TORDETOR
 			}
 			catch (Exception ex)
 			{
-                WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.Message); //Nothing can be done but to log
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message); //Nothing can be done but to log
 			}
 			finally
 			{
@@ -207,7 +207,7 @@ namespace TORDETOR
 			}
 			catch (Exception ex)
 			{
-                WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.Message); //Nothing can be done but to log
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message); //Nothing can be done but to log
 			}
 			finally
 			{
@@ -234,7 +234,7 @@ namespace TORDETOR
 			}
 			catch (Exception ex)
 			{
-                WProdCloudLog.PublishException(ExceptionType.ET_UnexpectedError, ex, ex.Message); //Nothing can be done but to log
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message); //Nothing can be done but to log
 			}
 			finally
 			{

@@ -44,7 +44,7 @@ namespace TORDETOR
             }
             catch (Exception exception)
             {
-                WProdCloudLog.PublishException(ExceptionType.FileProcessingFail, exception, exception.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exception, exception.Message);
             }
             finally
             {
@@ -78,7 +78,7 @@ namespace TORDETOR
             }
             catch (Exception exception)
             {
-                WProdCloudLog.PublishException(ExceptionType.FileProcessingFail, exception, exception.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exception, exception.Message);
             }
             finally
             {
@@ -103,7 +103,7 @@ namespace TORDETOR
             }
             catch (Exception exception)
             {
-                WProdCloudLog.PublishException(ExceptionType.FileProcessingFail, exception, exception.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exception, exception.Message);
             }
             finally
             {
@@ -127,7 +127,7 @@ namespace TORDETOR
             }
             catch (Exception exception)
             {
-                WProdCloudLog.PublishException(ExceptionType.FileProcessingFail, exception, exception.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exception, exception.Message);
             }
             finally
             {
@@ -151,7 +151,7 @@ namespace TORDETOR
             }
             catch (Exception exception)
             {
-                WProdCloudLog.PublishException(ExceptionType.FileProcessingFail, exception, exception.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exception, exception.Message);
             }
             finally
             {

@@ -80,7 +80,7 @@ namespace TORDETOR
             {
                 // Errors are logged and reported as false; the caller never sees the exception.
                 bRet = false;
-                WProdCloudLog.PublishException(ExceptionType.DBASE, ex, "failed to insert record: " + ex.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "failed to insert record: " + ex.Message);
             }
             InsertCmd.Connection.Close();
             Log.TraceExit();
@@ -107,7 +107,7 @@ namespace TORDETOR
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.DBASE, ex, "failed to remove record: " + ex.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "failed to remove record: " + ex.Message);
             }
             DeleteCmd.Connection.Close();
             Log.TraceExit();
@@ -151,7 +151,7 @@ namespace TORDETOR
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.DBASE, ex, "failed to select record: " + ex.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "failed to select record: " + ex.Message);
             }
             SelectCmd.Connection.Close();
             Log.TraceExit();
@@ -181,7 +181,7 @@ namespace TORDETOR
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.DBASE, ex, "failed to update record: " + ex.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "failed to update record: " + ex.Message);
             }
             UpdateCmd.Connection.Close();
             Log.TraceExit();

@@ -55,7 +55,7 @@ namespace TORDETOR
             }
             catch( Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.Core, exc, exc.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
             }
             return bResult;
         }
@@ -105,7 +105,7 @@ namespace TORDETOR
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.Core, exc, exc.Message);                
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);                
             }
             return dbSchemaVersion;
         }
@@ -129,7 +129,7 @@ namespace TORDETOR
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.Core, exc, exc.Message);                
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);                
             }
             return bres;
         }
@@ -154,7 +154,7 @@ namespace TORDETOR
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.Core, exc, exc.Message);                
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);                
             }
 
             return bres;
@@ -181,7 +181,7 @@ namespace TORDETOR
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.Core, exc, exc.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
             }
             return bres;
         }

@@ -30,7 +30,7 @@ namespace TORDETOR
             }
             catch (System.Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.DBASE, ex, ex.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message);
             }
             // Set even when the rollback fails, so Dispose does not try to roll back a second
             // time.
@@ -45,7 +45,7 @@ namespace TORDETOR
             }
             catch (System.Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.DBASE, ex, ex.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message);
             }
             // Set even when the commit threw; Dispose then skips the rollback and only disposes
             // the transaction.

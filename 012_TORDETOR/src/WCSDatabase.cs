@@ -107,7 +107,7 @@ namespace TORDETOR
                 // Interlocked, because several threads may fail at once and all share the static
                 // counter.
                 var i = Interlocked.Increment(ref _failCount);
-                WProdCloudLog.PublishException(ExceptionType.DBASE, ex, string.Format("failed to initialize WCS database {0} times", i));
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, string.Format("failed to initialize WCS database {0} times", i));
             }
             return m_bInitialized;
         }

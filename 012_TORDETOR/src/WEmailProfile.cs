@@ -32,7 +32,7 @@ namespace TORDETOR
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.DBASE, ex, ex.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message);
             }
         }
 
@@ -59,7 +59,7 @@ namespace TORDETOR
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.DBASE, ex, ex.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message);
             }
         }
 

@@ -92,7 +92,7 @@ namespace TORDETOR
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.DBASE, ex, ex.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message);
             }
             Log.TraceExit();
             return sRequestID;

@@ -754,7 +754,7 @@ namespace dalveMex
 			{
 				// Setup failures are only logged. The partly built instance stays in
 				// m_oConfigFileReader, so Startup does not try again.
-				WProdCloudLog.PublishException(ExceptionType.ets_error, ex, "ConfigFileReader.ConfigFileReader");
+				WProdCloudLog.PublishException(ExceptionType.Error, ex, "ConfigFileReader.ConfigFileReader");
 			}
 
 		}
@@ -866,7 +866,7 @@ namespace dalveMex
 			}
 			catch (Exception ex)
 			{
-				WProdCloudLog.PublishException(ExceptionType.ets_error, ex, "ConfigFileReader.Initialize");
+				WProdCloudLog.PublishException(ExceptionType.Error, ex, "ConfigFileReader.Initialize");
 
 			}
 		}
@@ -1711,7 +1711,7 @@ namespace dalveMex
 							}
 							catch (Exception ex)
 							{
-								WProdCloudLog.PublishException(ExceptionType.ets_error, ex, "ConfigFileReader.Initialize - SupportedMessageClassesForFiling");
+								WProdCloudLog.PublishException(ExceptionType.Error, ex, "ConfigFileReader.Initialize - SupportedMessageClassesForFiling");
 							}
 						}
 						if (jEmmConfig["DirtyFoldersCountForNotification"] != null)
@@ -2330,7 +2330,7 @@ namespace dalveMex
 			}
 			catch (Exception ex)
 			{
-				WProdCloudLog.PublishException(ExceptionType.ets_error, ex, "ConfigFileReader.Initialize");
+				WProdCloudLog.PublishException(ExceptionType.Error, ex, "ConfigFileReader.Initialize");
 			}
 		}
 
@@ -2361,7 +2361,7 @@ namespace dalveMex
 			}
 			catch (Exception ex)
 			{
-				WProdCloudLog.PublishException(ExceptionType.ets_error, ex, "ConfigFileReader.UpdateDatabaseMappings");
+				WProdCloudLog.PublishException(ExceptionType.Error, ex, "ConfigFileReader.UpdateDatabaseMappings");
 			}
 		}
 
@@ -2392,7 +2392,7 @@ namespace dalveMex
 			}
 			catch (Exception ex)
 			{
-				WProdCloudLog.PublishException(ExceptionType.ets_warning, ex, ex.Message);
+				WProdCloudLog.PublishException(ExceptionType.Warning, ex, ex.Message);
 			}
 
 			if (attributeIDs.Count == 0)

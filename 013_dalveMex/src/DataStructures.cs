@@ -230,7 +230,7 @@ namespace dalveMex
             {
                 // Any failure is logged and yields null, so FolderPath is retried on the next
                 // read.
-                WProdCloudLog.PublishException(ExceptionType.DOWNLOAD, ex, "FilingLocationsDialog.FillFilingPath");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "FilingLocationsDialog.FillFilingPath");
             }
             return null;
         }
@@ -350,7 +350,7 @@ namespace dalveMex
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.INTERNAL, ex, "FilingLocationsDialog.getTagData");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "FilingLocationsDialog.getTagData");
             }
 
             Log.TraceExit(LogSwitch.ComConnectorMethod);
@@ -670,7 +670,7 @@ namespace dalveMex
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.INTERNAL, ex, ex.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.ToString());
             }
         }
 
@@ -742,7 +742,7 @@ namespace dalveMex
             catch (Exception ex)
             {
                 flDetails = null;
-                WProdCloudLog.PublishException(ExceptionType.DOWNLOAD, ex, "");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "");
             }
             return flDetails;
         }
@@ -762,7 +762,7 @@ namespace dalveMex
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.INTERNAL, ex, ex.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.ToString());
             }
         }
 
@@ -820,7 +820,7 @@ namespace dalveMex
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.DOWNLOAD, ex, "");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "");
             }
         }
 
@@ -931,7 +931,7 @@ namespace dalveMex
                 }
                 catch (Exception ex)
                 {
-                    WProdCloudLog.PublishException(ExceptionType.DOWNLOAD, ex, "");
+                    WProdCloudLog.PublishException(ExceptionType.Error, ex, "");
                 }
                 return retValue;
             }

@@ -27,7 +27,7 @@ namespace dalveMex
             catch (System.Exception ex)
             {
                 // A failure is logged and reported as false with folder null; it is not rethrown.
-                WProdCloudLog.PublishException(ExceptionType.iwFatalException, ex, ex.Message);
+                WProdCloudLog.PublishException(ExceptionType.Fatal, ex, ex.Message);
                 return false;
             }
         }
@@ -45,7 +45,7 @@ namespace dalveMex
             }
             catch (System.Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.iwFatalException, ex, ex.Message);
+                WProdCloudLog.PublishException(ExceptionType.Fatal, ex, ex.Message);
             }
             return false;
         }

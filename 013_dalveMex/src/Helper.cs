@@ -92,7 +92,7 @@ namespace dalveMex
             }
             catch (System.Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.EXCEPTION_GENERAL, exc, "Helper.IsValidFolder");
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, "Helper.IsValidFolder");
             }
 
             return bValid;
@@ -171,7 +171,7 @@ namespace dalveMex
             }
             catch (System.Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.EXCEPTION_GENERAL, exc, "ReplaceOldFolderSuffix");
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, "ReplaceOldFolderSuffix");
             }
             // Returns the folder name, renamed or not, or an empty string when the object is not a
             // MAPIFolder.

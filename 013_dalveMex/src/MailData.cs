@@ -295,7 +295,7 @@ namespace dalveMex
                         }
                         catch (System.Exception ex) //suppress
                         {
-                            WProdCloudLog.PublishException(ExceptionType.iwException, ex, "GetRecipientsLists2");
+                            WProdCloudLog.PublishException(ExceptionType.Error, ex, "GetRecipientsLists2");
                         }
                     }
                 }//for
@@ -411,7 +411,7 @@ namespace dalveMex
             }
             catch (System.Exception ex) //suppress
             {
-                WProdCloudLog.PublishException(ExceptionType.iwException, ex, "GetRecipientsLists");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "GetRecipientsLists");
             }
             finally
             {
@@ -545,7 +545,7 @@ namespace dalveMex
             {
                 // Any failure is logged, and whatever address had been found so far, possibly
                 // empty, is returned.
-                WProdCloudLog.PublishException(ExceptionType.iwException, ex, ex.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.ToString());
             }
             return strSenderSmtpAddress;
         }

@@ -60,7 +60,7 @@ namespace dalveMex
                 }
                 catch (Exception e)
                 {
-                    WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.Message);
+                    WProdCloudLog.PublishException(ExceptionType.Error, e, e.Message);
                 }
                 return m_sDatabaseGUID ?? string.Empty;
             }
@@ -280,7 +280,7 @@ namespace dalveMex
                 }
                 catch (Exception e)
                 {
-                    WProdCloudLog.PublishException(ExceptionType.WProdCloudLogCatch, e, "iwovEFSWrapper.AddToFilingSuggestions(multiple)");
+                    WProdCloudLog.PublishException(ExceptionType.Error, e, "iwovEFSWrapper.AddToFilingSuggestions(multiple)");
                 }
             }
 
@@ -324,7 +324,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLogCatch, e, "iwovEFSWrapper.AddFilingLocation(filingLocation)");
+                WProdCloudLog.PublishException(ExceptionType.Error, e, "iwovEFSWrapper.AddFilingLocation(filingLocation)");
             }
 
             Log.TraceExit();
@@ -419,7 +419,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLogCatch, e, "iWovEFSWrapper.GetFilingSuggestion");
+                WProdCloudLog.PublishException(ExceptionType.Error, e, "iWovEFSWrapper.GetFilingSuggestion");
             }
 
             if (htResults != null)
@@ -510,7 +510,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
             }
 
             Log.Info("GetFilingSuggestion end");
@@ -564,7 +564,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
             }
         }
 
@@ -602,7 +602,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
             }
         }
 
@@ -738,7 +738,7 @@ namespace dalveMex
                 }
                 catch (Exception e)
                 {
-                    WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                    WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
                 }
 
                 return bRefreshSuggestions;
@@ -758,7 +758,7 @@ namespace dalveMex
                 }
                 catch (Exception e)
                 {
-                    WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                    WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
                 }
             }
         }
@@ -834,7 +834,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, "RemoveSuggestion");
+                WProdCloudLog.PublishException(ExceptionType.Error, e, "RemoveSuggestion");
             }
 
             return bRetVal;
@@ -853,7 +853,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, "IsLocationExists");
+                WProdCloudLog.PublishException(ExceptionType.Error, e, "IsLocationExists");
             }
 
             return bRetVal;
@@ -904,7 +904,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
             }
 
             Log.TraceExit();
@@ -953,7 +953,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
             }
 
             Log.TraceExit();
@@ -999,7 +999,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
             }
 
             Log.TraceExit();
@@ -1044,7 +1044,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
             }
 
             Log.TraceExit();
@@ -1084,7 +1084,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
             }
 
             Log.TraceExit();
@@ -1184,7 +1184,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
             }
 
             Log.TraceExit();
@@ -1204,7 +1204,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
             }
 
             return lstFilingTasks;
@@ -1223,7 +1223,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
             }
             return lstFilingTasks;
         }
@@ -1249,7 +1249,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
             }
 
             return lstFilingTasks;
@@ -1268,7 +1268,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
             }
 
             return lstFilingTasks;
@@ -1288,7 +1288,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
             }
 
             return nUpdateFilingTaskStatus;
@@ -1307,7 +1307,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
             }
 
             return retVal;
@@ -1330,7 +1330,7 @@ namespace dalveMex
                 catch (Exception e)
                 {
                     bRetVal = false;
-                    WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                    WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
                 }
             }
 
@@ -1353,7 +1353,7 @@ namespace dalveMex
                 catch (Exception e)
                 {
                     bRetVal = false;
-                    WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                    WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
                 }
             }
 
@@ -1374,7 +1374,7 @@ namespace dalveMex
             catch (Exception e)
             {
                 bRetVal = false;
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
             }
 
             return bRetVal;
@@ -1394,7 +1394,7 @@ namespace dalveMex
             catch (Exception e)
             {
                 bRetVal = false;
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
             }
 
             return bRetVal;
@@ -1413,7 +1413,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
             }
 
             return nUpdateFilingStatus;
@@ -1443,7 +1443,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
             }
 
             return nDeleteOldFilingRes;
@@ -1482,7 +1482,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
             }
 
             return nRequestID;
@@ -1501,7 +1501,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
             }
 
             return nLastRequesID;
@@ -1587,7 +1587,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
             }
         }
 
@@ -1604,7 +1604,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
             }
 
             return htResults;
@@ -1623,7 +1623,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.ToString());
             }
 
             return htResult;
@@ -1754,7 +1754,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                Log.PublishException(ExceptionType.WProdCloudLogCatch, e, "iWovEFSWrapper.GetFilingSuggestionUsingLuggageTag");
+                Log.PublishException(ExceptionType.Error, e, "iWovEFSWrapper.GetFilingSuggestionUsingLuggageTag");
             }
 
             Log.TraceExit();
@@ -1816,7 +1816,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                Log.PublishException(ExceptionType.WProdCloudLogCatch, e, "iWovEFSWrapper.GetFilingSuggestionUsingLuggageTag");
+                Log.PublishException(ExceptionType.Error, e, "iWovEFSWrapper.GetFilingSuggestionUsingLuggageTag");
             }
 
             Log.TraceExit();
@@ -1872,7 +1872,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                Log.PublishException(ExceptionType.WProdCloudLogCatch, e, "iWovEFSWrapper.GetFilingSuggestionUsingLuggageTag");
+                Log.PublishException(ExceptionType.Error, e, "iWovEFSWrapper.GetFilingSuggestionUsingLuggageTag");
             }
 
             Log.TraceExit();
@@ -1921,7 +1921,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                Log.PublishException(ExceptionType.WProdCloudLogCatch, e, "iWovEFSWrapper.GetFilingSuggestionUsingConversation");
+                Log.PublishException(ExceptionType.Error, e, "iWovEFSWrapper.GetFilingSuggestionUsingConversation");
             }
 
             Log.TraceExit();
@@ -1984,7 +1984,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                Log.PublishException(ExceptionType.WProdCloudLogCatch, e, "iWovEFSWrapper.GetFilingSuggestion");
+                Log.PublishException(ExceptionType.Error, e, "iWovEFSWrapper.GetFilingSuggestion");
             }
 
             Log.TraceExit();
@@ -2028,7 +2028,7 @@ namespace dalveMex
                         catch (Exception e)
                         {
                             Log.Debug("Exception when reading FolderPath: ");
-                            Log.PublishException(ExceptionType.WProdCloudLog, e, e.ToString());
+                            Log.PublishException(ExceptionType.Error, e, e.ToString());
                         }
                     }
                 }
@@ -2070,7 +2070,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                Log.PublishException(ExceptionType.WProdCloudLogCatch, e, "iWovEFSWrapper.GetActors");
+                Log.PublishException(ExceptionType.Error, e, "iWovEFSWrapper.GetActors");
             }
 
             return recipients;
@@ -2087,7 +2087,7 @@ namespace dalveMex
             }
             catch (Exception e)
             {
-                Log.PublishException(ExceptionType.WProdCloudLogCatch, e, "iWovEFSWrapper.GetActors");
+                Log.PublishException(ExceptionType.Error, e, "iWovEFSWrapper.GetActors");
             }
 
             return recipients;

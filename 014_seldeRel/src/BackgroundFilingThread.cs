@@ -206,7 +206,7 @@ namespace seldeRel
             catch (Exception Ex)
             {
                 bRetVal = false;
-                WProdCloudLog.PublishException(ExceptionType.EXP_Unhandled, Ex, "AddLocation - 3");
+                WProdCloudLog.PublishException(ExceptionType.Unknown, Ex, "AddLocation - 3");
             }
             return bRetVal;
         }
@@ -308,7 +308,7 @@ namespace seldeRel
             }
             catch (Exception Ex)
             {
-                Log.PublishException(ExceptionType.EXP_Unhandled, Ex, "Initialize");
+                Log.PublishException(ExceptionType.Unknown, Ex, "Initialize");
             }
             return false;
         }
@@ -387,7 +387,7 @@ namespace seldeRel
             }
             catch (Exception Ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.EXP_Unhandled, Ex, Ex.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Unknown, Ex, Ex.ToString());
             }
             finally
             {
@@ -446,7 +446,7 @@ namespace seldeRel
             }
             catch (Exception Ex)
             {
-                Log.PublishException(ExceptionType.EXP_Unhandled, Ex, "DoWork_WCS");
+                Log.PublishException(ExceptionType.Unknown, Ex, "DoWork_WCS");
             }
         }
 
@@ -475,7 +475,7 @@ namespace seldeRel
             }
             catch (Exception Ex)
             {
-                Log.PublishException(ExceptionType.EXP_Unhandled, Ex, "UnInitialize");
+                Log.PublishException(ExceptionType.Unknown, Ex, "UnInitialize");
             }
         }
 
@@ -492,7 +492,7 @@ namespace seldeRel
             }
             catch (Exception Ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.EXP_Unhandled, Ex, Ex.ToString());
+                WProdCloudLog.PublishException(ExceptionType.Unknown, Ex, Ex.ToString());
                 ErrorCode = 0;
                 ErrorMessage = "MAPILogonError";
             }
@@ -513,7 +513,7 @@ namespace seldeRel
             }
             catch (Exception Ex)
             {
-                Log.PublishException(ExceptionType.EXP_Unhandled, Ex, Ex.ToString());
+                Log.PublishException(ExceptionType.Unknown, Ex, Ex.ToString());
             }
         }
 
@@ -532,7 +532,7 @@ namespace seldeRel
             catch (Exception Ex)
             {
                 WProdCloudLog.PublishException(
-                    ExceptionType.EXP_Unhandled, Ex, "UpdateIcons");
+                    ExceptionType.Unknown, Ex, "UpdateIcons");
             }
             Log.TraceExit();
         }
@@ -597,7 +597,7 @@ namespace seldeRel
             catch (Exception ex)
             {
                 WProdCloudLog.PublishException(
-                ExceptionType.EXP_Unhandled, ex, "EMailFiling.UpdateFilingRequest");
+                ExceptionType.Unknown, ex, "EMailFiling.UpdateFilingRequest");
             }
             return dataUpdated;
         }
@@ -636,7 +636,7 @@ namespace seldeRel
             catch (Exception ex)
             {
                 WProdCloudLog.PublishException(
-                ExceptionType.EXP_Unhandled, ex, "EMailFiling.UpdateFilingRequest");
+                ExceptionType.Unknown, ex, "EMailFiling.UpdateFilingRequest");
             }
             return dataUpdated;
         }
@@ -663,7 +663,7 @@ namespace seldeRel
             catch (Exception ex)
             {
                 WProdCloudLog.PublishException(
-                ExceptionType.EXP_Unhandled, ex, "EMailFiling.UpdateRetryCount");
+                ExceptionType.Unknown, ex, "EMailFiling.UpdateRetryCount");
             }
             return dataUpdated;
         }
@@ -980,7 +980,7 @@ namespace seldeRel
             catch (Exception Ex)
             {
                 WProdCloudLog.PublishException(
-                    ExceptionType.EXP_Unhandled, Ex, Ex.ToString());
+                    ExceptionType.Unknown, Ex, Ex.ToString());
             }
 
             Log.TraceExit();
@@ -1030,7 +1030,7 @@ namespace seldeRel
             }
             catch (Exception Ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.EXP_Unhandled, Ex, "GetSearchKey");
+                WProdCloudLog.PublishException(ExceptionType.Unknown, Ex, "GetSearchKey");
             }
             Log.TraceExit();
             return sSearchKey;
@@ -1114,7 +1114,7 @@ namespace seldeRel
             catch (Exception ex)
             {
                 WProdCloudLog.PublishException(
-                    ExceptionType.EXP_PraticeAreaError, ex, "BackgroundFilingThread.SubmitFilingRequests");
+                    ExceptionType.Error, ex, "BackgroundFilingThread.SubmitFilingRequests");
             }
             finally
             {
@@ -1315,7 +1315,7 @@ namespace seldeRel
                     catch (Exception Ex)
                     {
                         WProdCloudLog.PublishException(
-                        ExceptionType.EXP_Unhandled, Ex, "ProcessItem-MessageSaveAs");
+                        ExceptionType.Unknown, Ex, "ProcessItem-MessageSaveAs");
 
                         var filingTasks = allFilingTasks.FindAll(strEntrID);
                         IncrementEMTaskRetryCount(filingTasks);
@@ -1457,7 +1457,7 @@ namespace seldeRel
             catch (Exception Ex)
             {
                 WProdCloudLog.PublishException(
-                ExceptionType.EXP_Unhandled, Ex, Ex.ToString());
+                ExceptionType.Unknown, Ex, Ex.ToString());
             }
             finally
             {
@@ -1496,7 +1496,7 @@ namespace seldeRel
             catch (Exception ex)
             {
                 WProdCloudLog.PublishException(
-                    ExceptionType.EXP_Unhandled, ex, "GetEMailDescription");
+                    ExceptionType.Unknown, ex, "GetEMailDescription");
             }
 
             return sEmailDescription;
@@ -1549,7 +1549,7 @@ namespace seldeRel
             catch (Exception Ex)
             {
                 WProdCloudLog.PublishException(
-                ExceptionType.EXP_Unhandled, Ex, Ex.ToString());
+                ExceptionType.Unknown, Ex, Ex.ToString());
             }
             finally
             {
@@ -1582,7 +1582,7 @@ namespace seldeRel
             catch (Exception ex)
             {
                 WProdCloudLog.PublishException(
-                ExceptionType.EXP_Unhandled, ex, "Importcmd_ExecuteFailed");
+                ExceptionType.Unknown, ex, "Importcmd_ExecuteFailed");
             }
             Log.TraceExit();
         }
@@ -1623,7 +1623,7 @@ namespace seldeRel
             catch (Exception Ex)
             {
                 WProdCloudLog.PublishException(
-                ExceptionType.EXP_Unhandled, Ex, "SetMultiFilingFlag");
+                ExceptionType.Unknown, Ex, "SetMultiFilingFlag");
             }
             Log.TraceExit();
         }
@@ -1907,7 +1907,7 @@ namespace seldeRel
             catch (Exception Ex)
             {
                 string sDebugInfo = "TryExtractMessage error, entryID:" + mxMessage.EntryId + " ";
-                WProdCloudLog.PublishException(ExceptionType.EXP_Unhandled, Ex, sDebugInfo);
+                WProdCloudLog.PublishException(ExceptionType.Unknown, Ex, sDebugInfo);
             }
 
             return extractSucceeded;
@@ -2083,7 +2083,7 @@ namespace seldeRel
             catch (Exception ex)
             {
                 WProdCloudLog.PublishException(
-                    ExceptionType.EXP_Unhandled, ex, "ProcessItem-ImportCmd");
+                    ExceptionType.Unknown, ex, "ProcessItem-ImportCmd");
             }
             Log.Debug("end import command");
 
@@ -2122,7 +2122,7 @@ namespace seldeRel
             catch (Exception Ex)
             {
                 WProdCloudLog.PublishException(
-                    ExceptionType.EXP_Unhandled, Ex, "NotifyEMailUploadEvent");
+                    ExceptionType.Unknown, Ex, "NotifyEMailUploadEvent");
             }
 
             return cancelUpload;
@@ -2155,7 +2155,7 @@ namespace seldeRel
                 catch (Exception ex)
                 {
                     WProdCloudLog.PublishException(
-                        ExceptionType.EXP_Unhandled, ex, ex.Message);
+                        ExceptionType.Unknown, ex, ex.Message);
                 }
             }
         }
@@ -2210,7 +2210,7 @@ namespace seldeRel
                 catch (Exception ex)
                 {
                     Log.PublishException(
-                        ExceptionType.EXP_Unhandled, ex, ex.ToString());
+                        ExceptionType.Unknown, ex, ex.ToString());
                 }
                 // The entry is removed from the revert list in both branches, because the message
                 // has been marked filed or marked as an error.
@@ -2343,7 +2343,7 @@ namespace seldeRel
             catch (Exception Ex)
             {
                 WProdCloudLog.PublishException(
-                ExceptionType.EXP_Unhandled, Ex, Ex.ToString());
+                ExceptionType.Unknown, Ex, Ex.ToString());
             }
             finally
             {
@@ -2440,7 +2440,7 @@ namespace seldeRel
             catch (Exception ex)
             {
                 WProdCloudLog.PublishException(
-                ExceptionType.EXP_Unhandled, ex, ex.ToString());
+                ExceptionType.Unknown, ex, ex.ToString());
             }
             finally
             {
@@ -2485,7 +2485,7 @@ namespace seldeRel
             catch (Exception ex)
             {
                 WProdCloudLog.PublishException(
-                ExceptionType.EXP_Unhandled, ex, ex.ToString());
+                ExceptionType.Unknown, ex, ex.ToString());
             }
             Log.TraceExit();
         }
@@ -2572,7 +2572,7 @@ namespace seldeRel
             catch (Exception ex)
             {
                 WProdCloudLog.PublishException(
-                    ExceptionType.EXP_Unhandled, ex, ex.ToString());
+                    ExceptionType.Unknown, ex, ex.ToString());
             }
             finally
             {
@@ -2614,7 +2614,7 @@ namespace seldeRel
             catch (Exception ex)
             {
                 WProdCloudLog.PublishException(
-                    ExceptionType.EXP_Unhandled, ex, ex.ToString());
+                    ExceptionType.Unknown, ex, ex.ToString());
             }
             Log.TraceExit();
             return retVal;
@@ -2770,7 +2770,7 @@ namespace seldeRel
             catch (Exception ex)
             {
                 WProdCloudLog.PublishException(
-                    ExceptionType.EXP_Unhandled, ex, "DeleteTempFile");
+                    ExceptionType.Unknown, ex, "DeleteTempFile");
             }
         }
 
@@ -2829,7 +2829,7 @@ namespace seldeRel
             catch (Exception ex)
             {
                 WProdCloudLog.PublishException(
-                     ExceptionType.EXP_Unhandled, ex, "DeleteTempDir");
+                     ExceptionType.Unknown, ex, "DeleteTempDir");
             }
         }
 
@@ -2906,7 +2906,7 @@ namespace seldeRel
             }
             catch (Exception ex)
             {
-                Log.PublishException(ExceptionType.EXP_Unhandled, ex, "BackgroundFilingThread.RemoveBCC");
+                Log.PublishException(ExceptionType.Unknown, ex, "BackgroundFilingThread.RemoveBCC");
             }
             finally
             {
@@ -3059,7 +3059,7 @@ namespace seldeRel
             catch (Exception Ex)
             {
                 WProdCloudLog.PublishException(
-                ExceptionType.EXP_Unhandled, Ex, Ex.ToString());
+                ExceptionType.Unknown, Ex, Ex.ToString());
             }
             Log.TraceExit();
         }
@@ -3159,7 +3159,7 @@ namespace seldeRel
             catch (Exception ex)
             {
                 WProdCloudLog.PublishException(
-                    ExceptionType.EXP_Unhandled, ex, "SetMessageClass2");
+                    ExceptionType.Unknown, ex, "SetMessageClass2");
             }
             Log.TraceExit();
         }
@@ -3183,7 +3183,7 @@ namespace seldeRel
             catch (Exception ex)
             {
                 WProdCloudLog.PublishException(
-                ExceptionType.EXP_Unhandled, ex, ex.ToString());
+                ExceptionType.Unknown, ex, ex.ToString());
             }
         }
 
@@ -3206,7 +3206,7 @@ namespace seldeRel
             catch (Exception ex)
             {
                 WProdCloudLog.PublishException(
-                    ExceptionType.EXP_Unhandled, ex, ex.ToString());
+                    ExceptionType.Unknown, ex, ex.ToString());
             }
         }
         protected List<LocationInfo> GetLocations()
@@ -3286,7 +3286,7 @@ namespace seldeRel
             }
             catch (Exception Ex)
             {
-                Log.PublishException(ExceptionType.EXP_Unhandled, Ex, "CopyFilingTaskInfo");
+                Log.PublishException(ExceptionType.Unknown, Ex, "CopyFilingTaskInfo");
             }
             return;
         }
@@ -3313,7 +3313,7 @@ namespace seldeRel
             }
             catch (Exception Ex)
             {
-                Log.PublishException(ExceptionType.EXP_Unhandled, Ex, "TryFilingThisTask");
+                Log.PublishException(ExceptionType.Unknown, Ex, "TryFilingThisTask");
             }
 
             return;
@@ -3334,7 +3334,7 @@ namespace seldeRel
             }
             catch (Exception Ex)
             {
-                Log.PublishException(ExceptionType.EXP_Unhandled, Ex, "ProcessTask");
+                Log.PublishException(ExceptionType.Unknown, Ex, "ProcessTask");
             }
             return;
         }
@@ -3360,7 +3360,7 @@ namespace seldeRel
             }
             catch (Exception Ex)
             {
-                Log.PublishException(ExceptionType.EXP_Unhandled, Ex, "ProcessTasks");
+                Log.PublishException(ExceptionType.Unknown, Ex, "ProcessTasks");
             }
             UnInitialize();
         }

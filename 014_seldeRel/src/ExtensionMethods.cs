@@ -94,7 +94,7 @@ namespace seldeRel
             }
             catch (System.Exception ex)
             {
-                weldaVo.Utilities.Log.PublishException(weldaVo.Utilities.ExceptionType.ExceptionTypeError, ex, ex.Message);
+                weldaVo.Utilities.Log.PublishException(weldaVo.Utilities.ExceptionType.Error, ex, ex.Message);
             }
 
             return folder;

@@ -29,7 +29,7 @@ namespace seldeRel
             }
             catch (System.Exception ex)
             {  // PROD LOG
-                weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.ExceptionTypeError, ex, "SnapConnect - 3");
+                weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Error, ex, "SnapConnect - 3");
             }
 
             weldaVo.Utilities.Log.TraceExit();

@@ -30,7 +30,7 @@ namespace seldeRel
             }
             catch (Exception e)
             {
-                weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.ExceptionTypeError, e, e.Message);
+                weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Error, e, e.Message);
             }
         }
 

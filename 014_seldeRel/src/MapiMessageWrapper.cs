@@ -52,7 +52,7 @@ namespace seldeRel
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.UserError, ex, "MapiMessageWrapper.GetInstance");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "MapiMessageWrapper.GetInstance");
             }
 
             if (store == null) return null;
@@ -396,7 +396,7 @@ namespace seldeRel
             }
             catch (Exception ex)
             {
-                Log.PublishException(ExceptionType.UserError, ex, ex.Message);
+                Log.PublishException(ExceptionType.Error, ex, ex.Message);
             }
 
             Log.TraceExit();

@@ -89,7 +89,7 @@ namespace seldeRel
             }
             catch (System.Exception exception)
             {
-                Log.PublishException(ExceptionType.UserError, exception, "MarkAsErrorHandler.MarkEMailAsError");
+                Log.PublishException(ExceptionType.Error, exception, "MarkAsErrorHandler.MarkEMailAsError");
             }
             finally
             {

@@ -30,7 +30,7 @@ namespace seldeRel
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.SystemFailure, ex, "ExplorerWrapper::SetMessageClassUsingMAPI");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "ExplorerWrapper::SetMessageClassUsingMAPI");
             }
         }
 
@@ -55,7 +55,7 @@ namespace seldeRel
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.SystemFailure, ex, "MarkMessageAsFiled Error: " + ex.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "MarkMessageAsFiled Error: " + ex.Message);
             }
         }
 
@@ -75,7 +75,7 @@ namespace seldeRel
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.UserError, ex, "MessageMessageAsFiled Error: " + ex.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "MessageMessageAsFiled Error: " + ex.Message);
             }
         }
 
@@ -94,7 +94,7 @@ namespace seldeRel
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.UserError, ex, string.Empty);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, string.Empty);
             }
             return false;
         }

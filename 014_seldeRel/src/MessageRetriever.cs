@@ -71,7 +71,7 @@ namespace seldeRel
             }
             catch (Exception e)
             {
-                weldaVo.Utilities.Log.PublishException(weldaVo.Utilities.ExceptionType.ExceptionTypeError, e, "TryGetExpandedArchiveMessage");
+                weldaVo.Utilities.Log.PublishException(weldaVo.Utilities.ExceptionType.Error, e, "TryGetExpandedArchiveMessage");
             }
 
             return mxMessage != null;
@@ -128,7 +128,7 @@ namespace seldeRel
                 }
                 catch (Exception e)
                 {
-                    weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.ExceptionTypeError, e, e.Message);
+                    weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Error, e, e.Message);
                 }
             }
 
@@ -168,7 +168,7 @@ namespace seldeRel
             }
             catch (Exception e)
             {
-                weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.ExceptionTypeError, e, e.Message);
+                weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Error, e, e.Message);
             }
 
             return mxMessage != null;

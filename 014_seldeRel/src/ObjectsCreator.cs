@@ -43,7 +43,7 @@ namespace seldeRel
             }
             catch (Exception e)
             {
-                weldaVo.Utilities.Log.PublishException(weldaVo.Utilities.ExceptionType.ExceptionTypeError, e, e.Message);
+                weldaVo.Utilities.Log.PublishException(weldaVo.Utilities.ExceptionType.Error, e, e.Message);
             }
 
             return oMxMessage;

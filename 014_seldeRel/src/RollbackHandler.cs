@@ -31,7 +31,7 @@ namespace seldeRel
                     }
                     catch (Exception ex)
                     {
-                        WProdCloudLog.PublishException(ExceptionType.WARNING, ex, ex.Message);
+                        WProdCloudLog.PublishException(ExceptionType.Warning, ex, ex.Message);
                     }
                     finally
                     {

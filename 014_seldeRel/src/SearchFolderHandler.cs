@@ -46,11 +46,11 @@ namespace seldeRel
             }
             catch (UnauthorizedAccessException authorizationEx)
             {
-                Log.PublishException(ExceptionType.WARNING, authorizationEx, authorizationEx.Message);
+                Log.PublishException(ExceptionType.Warning, authorizationEx, authorizationEx.Message);
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.WARNING, ex, ex.Message);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex, ex.Message);
             }
             // On any failure the result is null, or a folder that was created before the exception
             // was thrown.
@@ -88,11 +88,11 @@ namespace seldeRel
                 }
                 catch (UnauthorizedAccessException authorizationEx)
                 {
-                    Log.PublishException(ExceptionType.WARNING, authorizationEx, authorizationEx.Message);
+                    Log.PublishException(ExceptionType.Warning, authorizationEx, authorizationEx.Message);
                 }
                 catch (Exception ex)
                 {
-                    WProdCloudLog.PublishException(ExceptionType.WARNING, ex, ex.Message);
+                    WProdCloudLog.PublishException(ExceptionType.Warning, ex, ex.Message);
                 }
             }
             return oFolder;
@@ -125,7 +125,7 @@ namespace seldeRel
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.WARNING, ex, ex.Message);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex, ex.Message);
             }
         }
 	}

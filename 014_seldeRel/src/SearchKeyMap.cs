@@ -61,7 +61,7 @@ namespace seldeRel
                 }
                 catch (Exception ex)
                 {
-                    WProdCloudLog.PublishException(ExceptionType.WARNING, ex, ex.Message);
+                    WProdCloudLog.PublishException(ExceptionType.Warning, ex, ex.Message);
                 }
             }
 
@@ -100,7 +100,7 @@ namespace seldeRel
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.WARNING, ex, ex.Message);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex, ex.Message);
             }
         }
 

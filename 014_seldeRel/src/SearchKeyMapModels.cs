@@ -80,7 +80,7 @@ namespace seldeRel
             }
             catch(System.Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.WARNING, ex, ex.Message);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex, ex.Message);
             }
         }
 

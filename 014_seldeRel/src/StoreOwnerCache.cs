@@ -46,7 +46,7 @@ namespace seldeRel
                     else { weldaVo.Utilities.Log.Debug("StoreOwnerCache.GetUser: session not null sUser " + sUser); }
                 }
             }
-            catch (System.Exception ex) { weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.ExceptionTypeError, ex, "StoreOwnerCache::GetUser"); }  // PROD LOG
+            catch (System.Exception ex) { weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Error, ex, "StoreOwnerCache::GetUser"); }  // PROD LOG
 
             return sUser;
         }
@@ -114,7 +114,7 @@ namespace seldeRel
                     }
                 }
             }
-            catch (Exception ex) { weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.ExceptionTypeError, ex, "StoreOwnerCache::GetUser"); }  // PROD LOG
+            catch (Exception ex) { weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Error, ex, "StoreOwnerCache::GetUser"); }  // PROD LOG
 
             return sStoreOwner;
         }

@@ -37,7 +37,7 @@ namespace WeldaVo.Server.Rest.Service
 		/// <param name="previewToken">The full value of the new preview token string</param>
 		/// <param name="strjson">The full value of the json response for the call</param>
 		/// <returns>0 on success; -1 on failure.</returns>
-		public int GetPreviewPage(IWInterfaces.IWObject docObj,
+		public int GetPreviewPage(IWObject docObj,
 			int pageno, int iWidth, int iHeight, string filename, ref string previewToken, ref string strjson)
 		{
 			Log.TraceEnter();

@@ -762,7 +762,7 @@ namespace WeldaVo.Server.Rest.Service
                     _lastE = updateFileException.InnerException;
                 }
 
-                Log.PublishException(ExceptionType.eRestAPIException, _lastE, $"update file '{filename}' to folder '{folder.ID}', profileJson: {profileJson}");
+                Log.PublishException(ExceptionType.Error, _lastE, $"update file '{filename}' to folder '{folder.ID}', profileJson: {profileJson}");
                 Log.Warn(string.Format("requestUrl : {0}, profileJson : {1}, time : {2} ms, op-id : {3}.",
                                    reqUrl + string.Format(REST_DOCUMENTS_UPLOAD, folder.ID), profileJson,
                                    (DateTime.Now - sTime).TotalMilliseconds, this.m_strOpId));

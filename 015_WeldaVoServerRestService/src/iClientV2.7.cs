@@ -299,10 +299,10 @@ namespace WeldaVo.Server.Rest.Service
 
 			var strBaseURL = GetV2URL(database);
 
-			// The locale comes from Locale.EffectiveLocale when set, otherwise from the thread's
+			// The locale comes from Locale.CustomUICulture when set, otherwise from the thread's
 			// UI culture; its LCID is passed through RemapLocales and sent as both locale and
 			// preferred_locale.
-			System.Globalization.CultureInfo currentLocale = Locale.EffectiveLocale != null ? Locale.EffectiveLocale : System.Globalization.CultureInfo.CurrentUICulture;
+			System.Globalization.CultureInfo currentLocale = Locale.CustomUICulture != null ? Locale.CustomUICulture : System.Globalization.CultureInfo.CurrentUICulture;
 			int preferred_locale = RemapLocales(currentLocale.LCID);
 
 			JObject pJsonValueReturned = null;
@@ -488,7 +488,7 @@ namespace WeldaVo.Server.Rest.Service
 						// The HTTP status is recorded only when the innermost exception is a
 						// WebException carrying an HttpWebResponse; otherwise 0 is stored.
 						m_iLastHttpReturnCode = (ex.GetBaseException() as WebException)?.Response is HttpWebResponse response ? (int)response.StatusCode : 0;
-						Log.PublishException(ExceptionType.ET_REST, ex, "SearchChildCustomTableEntries");
+						Log.PublishException(ExceptionType.Error, ex, "SearchChildCustomTableEntries");
 						stopWatch.Stop();
 						Log.TraceExit(string.Format("-1; requestUrl: {0}, time: {1} ms, op-id: {2}", strRequestUrl, stopWatch.ElapsedMilliseconds, m_strOpId));
 						return -1;

@@ -436,7 +436,7 @@ namespace WeldaVo.Server.Rest.Service
                 }
                 catch (Exception e)
                 {
-                    Log.PublishException(ExceptionType.ErrorException, e, "SetDateTimeProp");
+                    Log.PublishException(ExceptionType.Error, e, "SetDateTimeProp");
                 }
             }
         }
@@ -1001,7 +1001,7 @@ namespace WeldaVo.Server.Rest.Service
                 {
                     _lastE = e;
                     // When logRequestWhenFailed is false, the request body stays out of the log.
-                    Log.PublishException(ExceptionType.ErrorException, e, string.Format("Put request {0}", logRequestWhenFailed ? strtext : ""));
+                    Log.PublishException(ExceptionType.Error, e, string.Format("Put request {0}", logRequestWhenFailed ? strtext : ""));
                     LogResponseErrorMsg(e);
 
                     m_iLastHttpReturnCode = e.Response != null ? (int)((HttpWebResponse)e.Response).StatusCode : 0;

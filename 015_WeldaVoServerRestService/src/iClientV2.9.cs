@@ -90,7 +90,7 @@ namespace WeldaVo.Server.Rest.Service
                 catch (WebException e)
                 {
                     _lastE = e;
-                    Log.PublishException(ExceptionType.WARN, e, $"Get request : url : {strurl}, op-id : {m_strOpId}", LogLevel.INFO);
+                    Log.PublishException(ExceptionType.Warning, e, $"Get request : url : {strurl}, op-id : {m_strOpId}", LogLevel.INFO);
                     try
                     {
                         // e.Response is null when the request never reached the server, for
@@ -216,7 +216,7 @@ namespace WeldaVo.Server.Rest.Service
                 catch (WebException e)
                 {
                     _lastE = e;
-                    Log.PublishException(ExceptionType.WARN, e, $"Get request : baseURL : {baseURL}", LogLevel.INFO);
+                    Log.PublishException(ExceptionType.Warning, e, $"Get request : baseURL : {baseURL}", LogLevel.INFO);
                     LogResponseErrorMsg(e);
                     m_lastError = e.Message;
                     // Unlike the authenticated GET, a 401 here does not trigger a relogin, since
@@ -274,7 +274,7 @@ namespace WeldaVo.Server.Rest.Service
             catch (WebException e)
             {
                 _lastE = e;
-                Log.PublishException(ExceptionType.WARN, e, $"Get request : url : {strurl}, op-id : {m_strOpId}", LogLevel.INFO);
+                Log.PublishException(ExceptionType.Warning, e, $"Get request : url : {strurl}, op-id : {m_strOpId}", LogLevel.INFO);
                 LogResponseErrorMsg(e);
                 m_lastError = e.Message;
                 m_iLastHttpReturnCode = e.Response != null ? (int)((HttpWebResponse)e.Response).StatusCode : 0;
@@ -349,7 +349,7 @@ namespace WeldaVo.Server.Rest.Service
                     _lastE = e;
                     // At this point strjson still holds the caller's incoming value or a previous
                     // body, because this handler does not read the error response.
-                    Log.PublishException(ExceptionType.WARN, e, $"Post request : url : {strurl}, json : {strInputjson}, response : {strjson}, op-id : {m_strOpId}", LogLevel.INFO);
+                    Log.PublishException(ExceptionType.Warning, e, $"Post request : url : {strurl}, json : {strInputjson}, response : {strjson}, op-id : {m_strOpId}", LogLevel.INFO);
                     LogResponseErrorMsg(e);
                     m_lastError = e.Message;
                     m_iLastHttpReturnCode = e.Response != null ? (int)((HttpWebResponse)e.Response).StatusCode : 0;
@@ -439,7 +439,7 @@ namespace WeldaVo.Server.Rest.Service
                 {
                     _lastE = e;
 
-                    Log.PublishException(ExceptionType.WARN, e, $"Delete request : url : {strurl}, json : {strInputjson}, op-id : {m_strOpId}", LogLevel.INFO);
+                    Log.PublishException(ExceptionType.Warning, e, $"Delete request : url : {strurl}, json : {strInputjson}, op-id : {m_strOpId}", LogLevel.INFO);
                     LogResponseErrorMsg(e);
                     m_lastError = e.Message;
                     m_iLastHttpReturnCode = e.Response != null ? (int)((HttpWebResponse)e.Response).StatusCode : 0;
@@ -530,7 +530,7 @@ namespace WeldaVo.Server.Rest.Service
                     // describe the real failure.
                     _lastE = e.InnerException;
                 }
-                Log.PublishException(ExceptionType.WARN, _lastE, $"GetStream request : path : {path}", LogLevel.INFO);
+                Log.PublishException(ExceptionType.Warning, _lastE, $"GetStream request : path : {path}", LogLevel.INFO);
                 WebException webEx = _lastE as WebException;
                 // webEx is null for a timeout or an IO error, so LogResponseErrorMsg is passed
                 // null in those cases.

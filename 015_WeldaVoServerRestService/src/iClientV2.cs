@@ -532,7 +532,7 @@ namespace WeldaVo.Server.Rest.Service
             }
             catch (Exception e)
             {
-                Log.PublishException(ExceptionType.ObjectEvent, e);
+                Log.PublishException(ExceptionType.Error, e);
             }
         }
 

@@ -384,7 +384,7 @@ namespace Com.weldaVo.iwAddinObjects
             // Documents taken from a cache are not owned here and are left alone.
             if (!CreatedFromCache && CachedOfficeDocument != null)
             {
-                Log.Debug("dispose CachedOfficeDocument object", LogLevels.logINFO);
+                Log.Debug("dispose CachedOfficeDocument object", LogLevel.INFO);
                 ComUtil.Debug(CachedOfficeDocument.NativeObject);
                 CachedOfficeDocument.Dispose();
                 CachedOfficeDocument = null;

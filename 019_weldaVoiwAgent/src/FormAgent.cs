@@ -269,7 +269,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -281,7 +281,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -293,7 +293,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -307,7 +307,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -381,7 +381,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -393,7 +393,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -405,7 +405,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -417,7 +417,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -429,7 +429,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -441,7 +441,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -453,7 +453,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -465,7 +465,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -477,7 +477,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -489,7 +489,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -501,7 +501,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -513,7 +513,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -525,7 +525,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -537,7 +537,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -549,7 +549,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -561,7 +561,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -573,7 +573,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -585,7 +585,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -597,7 +597,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -609,7 +609,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -629,7 +629,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -649,7 +649,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -692,7 +692,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -728,7 +728,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex, "ButtonConfigure_Click");
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex, "ButtonConfigure_Click");
             }
         }
 
@@ -745,7 +745,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -776,7 +776,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -796,7 +796,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -810,7 +810,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex, "RefreshTrayArea");
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex, "RefreshTrayArea");
             }
 
             notifyIconAgent.Icon = LoadedImages.GetIcon(LoadedImages.EWorkImages.Systray);
@@ -844,7 +844,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -860,7 +860,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
         private void ToolStripMenuItemOptionAttentionOnly_Click(object sender, EventArgs e)
@@ -875,7 +875,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
         private void ToolStripMenuItemOptionAllNotifications_Click(object sender, EventArgs e)
@@ -890,7 +890,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
         private void NotifyIconAgent_MouseClick(object sender, MouseEventArgs e)
@@ -904,7 +904,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 
@@ -1001,7 +1001,7 @@ namespace weldaVo.iwAgent
                         }
                         catch (Exception ex)
                         {
-                            WProdCloudLog.PublishException(ExceptionType.Handled, ex, "SetDisplayedOption toolStripMenuItemDump ");
+                            WProdCloudLog.PublishException(ExceptionType.Warning, ex, "SetDisplayedOption toolStripMenuItemDump ");
                         }
 
                         break;
@@ -1038,7 +1038,7 @@ namespace weldaVo.iwAgent
                         }
                         catch (Exception ex)
                         {
-                            WProdCloudLog.PublishException(ExceptionType.Handled, ex, "SetDisplayedOption toolStripMenuItemDebug ");
+                            WProdCloudLog.PublishException(ExceptionType.Warning, ex, "SetDisplayedOption toolStripMenuItemDebug ");
                         }
 
                         break;
@@ -1074,7 +1074,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Handled, ex);
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex);
             }
         }
 

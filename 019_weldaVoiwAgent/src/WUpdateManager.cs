@@ -235,7 +235,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.SystemException, ex, "SendAckMessage");
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Error, ex, "SendAckMessage");
             }
             Log.TraceExit();
         }
@@ -411,7 +411,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.SystemException, ex, "InstallUpdate");
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Error, ex, "InstallUpdate");
             }
             Log.TraceExit();
         }
@@ -424,7 +424,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.SystemException, ex, "ShowWhatIsNew");
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Error, ex, "ShowWhatIsNew");
             }
         }
 
@@ -441,7 +441,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.SystemException, ex, "CheckUpdates");
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Error, ex, "CheckUpdates");
             }
             Log.TraceExit();
         }
@@ -558,7 +558,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.SystemException, ex, "OnUpdateSettingsChanged");
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Error, ex, "OnUpdateSettingsChanged");
             }
             Log.TraceExit();
         }
@@ -651,7 +651,7 @@ namespace weldaVo.iwAgent
             }
             catch (Exception ex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.SystemException, ex, "CheckUpdates");
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Error, ex, "CheckUpdates");
             }
             Log.TraceExit();
         }
@@ -717,7 +717,7 @@ namespace weldaVo.iwAgent
                 }
                 catch (Exception ex)
                 {
-                    iwObjects.WProdCloudLog.PublishException(ExceptionType.SystemException, ex, "SilentCheckUpdates");
+                    iwObjects.WProdCloudLog.PublishException(ExceptionType.Error, ex, "SilentCheckUpdates");
                 }
             });
         }

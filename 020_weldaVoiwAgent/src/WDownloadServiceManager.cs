@@ -236,7 +236,7 @@ namespace weldaVo.iwAgent
 						}
 						catch (Exception ex)
 						{
-							WProdCloudLog.PublishException(ExceptionType.Unhandled, ex, nameof(ProcessDownloadQueue));
+							WProdCloudLog.PublishException(ExceptionType.Unknown, ex, nameof(ProcessDownloadQueue));
 						}
 						finally
 						{
@@ -247,7 +247,7 @@ namespace weldaVo.iwAgent
 			}
 			catch (Exception ex)
 			{
-				WProdCloudLog.PublishException(ExceptionType.Unhandled, ex, nameof(MonitorProc));
+				WProdCloudLog.PublishException(ExceptionType.Unknown, ex, nameof(MonitorProc));
 			}
 			finally
 			{
@@ -329,7 +329,7 @@ namespace weldaVo.iwAgent
 			}
 			catch (Exception e)
 			{
-				WProdCloudLog.PublishException(ExceptionType.Unhandled, e, "CheckServerList");
+				WProdCloudLog.PublishException(ExceptionType.Unknown, e, "CheckServerList");
 			}
 
 			Log.TraceExit();
@@ -441,7 +441,7 @@ namespace weldaVo.iwAgent
 				}
 				catch (Exception e)
 				{
-					WProdCloudLog.PublishException(ExceptionType.Unhandled, e, nameof(WPluginDownload));
+					WProdCloudLog.PublishException(ExceptionType.Unknown, e, nameof(WPluginDownload));
 				}
 
 				//Config Files Download
@@ -452,7 +452,7 @@ namespace weldaVo.iwAgent
 				}
 				catch (Exception e)
 				{
-					WProdCloudLog.PublishException(ExceptionType.Unhandled, e, nameof(WConfigDownloader));
+					WProdCloudLog.PublishException(ExceptionType.Unknown, e, nameof(WConfigDownloader));
 				}
 
 				//Caption Config
@@ -467,7 +467,7 @@ namespace weldaVo.iwAgent
 				}
 				catch (Exception e)
 				{
-					WProdCloudLog.PublishException(ExceptionType.Unhandled, e, nameof(WCaptionConfig));
+					WProdCloudLog.PublishException(ExceptionType.Unknown, e, nameof(WCaptionConfig));
 				}
 
 				//Sys Config Download
@@ -482,7 +482,7 @@ namespace weldaVo.iwAgent
 				}
 				catch (Exception e)
 				{
-					WProdCloudLog.PublishException(ExceptionType.Unhandled, e, nameof(WSysConfig));
+					WProdCloudLog.PublishException(ExceptionType.Unknown, e, nameof(WSysConfig));
 				}
 
 				//Types Mapping
@@ -497,7 +497,7 @@ namespace weldaVo.iwAgent
 				}
 				catch (Exception e)
 				{
-					WProdCloudLog.PublishException(ExceptionType.Unhandled, e, nameof(WTypesMapping));
+					WProdCloudLog.PublishException(ExceptionType.Unknown, e, nameof(WTypesMapping));
 				}
 				
 				try
@@ -514,12 +514,12 @@ namespace weldaVo.iwAgent
 				}
 				catch (Exception e)
 				{
-					WProdCloudLog.PublishException(ExceptionType.Unhandled, e, "iwZipHttpServer.CacheManager");
+					WProdCloudLog.PublishException(ExceptionType.Unknown, e, "iwZipHttpServer.CacheManager");
 				}
 			}
 			catch (Exception e)
 			{
-				WProdCloudLog.PublishException(ExceptionType.Unhandled, e, "UpdateServerDownloads");
+				WProdCloudLog.PublishException(ExceptionType.Unknown, e, "UpdateServerDownloads");
 			}
 			Log.TraceExit();
 		}

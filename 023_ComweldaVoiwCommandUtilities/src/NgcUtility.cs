@@ -414,7 +414,7 @@ namespace Com.weldaVo.iwCommandUtilities
             }
             catch (Exception ex)
             {
-                Log.PublishException(ExceptionType.kPublicAPICall, ex, $"{nameof(SetDefaultRibbonTab)}: {ribbonId}");
+                Log.PublishException(ExceptionType.Error, ex, $"{nameof(SetDefaultRibbonTab)}: {ribbonId}");
             }
         }
         public static int SaveMaximumRetryCount

@@ -178,7 +178,7 @@ namespace Com.weldaVo.iwCommandUtilities
 
                     // Any failure is logged and the property then returns null, the same as when
                     // no co-authored copy is found.
-                    WProdCloudLog.PublishException(ExceptionType.CODE_BUG, e, "CoAuthoredVersion");
+                    WProdCloudLog.PublishException(ExceptionType.Error, e, "CoAuthoredVersion");
                 }
 
                 return checkoutVersion;
@@ -322,7 +322,7 @@ namespace Com.weldaVo.iwCommandUtilities
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.CODE_BUG, e, "GetCoauthoredDocument");
+                WProdCloudLog.PublishException(ExceptionType.Error, e, "GetCoauthoredDocument");
             }
 
             Log.TraceExit();
@@ -571,7 +571,7 @@ namespace Com.weldaVo.iwCommandUtilities
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.CODE_BUG, ex, "EnsureFolderExistence");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "EnsureFolderExistence");
             }
 
             return false;

@@ -69,7 +69,7 @@ namespace Com.weldaVo.iwCommandUtilities
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.CODE_BUG, ex, "EnsureFolderExistence");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "EnsureFolderExistence");
             }
             return false;
         }

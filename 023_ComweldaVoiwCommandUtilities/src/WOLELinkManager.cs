@@ -230,7 +230,7 @@ namespace Com.weldaVo.iwCommandUtilities
             catch (Exception ex)
             {
                 // write to send ErrLog
-                WProdCloudLog.PublishException(ExceptionType.UnknownException, ex,
+                WProdCloudLog.PublishException(ExceptionType.Unknown, ex,
                     nameof(ModifyOpenXMLFile));
             }
             finally
@@ -271,7 +271,7 @@ namespace Com.weldaVo.iwCommandUtilities
             catch (Exception ex)
             {
                 // write to send ErrLog
-                WProdCloudLog.PublishException(ExceptionType.UnknownException, ex,
+                WProdCloudLog.PublishException(ExceptionType.Unknown, ex,
                     nameof(ModifyOpenXMLFile));
             }
             finally
@@ -313,7 +313,7 @@ namespace Com.weldaVo.iwCommandUtilities
             catch (Exception ex)
             {
                 // write to send ErrLog
-                WProdCloudLog.PublishException(ExceptionType.UnknownException, ex,
+                WProdCloudLog.PublishException(ExceptionType.Unknown, ex,
                     nameof(ModifyOpenXMLFile));
             }
             finally
@@ -526,7 +526,7 @@ namespace Com.weldaVo.iwCommandUtilities
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.UnknownException, ex, "GetLinkFromCompoundFile");
+                WProdCloudLog.PublishException(ExceptionType.Unknown, ex, "GetLinkFromCompoundFile");
             }
 
             return string.Empty;
@@ -606,7 +606,7 @@ namespace Com.weldaVo.iwCommandUtilities
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.UnknownException, ex, "WriteWeldaVoStreamToCompoundFile");
+                WProdCloudLog.PublishException(ExceptionType.Unknown, ex, "WriteWeldaVoStreamToCompoundFile");
             }
 
             Log.TraceExit();

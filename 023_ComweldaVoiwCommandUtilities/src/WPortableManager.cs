@@ -8,7 +8,6 @@ using System.Text.RegularExpressions;
 using weldaVo.IWInterfaces;
 using weldaVo.iwObjects;
 using weldaVo.Utilities;
-using Ntsapi = weldaVo.Utilities.Ntsapi;
 
 namespace Com.weldaVo.iwCommandUtilities
 {

@@ -52,7 +52,7 @@ namespace weldaVo.iwlBackground
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.Cosmetic, ex, nameof(Refresh));
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex, nameof(Refresh));
             }
         }
 

@@ -155,7 +155,7 @@ namespace weldaVo.Work.Link
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.UnKnown, ex, "ReplaceServerNameViaBestMatch");
+                WProdCloudLog.PublishException(ExceptionType.Unknown, ex, "ReplaceServerNameViaBestMatch");
             }
             return false;
         }
@@ -216,7 +216,7 @@ namespace weldaVo.Work.Link
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.UnKnown, ex, "ReplaceServerNameViaClassicClientRegKey");
+                WProdCloudLog.PublishException(ExceptionType.Unknown, ex, "ReplaceServerNameViaClassicClientRegKey");
             }
             return false;
         }

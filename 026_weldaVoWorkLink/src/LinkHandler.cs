@@ -235,7 +235,7 @@ namespace weldaVo.Work.Link
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.UnKnown, ex, "Logoff");
+                WProdCloudLog.PublishException(ExceptionType.Unknown, ex, "Logoff");
             }
             Log.TraceExit();
         }

@@ -88,7 +88,7 @@ namespace iwPortable
                 }
                 catch (Exception ex)
                 {
-                    Log.PublishException(ExceptionType.Error_Exception, ex, ex.Message);
+                    Log.PublishException(ExceptionType.Error, ex, ex.Message);
                 }
             }
             return result;

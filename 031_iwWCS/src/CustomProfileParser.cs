@@ -60,7 +60,7 @@ namespace iwWCS
             }
             catch (Exception oEx)
             {
-                WProdCloudLog.PublishException(ExceptionType.ET_Fatal, oEx, oEx.Message);
+                WProdCloudLog.PublishException(ExceptionType.Fatal, oEx, oEx.Message);
             }            
             return bResult;
         }
@@ -74,7 +74,7 @@ namespace iwWCS
             }
             catch(Exception oEx)
             {
-                Log.PublishException(ExceptionType.ET_Fatal, oEx, oEx.Message);
+                Log.PublishException(ExceptionType.Fatal, oEx, oEx.Message);
             }
             // Parse errors are logged and reported as false instead of thrown.
             return objJson != null;
@@ -137,7 +137,7 @@ namespace iwWCS
             }
             catch (Exception oEx)
             {
-                WProdCloudLog.PublishException(ExceptionType.ET_Fatal, oEx, oEx.Message);
+                WProdCloudLog.PublishException(ExceptionType.Fatal, oEx, oEx.Message);
             }
         }
 
@@ -165,7 +165,7 @@ namespace iwWCS
             }
             catch(Exception oEx)
             {
-                Log.PublishException(ExceptionType.ET_Fatal, oEx, oEx.Message);
+                Log.PublishException(ExceptionType.Fatal, oEx, oEx.Message);
             }
             return null;
         }
@@ -231,7 +231,7 @@ namespace iwWCS
             }
             catch (Exception oEx)
             {
-                Log.PublishException(ExceptionType.ET_Fatal, oEx, oEx.Message);
+                Log.PublishException(ExceptionType.Fatal, oEx, oEx.Message);
             }
             return oCustomProfile != null;
         }

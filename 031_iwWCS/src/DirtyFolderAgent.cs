@@ -134,7 +134,7 @@ namespace iwWCS
             }
             catch (Exception theException)
             {
-                Log.PublishException(ExceptionType.ET_Fatal, theException, "DirtyFolderAgent Timer");
+                Log.PublishException(ExceptionType.Fatal, theException, "DirtyFolderAgent Timer");
             }
         }
 

@@ -727,7 +727,7 @@ namespace iwWCS
             {
                 // Failures are logged and not rethrown, so filing goes ahead even if the helper
                 // could not start.
-                Log.PublishException(ExceptionType.DataCorruption, e);
+                Log.PublishException(ExceptionType.Error, e);
             }
         }
 

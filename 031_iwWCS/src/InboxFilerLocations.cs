@@ -108,7 +108,7 @@ namespace iwWCS
                     }
                 }
             }
-            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.UnknownException, exc, exc.Message); }
+            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.Unknown, exc, exc.Message); }
             sArrMonikers = candidateMonikers.ToArray();
             return sArrMonikers.Length > 0;
         }
@@ -139,7 +139,7 @@ namespace iwWCS
                     }
                 }
             }
-            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.UnknownException, exc, exc.Message); }
+            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.Unknown, exc, exc.Message); }
             return targetedFolders;
         }
         /// <summary>

@@ -57,7 +57,7 @@ namespace iwWCS
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.BOTH, ex, ex.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message);
             }
             if (result == null)
             {

@@ -128,7 +128,7 @@ namespace iwWCS
             {
                 // Errors are logged and swallowed; the caller gets whatever dictionary was built
                 // before the failure.
-                WProdCloudLog.PublishException(ExceptionType.ERROR, exc, exc.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
             }
 
             Log.TraceExit();
@@ -181,7 +181,7 @@ namespace iwWCS
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, e, e.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.Message);
             }
             return dicMailBoxes;
         }
@@ -205,7 +205,7 @@ namespace iwWCS
             }
             catch (Exception e)
             {
-                Log.PublishException(ExceptionType.ERROR, e, e.Message);
+                Log.PublishException(ExceptionType.Error, e, e.Message);
             }
         }
 
@@ -266,7 +266,7 @@ namespace iwWCS
             }
             catch (Exception e)
             {
-                Log.PublishException(ExceptionType.ERROR, e, e.Message);
+                Log.PublishException(ExceptionType.Error, e, e.Message);
             }
             return sWorkUser;
         }

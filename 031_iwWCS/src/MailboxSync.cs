@@ -167,7 +167,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExceptionTypeError, exc, System.String.Empty);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, System.String.Empty);
             }
 
             Log.TraceExit();
@@ -252,7 +252,7 @@ namespace iwWCS
             }
             catch (Exception e)
             {
-                Log.PublishException(ExceptionType.ExceptionTypeError, e, e.Message);
+                Log.PublishException(ExceptionType.Error, e, e.Message);
                 result = false;
             }
             Log.TraceExit();
@@ -374,7 +374,7 @@ namespace iwWCS
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExceptionTypeError, e, System.String.Empty);
+                WProdCloudLog.PublishException(ExceptionType.Error, e, System.String.Empty);
             }
 
             Log.TraceExit($"processed count: {processedCandidates.Count}");
@@ -672,7 +672,7 @@ namespace iwWCS
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExceptionTypeError, e, e.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.Message);
             }
             Log.TraceExit();
             return false;
@@ -738,7 +738,7 @@ namespace iwWCS
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExceptionTypeError, e, e.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.Message);
                 Log.Error("Failed to GetBusinessObject ");
                 Log.TraceExit();
             }
@@ -773,7 +773,7 @@ namespace iwWCS
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExceptionTypeError, e, e.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.Message);
                 Log.Error("Failed to GetBusinessObject");
                 Log.TraceExit();
             }
@@ -789,7 +789,7 @@ namespace iwWCS
             }
             catch (Exception e)
             {
-                Log.PublishException(ExceptionType.ExceptionTypeError, e, e.Message);
+                Log.PublishException(ExceptionType.Error, e, e.Message);
             }
 
             // A null result means GetDLists threw. An empty string still counts as success.

@@ -113,7 +113,7 @@ namespace iwWCS
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, e, nameof(MailboxSyncFolder) + "." + nameof(Create) + "() failed");
+                WProdCloudLog.PublishException(ExceptionType.Error, e, nameof(MailboxSyncFolder) + "." + nameof(Create) + "() failed");
             }
             return null;
         };
@@ -135,7 +135,7 @@ namespace iwWCS
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, e, "failed to set search criteria");
+                WProdCloudLog.PublishException(ExceptionType.Error, e, "failed to set search criteria");
             }
         }
 

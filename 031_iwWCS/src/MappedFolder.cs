@@ -9,7 +9,6 @@ using IManExServer;
 using Newtonsoft.Json.Linq;
 using dalveMex;
 using weldaVo.Utilities;
-using Settings = weldaVo.Utilities.CSettings;
 using MXExtensionMethods = IManExServer.ExtensionMethods;
 using Microsoft.Win32;
 using Interop.MIVONOR;
@@ -235,7 +234,7 @@ namespace iwWCS
             }
             catch(Exception exc)
             {
-                Log.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                Log.PublishException(ExceptionType.Error, exc, exc.Message);
             }
             return bAcquired;
         }
@@ -257,7 +256,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                Log.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                Log.PublishException(ExceptionType.Error, exc, exc.Message);
             }
             Log.TraceExit();
             return bAcquired;
@@ -466,7 +465,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
             }
             return bHasContent;
         }
@@ -541,7 +540,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
             }
             return bSuccess;
         }
@@ -620,7 +619,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
             }
             bSucceeded &= !bAbortProcessing;
             Log.TraceExit();
@@ -667,7 +666,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
             }
             bSucceeded &= !bAbortProcessing;
             Log.TraceExit();
@@ -727,7 +726,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
             }
             Log.TraceExit();
             return workSiteFilingFolders.ToArray();
@@ -766,7 +765,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
             }
 
             Log.Debug("Filtered filing candidates count = " + filingRequests.Count);
@@ -826,7 +825,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
             }
 
             Log.TraceExit();
@@ -898,7 +897,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
             }
             bSuccess &= !(bAbortProcessing);
             Log.TraceExit();
@@ -981,7 +980,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
             }
             bSuccess &= !(bAbortProcessing);
             Log.TraceExit();
@@ -1039,7 +1038,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
             }
             Log.TraceExit();
 
@@ -1151,7 +1150,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExternalApplication, exc, "IsCacheMode");
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, "IsCacheMode");
             }
             return bCacheMode;
         }
@@ -1219,7 +1218,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                Log.PublishException(ExceptionType.ExternalApplication, exc, "GetMarkingRequests. " + exc.ToString());
+                Log.PublishException(ExceptionType.Error, exc, "GetMarkingRequests. " + exc.ToString());
             }
             return oMarkingRequests;
         }
@@ -1246,7 +1245,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                Log.PublishException(ExceptionType.ExternalApplication, exc, "GetMarkingRequests. " + exc.ToString());
+                Log.PublishException(ExceptionType.Error, exc, "GetMarkingRequests. " + exc.ToString());
             }
 
             if (oMarkingRequests == null || 0 >= oMarkingRequests.Count)
@@ -1290,7 +1289,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
             }
             Log.TraceExit();
             return bSucceeded;
@@ -1319,7 +1318,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
             }
             Log.TraceExit();
             return bSucceeded;
@@ -1360,7 +1359,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
             }
             Log.TraceExit();
             return bSucceeded;
@@ -1414,7 +1413,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
             }
             return bSucceeded;
         }
@@ -1447,7 +1446,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
             }
             bSuccess &= !(bAbortProcessing);
             Log.TraceExit();
@@ -1483,7 +1482,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
             }
             Log.TraceExit();
 
@@ -1576,7 +1575,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
             }
         }
 
@@ -1630,7 +1629,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
             }
             return bSucceeded;
         }
@@ -1718,7 +1717,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
             }
         }
 
@@ -1748,7 +1747,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
             }
             Log.TraceExit();
             return bSucceeded;
@@ -1796,7 +1795,7 @@ namespace iwWCS
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
             }
             Log.TraceExit();
             // The method returns true only when at least one message was filed and nothing
@@ -2091,7 +2090,7 @@ namespace iwWCS
                     }
                     catch (Exception exc)
                     {
-                        WProdCloudLog.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                        WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
                     }
                     return false;
                 }
@@ -2116,7 +2115,7 @@ namespace iwWCS
                     }
                     catch (Exception exc)
                     {
-                        WProdCloudLog.PublishException(ExceptionType.ExternalApplication, exc, exc.Message);
+                        WProdCloudLog.PublishException(ExceptionType.Error, exc, exc.Message);
                     }
                     Log.TraceExit();
                     return (oWorkFolder != null);

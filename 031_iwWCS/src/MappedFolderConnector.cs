@@ -297,7 +297,7 @@ namespace iwWCS
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.GENERAL_EXCEPTION, e, e.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.Message);
             }
             Log.TraceExit();
         }
@@ -349,7 +349,7 @@ namespace iwWCS
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.GENERAL_EXCEPTION, e, e.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.Message);
             }
             Log.TraceExit();
         }

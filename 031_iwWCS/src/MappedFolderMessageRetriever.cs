@@ -88,7 +88,7 @@ namespace iwWCS
             }
             catch (Exception exp)
             {
-                Log.PublishException(ExceptionType.GENERAL_EXCEPTION, exp, exp.Message);
+                Log.PublishException(ExceptionType.Error, exp, exp.Message);
             }
             Log.TraceExit();
             return mapiMessageCollection;
@@ -153,7 +153,7 @@ namespace iwWCS
             }
             catch (Exception exp)
             {
-                WProdCloudLog.PublishException(ExceptionType.GENERAL_EXCEPTION, exp, exp.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exp, exp.Message);
             }
             return mapiMessageCollection;
         }

@@ -45,7 +45,7 @@ namespace iwWCS
             }
             catch (Exception exp)
             {
-                WProdCloudLog.PublishException(ExceptionType.GENERAL_EXCEPTION, exp, exp.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, exp, exp.Message);
             }
             // Only IWFilingFolder items are kept. On an exception, the items collected so far are
             // returned.

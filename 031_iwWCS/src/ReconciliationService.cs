@@ -60,7 +60,7 @@ namespace iwWCS
             {
                 // Exceptions are published but the result stays true unless the shutdown break
                 // already cleared it.
-                WProdCloudLog.PublishException(ExceptionType.NETWORK_CLIENT, e, e.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.Message);
             }
 
             return completed;
@@ -207,7 +207,7 @@ namespace iwWCS
             }
             catch (Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.NETWORK_CLIENT, e, e.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.Message);
             }
 
             return folder != null;

@@ -72,7 +72,7 @@ namespace iwWCS
             catch (Exception e)
             {
                 // Some exchange failure - nothing to do; restart logging on next timer event
-                WProdCloudLog.PublishException(ExceptionType.WCSError, e, e.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.Message);
             }
             return bFileChanged;
         }
@@ -114,7 +114,7 @@ namespace iwWCS
             catch (Exception e)
             {
                 // Some exchange failure - nothing to do; restart logging on next timer event
-                WProdCloudLog.PublishException(ExceptionType.WCSError, e, e.Message);
+                WProdCloudLog.PublishException(ExceptionType.Error, e, e.Message);
             }
 
             return true;

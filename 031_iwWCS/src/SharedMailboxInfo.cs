@@ -86,7 +86,7 @@ namespace iwWCS
                     _oHiddenFolder = null;
                 }
             }
-            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.UnknownException, exc, exc.Message); }
+            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.Unknown, exc, exc.Message); }
 
             return bRtn;
         }
@@ -115,7 +115,7 @@ namespace iwWCS
                 bRtn = CreateMutexProperty(_oHiddenFolder, _sFolderInUseValue);
                 bRtn = TryToAcquireMailbox(_oHiddenFolder, bAddMoreTime: true);
             }
-            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.UnknownException, exc, exc.Message); }
+            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.Unknown, exc, exc.Message); }
             return bRtn;
         }
 
@@ -144,7 +144,7 @@ namespace iwWCS
                         $"{sMachineName}{SharedMailboxInfo._sID}{_sUniqueID}{SharedMailboxInfo._sUserProp}{_sLoggedInUser}{SharedMailboxInfo._sCompletedTime}{_sStartTime}";
                 Log.Info("User: " + sConcat);
             }
-            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.UnknownException, exc, exc.Message); }
+            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.Unknown, exc, exc.Message); }
             return sConcat;
         }
 
@@ -203,7 +203,7 @@ namespace iwWCS
                 bRtn = TryToAcquireMailbox(_oHiddenFolder);
                 Log.Debug($"ThreadIndex: {nIndex}, Acquired: {bRtn}");
             }
-            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.UnknownException, exc, exc.Message); }
+            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.Unknown, exc, exc.Message); }
             return bRtn;
         }
 
@@ -221,7 +221,7 @@ namespace iwWCS
                         Log.Info("GetDefaultFolder: failed to get default folder for storeid: " + sStoreID);
                 }
             }
-            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.UnknownException, exc, exc.Message); }
+            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.Unknown, exc, exc.Message); }
             return null;
         }
         
@@ -285,7 +285,7 @@ namespace iwWCS
                     Log.Debug($"Acquired: {bRtn}");
                 }
             }
-            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.UnknownException, exc, exc.Message); }
+            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.Unknown, exc, exc.Message); }
             return bRtn;
         }
         protected bool TryToAcquireMailboxEx(IMAPIExFolder mapiFolder, string sPropInfo, int nRetryCount)
@@ -344,7 +344,7 @@ namespace iwWCS
                         }
                     }
             }
-            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.UnknownException, exc, exc.Message); }
+            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.Unknown, exc, exc.Message); }
             return bRtn;
         }
 
@@ -381,7 +381,7 @@ namespace iwWCS
                     }
                 }
             }
-            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.UnknownException, exc, exc.Message); }
+            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.Unknown, exc, exc.Message); }
             return bRtn;
         }
         protected string GetMutexPropertyInfo()
@@ -391,7 +391,7 @@ namespace iwWCS
             {
                 sPropValue = ReadMutexProperty(GetDefaultFolder(_sStoreEntryID));
             }
-            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.UnknownException, exc, exc.Message); }
+            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.Unknown, exc, exc.Message); }
             return sPropValue;
         }
 
@@ -415,7 +415,7 @@ namespace iwWCS
                     ExtensionMethods.SafeDetach(mxMessage);
                 }
             }
-            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.UnknownException, exc, exc.Message); }
+            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.Unknown, exc, exc.Message); }
             Log.TraceExit(sPropValue);
 
             return sPropValue;
@@ -444,7 +444,7 @@ namespace iwWCS
                     }
                 }
             }
-            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.UnknownException, exc, exc.Message); }
+            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.Unknown, exc, exc.Message); }
 
             return bOK;
         }
@@ -479,7 +479,7 @@ namespace iwWCS
                     _bProcessedRecently = bRtn;
                 }
             }
-            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.UnknownException, exc, exc.Message); }
+            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.Unknown, exc, exc.Message); }
             return bRtn;
         }
         
@@ -500,7 +500,7 @@ namespace iwWCS
                     }
                 }
             }
-            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.UnknownException, exc, exc.Message); }
+            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.Unknown, exc, exc.Message); }
             return bRtn;
         }
 
@@ -525,7 +525,7 @@ namespace iwWCS
                     }
                 }
             }
-            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.UnknownException, exc, exc.Message); }
+            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.Unknown, exc, exc.Message); }
             Log.TraceExit(mxStore != null ? mxStore.EntryId : null);
             return mxStore;
         }
@@ -539,7 +539,7 @@ namespace iwWCS
                 // string.
                 currentUser = Scheduler.Instance.m_MXSession.CurrentUser?.SmtpAddress;
             }
-            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.UnknownException, exc, exc.Message); }
+            catch (Exception exc) { WProdCloudLog.PublishException(ExceptionType.Unknown, exc, exc.Message); }
             return currentUser;
         }
 

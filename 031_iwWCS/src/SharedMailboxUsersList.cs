@@ -65,7 +65,7 @@ namespace iwWCS
             }
             catch (Exception ex)
             {
-                Log.PublishException(ExceptionType.WCSError, ex, ex.Message);
+                Log.PublishException(ExceptionType.Error, ex, ex.Message);
             }
             Log.TraceExit();
         }
@@ -120,7 +120,7 @@ namespace iwWCS
             }
             catch (Exception ex)
             {
-                Log.PublishException(ExceptionType.WCSError, ex, ex.Message);
+                Log.PublishException(ExceptionType.Error, ex, ex.Message);
             }
 
             return allUsers;
@@ -208,7 +208,7 @@ namespace iwWCS
             }
             catch (Exception ex)
             {
-                Log.PublishException(ExceptionType.WCSError, ex, ex.Message);
+                Log.PublishException(ExceptionType.Error, ex, ex.Message);
             }
             return allUsers;
         }

@@ -90,7 +90,7 @@ namespace iwZipHttpServer
             }
             catch (Exception e) 
             {
-                IManObj.WProdCloudLog.PublishException(IManUtils.ExceptionType.Recoverable, e, "baseResponseHandler::TryDispose");
+                IManObj.WProdCloudLog.PublishException(IManUtils.ExceptionType.Warning, e, "baseResponseHandler::TryDispose");
             }
         }
 

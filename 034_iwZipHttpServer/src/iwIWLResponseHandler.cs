@@ -311,7 +311,7 @@ namespace iwZipHttpServer
                 }
                 catch (Exception e)
                 {
-                    WProdCloudLog.PublishException(ExceptionType.Recoverable, e, e.Message);
+                    WProdCloudLog.PublishException(ExceptionType.Warning, e, e.Message);
                 }
             }
 
@@ -410,7 +410,7 @@ namespace iwZipHttpServer
                 }
                 catch (Exception e)
                 {
-                    WProdCloudLog.PublishException(ExceptionType.Recoverable, e, e.Message);
+                    WProdCloudLog.PublishException(ExceptionType.Warning, e, e.Message);
 
                 }
             }

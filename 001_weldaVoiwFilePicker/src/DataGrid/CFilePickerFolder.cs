@@ -15,8 +15,6 @@ using weldaVo.iwObjects;
 using weldaVo.iWProcessing;
 using weldaVo.iWProcessing.BulkProcessor.IWBulkProcessor;
 using weldaVo.Utilities;
-using weldaVo.Utilities.InteropServices;
-using weldaVo.Utilities.PreviewWndHelper;
 using WPFPreviewHandlerHost.Utils;
 
 using CustomControls;
@@ -202,7 +200,7 @@ namespace weldaVo.iwFilePicker.DataGrid
 			{
 				// Failures are logged and swallowed. The list keeps whatever it held before the
 				// call.
-				Log.PublishException(ExceptionType.ELog_Exception, ex);
+				Log.PublishException(ExceptionType.Error, ex);
 			}
 		}
 		private void GetFolderListItems(IWObject[] folderArray)

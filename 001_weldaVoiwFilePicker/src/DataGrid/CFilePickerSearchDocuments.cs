@@ -107,7 +107,7 @@ namespace weldaVo.iwFilePicker.DataGrid
             catch (Exception ex)
             {
                 //handle errors
-                Log.PublishException(ExceptionType.INTERNAL, ex, string.Empty);
+                Log.PublishException(ExceptionType.Error, ex, string.Empty);
             }
         }
 

@@ -76,7 +76,7 @@ namespace weldaVo.iwFilePicker.DataService
             }
             catch (Exception ex)
             {
-                weldaVo.Utilities.Log.PublishException(weldaVo.Utilities.ExceptionType.ECUnknown, ex, string.Empty);
+                weldaVo.Utilities.Log.PublishException(weldaVo.Utilities.ExceptionType.Unknown, ex, string.Empty);
             }
         }
 

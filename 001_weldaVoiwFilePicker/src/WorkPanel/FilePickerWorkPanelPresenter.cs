@@ -141,7 +141,7 @@ namespace weldaVo.iwFilePicker.WorkPanel
             }
             catch (Exception ex) when (ex is not OperationCanceledException)
             {
-                Log.PublishException(ExceptionType.Exc_All, ex, string.Empty);
+                Log.PublishException(ExceptionType.Unknown, ex, string.Empty);
             }
         }
 

@@ -48,7 +48,7 @@ namespace iwWCSHelper
                 {
                     // Any failure outside the per-folder loop is published and ends the run
                     // without setting the completed flag.
-                    Log.PublishException(ExceptionType.UnhandledException, ex, ex.Message);
+                    Log.PublishException(ExceptionType.Unknown, ex, ex.Message);
                 }
             }
         }
@@ -96,7 +96,7 @@ namespace iwWCSHelper
                 {
                     // Each folder has its own try block, so one failure does not stop the rest of
                     // the batch.
-                    Log.PublishException(ExceptionType.UnhandledException, ex, "CleanupSearchFolders");
+                    Log.PublishException(ExceptionType.Unknown, ex, "CleanupSearchFolders");
                 }
 
             }

@@ -1,0 +1,20 @@
+using System;
+
+namespace weldaVo.Utilities
+{
+    /// <summary>
+    /// Links into the online help: the "HelpUrl" setting (default the cloud help site) with the
+    /// topic and the user's UI language.
+    /// </summary>
+    public static class HelpLinkBuilder
+    {
+        private const string ClientKey = @"Software\weldaVo\Work\10.0\Client";
+        private const string DefaultHelpUrl = "https://help.docs-cloud.example/work/desktop";
+
+        public static string GetNativeFilePickerLearnMoreLink()
+        {
+            string baseUrl = RegistryHandler.GetStringValue(ClientKey, "HelpUrl", DefaultHelpUrl).TrimEnd('/');
+            return string.Format("{0}/native-file-picker?lang={1}", baseUrl, Uri.EscapeDataString(Locale.GetUserDefaultUILanguageName()));
+        }
+    }
+}
