@@ -141,7 +141,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (System.Exception e)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, e);
+                WProdCloudLog.PublishException(ExceptionType.Error, e);
             }
             finally
             {
@@ -189,7 +189,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, ex, "IsFileOpened");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "IsFileOpened");
             }
 
             return bOpened;
@@ -262,7 +262,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, ex, "IsFileOpened");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "IsFileOpened");
             }
 
             return false;
@@ -383,7 +383,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, ex, "IsFileOpenedBySource");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "IsFileOpenedBySource");
             }
 
             return false;
@@ -428,7 +428,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, ex, "IsFileProtected");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "IsFileProtected");
             }
 
             return false;
@@ -544,7 +544,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (System.Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, ex, "GetOpenedFullNameByName");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "GetOpenedFullNameByName");
             }
 
             return fullName;
@@ -626,7 +626,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (System.Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, ex, "PrintoutOpenedFile");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "PrintoutOpenedFile");
             }
 
             return result;
@@ -694,7 +694,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, ex, "GetOfficeDocument");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "GetOfficeDocument");
 
                 // On failure, null is returned after the finally block has released the
                 // collections.
@@ -751,12 +751,12 @@ namespace weldaVo.Work.Integration.Objects
                 // the count gathered before the failure is returned.
                 if (comEx.ErrorCode != RPC_E_SERVERCALL_RETRYLATER)
                 {
-                    WProdCloudLog.PublishException(ExceptionType.ERROR, comEx, "GetWorkbookCount");
+                    WProdCloudLog.PublishException(ExceptionType.Error, comEx, "GetWorkbookCount");
                 }
             }
             catch (System.Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, ex, "GetWorkbookCount");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "GetWorkbookCount");
             }
             finally
             {
@@ -881,11 +881,11 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (System.Runtime.InteropServices.COMException comEx)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, comEx, "CloseFile");
+                WProdCloudLog.PublishException(ExceptionType.Error, comEx, "CloseFile");
             }
             catch (System.Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, ex, "CloseFile");
+                WProdCloudLog.PublishException(ExceptionType.Error, ex, "CloseFile");
             }
 
             Log.TraceExit("false");
@@ -952,14 +952,14 @@ namespace weldaVo.Work.Integration.Objects
                     }
                     catch (System.Exception ex)
                     {
-                        WProdCloudLog.PublishException(ExceptionType.WARN, ex, "RemoveFromFileMRU");
+                        WProdCloudLog.PublishException(ExceptionType.Warning, ex, "RemoveFromFileMRU");
                         removed = false;
                     }
                 }
             }
             catch (System.Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.WARN, ex, "RemoveFromFileMRU");
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex, "RemoveFromFileMRU");
                 removed = false;
             }
             finally
@@ -1075,7 +1075,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (COMException comEx)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, comEx);
+                WProdCloudLog.PublishException(ExceptionType.Error, comEx);
                 using (var thm = new EnableThemingInScope(true))
                 {
                     iwErrorBox.Show(string.Format(LocalizableResources.ERROR_DOCOPEN, fileName),
@@ -1084,7 +1084,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (System.Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.ERROR, ex);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex);
                 using (var thm = new EnableThemingInScope(true))
                 {
                     iwErrorBox.Show(string.Format(LocalizableResources.ERROR_DOCOPEN, fileName),
@@ -1247,7 +1247,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(ExceptionType.WARN, ex, "IsProtectedViewActivated");
+                WProdCloudLog.PublishException(ExceptionType.Warning, ex, "IsProtectedViewActivated");
             }
             finally
             {

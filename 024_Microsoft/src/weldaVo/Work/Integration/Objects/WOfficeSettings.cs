@@ -180,7 +180,7 @@ namespace weldaVo.Work.Integration.Objects
                     catch(Exception ex)
                     {
                         // A registry failure is logged and the code falls through to return false.
-                        Log.PublishException(ExceptionType.FATAL, ex, string.Empty, 0);
+                        Log.PublishException(ExceptionType.Fatal, ex, string.Empty, 0);
                     }
 
                     Log.Debug("Return false, reason: did not find expected reg key value", 0);

@@ -152,7 +152,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (Exception ex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, ex, nameof(WWordDocument) + "." + nameof(AutoFooter));
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, ex, nameof(WWordDocument) + "." + nameof(AutoFooter));
             }
             Log.TraceExit($"Return: {bReturn}", 0);
             return bReturn;
@@ -206,7 +206,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (Exception ex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, ex, nameof(WWordDocument) + "." + nameof(UpdateFooter));
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, ex, nameof(WWordDocument) + "." + nameof(UpdateFooter));
             }
             Log.TraceExit($"Return: {bReturn}", 0);
             return bReturn;
@@ -257,7 +257,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (Exception ex) 
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, ex , ex.Message);
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, ex , ex.Message);
             }
             Log.TraceExit("false");
             return false;
@@ -308,7 +308,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (Exception ex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, ex, ex.Message);
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, ex, ex.Message);
             }
             Log.TraceExit("false");
             return false;
@@ -451,7 +451,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (Exception ex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, ex, ex.Message);
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, ex, ex.Message);
             }
         }
 
@@ -527,7 +527,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (Exception ex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, ex, ex.Message);
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, ex, ex.Message);
             }
         }
 
@@ -685,7 +685,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (Exception ex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.ERROR, ex, nameof(WWordDocument) + "." + nameof(InsertOrUpdateFooter));
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Error, ex, nameof(WWordDocument) + "." + nameof(InsertOrUpdateFooter));
                 using (new Utilities.EnableThemingInScope())
                     iwErrorBox.Show(ex, nameof(InsertOrUpdateFooter));
             }
@@ -762,7 +762,7 @@ namespace weldaVo.Work.Integration.Objects
             catch (Exception ex)
             {
                 // quietly ignore any error
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, ex, ex.Message);
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, ex, ex.Message);
             }
         }
 
@@ -1064,7 +1064,7 @@ namespace weldaVo.Work.Integration.Objects
                 }
                 catch (Exception ex)
                 {
-                    iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, ex, nameof(WWordDocument) + "." + nameof(UpdateCustomDocumentProperties) + " - " + CDProp.PropertyName);
+                    iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, ex, nameof(WWordDocument) + "." + nameof(UpdateCustomDocumentProperties) + " - " + CDProp.PropertyName);
                 }
             }
 
@@ -1111,7 +1111,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (Exception ex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, ex, nameof(WWordDocument) + "." + nameof(UpdateCustomDocumentProperties) + " - fields update");
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, ex, nameof(WWordDocument) + "." + nameof(UpdateCustomDocumentProperties) + " - fields update");
             }
 
             Log.TraceExit($"{result}");
@@ -1243,7 +1243,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (Exception ex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, ex, nameof(WWordDocument) + "." + nameof(InsertCustomDocumentPropertyInFooter));
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, ex, nameof(WWordDocument) + "." + nameof(InsertCustomDocumentPropertyInFooter));
                 // Any failure during insertion is reported as null, even though the property
                 // itself may already have been written.
                 result = null;
@@ -1371,7 +1371,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (Exception ex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.ERROR, ex, string.Empty);
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Error, ex, string.Empty);
             }
 
             Log.TraceExit("return : " + sRet);
@@ -1506,7 +1506,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (Exception ex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, ex, nameof(WWordDocument) + "." + nameof(Close));
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, ex, nameof(WWordDocument) + "." + nameof(Close));
                 return false;
             }
 
@@ -1584,7 +1584,7 @@ namespace weldaVo.Work.Integration.Objects
                     }
                     catch (Exception ex)
                     {
-                        iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, ex, nameof(WWordDocument) + "." + nameof(ExtractOleLinksFromDocument) + " - scan shapes");
+                        iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, ex, nameof(WWordDocument) + "." + nameof(ExtractOleLinksFromDocument) + " - scan shapes");
                     }
                     shape.ComRelease();
                 }
@@ -1604,7 +1604,7 @@ namespace weldaVo.Work.Integration.Objects
                     }
                     catch (Exception ex)
                     {
-                        iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, ex, nameof(WWordDocument) + "." + nameof(ExtractOleLinksFromDocument) + " - scan inline shapes");
+                        iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, ex, nameof(WWordDocument) + "." + nameof(ExtractOleLinksFromDocument) + " - scan inline shapes");
                     }
                     inlineShape.ComRelease();
                 }
@@ -1625,14 +1625,14 @@ namespace weldaVo.Work.Integration.Objects
                     }
                     catch (Exception ex)
                     {
-                        iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, ex, nameof(WWordDocument) + "." + nameof(ExtractOleLinksFromDocument) + " - scan fields");
+                        iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, ex, nameof(WWordDocument) + "." + nameof(ExtractOleLinksFromDocument) + " - scan fields");
                     }
                     field.ComRelease();
                 }
             }
             catch(Exception ex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, ex, nameof(WWordDocument) + "." + nameof(ExtractOleLinksFromDocument));
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, ex, nameof(WWordDocument) + "." + nameof(ExtractOleLinksFromDocument));
             }
 
             return links.ToArray();
@@ -1732,7 +1732,7 @@ namespace weldaVo.Work.Integration.Objects
                 {
                     if (!NativeApplication.Options.ConfirmConversions)
                     {
-                        iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, ex);
+                        iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, ex);
                         using (new Utilities.EnableThemingInScope())
                         {
                             iwErrorBox.Show(Common.Properties.LocalizableResources.IDS_MISSING_CONVERTER.Replace("\\r\\n", Environment.NewLine),
@@ -1750,7 +1750,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (Exception ex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, ex);
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, ex);
                 using (new Utilities.EnableThemingInScope())
                 {
                     iwErrorBox.Show(Common.Properties.LocalizableResources.ERROR_INSERTLINK, ex, ToString(), ExceptionHelper.GetCompleteStackTrace(ex));
@@ -1802,7 +1802,7 @@ namespace weldaVo.Work.Integration.Objects
                 {
                     if (!NativeApplication.Options.ConfirmConversions)
                     {
-                        iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, ex);
+                        iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, ex);
                         using (new Utilities.EnableThemingInScope())
                         {
                             iwErrorBox.Show(Common.Properties.LocalizableResources.IDS_MISSING_CONVERTER.Replace("\\r\\n", Environment.NewLine),
@@ -1820,7 +1820,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (Exception ex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, ex);
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, ex);
                 using (new Utilities.EnableThemingInScope())
                 {
                     iwErrorBox.Show(Common.Properties.LocalizableResources.ERROR_INSERTLINK, ex, ToString(), ExceptionHelper.GetCompleteStackTrace(ex));
@@ -1875,7 +1875,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch(COMException cex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, cex);
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, cex);
                 using (new Utilities.EnableThemingInScope())
                 {
                     iwErrorBox.Show(string.Format(Common.Properties.LocalizableResources.ERROR_CHANGE_LINKSOURCE, oldLink.SourceFullName),
@@ -1884,7 +1884,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (Exception ex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, ex);
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, ex);
                 using (new Utilities.EnableThemingInScope())
                 {
                     iwErrorBox.Show(string.Format(Common.Properties.LocalizableResources.ERROR_CHANGE_LINKSOURCE, oldLink.SourceFullName),
@@ -2130,7 +2130,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (COMException cex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, cex);
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, cex);
                 using (new Utilities.EnableThemingInScope())
                 {
                     iwErrorBox.Show(Common.Properties.LocalizableResources.ERROR_BREAK_LINKSOURCE,
@@ -2139,7 +2139,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (Exception ex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, ex);
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, ex);
                 using (new Utilities.EnableThemingInScope())
                 {
                     iwErrorBox.Show(Common.Properties.LocalizableResources.ERROR_BREAK_LINKSOURCE,
@@ -2169,7 +2169,7 @@ namespace weldaVo.Work.Integration.Objects
                 }
                 catch (Exception ex)
                 {
-                    iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, ex, nameof(WWordDocument) + "." + nameof(BreakLinks));
+                    iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, ex, nameof(WWordDocument) + "." + nameof(BreakLinks));
                     using (new Utilities.EnableThemingInScope())
                     {
                         iwErrorBox.Show(Common.Properties.LocalizableResources.ERROR_BREAK_LINKSOURCE,
@@ -2259,7 +2259,7 @@ namespace weldaVo.Work.Integration.Objects
                     }
                     catch (Exception ex)
                     {
-                        iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, ex, nameof(WWordDocument) + "." + nameof(SelOleLinkObject));
+                        iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, ex, nameof(WWordDocument) + "." + nameof(SelOleLinkObject));
                         using (new Utilities.EnableThemingInScope())
                         {
                             iwErrorBox.Show(Common.Properties.LocalizableResources.IDS_SELECT_OLE_SOURCE,
@@ -2274,7 +2274,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (COMException cex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, cex);
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, cex);
                 using (new Utilities.EnableThemingInScope())
                 {
                     iwErrorBox.Show(Common.Properties.LocalizableResources.ERROR_SELECT_OLE_SOURCE,
@@ -2283,7 +2283,7 @@ namespace weldaVo.Work.Integration.Objects
             }
             catch (Exception ex)
             {
-                iwObjects.WProdCloudLog.PublishException(ExceptionType.WARNING, ex);
+                iwObjects.WProdCloudLog.PublishException(ExceptionType.Warning, ex);
                 using (new Utilities.EnableThemingInScope())
                 {
                     iwErrorBox.Show(Common.Properties.LocalizableResources.ERROR_SELECT_OLE_SOURCE,

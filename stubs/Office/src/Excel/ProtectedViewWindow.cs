@@ -1,3 +1,4 @@
+// Stand-in for Excel's ProtectedViewWindow (moved here from 024's embedded interop copy).
 using System;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
@@ -11,7 +12,6 @@ namespace Microsoft.Office.Interop.Excel
 	/// </summary>
 	[ComImport]
 	[Guid("000244CD-0000-0000-C000-000000000046")]
-	[TypeIdentifier]
 	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	[DefaultMember("_Default")]
 	public interface ProtectedViewWindow
@@ -24,6 +24,8 @@ namespace Microsoft.Office.Interop.Excel
 			[return: MarshalAs(UnmanagedType.BStr)]
 			get;
 		}
+
+		string Caption { get; set; }
 
 		[DispId(558)]
 		bool Visible
@@ -48,5 +50,7 @@ namespace Microsoft.Office.Interop.Excel
 		[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
 		[DispId(277)]
 		bool Close();
+
+		Workbook Edit(object WriteResPassword = null, object UpdateLinks = null);
 	}
 }

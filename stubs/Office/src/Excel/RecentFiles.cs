@@ -1,41 +1,34 @@
+// Stand-in for Excel's RecentFiles (moved here from 024's embedded interop copy).
 using System;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices.ComTypes;
+using System.Collections;
 namespace Microsoft.Office.Interop.Excel
 {
 	[ComImport]
-	[Guid("00024439-0000-0000-C000-000000000046")]
-	[TypeIdentifier]
+	[Guid("00024406-0000-0000-C000-000000000046")]
 	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
-	public interface Shape
+	public interface RecentFiles : IEnumerable
 	{
+		[DispId(118)]
+		int Count
+		{
+			[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+			[DispId(118)]
+			get;
+		}
+
 		/// <summary>
-		/// TopLeftCell and BottomRightCell give the cells under the shape's corners.
+		/// The indexer is exposed under the name _Default and takes an int index.
 		/// </summary>
-		[DispId(620)]
-		Range TopLeftCell
+		[IndexerName("_Default")]
+		[DispId(0)]
+		RecentFile this[[In] int Index]
 		{
 			[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-			[DispId(620)]
+			[DispId(0)]
 			[return: MarshalAs(UnmanagedType.Interface)]
-			get;
-		}
-
-		[DispId(615)]
-		Range BottomRightCell
-		{
-			[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-			[DispId(615)]
-			[return: MarshalAs(UnmanagedType.Interface)]
-			get;
-		}
-
-		[DispId(570)]
-		int ID
-		{
-			[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
-			[DispId(570)]
 			get;
 		}
 	}

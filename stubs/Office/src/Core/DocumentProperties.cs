@@ -1,3 +1,4 @@
+// Stand-in for the Office core DocumentProperties collection (moved here from 024's embedded interop copy).
 using System;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
@@ -6,11 +7,9 @@ using System.Collections;
 namespace Microsoft.Office.Core
 {
 	/// <summary>
-	/// This is an embedded interop type. The GUID must match the Office type library for the cast
-	/// to succeed.
+	/// The GUID is the Office type library's; the stand-in's document classes implement it.
 	/// </summary>
 	[ComImport]
-	[TypeIdentifier]
 	[Guid("2DF8D04D-5BFA-101B-BDE5-00AA0044DE52")]
 	public interface DocumentProperties : IEnumerable
 	{
@@ -25,5 +24,7 @@ namespace Microsoft.Office.Core
 			[return: MarshalAs(UnmanagedType.Interface)]
 			get;
 		}
+
+		DocumentProperty Add(string Name, bool LinkToContent, object Type = null, object Value = null, object LinkSource = null);
 	}
 }

@@ -1,3 +1,4 @@
+// Stand-in for Excel's RecentFile (moved here from 024's embedded interop copy).
 using System;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
@@ -6,7 +7,6 @@ namespace Microsoft.Office.Interop.Excel
 {
 	[ComImport]
 	[Guid("00024407-0000-0000-C000-000000000046")]
-	[TypeIdentifier]
 	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	public interface RecentFile
 	{

@@ -1,3 +1,4 @@
+// Stand-in for Excel's ProtectedViewWindows (moved here from 024's embedded interop copy).
 using System;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
@@ -8,7 +9,6 @@ namespace Microsoft.Office.Interop.Excel
 {
 	[ComImport]
 	[Guid("000244CC-0000-0000-C000-000000000046")]
-	[TypeIdentifier]
 	[InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
 	[DefaultMember("_Default")]
 	public interface ProtectedViewWindows : IEnumerable

@@ -1,3 +1,4 @@
+// Stand-in for the Office core DocumentProperty (moved here from 024's embedded interop copy).
 using System;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
@@ -6,16 +7,17 @@ using System.Reflection;
 namespace Microsoft.Office.Core
 {
 	/// <summary>
-	/// This is an embedded interop type, and Value is its default member.
+	/// Value is its default member.
 	/// </summary>
 	[ComImport]
-	[TypeIdentifier]
 	[Guid("2DF8D04E-5BFA-101B-BDE5-00AA0044DE52")]
 	[DefaultMember("Value")]
 	public interface DocumentProperty
 	{
 		[MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
 		void Delete();
+
+		string Name { get; }
 
 		/// <summary>
 		/// The value is marshalled as a VARIANT, so its runtime type depends on the property kind.
