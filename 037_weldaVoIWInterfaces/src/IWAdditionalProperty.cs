@@ -1,0 +1,8 @@
+namespace weldaVo.IWInterfaces
+{
+    /// <summary>One additional property of an object.</summary>
+    public interface IWAdditionalProperty
+    {
+        string Value { get; }
+    }
+}

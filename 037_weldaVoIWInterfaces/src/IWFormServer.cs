@@ -1,0 +1,7 @@
+namespace weldaVo.IWInterfaces
+{
+    /// <summary>A server as the picker forms list it.</summary>
+    public interface IWFormServer
+    {
+    }
+}

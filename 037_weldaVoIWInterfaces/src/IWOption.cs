@@ -1,0 +1,8 @@
+namespace weldaVo.IWInterfaces
+{
+    /// <summary>A named group of options.</summary>
+    public interface IWOption
+    {
+        IWOptionKeys OptionNameValueCollection { get; }
+    }
+}

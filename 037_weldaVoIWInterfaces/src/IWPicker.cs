@@ -1,0 +1,7 @@
+namespace weldaVo.IWInterfaces
+{
+    /// <summary>A picker dialog.</summary>
+    public interface IWPicker
+    {
+    }
+}

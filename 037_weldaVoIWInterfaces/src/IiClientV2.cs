@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+
+namespace weldaVo.IWInterfaces
+{
+    /// <summary>The REST client of the document server.</summary>
+    public interface IiClientV2
+    {
+        string Domain { get; }
+        string ExtensionID { get; set; }
+        int LastHttpStatusCode { get; }
+        string ServerUrl { get; set; }
+        object Token { get; set; }
+        IWUser LoginUser { get; set; }
+        string UserID { get; }
+        void RefreshToken();
+        int EmailFilingRequest(IWObjects requestList, string database, ref string strjson);
+        int GetConfigFilesInfo(string appname, string database, out IWConfigFileInfos fileinfos, ref string strjson);
+        int GetDmsFolder(IWObject idObj, string sourceTag, out IWFolder fld, ref string strJson);
+        int GetFilingFolders(string strDatabase, string userid, out IWObjects filingflds, ref string strjson);
+        int GetWorkspace(IWObject idObj, out IWWorkspace wks, ref string strjson);
+        int SearchUserBySmtpAddress(string database, string userSmtpAddress, out List<IWUser> users, ref string strjson);
+    }
+}
