@@ -143,7 +143,7 @@ namespace weldaVo.iwFilePicker
                 // A client is recognised by its object type, and the cast assumes the wrapper is
                 // always WClientWrapper. Any other client implementation would give a null
                 // reference here.
-                if (_oItem?.WObject != null && _oItem.WObject.ObjectType == WSTypes.wsoWeldavoClient)
+                if (_oItem?.WObject != null && _oItem.WObject.ObjectType == WSTypes.WST_Client)
                 {
                     var wClientWrapper = _oItem.WObject as WClientWrapper;
                     return wClientWrapper.ID;
@@ -182,7 +182,7 @@ namespace weldaVo.iwFilePicker
             // A document shortcut whose target is an email uses the email icon mapping of its
             // target type. Otherwise the icon key is taken from the description's extension.
             if (_oItem.WObject is IWDocumentShortcut wDocumentShortcut &&
-                wDocumentShortcut.TargetWStype == WSTypes.wsoEmail)
+                wDocumentShortcut.TargetWStype == WSTypes.WST_Email)
             {
                 return CFilePickerEMail.MapTypeToImageKey(wDocumentShortcut.TargetType);
             }
@@ -314,19 +314,19 @@ namespace weldaVo.iwFilePicker
                 // folders and tabs. Every other type keeps the stored key.
                 switch (_oItem.WObject.ObjectType)
                 {
-                    case WSTypes.wsoWorkspaceShortcut:
+                    case WSTypes.WST_WORKSPACE_SHORTCUT:
                         return _oItem.ImageKey;
-                    case WSTypes.wsoFolderShortcut:
+                    case WSTypes.WST_FOLDER_SHORTCUT:
                         return GetFolderShortcutImageKey();
-                    case WSTypes.wsoDocumentShortcut: //included search results virtual folder case
+                    case WSTypes.WSTypes_DocumentShortcut: //included search results virtual folder case
                         return GetDocumentShortcutImageKey();
-                    case WSTypes.wsoFolder: //included search virtual folder case
+                    case WSTypes.WST_FOLDER: //included search virtual folder case
                         return GetFolderImageKey();
                     // Shared folders always use this fixed key, with no empty or security
                     // variants.
-                    case WSTypes.wsoFolderShared: //category folder
+                    case WSTypes.kWSCATEGORY: //category folder
                         return "imFolderShared";
-                    case WSTypes.wsoTab: //main folder inside matter
+                    case WSTypes.WST_TAB: //main folder inside matter
                         return GetTabImageKey();
 
                     default:
@@ -459,10 +459,10 @@ namespace weldaVo.iwFilePicker
                     // IsShortCut on the item is enough by itself. The type checks cover shortcut
                     // objects that do not set it. Shared folders also get the shortcut overlay.
                     if ((_oItem.IsShortCut) ||
-                        (_oItem.WObject.ObjectType == WSTypes.wsoWorkspaceShortcut) ||
-                        (_oItem.WObject.ObjectType == WSTypes.wsoFolderShortcut) ||
-                        (_oItem.WObject.ObjectType == WSTypes.wsoDocumentShortcut) ||
-                        (_oItem.WObject.ObjectType == WSTypes.wsoFolderShared))
+                        (_oItem.WObject.ObjectType == WSTypes.WST_WORKSPACE_SHORTCUT) ||
+                        (_oItem.WObject.ObjectType == WSTypes.WST_FOLDER_SHORTCUT) ||
+                        (_oItem.WObject.ObjectType == WSTypes.WSTypes_DocumentShortcut) ||
+                        (_oItem.WObject.ObjectType == WSTypes.kWSCATEGORY))
                     {
                         return Visibility.Visible;
                     }
@@ -491,12 +491,12 @@ namespace weldaVo.iwFilePicker
         /// <summary>
         /// Gets the author description.
         /// </summary>
-        public string AUTHORDESCRIPTION => GetFieldValue(WSProfileAttributeID.wsaAuthorDesc);
+        public string AUTHORDESCRIPTION => GetFieldValue(WSProfileAttributeID.imProfileAuthorDescription);
 
         /// <summary>
         /// Gets the retain days.
         /// </summary>
-        public string RETAINDAYS => GetFieldValue(WSProfileAttributeID.wsaRetainDays);
+        public string RETAINDAYS => GetFieldValue(WSProfileAttributeID.imProfileRetainDays);
 
         /// <summary>
         /// Gets or sets the date (local) and time of the item's creation.
@@ -628,7 +628,7 @@ namespace weldaVo.iwFilePicker
         /// <summary>
         /// Gets the user and machine id.
         /// </summary>
-        public string CHECKOUTLOCATION => GetFieldValue(WSProfileAttributeID.wsaCheckOutLocation);
+        public string CHECKOUTLOCATION => GetFieldValue(WSProfileAttributeID.imProfileCheckoutLocation);
 
         /// <summary>
         /// Gets the file size of the document.
@@ -676,7 +676,7 @@ namespace weldaVo.iwFilePicker
                 int versionValue;
                 // The version is shown only when it parses to a positive integer. Zero or
                 // non-numeric text gives blank.
-                return int.TryParse(GetFieldValue(WSProfileAttributeID.wsaVersion), out versionValue) && versionValue > 0 ? versionValue.ToString() : string.Empty;
+                return int.TryParse(GetFieldValue(WSProfileAttributeID.imProfileVersion), out versionValue) && versionValue > 0 ? versionValue.ToString() : string.Empty;
             }
         }
 
@@ -832,7 +832,7 @@ namespace weldaVo.iwFilePicker
                 DateTime receiveDate;
                 // For documents the received date is parsed from Custom22 in the current thread
                 // culture, and it is not converted to local time, unlike the email branch.
-                if (_oDoc != null && DateTime.TryParse(GetFieldValue(WSProfileAttributeID.wsaCustom22), Thread.CurrentThread.CurrentCulture, DateTimeStyles.None, out receiveDate))
+                if (_oDoc != null && DateTime.TryParse(GetFieldValue(WSProfileAttributeID.imProfileCustom22), Thread.CurrentThread.CurrentCulture, DateTimeStyles.None, out receiveDate))
                 {
                     return receiveDate;
                 }
@@ -1013,32 +1013,32 @@ namespace weldaVo.iwFilePicker
         /// <summary>
         /// Gets the Extension.
         /// </summary>
-        public string EXTENSION => GetFieldValue(WSProfileAttributeID.wsaExtension);
+        public string EXTENSION => GetFieldValue(WSProfileAttributeID.imProfileExtension);
 
         /// <summary>
         /// Gets the comment.
         /// </summary>
-        public string COMMENT => GetFieldValue(WSProfileAttributeID.wsaComment);
+        public string COMMENT => GetFieldValue(WSProfileAttributeID.imProfileComment);
 
         /// <summary>
         /// Gets the class.
         /// </summary>
-        public string CLASS => GetFieldValue(WSProfileAttributeID.wsaClass);
+        public string CLASS => GetFieldValue(WSProfileAttributeID.imProfileClass);
 
         /// <summary>
         /// Gets the class description.
         /// </summary>
-        public string CLASSDESCRIPTION => GetFieldValue(WSProfileAttributeID.wsaClassDesc);
+        public string CLASSDESCRIPTION => GetFieldValue(WSProfileAttributeID.imProfileClassDescription);
 
         /// <summary>
         /// Gets the subclass.
         /// </summary>
-        public string SUBCLASS => GetFieldValue(WSProfileAttributeID.wsaSubclass);
+        public string SUBCLASS => GetFieldValue(WSProfileAttributeID.imProfileSubClass);
 
         /// <summary>
         /// Gets the subclass description.
         /// </summary>
-        public string SUBCLASSDESCRIPTION => GetFieldValue(WSProfileAttributeID.wsaSubClassDesc);
+        public string SUBCLASSDESCRIPTION => GetFieldValue(WSProfileAttributeID.imProfileSubClassDescription);
 
         /// <summary>
         /// Gets or sets a value indicating when an item was last accessed.
@@ -1069,126 +1069,126 @@ namespace weldaVo.iwFilePicker
         /// <summary>
         /// Gets the custom1.
         /// </summary>
-        public string CUSTOM1 => GetFieldValue(WSProfileAttributeID.wsaCustom1);
+        public string CUSTOM1 => GetFieldValue(WSProfileAttributeID.imProfileCustom1);
 
         /// <summary>
         /// Gets the custome1 description.
         /// </summary>
-        public string CUSTOM1DESCRIPTION => GetFieldValue(WSProfileAttributeID.wsaCustom1Desc);
+        public string CUSTOM1DESCRIPTION => GetFieldValue(WSProfileAttributeID.imProfileCustom1Description);
 
         /// <summary>
         /// Gets the Custom2.
         /// </summary>
-        public string CUSTOM2 => GetFieldValue(WSProfileAttributeID.wsaCustom2);
+        public string CUSTOM2 => GetFieldValue(WSProfileAttributeID.imProfileCustom2);
 
         /// <summary>
         /// Gets the custom2 description.
         /// </summary>
-        public string CUSTOM2DESCRIPTION => GetFieldValue(WSProfileAttributeID.wsaCustom2Desc);
+        public string CUSTOM2DESCRIPTION => GetFieldValue(WSProfileAttributeID.imProfileCustom2Description);
 
         /// <summary>
         /// Gets the custom3.
         /// </summary>
-        public string CUSTOM3 => GetFieldValue(WSProfileAttributeID.wsaCustom3);
+        public string CUSTOM3 => GetFieldValue(WSProfileAttributeID.imProfileCustom3);
 
         /// <summary>
         /// Gets the custom3 description.
         /// </summary>
-        public string CUSTOM3DESCRIPTION => GetFieldValue(WSProfileAttributeID.wsaCustom3Desc);
+        public string CUSTOM3DESCRIPTION => GetFieldValue(WSProfileAttributeID.imProfileCustom3Description);
 
         /// <summary>
         /// Gets the Custom4.
         /// </summary>
-        public string CUSTOM4 => GetFieldValue(WSProfileAttributeID.wsaCustom4);
+        public string CUSTOM4 => GetFieldValue(WSProfileAttributeID.imProfileCustom4);
 
         /// <summary>
         /// Gets the Custom4 description.
         /// </summary>
-        public string CUSTOM4DESCRIPTION => GetFieldValue(WSProfileAttributeID.wsaCustom4Desc);
+        public string CUSTOM4DESCRIPTION => GetFieldValue(WSProfileAttributeID.imProfileCustom4Description);
 
         /// <summary>
         /// Gets the Custom5.
         /// </summary>
-        public string CUSTOM5 => GetFieldValue(WSProfileAttributeID.wsaCustom5);
+        public string CUSTOM5 => GetFieldValue(WSProfileAttributeID.imProfileCustom5);
 
         /// <summary>
         /// Gets the Custom5 description.
         /// </summary>
-        public string CUSTOM5DESCRIPTION => GetFieldValue(WSProfileAttributeID.wsaCustom5Desc);
+        public string CUSTOM5DESCRIPTION => GetFieldValue(WSProfileAttributeID.imProfileCustom5Description);
 
         /// <summary>
         /// Gets the Custom6.
         /// </summary>
-        public string CUSTOM6 => GetFieldValue(WSProfileAttributeID.wsaCustom6);
+        public string CUSTOM6 => GetFieldValue(WSProfileAttributeID.imProfileCustom6);
 
         /// <summary>
         /// Gets the Custom6 description.
         /// </summary>
-        public string CUSTOM6DESCRIPTION => GetFieldValue(WSProfileAttributeID.wsaCustom6Desc);
+        public string CUSTOM6DESCRIPTION => GetFieldValue(WSProfileAttributeID.imProfileCustom6Description);
 
         /// <summary>
         /// Gets the Custom 7.
         /// </summary>
-        public string CUSTOM7 => GetFieldValue(WSProfileAttributeID.wsaCustom7);
+        public string CUSTOM7 => GetFieldValue(WSProfileAttributeID.imProfileCustom7);
 
         /// <summary>
         /// Gets the Custom7 description.
         /// </summary>
-        public string CUSTOM7DESCRIPTION => GetFieldValue(WSProfileAttributeID.wsaCustom7Desc);
+        public string CUSTOM7DESCRIPTION => GetFieldValue(WSProfileAttributeID.imProfileCustom7Description);
 
         /// <summary>
         /// Gets the Custom8.
         /// </summary>
-        public string CUSTOM8 => GetFieldValue(WSProfileAttributeID.wsaCustom8);
+        public string CUSTOM8 => GetFieldValue(WSProfileAttributeID.imProfileCustom8);
         /// <summary>
         /// Gets the Custom8 description.
         /// </summary>
-        public string CUSTOM8DESCRIPTION => GetFieldValue(WSProfileAttributeID.wsaCustom8Desc);
+        public string CUSTOM8DESCRIPTION => GetFieldValue(WSProfileAttributeID.imProfileCustom8Description);
 
         /// <summary>
         /// Gets the Custom9.
         /// </summary>
-        public string CUSTOM9 => GetFieldValue(WSProfileAttributeID.wsaCustom9);
+        public string CUSTOM9 => GetFieldValue(WSProfileAttributeID.imProfileCustom9);
 
         /// <summary>
         /// Gets the Custom9 description.
         /// </summary>
-        public string CUSTOM9DESCRIPTION => GetFieldValue(WSProfileAttributeID.wsaCustom9Desc);
+        public string CUSTOM9DESCRIPTION => GetFieldValue(WSProfileAttributeID.imProfileCustom9Description);
 
         /// <summary>
         /// Gets the Custom10.
         /// </summary>
-        public string CUSTOM10 => GetFieldValue(WSProfileAttributeID.wsaCustom10);
+        public string CUSTOM10 => GetFieldValue(WSProfileAttributeID.imProfileCustom10);
 
         /// <summary>
         /// Gets the Custom10 description.
         /// </summary>
-        public string CUSTOM10DESCRIPTION => GetFieldValue(WSProfileAttributeID.wsaCustom10Desc);
+        public string CUSTOM10DESCRIPTION => GetFieldValue(WSProfileAttributeID.imProfileCustom10Description);
 
         /// <summary>
         /// Gets the Custom11.
         /// </summary>
-        public string CUSTOM11 => GetFieldValue(WSProfileAttributeID.wsaCustom11);
+        public string CUSTOM11 => GetFieldValue(WSProfileAttributeID.imProfileCustom11);
 
         /// <summary>
         /// Gets the Custom11 description.
         /// </summary>
-        public string CUSTOM11DESCRIPTION => GetFieldValue(WSProfileAttributeID.wsaCustom11Desc);
+        public string CUSTOM11DESCRIPTION => GetFieldValue(WSProfileAttributeID.imProfileCustom11Description);
 
         /// <summary>
         /// Gets the Custom12.
         /// </summary>
-        public string CUSTOM12 => GetFieldValue(WSProfileAttributeID.wsaCustom12);
+        public string CUSTOM12 => GetFieldValue(WSProfileAttributeID.imProfileCustom12);
 
         /// <summary>
         /// Gets the Custom12 description.
         /// </summary>
-        public string CUSTOM12DESCRIPTION => GetFieldValue(WSProfileAttributeID.wsaCustom12Desc);
+        public string CUSTOM12DESCRIPTION => GetFieldValue(WSProfileAttributeID.imProfileCustom12Description);
 
         /// <summary>
         /// Gets the Custom13.
         /// </summary>
-        public string CUSTOM13 => GetFieldValue(WSProfileAttributeID.wsaCustom13);
+        public string CUSTOM13 => GetFieldValue(WSProfileAttributeID.imProfileCustom13);
 
         /// <summary>
         /// Gets the Custom13 description.
@@ -1198,7 +1198,7 @@ namespace weldaVo.iwFilePicker
         /// <summary>
         /// Gets the Custom14.
         /// </summary>
-        public string CUSTOM14 => GetFieldValue(WSProfileAttributeID.wsaCustom14);
+        public string CUSTOM14 => GetFieldValue(WSProfileAttributeID.imProfileCustom14);
 
         /// <summary>
         /// Gets the Custom14 description.
@@ -1208,7 +1208,7 @@ namespace weldaVo.iwFilePicker
         /// <summary>
         /// Gets the Custom15.
         /// </summary>
-        public string CUSTOM15 => GetFieldValue(WSProfileAttributeID.wsaCustom15);
+        public string CUSTOM15 => GetFieldValue(WSProfileAttributeID.imProfileCustom15);
 
         /// <summary>
         /// Gets the Custom15 description.
@@ -1218,7 +1218,7 @@ namespace weldaVo.iwFilePicker
         /// <summary>
         /// Gets the Custom16.
         /// </summary>
-        public string CUSTOM16 => GetFieldValue(WSProfileAttributeID.wsaCustom16);
+        public string CUSTOM16 => GetFieldValue(WSProfileAttributeID.imProfileCustom16);
 
         /// <summary>
         /// Gets the Custom16 description.
@@ -1228,7 +1228,7 @@ namespace weldaVo.iwFilePicker
         /// <summary>
         /// Gets the Custom17.
         /// </summary>
-        public string CUSTOM17 => GetFieldValue(WSProfileAttributeID.wsaCustom17);
+        public string CUSTOM17 => GetFieldValue(WSProfileAttributeID.imProfileCustom17);
 
         /// <summary>
         /// Gets the Custom17 description.
@@ -1238,7 +1238,7 @@ namespace weldaVo.iwFilePicker
         /// <summary>
         /// Gets the Custom18.
         /// </summary>
-        public string CUSTOM18 => GetFieldValue(WSProfileAttributeID.wsaCustom18);
+        public string CUSTOM18 => GetFieldValue(WSProfileAttributeID.imProfileCustom18);
 
         /// <summary>
         /// Gets the Custom18 description.
@@ -1248,7 +1248,7 @@ namespace weldaVo.iwFilePicker
         /// <summary>
         /// Gets the Custom19.
         /// </summary>
-        public string CUSTOM19 => GetFieldValue(WSProfileAttributeID.wsaCustom19);
+        public string CUSTOM19 => GetFieldValue(WSProfileAttributeID.imProfileCustom19);
 
         /// <summary>
         /// Gets the Custom19 description.
@@ -1258,7 +1258,7 @@ namespace weldaVo.iwFilePicker
         /// <summary>
         /// Gets the Custom20.
         /// </summary>
-        public string CUSTOM20 => GetFieldValue(WSProfileAttributeID.wsaCustom20);
+        public string CUSTOM20 => GetFieldValue(WSProfileAttributeID.imProfileCustom20);
 
         /// <summary>
         /// Gets the Custom20 description.
@@ -1268,7 +1268,7 @@ namespace weldaVo.iwFilePicker
         /// <summary>
         /// Gets the Custom21.
         /// </summary>
-        public string CUSTOM21 => GetFieldValue(WSProfileAttributeID.wsaCustom21);
+        public string CUSTOM21 => GetFieldValue(WSProfileAttributeID.imProfileCustom21);
 
         /// <summary>
         /// Gets the Custom21 description.
@@ -1278,7 +1278,7 @@ namespace weldaVo.iwFilePicker
         /// <summary>
         /// Gets the Custom22.
         /// </summary>
-        public string CUSTOM22 => GetFieldValue(WSProfileAttributeID.wsaCustom22);
+        public string CUSTOM22 => GetFieldValue(WSProfileAttributeID.imProfileCustom22);
 
         /// <summary>
         /// Gets the Custom22 description.
@@ -1288,7 +1288,7 @@ namespace weldaVo.iwFilePicker
         /// <summary>
         /// Gets the Custom23.
         /// </summary>
-        public string CUSTOM23 => GetFieldValue(WSProfileAttributeID.wsaCustom23);
+        public string CUSTOM23 => GetFieldValue(WSProfileAttributeID.imProfileCustom23);
 
         /// <summary>
         /// Gets the Custom23 description.
@@ -1298,7 +1298,7 @@ namespace weldaVo.iwFilePicker
         /// <summary>
         /// Gets the Custom24.
         /// </summary>
-        public string CUSTOM24 => GetFieldValue(WSProfileAttributeID.wsaCustom24);
+        public string CUSTOM24 => GetFieldValue(WSProfileAttributeID.imProfileCustom24);
 
         /// <summary>
         /// Gets the Custom24 description.
@@ -1308,7 +1308,7 @@ namespace weldaVo.iwFilePicker
         /// <summary>
         /// Gets the Custom25.
         /// </summary>
-        public string CUSTOM25 => GetFieldValue(WSProfileAttributeID.wsaCustom25);
+        public string CUSTOM25 => GetFieldValue(WSProfileAttributeID.imProfileCustom25);
 
         /// <summary>
         /// Gets the Custom25 description.
@@ -1318,7 +1318,7 @@ namespace weldaVo.iwFilePicker
         /// <summary>
         /// Gets the Custom26.
         /// </summary>
-        public string CUSTOM26 => GetFieldValue(WSProfileAttributeID.wsaCustom26);
+        public string CUSTOM26 => GetFieldValue(WSProfileAttributeID.imProfileCustom26);
 
         /// <summary>
         /// Gets the Custom26 description.
@@ -1328,7 +1328,7 @@ namespace weldaVo.iwFilePicker
         /// <summary>
         /// Gets the Custom27.
         /// </summary>
-        public string CUSTOM27 => GetFieldValue(WSProfileAttributeID.wsaCustom27);
+        public string CUSTOM27 => GetFieldValue(WSProfileAttributeID.imProfileCustom27);
         /// <summary>
         /// Gets the Custom27 description.
         /// </summary>
@@ -1337,7 +1337,7 @@ namespace weldaVo.iwFilePicker
         /// <summary>
         /// Gets the Custom28.
         /// </summary>
-        public string CUSTOM28 => GetFieldValue(WSProfileAttributeID.wsaCustom28);
+        public string CUSTOM28 => GetFieldValue(WSProfileAttributeID.imProfileCustom28);
         /// <summary>
         /// Gets the Custom28 description.
         /// </summary>
@@ -1346,47 +1346,47 @@ namespace weldaVo.iwFilePicker
         /// <summary>
         /// Gets the Custom29.
         /// </summary>
-        public string CUSTOM29 => GetFieldValue(WSProfileAttributeID.wsaCustom29);
+        public string CUSTOM29 => GetFieldValue(WSProfileAttributeID.imProfileCustom29);
 
         /// <summary>
         /// Gets the Custom29 description.
         /// </summary>
-        public string CUSTOM29DESCRIPTION => GetFieldValue(WSProfileAttributeID.wsaCustomDesc29);
+        public string CUSTOM29DESCRIPTION => GetFieldValue(WSProfileAttributeID.imProfileCustom29Description);
 
         /// <summary>
         /// Gets the Custom30.
         /// </summary>
-        public string CUSTOM30 => GetFieldValue(WSProfileAttributeID.wsaCustom30);
+        public string CUSTOM30 => GetFieldValue(WSProfileAttributeID.imProfileCustom30);
 
         /// <summary>
         /// Gets the Custom30 description.
         /// </summary>
-        public string CUSTOM30DESCRIPTION => GetFieldValue(WSProfileAttributeID.wsaCustomDesc30);
+        public string CUSTOM30DESCRIPTION => GetFieldValue(WSProfileAttributeID.imProfileCustom30Description);
 
         /// <summary>
         /// Gets the default security of the workspace.
         /// </summary>
-        public string DEFAULTSECURITY => GetFieldValue(WSProfileAttributeID.wsaDefaultSecurity);
+        public string DEFAULTSECURITY => GetFieldValue(WSProfileAttributeID.imProfileDefaultSecurity);
 
         /// <summary>
         /// Gets the document type (e.g. doc, txt, drw, etc.).
         /// </summary>
-        public string TYPE => GetFieldValue(WSProfileAttributeID.wsaType);
+        public string TYPE => GetFieldValue(WSProfileAttributeID.imProfileType);
 
         /// <summary>
         /// Gets the type description.
         /// </summary>
-        public string TYPEDESCRIPTION => GetFieldValue(WSProfileAttributeID.wsaTypeDesc);
+        public string TYPEDESCRIPTION => GetFieldValue(WSProfileAttributeID.imProfileTypeDescription);
 
         /// <summary>
         /// Gets the user ID of the document's IWD (In-Use-By) user.
         /// </summary>
-        public string INUSEBY => GetFieldValue(WSProfileAttributeID.wsaIwdUser);
+        public string INUSEBY => GetFieldValue(WSProfileAttributeID.imProfileInUseBy);
 
         /// <summary>
         /// Gets the use in by description.
         /// </summary>
-        public string INUSEBYDESCRIPTION => GetFieldValue(WSProfileAttributeID.wsaIwdUserDesc);
+        public string INUSEBYDESCRIPTION => GetFieldValue(WSProfileAttributeID.imProfileInUseByDescription);
 
         /// <summary>
         /// Gets a value indicating whether the document has attachments.
@@ -1399,9 +1399,9 @@ namespace weldaVo.iwFilePicker
                 // An empty field means false. A non-empty field that Convert.ToBoolean cannot
                 // parse will throw here, outside GetFieldValue's catch. The same holds for
                 // ISARCHIVED, ISCHECKEDOUT and ISINUSE.
-                if (GetFieldValue(WSProfileAttributeID.wsaHasAttachment) != "")
+                if (GetFieldValue(WSProfileAttributeID.imProfileHasAttachment) != "")
                 {
-                    hasAttachment = Convert.ToBoolean(GetFieldValue(WSProfileAttributeID.wsaHasAttachment));
+                    hasAttachment = Convert.ToBoolean(GetFieldValue(WSProfileAttributeID.imProfileHasAttachment));
                 }
 
                 return hasAttachment;
@@ -1448,7 +1448,7 @@ namespace weldaVo.iwFilePicker
         {
             get
             {
-                var enableExternal = GetYesNoEmptyValue(GetFieldValue(WSProfileAttributeID.wsaIsExternal));
+                var enableExternal = GetYesNoEmptyValue(GetFieldValue(WSProfileAttributeID.imProfileIsExternal));
                 // A "no" value is hidden, so the column shows only "yes" or nothing. ISDECLARED
                 // and ISRELATED follow the same rule.
                 if (enableExternal != LocalizableResources.IDS_NO)
@@ -1468,9 +1468,9 @@ namespace weldaVo.iwFilePicker
             get
             {
                 bool isArchived = false;
-                if (GetFieldValue(WSProfileAttributeID.wsaIsArchived) != "")
+                if (GetFieldValue(WSProfileAttributeID.imProfileArchived) != "")
                 {
-                    isArchived = Convert.ToBoolean(GetFieldValue(WSProfileAttributeID.wsaIsArchived));
+                    isArchived = Convert.ToBoolean(GetFieldValue(WSProfileAttributeID.imProfileArchived));
                 }
 
                 return isArchived;
@@ -1485,9 +1485,9 @@ namespace weldaVo.iwFilePicker
             get
             {
                 bool isCheckedOut = false;
-                if (GetFieldValue(WSProfileAttributeID.wsaIsCheckedOut) != "")
+                if (GetFieldValue(WSProfileAttributeID.imProfileCheckedOut) != "")
                 {
-                    isCheckedOut = Convert.ToBoolean(GetFieldValue(WSProfileAttributeID.wsaIsCheckedOut));
+                    isCheckedOut = Convert.ToBoolean(GetFieldValue(WSProfileAttributeID.imProfileCheckedOut));
                 }
 
                 return isCheckedOut;
@@ -1501,7 +1501,7 @@ namespace weldaVo.iwFilePicker
         {
             get
             {
-                var enableDeclared = GetYesNoEmptyValue(GetFieldValue(WSProfileAttributeID.wsaIsDeclared));
+                var enableDeclared = GetYesNoEmptyValue(GetFieldValue(WSProfileAttributeID.imProfileDeclared));
                 if (enableDeclared != LocalizableResources.IDS_NO)
                 {
                     return enableDeclared;
@@ -1519,9 +1519,9 @@ namespace weldaVo.iwFilePicker
             get
             {
                 bool isInUse = false;
-                if (GetFieldValue(WSProfileAttributeID.wsaIsIwd) != "")
+                if (GetFieldValue(WSProfileAttributeID.imProfileInUse) != "")
                 {
-                    isInUse = Convert.ToBoolean(GetFieldValue(WSProfileAttributeID.wsaIsIwd));
+                    isInUse = Convert.ToBoolean(GetFieldValue(WSProfileAttributeID.imProfileInUse));
                 }
 
                 return isInUse;
@@ -1535,7 +1535,7 @@ namespace weldaVo.iwFilePicker
         {
             get
             {
-                var enableIsRelated = GetYesNoEmptyValue(GetFieldValue(WSProfileAttributeID.wsaIsRelated));
+                var enableIsRelated = GetYesNoEmptyValue(GetFieldValue(WSProfileAttributeID.imProfileIsRelated));
                 if (enableIsRelated != LocalizableResources.IDS_NO)
                 {
                     return enableIsRelated;
@@ -1548,27 +1548,27 @@ namespace weldaVo.iwFilePicker
         /// <summary>
         ///  Gets last user description.
         /// </summary>
-        public string LASTUSERDESCRIPTION => GetFieldValue(WSProfileAttributeID.wsaLastUserDesc);
+        public string LASTUSERDESCRIPTION => GetFieldValue(WSProfileAttributeID.imProfileLastUserDescription);
 
         /// <summary>
         /// Gets the location.
         /// </summary>
-        public string LOCATION => GetFieldValue(WSProfileAttributeID.wsaLocation);
+        public string LOCATION => GetFieldValue(WSProfileAttributeID.imProfileLocation);
 
         /// <summary>
         /// Gets the user ID of the document's last user.
         /// </summary>
-        public string LASTUSER => GetFieldValue(WSProfileAttributeID.wsaLastUser);
+        public string LASTUSER => GetFieldValue(WSProfileAttributeID.imProfileLastUser);
 
         /// <summary>
         /// Gets the owner description.
         /// </summary>
-        public string OWNERDESCRIPTION => GetFieldValue(WSProfileAttributeID.wsaOwnerDesc);
+        public string OWNERDESCRIPTION => GetFieldValue(WSProfileAttributeID.imProfileOwnerDescription);
 
         /// <summary>
         /// Gets the operator description.
         /// </summary>
-        public string OPERATORDESCRIPTION => GetFieldValue(WSProfileAttributeID.wsaOperatorDesc);
+        public string OPERATORDESCRIPTION => GetFieldValue(WSProfileAttributeID.imProfileOperatorDescription);
 
         /// <summary>
         /// Gets the workspacessId.
@@ -1594,7 +1594,7 @@ namespace weldaVo.iwFilePicker
 
                 // Items other than workspaces, folders and documents, such as emails and clients,
                 // take the workspace id from their profile.
-                return GetFieldValue(WSProfileAttributeID.wsaWksId);
+                return GetFieldValue(WSProfileAttributeID.imProfileWorkspaceID);
             }
         }
 
@@ -1634,7 +1634,7 @@ namespace weldaVo.iwFilePicker
                     // culture and left unconverted. The email branch converts to local time
                     // instead.
                     if (_oDoc != null &&
-                        DateTime.TryParse(GetFieldValue(WSProfileAttributeID.wsaCustom21),
+                        DateTime.TryParse(GetFieldValue(WSProfileAttributeID.imProfileCustom21),
                             Thread.CurrentThread.CurrentCulture, DateTimeStyles.None, out sentDate))
                     {
                         return sentDate;
@@ -1677,33 +1677,33 @@ namespace weldaVo.iwFilePicker
                     // empty string.
                     switch (_oItem.WObject.ObjectType)
                     {
-                        case WSTypes.wsoWorkspace:
-                        case WSTypes.wsoWorkspaceShortcut:
+                        case WSTypes.WST_WORKSPACE:
+                        case WSTypes.WST_WORKSPACE_SHORTCUT:
                             {
                                 fieldValue = GetWorkspaceFieldValue(wsProfileAttributeId);
                                 break;
                             }
 
-                        case WSTypes.wsoDocument:
+                        case WSTypes.WSTypes_Document:
                             {
                                 fieldValue = GetDocumentFieldValue(wsProfileAttributeId);
                                 break;
                             }
 
-                        case WSTypes.wsoFolder:
-                        case WSTypes.wsoTab:
+                        case WSTypes.WST_FOLDER:
+                        case WSTypes.WST_TAB:
                             {
                                 fieldValue = GetFolderFieldValue(wsProfileAttributeId);
                                 break;
                             }
 
-                        case WSTypes.wsoEmail:
+                        case WSTypes.WST_Email:
                             {
                                 fieldValue = GetEmailFieldValue(wsProfileAttributeId);
                                 break;
                             }
 
-                        case WSTypes.wsoWeldavoClient:
+                        case WSTypes.WST_Client:
                             {
                                 fieldValue = GetClientFieldValue(wsProfileAttributeId);
                                 break;
@@ -1740,35 +1740,35 @@ namespace weldaVo.iwFilePicker
                 // A client has no real custom fields. Every listed custom code returns the client
                 // ID, and every listed description code returns the client description, so the
                 // same client fills several columns at once.
-                case WSProfileAttributeID.wsaCustom1:
-                case WSProfileAttributeID.wsaCustom2:
-                case WSProfileAttributeID.wsaCustom3:
-                case WSProfileAttributeID.wsaCustom4:
-                case WSProfileAttributeID.wsaCustom5:
-                case WSProfileAttributeID.wsaCustom6:
-                case WSProfileAttributeID.wsaCustom7:
-                case WSProfileAttributeID.wsaCustom8:
-                case WSProfileAttributeID.wsaCustom9:
-                case WSProfileAttributeID.wsaCustom10:
-                case WSProfileAttributeID.wsaCustom11:
-                case WSProfileAttributeID.wsaCustom12:
-                case WSProfileAttributeID.wsaCustom29:
-                case WSProfileAttributeID.wsaCustom30:
+                case WSProfileAttributeID.imProfileCustom1:
+                case WSProfileAttributeID.imProfileCustom2:
+                case WSProfileAttributeID.imProfileCustom3:
+                case WSProfileAttributeID.imProfileCustom4:
+                case WSProfileAttributeID.imProfileCustom5:
+                case WSProfileAttributeID.imProfileCustom6:
+                case WSProfileAttributeID.imProfileCustom7:
+                case WSProfileAttributeID.imProfileCustom8:
+                case WSProfileAttributeID.imProfileCustom9:
+                case WSProfileAttributeID.imProfileCustom10:
+                case WSProfileAttributeID.imProfileCustom11:
+                case WSProfileAttributeID.imProfileCustom12:
+                case WSProfileAttributeID.imProfileCustom29:
+                case WSProfileAttributeID.imProfileCustom30:
                     return wClient.ID;
-                case WSProfileAttributeID.wsaCustom1Desc:
-                case WSProfileAttributeID.wsaCustom2Desc:
-                case WSProfileAttributeID.wsaCustom3Desc:
-                case WSProfileAttributeID.wsaCustom4Desc:
-                case WSProfileAttributeID.wsaCustom5Desc:
-                case WSProfileAttributeID.wsaCustom6Desc:
-                case WSProfileAttributeID.wsaCustom7Desc:
-                case WSProfileAttributeID.wsaCustom8Desc:
-                case WSProfileAttributeID.wsaCustom9Desc:
-                case WSProfileAttributeID.wsaCustom10Desc:
-                case WSProfileAttributeID.wsaCustom11Desc:
-                case WSProfileAttributeID.wsaCustom12Desc:
-                case WSProfileAttributeID.wsaCustomDesc29:
-                case WSProfileAttributeID.wsaCustomDesc30:
+                case WSProfileAttributeID.imProfileCustom1Description:
+                case WSProfileAttributeID.imProfileCustom2Description:
+                case WSProfileAttributeID.imProfileCustom3Description:
+                case WSProfileAttributeID.imProfileCustom4Description:
+                case WSProfileAttributeID.imProfileCustom5Description:
+                case WSProfileAttributeID.imProfileCustom6Description:
+                case WSProfileAttributeID.imProfileCustom7Description:
+                case WSProfileAttributeID.imProfileCustom8Description:
+                case WSProfileAttributeID.imProfileCustom9Description:
+                case WSProfileAttributeID.imProfileCustom10Description:
+                case WSProfileAttributeID.imProfileCustom11Description:
+                case WSProfileAttributeID.imProfileCustom12Description:
+                case WSProfileAttributeID.imProfileCustom29Description:
+                case WSProfileAttributeID.imProfileCustom30Description:
                     return wClient.Description;
                 default:
                     return string.Empty;
@@ -1793,10 +1793,10 @@ namespace weldaVo.iwFilePicker
             {
                 // Custom25 to Custom28 are read as booleans and shown as localized yes or no text,
                 // not as the raw value. A null attribute gives an empty string, not "no".
-                case WSProfileAttributeID.wsaCustom25:
-                case WSProfileAttributeID.wsaCustom26:
-                case WSProfileAttributeID.wsaCustom27:
-                case WSProfileAttributeID.wsaCustom28:
+                case WSProfileAttributeID.imProfileCustom25:
+                case WSProfileAttributeID.imProfileCustom26:
+                case WSProfileAttributeID.imProfileCustom27:
+                case WSProfileAttributeID.imProfileCustom28:
                     {
                         var value = wWorkspace.GetAttributeValueByID(wsProfileAttributeId);
 
@@ -1837,10 +1837,10 @@ namespace weldaVo.iwFilePicker
             {
                 // Same boolean-to-yes/no mapping as for workspaces. Keep the two lists of custom
                 // fields in step.
-                case WSProfileAttributeID.wsaCustom25:
-                case WSProfileAttributeID.wsaCustom26:
-                case WSProfileAttributeID.wsaCustom27:
-                case WSProfileAttributeID.wsaCustom28:
+                case WSProfileAttributeID.imProfileCustom25:
+                case WSProfileAttributeID.imProfileCustom26:
+                case WSProfileAttributeID.imProfileCustom27:
+                case WSProfileAttributeID.imProfileCustom28:
                     {
                         var value = wDocument.GetAttributeValueByID(wsProfileAttributeId);
 
@@ -1857,7 +1857,7 @@ namespace weldaVo.iwFilePicker
                 // The workspace id and name come from the document's Workspace object when it has
                 // one. The break falls through to the generic attribute lookup only when Workspace
                 // is null.
-                case WSProfileAttributeID.wsaWksId:
+                case WSProfileAttributeID.imProfileWorkspaceID:
                     {
                         if (wDocument.Workspace != null)
                         {
@@ -1867,7 +1867,7 @@ namespace weldaVo.iwFilePicker
                         break;
                     }
 
-                case WSProfileAttributeID.wsaWksName:
+                case WSProfileAttributeID.imProfileWorkspaceName:
                     {
                         if (wDocument.Workspace != null)
                         {
@@ -1897,7 +1897,7 @@ namespace weldaVo.iwFilePicker
             // holds.
             if (wFolder == null ||
                 wsProfileAttributeId == WSProfileAttributeID.wsaIDNumber ||
-                wsProfileAttributeId == WSProfileAttributeID.wsaAuthorDesc)
+                wsProfileAttributeId == WSProfileAttributeID.imProfileAuthorDescription)
             {
                 return string.Empty;
             }
@@ -1947,7 +1947,7 @@ namespace weldaVo.iwFilePicker
             {
                 // As for documents, the workspace comes from the email's Workspace object, with a
                 // fallback to the attribute lookup when it is null.
-                case WSProfileAttributeID.wsaWksId:
+                case WSProfileAttributeID.imProfileWorkspaceID:
                     {
                         if (wEmail.Workspace != null)
                         {
@@ -1957,7 +1957,7 @@ namespace weldaVo.iwFilePicker
                         break;
                     }
 
-                case WSProfileAttributeID.wsaWksName:
+                case WSProfileAttributeID.imProfileWorkspaceName:
                     {
                         if (wEmail.Workspace != null)
                         {

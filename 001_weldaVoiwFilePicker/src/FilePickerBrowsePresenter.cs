@@ -30,7 +30,7 @@ namespace weldaVo.iwFilePicker
         #endregion
 
         protected FilePickerBrowsePresenter(IFilePickerView view, IWWeldaVoServer server, IWWeldaVoServers servers)
-          : base(view, server, servers, IWEnumFormType.FormTypeBrowse)
+          : base(view, server, servers, IWEnumFormType.FormType_Browse)
         {
             Initialize();
         }
@@ -42,7 +42,7 @@ namespace weldaVo.iwFilePicker
             Caption = weldaVo.Common.Properties.LocalizableResources.IDS_SELECT;
 
             // Browse allows only folders to be selected, with a single action.
-            AllowedLocationSelectionTypes = new Work.Tools.WPickerData.WAllowedLocationSelectionTypes(IWEnumObjectSelectionType.ObjectSelectionFolder);
+            AllowedLocationSelectionTypes = new Work.Tools.WPickerData.WAllowedLocationSelectionTypes(IWEnumObjectSelectionType.kFolder);
             var action = new Work.Tools.WPickerData.WAction(Caption, 0);
             Work.Tools.WPickerData.WActions actions = new Work.Tools.WPickerData.WActions { action };
             SetActions(actions, false);
@@ -160,8 +160,8 @@ namespace weldaVo.iwFilePicker
             {
                 switch (SelectableWObjectType)
                 {
-                    case IWEnumObjectSelectionType.ObjectSelectionFolder:
-                    case IWEnumObjectSelectionType.ObjectSelectionAnyWorkspace:
+                    case IWEnumObjectSelectionType.kFolder:
+                    case IWEnumObjectSelectionType.kWorkSpace:
                         {
 
                             var startingFolder = GetFolderObject();
@@ -186,7 +186,7 @@ namespace weldaVo.iwFilePicker
 
             // Unlike SetTypeFilters, the index goes through GetBrowseFilterIndex rather than using
             // SelectedTypeFilterIndex directly.
-            return SetWTypeFilters(new CFilePickerRecentFolders(ActiveServer, (int)IWEnumFormType.FormTypeBrowse), BrowseTypeFilters, GetBrowseFilterIndex(BrowseTypeFilters, SelectedTypeFilterIndex));
+            return SetWTypeFilters(new CFilePickerRecentFolders(ActiveServer, (int)IWEnumFormType.FormType_Browse), BrowseTypeFilters, GetBrowseFilterIndex(BrowseTypeFilters, SelectedTypeFilterIndex));
         }
 
         private IWFolder GetFolderObject()

@@ -229,7 +229,7 @@ namespace weldaVo.iwFilePicker
             // Column order is saved only for a grid configuration that maps to a WSTypes value;
             // anything else is ignored.
             if (_view == null || _viewModel == null || string.IsNullOrEmpty(GridConfigurationId) ||
-                FilePickerDataServiceBase.DataGridToWSType(GridConfigurationId) == WSTypes.None)
+                FilePickerDataServiceBase.DataGridToWSType(GridConfigurationId) == WSTypes.WST_UNKNOWN)
             {
                 return;
             }
@@ -653,14 +653,14 @@ namespace weldaVo.iwFilePicker
             {
                 switch (objectType)
                 {
-                    case WSTypes.Workspace:
+                    case WSTypes.WST_WORKSPACE:
                     case WSTypes.WAllWorkspaces:
                         return TabBar.TabBarSearchItemsSource.WorkSpace;
-                    case WSTypes.Folder:
+                    case WSTypes.WST_FOLDER:
                     case WSTypes.AnyFolder:
                     case WSTypes.Cabinet:
                         return TabBar.TabBarSearchItemsSource.Folder;
-                    case WSTypes.Client:
+                    case WSTypes.WST_Client:
                         return TabBar.TabBarSearchItemsSource.Client;
                     default:
                         return TabBar.TabBarSearchItemsSource.None;

@@ -62,7 +62,7 @@ namespace weldaVo.iwFilePicker
         {
             // The button text is left alone for the OM caller and for an empty selection. It only
             // changes when the first selected item is a document.
-            if (OpenFormCaller == OpenFormCallerType.OM
+            if (OpenFormCaller == OpenFormCallerType.Outlook
                 || !e.Any())
             {
                 return;
@@ -82,7 +82,7 @@ namespace weldaVo.iwFilePicker
         protected override void GridPresenter_OnGotFocus(object sender, EventArgs e)
         {
             base.GridPresenter_OnGotFocus(sender, e);
-            if (OpenFormCaller == OpenFormCallerType.OM)
+            if (OpenFormCaller == OpenFormCallerType.Outlook)
             {
                 return;
             }
@@ -452,7 +452,7 @@ namespace weldaVo.iwFilePicker
         {
             // The OM caller searches documents and e-mails, while every other caller searches
             // documents only.
-            return OpenFormCaller != OpenFormCallerType.OM ? SearchType.Documents : SearchType.Docs_And_Emails;
+            return OpenFormCaller != OpenFormCallerType.Outlook ? SearchType.Documents : SearchType.Docs_And_Emails;
         }
 
         /// <summary>
@@ -493,12 +493,12 @@ namespace weldaVo.iwFilePicker
                 switch (container1)
                 {
                     case IWWorkspace workspace:
-                        location = $"{WSTypes.WS_WORKSPACE}\t{workspace.ID}\t{searchType}";
+                        location = $"{WSTypes.WST_WORKSPACE}\t{workspace.ID}\t{searchType}";
                         break;
                     case IWClient client:
                         // The database and id are joined with '!' so that CreateClientContainer
                         // can split them again. An id of 42 in database DB1 becomes "DB1!42".
-                        location = $"{WSTypes.WS_CLIENT}\t{client.Database + "!" + client.ID}\t{searchType}";
+                        location = $"{WSTypes.WST_Client}\t{client.Database + "!" + client.ID}\t{searchType}";
                         break;
                 }
             }
@@ -528,10 +528,10 @@ namespace weldaVo.iwFilePicker
                 case 1 when Enum.TryParse(mruItem[0], out IWEnumBrowseObjectType type):
                     return CreateQuickLinkContainer(server, type);
 
-                case 3 when Enum.TryParse(mruItem[0], out WSTypes mruType) && mruType == WSTypes.WS_WORKSPACE:
+                case 3 when Enum.TryParse(mruItem[0], out WSTypes mruType) && mruType == WSTypes.WST_WORKSPACE:
                     return CreateWorkspaceContainer(server, mruItem[1], mruItem[2]);
 
-                case 3 when Enum.TryParse(mruItem[0], out WSTypes clientType) && clientType == WSTypes.WS_CLIENT:
+                case 3 when Enum.TryParse(mruItem[0], out WSTypes clientType) && clientType == WSTypes.WST_Client:
                     return CreateClientContainer(server, mruItem[1], mruItem[2]);
             }
 
@@ -547,7 +547,7 @@ namespace weldaVo.iwFilePicker
 
             // Outside the OM caller, e-mail searches are not restored, because this dialog then
             // searches documents only (see GetDefaultSearchTypeByWorkFlow).
-            if (OpenFormCaller != OpenFormCallerType.OM)
+            if (OpenFormCaller != OpenFormCallerType.Outlook)
             {
                 if (sType == SearchType.Emails || sType == SearchType.Docs_And_Emails)
                 {
@@ -592,7 +592,7 @@ namespace weldaVo.iwFilePicker
                 return null;
             }
 
-            if (OpenFormCaller != OpenFormCallerType.OM)
+            if (OpenFormCaller != OpenFormCallerType.Outlook)
             {
                 if (type == SearchType.Emails || type == SearchType.Docs_And_Emails)
                 {
@@ -627,10 +627,10 @@ namespace weldaVo.iwFilePicker
 
                 // E-mail quick links are restored only for the OM caller. Otherwise this returns
                 // null, and the start location falls back to the browse or recent defaults.
-                case IWEnumBrowseObjectType.swRecentEMails when OpenFormCaller == OpenFormCallerType.OM:
+                case IWEnumBrowseObjectType.swRecentEMails when OpenFormCaller == OpenFormCallerType.Outlook:
                     return new FilePickerRecentEmails(server);
 
-                case IWEnumBrowseObjectType.swFiledEMails when OpenFormCaller == OpenFormCallerType.OM:
+                case IWEnumBrowseObjectType.swFiledEMails when OpenFormCaller == OpenFormCallerType.Outlook:
                     return new CFilePickerMyFiledEMails(server);
             }
 

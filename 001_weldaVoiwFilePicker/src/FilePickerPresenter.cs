@@ -107,7 +107,7 @@ namespace weldaVo.iwFilePicker
 
         private readonly StringComparison _ignoreCase = StringComparison.OrdinalIgnoreCase;
 
-        protected FilePickerPresenter(IFilePickerView view, IWWeldaVoServer server, IWWeldaVoServers servers, IWEnumFormType formType = IWEnumFormType.en_FormType_FilePicker)
+        protected FilePickerPresenter(IFilePickerView view, IWWeldaVoServer server, IWWeldaVoServers servers, IWEnumFormType formType = IWEnumFormType.FormType_Open)
         {
             // This flag stays true until construction ends, so server-change events raised while
             // the bottom bar is being set up are ignored.
@@ -127,7 +127,7 @@ namespace weldaVo.iwFilePicker
             // Both offline form types switch the dialog into offline mode. This decides whether
             // the refresh button is wired, whether REST-based filters are loaded, and whether info
             // panel views are fetched.
-            if (_formType == IWEnumFormType.en_FormType_OfflinePicker || _formType == IWEnumFormType.en_FormType_OfflineSaveAs)
+            if (_formType == IWEnumFormType.FormType_Open_Offline || _formType == IWEnumFormType.FormType_Save_Offline)
                 _isOfflineMode = true;
 
             WorkPanelPresenter = FilePickerWorkPanelPresenter.CreateInstance(View.WorkPane, formType);
@@ -331,7 +331,7 @@ namespace weldaVo.iwFilePicker
             return items.Where(item =>
                 {
                     var folder = item.Item?.WObject as IWFolder;
-                    return folder != null && folder.ObjectType == WSTypes.wsFolder;
+                    return folder != null && folder.ObjectType == WSTypes.WST_FOLDER;
                 })
                 .OrderByDescending(item => item.EDITDATE)
                 .Select(item => item.Item.WObject as IWFolder)
@@ -1064,17 +1064,17 @@ namespace weldaVo.iwFilePicker
             {
                 switch (wObject.ObjectType)
                 {
-                    case WSTypes.wsWorkspace:
+                    case WSTypes.WST_WORKSPACE:
                         // Workspaces need their full properties loaded before they can be wrapped;
                         // folders and clients are wrapped directly. Other object types do not
                         // navigate.
                         IWWorkspace wsppsObject = ActiveServer.RestAgency.WorkspaceAgent.GetWorkspaceProperties(wObject);
                         location = new CFilePickerWorkspace(ActiveServer, wsppsObject);
                         break;
-                    case WSTypes.wsFolder:
+                    case WSTypes.WST_FOLDER:
                         location = new CFilePickerFolder(ActiveServer.RestAgency, ActiveServer, wObject);
                         break;
-                    case WSTypes.wsMatter:
+                    case WSTypes.WST_Client:
                         location = new CFilePickerClient(ActiveServer.RestAgency, ActiveServer, wObject);
                         break;
                     default:
@@ -1223,7 +1223,7 @@ namespace weldaVo.iwFilePicker
         {
             // Only the offline picker starts from the portable cache; the offline save-as form
             // uses the online recent-workspaces container.
-            IFilePickerContainer container = _formType == IWEnumFormType.en_FormType_OfflinePicker
+            IFilePickerContainer container = _formType == IWEnumFormType.FormType_Open_Offline
                 ? new CFilePickerPortableRecentWorkSpaces(ActiveServer, iwPortableCache.GetInstance())
                 : new CFilePickerRecentWorkSpaces(ActiveServer);
             return SetTypeFilters(container);
@@ -1690,7 +1690,7 @@ namespace weldaVo.iwFilePicker
         private bool IsOutlook()
         {
 
-            return OpenFormCaller == OpenFormCallerType.en_OUTLOOK;
+            return OpenFormCaller == OpenFormCallerType.Outlook;
         }
 
         /// <summary>

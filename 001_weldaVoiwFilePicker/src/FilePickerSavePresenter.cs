@@ -34,7 +34,7 @@ namespace weldaVo.iwFilePicker
         private WAppTypes _appTypes;
 
         #region Constructor
-        protected FilePickerSavePresenter(IFilePickerView view, IWWeldaVoServer server, IWWeldaVoServers servers, IWEnumFormType formType = IWEnumFormType.IWEnumFormSelectSaveLocnType) : base(view, server, servers, formType)
+        protected FilePickerSavePresenter(IFilePickerView view, IWWeldaVoServer server, IWWeldaVoServers servers, IWEnumFormType formType = IWEnumFormType.FormType_Save) : base(view, server, servers, formType)
         {
             Initialize();
         }
@@ -46,7 +46,7 @@ namespace weldaVo.iwFilePicker
             TypeFilters = new WSaveTypeFilters();
             // Placeholder profile with ID "new", so the starting-location logic never treats it as
             // an existing document unless a caller replaces Document.
-            Document = new WDocumentWrapper(new WDocument { ID = "new", ServerName = ActiveServer.Display_name, DefaultSecurity = "public", EffectiveRights = WSAccessRights.WSAccessRightEdit },
+            Document = new WDocumentWrapper(new WDocument { ID = "new", ServerName = ActiveServer.Display_name, DefaultSecurity = "public", EffectiveRights = WSAccessRights.read_write },
                 ActiveServer);
 
             // A single action labelled with the caption; passing false to SetActions before
@@ -114,7 +114,7 @@ namespace weldaVo.iwFilePicker
                     // JSON is built without a folder.
                     folder = FilePickerDataServiceBase.ResolveShortcut(shortcutfolder) as IWFolder;
                 }
-                Document.SetAttributeByID(WSProfileAttributeID.WSProfilePrimaryName, SavedFileName);
+                Document.SetAttributeByID(WSProfileAttributeID.imProfileName, SavedFileName);
                 if (_appTypes != null)
                 {
                     // The selected filter index is a position in the type list, so it picks the
@@ -237,7 +237,7 @@ namespace weldaVo.iwFilePicker
             IFilePickerContainer defaultContainer;
             
             // For Portable Save mode, use portable-specific containers backed by the local cache
-            if (_formType == IWEnumFormType.IWEnumFormSelectSaveLocnPortableType)
+            if (_formType == IWEnumFormType.FormType_Save_Offline)
             {
                 IWWorkspace offlineWorkspace = GetOfflineDocumentWorkspace(Document);
                 if (offlineWorkspace != null)
@@ -365,7 +365,7 @@ namespace weldaVo.iwFilePicker
             {
                 if (i == index)
                 {
-                    document.SetAttributeByID(WSProfileAttributeID.WSProfilePrimaryType, type.ID);
+                    document.SetAttributeByID(WSProfileAttributeID.imProfileType, type.ID);
                     break;
                 }
                 i++;

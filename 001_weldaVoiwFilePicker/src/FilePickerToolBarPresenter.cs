@@ -63,10 +63,10 @@ namespace weldaVo.iwFilePicker
                 this._inSearchMode = value is IFilePickerSearch || value is IFilePickerAdvancedSearch;
                 this._location = value;
                 this._inWorkSpace = value is not null && value.WObject is not null &&
-                                    (value.WObject.ObjectType == WSTypes.wiWORKSPACE ||
-                                     value.WObject.ObjectType == WSTypes.wiSHORTCUT_TO_WORKSPACE);
+                                    (value.WObject.ObjectType == WSTypes.WST_WORKSPACE ||
+                                     value.WObject.ObjectType == WSTypes.WST_WORKSPACE_SHORTCUT);
                 this._inClient = value is not null && value.WObject is not null &&
-                    value.WObject.ObjectType == WSTypes.wiCLIENT;
+                    value.WObject.ObjectType == WSTypes.WST_Client;
                 // The "is not null" test binds to the whole pattern list, so any of these
                 // quick-link containers sets the flag and null clears it.
                 this._inQuickLinks = value is not null && value is IFilePickerRecentDocuments or
@@ -899,8 +899,8 @@ namespace weldaVo.iwFilePicker
             }
         }
 
-        public bool IsOfflineMode => this._formType == IWEnumFormType.iweOffline ||
-                                     this._formType == IWEnumFormType.iweScan;
+        public bool IsOfflineMode => this._formType == IWEnumFormType.FormType_Open_Offline ||
+                                     this._formType == IWEnumFormType.FormType_Save_Offline;
 
         private void ShowHideLibraryMenu(object container)
         {
@@ -1099,9 +1099,9 @@ namespace weldaVo.iwFilePicker
             // records.
             switch (wObject.ObjectType)
             {
-                case WSTypes.wiFOLDER:
-                case WSTypes.wiDOCUMENT:
-                case WSTypes.wiEMAIL:
+                case WSTypes.WST_FOLDER:
+                case WSTypes.WSTypes_Document:
+                case WSTypes.WST_Email:
                 case WSTypes.wiSPACE:
                     {
                         if (wSpace is not null)
@@ -1115,14 +1115,14 @@ namespace weldaVo.iwFilePicker
 
             switch (wObject.ObjectType)
             {
-                case WSTypes.wiFOLDER:
+                case WSTypes.WST_FOLDER:
                     {
                         var wFolders = this.GetBreadCrumbWFolders(container as IFilePickerItem);
                         this.AddBreadCrumbFolderPaths(wFolders);
                         break;
                     }
-                case WSTypes.wiDOCUMENT:
-                case WSTypes.wiEMAIL:
+                case WSTypes.WSTypes_Document:
+                case WSTypes.WST_Email:
                     {
                         var wFolders = this.GetBreadCrumbWFolders(wObject);
                         this.AddBreadCrumbFolderPaths(wObject, wFolders);
@@ -1148,16 +1148,16 @@ namespace weldaVo.iwFilePicker
         private void SetBreadCrumbDatabases(object container)
         {
             var wObject = this.GetBreadCrumbwObject(container);
-            if (wObject is not null && !string.IsNullOrEmpty(wObject.Database) && wObject.ObjectType != WSTypes.wiSHORTCUT_TO_DOCUMENT
-                                    && wObject.ObjectType != WSTypes.wiSHORTCUT_TO_FOLDER && wObject.ObjectType != WSTypes.wiSHORTCUT_TO_WORKSPACE)
+            if (wObject is not null && !string.IsNullOrEmpty(wObject.Database) && wObject.ObjectType != WSTypes.WSTypes_DocumentShortcut
+                                    && wObject.ObjectType != WSTypes.WST_FOLDER_SHORTCUT && wObject.ObjectType != WSTypes.WST_WORKSPACE_SHORTCUT)
             {
                 this.AddBreadCrumbRecord(wObject.Database, new Uri("../images/Database24.png", UriKind.Relative), false);
             }
             else
             {
                 // Shortcuts show the database of the object they point to, not their own.
-                if (wObject is not null && (wObject.ObjectType == WSTypes.wiSHORTCUT_TO_DOCUMENT
-                                            || wObject.ObjectType == WSTypes.wiSHORTCUT_TO_FOLDER || wObject.ObjectType == WSTypes.wiSHORTCUT_TO_WORKSPACE))
+                if (wObject is not null && (wObject.ObjectType == WSTypes.WSTypes_DocumentShortcut
+                                            || wObject.ObjectType == WSTypes.WST_FOLDER_SHORTCUT || wObject.ObjectType == WSTypes.WST_WORKSPACE_SHORTCUT))
                 {
                     var resolvedObject = FilePickerDataServiceBase.ResolveShortcut(wObject);
                     // The resolved database is trimmed only for this check, and the untrimmed name
@@ -1186,7 +1186,7 @@ namespace weldaVo.iwFilePicker
             IWWorkspace wSpace = null;
 
             // not applicable for MAPI
-            if (this._formType == IWEnumFormType.iweOffline || this._formType == IWEnumFormType.iweScan)
+            if (this._formType == IWEnumFormType.FormType_Open_Offline || this._formType == IWEnumFormType.FormType_Save_Offline)
             {
                 return wSpace;
             }
@@ -1195,22 +1195,22 @@ namespace weldaVo.iwFilePicker
             {
                 switch (wObject.ObjectType)
                 {
-                    case WSTypes.wiWORKSPACE:
+                    case WSTypes.WST_WORKSPACE:
                         wSpace = wObject as IWWorkspace;
                         break;
 
-                    case WSTypes.wiSHORTCUT_TO_WORKSPACE:
+                    case WSTypes.WST_WORKSPACE_SHORTCUT:
                         wSpace = (IWWorkspace)FilePickerDataServiceBase.ResolveShortcut(wObject);
                         break;
 
-                    case WSTypes.wiFOLDER:
+                    case WSTypes.WST_FOLDER:
                     case WSTypes.wiSPACE:
                         var wFolder = wObject as IWFolder;
                         wSpace = wFolder?.Workspace;
                         break;
 
-                    case WSTypes.wiDOCUMENT:
-                    case WSTypes.wiEMAIL:
+                    case WSTypes.WSTypes_Document:
+                    case WSTypes.WST_Email:
                         if (wObject is IWDocument wDocument)
                         {
                             wSpace = wDocument.Workspace;
@@ -1226,13 +1226,13 @@ namespace weldaVo.iwFilePicker
         private IWWorkspace GetBreadCrumbWorkSpace(IFilePickerItem filePickerItem)
         {
             // not applicable for MAPI
-            if (this._formType == IWEnumFormType.iweOffline || this._formType == IWEnumFormType.iweScan ||
+            if (this._formType == IWEnumFormType.FormType_Open_Offline || this._formType == IWEnumFormType.FormType_Save_Offline ||
                 filePickerItem?.WObject == null)
             {
                 return null;
             }
 
-            if (filePickerItem.WObject.ObjectType != WSTypes.wiFOLDER &&
+            if (filePickerItem.WObject.ObjectType != WSTypes.WST_FOLDER &&
                 filePickerItem.WObject is not { ObjectType: WSTypes.wiSPACE })
             {
                 return this.GetBreadCrumbWorkSpace(filePickerItem.WObject);
@@ -1246,7 +1246,7 @@ namespace weldaVo.iwFilePicker
 
             // A folder's workspace is taken only from the first path entry, and only when that
             // entry is a workspace.
-            if (paths[0].WObject.ObjectType != WSTypes.wiWORKSPACE)
+            if (paths[0].WObject.ObjectType != WSTypes.WST_WORKSPACE)
             {
                 return null;
             }
@@ -1261,8 +1261,8 @@ namespace weldaVo.iwFilePicker
         {
 
             // not applicable for MAPI
-            if (!this._isCustomTabEnabled || this._formType == IWEnumFormType.iweOffline ||
-                this._formType == IWEnumFormType.iweScan ||
+            if (!this._isCustomTabEnabled || this._formType == IWEnumFormType.FormType_Open_Offline ||
+                this._formType == IWEnumFormType.FormType_Save_Offline ||
                 wObject?.Server?.RestAgency?.SearchAgent == null || workspace == null ||
                 this._customTabMetadataFieldWSProfile == null ||
                 string.IsNullOrEmpty(GetCustomTabFieldId(workspace, this._customTabMetadataFieldWSProfile)))
@@ -1318,7 +1318,7 @@ namespace weldaVo.iwFilePicker
         {
             IWFolder[] wFolders = null;
 
-            if (this._formType == IWEnumFormType.iweOffline || this._formType == IWEnumFormType.iweScan)
+            if (this._formType == IWEnumFormType.FormType_Open_Offline || this._formType == IWEnumFormType.FormType_Save_Offline)
             {
                 return wFolders;
             }
@@ -1327,12 +1327,12 @@ namespace weldaVo.iwFilePicker
             {
                 switch (wObject.ObjectType)
                 {
-                    case WSTypes.wiFOLDER:
+                    case WSTypes.WST_FOLDER:
                         wFolders = wObject.Server.RestAgency.FolderAgent.GetFolderPath(wObject);
                         break;
 
-                    case WSTypes.wiDOCUMENT:
-                    case WSTypes.wiEMAIL:
+                    case WSTypes.WSTypes_Document:
+                    case WSTypes.WST_Email:
                         object[] oPaths = wObject.Server.RestAgency.DocumentAgent.GetDocumentPath(wObject);
                         if (oPaths != null && oPaths.Length != 0)
                         {
@@ -1350,7 +1350,7 @@ namespace weldaVo.iwFilePicker
         private IFilePickerContainer[] GetBreadCrumbWFolders(IFilePickerItem filterFilePickerItem)
         {
             var result = Array.Empty<IFilePickerContainer>();
-            if (this._formType == IWEnumFormType.iweOffline || this._formType == IWEnumFormType.iweScan)
+            if (this._formType == IWEnumFormType.FormType_Open_Offline || this._formType == IWEnumFormType.FormType_Save_Offline)
             {
                 return result;
             }
@@ -1385,7 +1385,7 @@ namespace weldaVo.iwFilePicker
             {
                 // Workspace entries in the path are skipped, because the workspace record is added
                 // separately before the folders.
-                if (filePickerContainer.WObject?.ObjectType != WSTypes.wiWORKSPACE)
+                if (filePickerContainer.WObject?.ObjectType != WSTypes.WST_WORKSPACE)
                 {
                     this.AddBreadCrumbRecord(filePickerContainer);
                 }
@@ -1599,14 +1599,14 @@ namespace weldaVo.iwFilePicker
                 {
                     case "subject":
                     case "name":
-                        searchInfo.SearchCriteria.Add(new AdvancedSearchItem { Id = string.Format("{0}", WSProfileAttributeID.ProfileAttributeDocumentName), Verb = SearchVerb.Contains, Values = new List<object> { searchFields[key] } });
+                        searchInfo.SearchCriteria.Add(new AdvancedSearchItem { Id = string.Format("{0}", WSProfileAttributeID.imProfileName), Verb = SearchVerb.Contains, Values = new List<object> { searchFields[key] } });
                         break;
                     case "anywhere":
                         {
                             // For Clients and Folders, free text searches the name attribute.
                             // Every other type uses the "keyword" criterion.
                             var id = searchItem.SearchType == SearchType.Clients || searchItem.SearchType == SearchType.Folders ?
-                                string.Format("{0}", WSProfileAttributeID.ProfileAttributeDocumentName) :
+                                string.Format("{0}", WSProfileAttributeID.imProfileName) :
                                 "keyword";
 
                             searchInfo.SearchCriteria.Add(new AdvancedSearchItem { Id = id, Verb = SearchVerb.Contains, Values = new List<object> { searchFields[key] } });
@@ -1663,7 +1663,7 @@ namespace weldaVo.iwFilePicker
                 case "<=":
                     return new AdvancedSearchItem
                     {
-                        Id = string.Format("{0}", WSProfileAttributeID.ProfileAttributeID),
+                        Id = string.Format("{0}", WSProfileAttributeID.imProfileDocNum),
                         Verb = SearchVerb.LessThan,
                         Values = new List<object> { value }
                     };
@@ -1672,7 +1672,7 @@ namespace weldaVo.iwFilePicker
                 case ">=":
                     return new AdvancedSearchItem
                     {
-                        Id = string.Format("{0}", WSProfileAttributeID.ProfileAttributeID),
+                        Id = string.Format("{0}", WSProfileAttributeID.imProfileDocNum),
                         Verb = SearchVerb.GreaterThan,
                         Values = new List<object> { value }
                     };
@@ -1688,7 +1688,7 @@ namespace weldaVo.iwFilePicker
                         var after = rangeMatch.Groups["after"].Value?.Trim();
                         return new AdvancedSearchItem
                         {
-                            Id = string.Format("{0}", WSProfileAttributeID.ProfileAttributeID),
+                            Id = string.Format("{0}", WSProfileAttributeID.imProfileDocNum),
                             Verb = SearchVerb.Between,
                             Values = new List<object> { before, after }
                         };
@@ -1698,7 +1698,7 @@ namespace weldaVo.iwFilePicker
                 default:
                     return new AdvancedSearchItem
                     {
-                        Id = string.Format("{0}", WSProfileAttributeID.ProfileAttributeID),
+                        Id = string.Format("{0}", WSProfileAttributeID.imProfileDocNum),
                         Verb = SearchVerb.Is,
                         Values = new List<object> { str }
                     };
@@ -1754,8 +1754,8 @@ namespace weldaVo.iwFilePicker
             // Workspaces and Folders search their owner through the doc-author attribute. All
             // other types use the author attribute.
             return searchType == SearchType.Workspaces || searchType == SearchType.Folders ?
-                WSProfileAttributeID.ProfileAttributeDocAuthor.ToString() :
-                WSProfileAttributeID.ProfileAttributeAuthor.ToString();
+                WSProfileAttributeID.imProfileOwner.ToString() :
+                WSProfileAttributeID.imProfileAuthor.ToString();
         }
         private static string GetCustomTabFieldId(IWWorkspace workspace, object attritbuteId)
         {

@@ -48,24 +48,24 @@ namespace weldaVo.iwFilePicker {
 
             // Starts from the server state; the offline form types below force Offline whatever
             // the server reports.
-            _connectionMode = (wsServer.IsConnected == IWEnumConnectionMode.WEnumCMOnline) ? ConnectionMode.Online : ConnectionMode.Offline;
+            _connectionMode = (wsServer.IsConnected == IWEnumConnectionMode.eOnline) ? ConnectionMode.Online : ConnectionMode.Offline;
 
             switch (formType) {
-                case IWEnumFormType.ifFTOpen:
+                case IWEnumFormType.FormType_Open:
                     _dialogMode = DialogMode.Open;
                     break;
-                case IWEnumFormType.ifFTOpenOffline:
+                case IWEnumFormType.FormType_Open_Offline:
                     _dialogMode = DialogMode.OpenOffline;
                     _connectionMode = ConnectionMode.Offline;
                     break;
-                case IWEnumFormType.ifFTSave:
+                case IWEnumFormType.FormType_Save:
                     _dialogMode = DialogMode.Save;
                     break;
-                case IWEnumFormType.ifFTSaveOffline:
+                case IWEnumFormType.FormType_Save_Offline:
                     _dialogMode = DialogMode.SaveOffline;
                     _connectionMode = ConnectionMode.Offline;
                     break;
-                case IWEnumFormType.ifFTImanFolders:
+                case IWEnumFormType.FormType_Browse:
                     _dialogMode = DialogMode.Browse;
                     break;
                 case IWEnumFormType.ifFTNone:
@@ -269,7 +269,7 @@ namespace weldaVo.iwFilePicker {
 
             ServerInstance = serverInstance;
             SelectedUserTabUserId = serverInstance.LoginUserID;
-            _connectionMode = (serverInstance.IsConnected == IWEnumConnectionMode.WEnumCMOnline) ? ConnectionMode.Online : ConnectionMode.Offline;
+            _connectionMode = (serverInstance.IsConnected == IWEnumConnectionMode.eOnline) ? ConnectionMode.Online : ConnectionMode.Offline;
             // The model must be refreshed before AddMenuItems so the rebuilt list reads the new
             // arrays.
             _navigationBarModel.ServerConnectionChanged(serverInstance);

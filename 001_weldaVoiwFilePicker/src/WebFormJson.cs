@@ -25,92 +25,92 @@ namespace weldaVo.iwFilePicker
         /// </summary>
         static readonly Dictionary<WSProfileAttributeID, string> SDocumentProfileMapping = new Dictionary<WSProfileAttributeID, string>
         {
-            { WSProfileAttributeID.wsDOCNUM, "document_number" },
-            { WSProfileAttributeID.wsAUTHOR, "author" },
-            { WSProfileAttributeID.wsOWNER, "owner" },
-            { WSProfileAttributeID.wsTYPIST, "operator" },
-            { WSProfileAttributeID.wsCLASS, "class" },
-            { WSProfileAttributeID.wsSUBCLASS, "subclass" },
-            { WSProfileAttributeID.wsCREATDT, "create_date" },
-            { WSProfileAttributeID.wsEDITDT, "edit_date" },
-            { WSProfileAttributeID.wsRETDT, "retain_days" },
-            { WSProfileAttributeID.wsCOMMENT, "comment" },
-            { WSProfileAttributeID.wsCUST1, "custom1" },
-            { WSProfileAttributeID.wsCUST2, "custom2" },
-            { WSProfileAttributeID.wsCUST3, "custom3" },
-            { WSProfileAttributeID.wsCUST4, "custom4" },
-            { WSProfileAttributeID.wsCUST5, "custom5" },
-            { WSProfileAttributeID.wsCUST6, "custom6" },
-            { WSProfileAttributeID.wsCUST7, "custom7" },
-            { WSProfileAttributeID.wsCUST8, "custom8" },
-            { WSProfileAttributeID.wsCUST9, "custom9" },
-            { WSProfileAttributeID.wsCUST10, "custom10" },
-            { WSProfileAttributeID.wsCUST11, "custom11" },
-            { WSProfileAttributeID.wsCUST12, "custom12" },
-            { WSProfileAttributeID.wsCUST13, "custom13" },
-            { WSProfileAttributeID.wsCUST14, "custom14" },
-            { WSProfileAttributeID.wsCUST15, "custom15" },
-            { WSProfileAttributeID.wsCUST16, "custom16" },
-            { WSProfileAttributeID.wsCUST17, "custom17" },
-            { WSProfileAttributeID.wsCUST18, "custom18" },
-            { WSProfileAttributeID.wsCUST19, "custom19" },
-            { WSProfileAttributeID.wsCUST20, "custom20" },
-            { WSProfileAttributeID.wsCUST21, "custom21" },
-            { WSProfileAttributeID.wsCUST22, "custom22" },
-            { WSProfileAttributeID.wsCUST23, "custom23" },
-            { WSProfileAttributeID.wsCUST24, "custom24" },
-            { WSProfileAttributeID.wsCUST25, "custom25" },
-            { WSProfileAttributeID.wsCUST26, "custom26" },
-            { WSProfileAttributeID.wsCUST27, "custom27" },
-            { WSProfileAttributeID.wsCUST28, "custom28" },
-            { WSProfileAttributeID.wsCUST29, "custom29" },
-            { WSProfileAttributeID.wsCUST30, "custom30" },
-            { WSProfileAttributeID.wsDBNAME, "database" },
-            { WSProfileAttributeID.wsVERSION, "version" },
-            { WSProfileAttributeID.wsNAME, "name" },
-            { WSProfileAttributeID.wsSECURITY, "default_security" },
-            { WSProfileAttributeID.wsTYPE, "type" },
-            { WSProfileAttributeID.wsSIZE, "size" },
-            { WSProfileAttributeID.wsRELATIVE, "is_related" },
-            { WSProfileAttributeID.wsINUSE, "is_in_use" },
-            { WSProfileAttributeID.wsINUSEBY, "in_use_by" },
-            { WSProfileAttributeID.wsLASTUSER, "last_user" },
-            { WSProfileAttributeID.wsCHKOUT, "is_checked_out" },
-            { WSProfileAttributeID.wsTYPEDESC, "type_description" },
-            { WSProfileAttributeID.wsAUTHORDESC, "author_description" },
-            { WSProfileAttributeID.wsTYPISTDESC, "operator_description" },
-            { WSProfileAttributeID.wsLASTUSERDESC, "last_user_description" },
-            { WSProfileAttributeID.wsINUSEBYDESC, "in_use_by_description" },
-            { WSProfileAttributeID.wsCLASSDESC, "class_description" },
-            { WSProfileAttributeID.wsSUBCLASSDESC, "subclass_description" },
-            { WSProfileAttributeID.wsCUST1DESC, "custom1_description" },
-            { WSProfileAttributeID.wsCUST2DESC, "custom2_description" },
-            { WSProfileAttributeID.wsCUST3DESC, "custom3_description" },
-            { WSProfileAttributeID.wsCUST4DESC, "custom4_description" },
-            { WSProfileAttributeID.wsCUST5DESC, "custom5_description" },
-            { WSProfileAttributeID.wsCUST6DESC, "custom6_description" },
-            { WSProfileAttributeID.wsCUST7DESC, "custom7_description" },
-            { WSProfileAttributeID.wsCUST8DESC, "custom8_description" },
-            { WSProfileAttributeID.wsCUST9DESC, "custom9_description" },
-            { WSProfileAttributeID.wsCUST10DESC, "custom10_description" },
-            { WSProfileAttributeID.wsCUST11DESC, "custom11_description" },
-            { WSProfileAttributeID.wsCUST12DESC, "custom12_description" },
-            { WSProfileAttributeID.wsOWNERDESC, "owner_description" },
-            { WSProfileAttributeID.wsCUST29DESC, "custom29_description" },
-            { WSProfileAttributeID.wsCUST30DESC, "custom30_description" },
-            { WSProfileAttributeID.wsEXTERNAL, "is_external" },
+            { WSProfileAttributeID.imProfileDocNum, "document_number" },
+            { WSProfileAttributeID.imProfileAuthor, "author" },
+            { WSProfileAttributeID.imProfileOwner, "owner" },
+            { WSProfileAttributeID.imProfileOperator, "operator" },
+            { WSProfileAttributeID.imProfileClass, "class" },
+            { WSProfileAttributeID.imProfileSubClass, "subclass" },
+            { WSProfileAttributeID.imProfileCreateDate, "create_date" },
+            { WSProfileAttributeID.imProfileEditDate, "edit_date" },
+            { WSProfileAttributeID.imProfileRetainDays, "retain_days" },
+            { WSProfileAttributeID.imProfileComment, "comment" },
+            { WSProfileAttributeID.imProfileCustom1, "custom1" },
+            { WSProfileAttributeID.imProfileCustom2, "custom2" },
+            { WSProfileAttributeID.imProfileCustom3, "custom3" },
+            { WSProfileAttributeID.imProfileCustom4, "custom4" },
+            { WSProfileAttributeID.imProfileCustom5, "custom5" },
+            { WSProfileAttributeID.imProfileCustom6, "custom6" },
+            { WSProfileAttributeID.imProfileCustom7, "custom7" },
+            { WSProfileAttributeID.imProfileCustom8, "custom8" },
+            { WSProfileAttributeID.imProfileCustom9, "custom9" },
+            { WSProfileAttributeID.imProfileCustom10, "custom10" },
+            { WSProfileAttributeID.imProfileCustom11, "custom11" },
+            { WSProfileAttributeID.imProfileCustom12, "custom12" },
+            { WSProfileAttributeID.imProfileCustom13, "custom13" },
+            { WSProfileAttributeID.imProfileCustom14, "custom14" },
+            { WSProfileAttributeID.imProfileCustom15, "custom15" },
+            { WSProfileAttributeID.imProfileCustom16, "custom16" },
+            { WSProfileAttributeID.imProfileCustom17, "custom17" },
+            { WSProfileAttributeID.imProfileCustom18, "custom18" },
+            { WSProfileAttributeID.imProfileCustom19, "custom19" },
+            { WSProfileAttributeID.imProfileCustom20, "custom20" },
+            { WSProfileAttributeID.imProfileCustom21, "custom21" },
+            { WSProfileAttributeID.imProfileCustom22, "custom22" },
+            { WSProfileAttributeID.imProfileCustom23, "custom23" },
+            { WSProfileAttributeID.imProfileCustom24, "custom24" },
+            { WSProfileAttributeID.imProfileCustom25, "custom25" },
+            { WSProfileAttributeID.imProfileCustom26, "custom26" },
+            { WSProfileAttributeID.imProfileCustom27, "custom27" },
+            { WSProfileAttributeID.imProfileCustom28, "custom28" },
+            { WSProfileAttributeID.imProfileCustom29, "custom29" },
+            { WSProfileAttributeID.imProfileCustom30, "custom30" },
+            { WSProfileAttributeID.imProfileDatabase, "database" },
+            { WSProfileAttributeID.imProfileVersion, "version" },
+            { WSProfileAttributeID.imProfileName, "name" },
+            { WSProfileAttributeID.imProfileDefaultSecurity, "default_security" },
+            { WSProfileAttributeID.imProfileType, "type" },
+            { WSProfileAttributeID.imProfileSize, "size" },
+            { WSProfileAttributeID.imProfileIsRelated, "is_related" },
+            { WSProfileAttributeID.imProfileInUse, "is_in_use" },
+            { WSProfileAttributeID.imProfileInUseBy, "in_use_by" },
+            { WSProfileAttributeID.imProfileLastUser, "last_user" },
+            { WSProfileAttributeID.imProfileCheckedOut, "is_checked_out" },
+            { WSProfileAttributeID.imProfileTypeDescription, "type_description" },
+            { WSProfileAttributeID.imProfileAuthorDescription, "author_description" },
+            { WSProfileAttributeID.imProfileOperatorDescription, "operator_description" },
+            { WSProfileAttributeID.imProfileLastUserDescription, "last_user_description" },
+            { WSProfileAttributeID.imProfileInUseByDescription, "in_use_by_description" },
+            { WSProfileAttributeID.imProfileClassDescription, "class_description" },
+            { WSProfileAttributeID.imProfileSubClassDescription, "subclass_description" },
+            { WSProfileAttributeID.imProfileCustom1Description, "custom1_description" },
+            { WSProfileAttributeID.imProfileCustom2Description, "custom2_description" },
+            { WSProfileAttributeID.imProfileCustom3Description, "custom3_description" },
+            { WSProfileAttributeID.imProfileCustom4Description, "custom4_description" },
+            { WSProfileAttributeID.imProfileCustom5Description, "custom5_description" },
+            { WSProfileAttributeID.imProfileCustom6Description, "custom6_description" },
+            { WSProfileAttributeID.imProfileCustom7Description, "custom7_description" },
+            { WSProfileAttributeID.imProfileCustom8Description, "custom8_description" },
+            { WSProfileAttributeID.imProfileCustom9Description, "custom9_description" },
+            { WSProfileAttributeID.imProfileCustom10Description, "custom10_description" },
+            { WSProfileAttributeID.imProfileCustom11Description, "custom11_description" },
+            { WSProfileAttributeID.imProfileCustom12Description, "custom12_description" },
+            { WSProfileAttributeID.imProfileOwnerDescription, "owner_description" },
+            { WSProfileAttributeID.imProfileCustom29Description, "custom29_description" },
+            { WSProfileAttributeID.imProfileCustom30Description, "custom30_description" },
+            { WSProfileAttributeID.imProfileIsExternal, "is_external" },
             { WSProfileAttributeID.wsEXTERNALASNORMAL, "is_external_as_normal" },
             { WSProfileAttributeID.wsRESTORABLE, "is_restorable" },
-            { WSProfileAttributeID.wsISHIPAA, "is_hipaa" },
-            { WSProfileAttributeID.wsHASATTACH, "has_attachment" },
-            { WSProfileAttributeID.wsEXTENSION, "extension" },
-            { WSProfileAttributeID.wsFILESAVEDATE, "file_create_date" },
-            { WSProfileAttributeID.wsFILEEDITDATE, "file_edit_date" },
-            { WSProfileAttributeID.wsREADDATE, "access_time" },
-            { WSProfileAttributeID.wsDECLARED, "is_declared" },
+            { WSProfileAttributeID.imProfileIsHipaa, "is_hipaa" },
+            { WSProfileAttributeID.imProfileHasAttachment, "has_attachment" },
+            { WSProfileAttributeID.imProfileExtension, "extension" },
+            { WSProfileAttributeID.imProfileFileCreateDate, "file_create_date" },
+            { WSProfileAttributeID.imProfileFileEditDate, "file_edit_date" },
+            { WSProfileAttributeID.imProfileAccessTime, "access_time" },
+            { WSProfileAttributeID.imProfileDeclared, "is_declared" },
             { WSProfileAttributeID.wsDECLARED_DATE, "declared_date" },
-            { WSProfileAttributeID.wsDESCRIPTION, "description" },
-            { WSProfileAttributeID.wsEMAIL_SENDER, "email" },
+            { WSProfileAttributeID.imProfileDescription, "description" },
+            { WSProfileAttributeID.imProfileEmail, "email" },
         };
 
         /// <summary>
@@ -385,28 +385,28 @@ namespace weldaVo.iwFilePicker
         {
             switch (wSTypes)
             {
-                case WSTypes.wsDocument:
+                case WSTypes.WSTypes_Document:
                     return "document";
 
-                case WSTypes.wsFolder:
+                case WSTypes.WST_FOLDER:
                     return "folder";
 
-                case WSTypes.wsWorkspace:
+                case WSTypes.WST_WORKSPACE:
                     return "workspace";
 
-                case WSTypes.wsEmail:
+                case WSTypes.WST_Email:
                     return "email";
 
                 // Both shortcut kinds map to "folder_shortcut", so the JSON cannot tell them
                 // apart.
                 case WSTypes.wsWSShortcut:
-                case WSTypes.wsFolderShortcut:
+                case WSTypes.WST_FOLDER_SHORTCUT:
                     return "folder_shortcut";
 
-                case WSTypes.wsWorkspaceShortcut:
+                case WSTypes.WST_WORKSPACE_SHORTCUT:
                     return "workspace_shortcut";
 
-                case WSTypes.wsDocumentShortcut:
+                case WSTypes.WSTypes_DocumentShortcut:
                     return "document_shortcut";
 
                 default:
@@ -420,10 +420,10 @@ namespace weldaVo.iwFilePicker
             {
                 // Only these four rights are named; combined or other values throw
                 // ArgumentOutOfRangeException.
-                case WSAccessRights.wsNOACCESS: return "no_access";
-                case WSAccessRights.wsFULLCONTROL: return "full_access";
-                case WSAccessRights.wsREAD: return "read";
-                case WSAccessRights.wsWRITE: return "read_write";
+                case WSAccessRights.no_access: return "no_access";
+                case WSAccessRights.full_access: return "full_access";
+                case WSAccessRights.read: return "read";
+                case WSAccessRights.read_write: return "read_write";
 
                 default: throw new ArgumentOutOfRangeException(nameof(wsAccess), wsAccess, null);
             }

@@ -110,13 +110,13 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				"weldaVo.Save.VirtualDocument");
 
 			ExecStatus = save2Server.CommandExecuteStatus;
-			if (ExecStatus == IWCommandExecuteStatus.CommandExecuteCancelled)
+			if (ExecStatus == IWCommandExecuteStatus.Cancelled)
 			{
 				Cancel = true;
 				Log.TraceExit("return false, Cancel = true");
 				return false;
 			}
-			else if (ExecStatus == IWCommandExecuteStatus.CommandExecuteNormal)
+			else if (ExecStatus == IWCommandExecuteStatus.Completed)
 			{
 				// True only when the upload finished normally and the file is no longer held by
 				// Office, by the disk, or by an Office object. Otherwise the caller gets false and
@@ -378,7 +378,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 						// The handlers above may change the dictionary, so the enumerator is
 						// always renewed. On shutdown the entry is removed even if the close was
 						// cancelled, so it is never retried after exit.
-						if (shutdown || (!Cancel && ExecStatus != IWCommandExecuteStatus.CommandExecuteCancelled))
+						if (shutdown || (!Cancel && ExecStatus != IWCommandExecuteStatus.Cancelled))
 						{
 							Log.Debug(String.Format("return : {0}, remove: {1} from FilesNeeds2Close", isToBeClosed, item.Key));
 							_aFilesNeed2Close.Remove(item.Key);
@@ -942,7 +942,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					this.SaveToweldaVo( // Save the file to the server.
 						wsFile,
 						null,
-						IWEnumSaveDisposition.IW_SAVE_DISPOSITION_NEW_VERSION,
+						IWEnumSaveDisposition.iwSaveAsNewVersion,
 						wAddinBase.IsUIVisible,
 						String.Empty,
 						ref SkipLinkUpdateDialog,

@@ -230,7 +230,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             // HandleRestoreClassicLinkInDriveFile.
             lock (_thisLock)
             {
-                if (addinFile.FileType != EnumFileType.enumFileTypeRegular || addinFile.DriveDocument == null)
+                if (addinFile.FileType != EnumFileType.Drive || addinFile.DriveDocument == null)
                 {
                     return;
                 }
@@ -326,7 +326,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
         
         private void HandleRestoreClassicLinkInDriveFile(IWAddinFile wAddinFile)
         {
-            if (wAddinFile == null || wAddinFile.FileType != EnumFileType.enumFileTypeRegular)
+            if (wAddinFile == null || wAddinFile.FileType != EnumFileType.Drive)
             {
                 return;
             }

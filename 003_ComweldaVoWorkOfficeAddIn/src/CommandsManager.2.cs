@@ -263,23 +263,23 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
                 // With no filter chosen yet, the open view defaults to recent documents and the
                 // save view to recent folders. This keeps the group label from ever being blank.
-                if (e == IWEnumBackStageViewFilter.NONE)
+                if (e == IWEnumBackStageViewFilter.IWEnumBackStageViewFilter_None)
                 {
                     if ("imGrpOpenInfo" == ribbonID)
-                        e = IWEnumBackStageViewFilter.IW_BSV_RECENT_DOCUMENTS;
+                        e = IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_ALL;
                     else
-                        e = IWEnumBackStageViewFilter.IW_BSV_RECENT_FOLDERS;
+                        e = IWEnumBackStageViewFilter.ENUM_VF_DOCUMENT_FOLDER;
                 }
                 // Filter values not listed here leave menuLabel empty, so the command lookup at
                 // the end supplies the label.
                 switch (e)
                 {
-                    case IWEnumBackStageViewFilter.IW_BSV_RECENT_DOCUMENTS:
-                    case IWEnumBackStageViewFilter.IW_BSV_SAVEAS_RECENT_DOCUMENTS:
-                    case IWEnumBackStageViewFilter.IW_BSV_RECENT_DOCUMENTS_INWORDEXCEL:
+                    case IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_ALL:
+                    case IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_LIMITED:
+                    case IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_LOCAL:
                         if ((ServerMgr.PreferredServer != null) && (ContextItems.ObjectByName("weldaVo.UnitTest") == null))
                         {
-                            menuLabel = GetCaptions()?.GetLabelByID(IWEnumCaptionID.lid_weldaVo_RecentDoc, Properties.LocalizableResources.IDS_FILTER_RECENT_DOCS);
+                            menuLabel = GetCaptions()?.GetLabelByID(IWEnumCaptionID.lblDocuments, Properties.LocalizableResources.IDS_FILTER_RECENT_DOCS);
                         }
                         // The server caption wins when it is non-empty. Otherwise the localized
                         // default is used.
@@ -288,26 +288,26 @@ namespace Com.weldaVo.WorkOfficeAddIn
                         menuLabel = Properties.LocalizableResources.IDS_FILTER_RECENT_DOCS;
                         break;
 
-                    case IWEnumBackStageViewFilter.IW_BSV_RECENT_FOLDERS:
+                    case IWEnumBackStageViewFilter.ENUM_VF_DOCUMENT_FOLDER:
                         menuLabel = Properties.LocalizableResources.IDS_FILTER_RECENT_FOLDERS;
                         break;
 
-                    case IWEnumBackStageViewFilter.IW_BSV_RECENT_MATTERS:
-                    case IWEnumBackStageViewFilter.IW_BSV_SAVE_RECENT_MATTERS:
-                    case IWEnumBackStageViewFilter.IW_BSV_RECENT_MATTERS_INWORDEXCEL:
+                    case IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_ALL:
+                    case IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_LIMITED:
+                    case IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_LOCAL:
                         if ((ServerMgr.PreferredServer != null) && (ContextItems.ObjectByName("weldaVo.UnitTest") == null))
                         {
-                            menuLabel = GetCaptions()?.GetLabelByID(IWEnumCaptionID.lid_weldaVo_RecentMatter, Properties.LocalizableResources.IDS_FILTER_RECENT_MATTERS);
+                            menuLabel = GetCaptions()?.GetLabelByID(IWEnumCaptionID.lblWorkList, Properties.LocalizableResources.IDS_FILTER_RECENT_MATTERS);
                         }
                         if (!string.IsNullOrEmpty(menuLabel))
                             break;
                         menuLabel = Properties.LocalizableResources.IDS_FILTER_RECENT_MATTERS;
                         break;
 
-                    case IWEnumBackStageViewFilter.IW_BSV_MY_FAVORITES:
+                    case IWEnumBackStageViewFilter.ENUM_OPEN_VF_FAVORITES:
                         if ((ServerMgr.PreferredServer != null) && (ContextItems.ObjectByName("weldaVo.UnitTest") == null))
                         {
-                            menuLabel = GetCaptions()?.GetLabelByID(IWEnumCaptionID.lid_MyFavorites, Properties.LocalizableResources.IDS_FILTER_MYFAVORITES);
+                            menuLabel = GetCaptions()?.GetLabelByID(IWEnumCaptionID.lblFolders, Properties.LocalizableResources.IDS_FILTER_MYFAVORITES);
                         }
                         if (!string.IsNullOrEmpty(menuLabel))
                             break;
@@ -325,18 +325,18 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 // through to the command lookup.
                 switch (e)
                 {
-                    case IWEnumBackStageViewFilter.IW_BSV_RECENT_DOCUMENTS:
-                    case IWEnumBackStageViewFilter.IW_BSV_SAVEAS_RECENT_DOCUMENTS:
-                    case IWEnumBackStageViewFilter.IW_BSV_RECENT_DOCUMENTS_INWORDEXCEL:
+                    case IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_ALL:
+                    case IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_LIMITED:
+                    case IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_LOCAL:
                         menuLabel = Properties.LocalizableResources.IDS_SUB_FILTER_ALL_RECENT_DOCS;
                         break;
 
-                    case IWEnumBackStageViewFilter.IW_BSV_RECENT_MATTERS:
-                    case IWEnumBackStageViewFilter.IW_BSV_SAVE_RECENT_MATTERS:
-                    case IWEnumBackStageViewFilter.IW_BSV_RECENT_MATTERS_INWORDEXCEL:
+                    case IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_ALL:
+                    case IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_LIMITED:
+                    case IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_LOCAL:
                         if ((ServerMgr.PreferredServer != null) && (ContextItems.ObjectByName("weldaVo.UnitTest") == null))
                         {
-                            menuLabel = GetCaptions()?.GetLabelByID(IWEnumCaptionID.lid_weldaVo_RecentMatter, Properties.LocalizableResources.IDS_FILTER_RECENT_MATTERS);
+                            menuLabel = GetCaptions()?.GetLabelByID(IWEnumCaptionID.lblWorkList, Properties.LocalizableResources.IDS_FILTER_RECENT_MATTERS);
                         }
                         if (!string.IsNullOrEmpty(menuLabel))
                             break;
@@ -353,18 +353,18 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 // caption.
                 switch (e)
                 {
-                    case IWEnumBackStageViewFilter.IW_BSV_RECENT_DOCUMENTS:
-                    case IWEnumBackStageViewFilter.IW_BSV_SAVEAS_RECENT_DOCUMENTS:
-                    case IWEnumBackStageViewFilter.IW_BSV_RECENT_DOCUMENTS_INWORDEXCEL:
+                    case IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_ALL:
+                    case IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_LIMITED:
+                    case IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_LOCAL:
                         menuLabel = Properties.LocalizableResources.IDS_SUB_FILTER_MYCHECKEDOUT;
                         break;
 
-                    case IWEnumBackStageViewFilter.IW_BSV_RECENT_MATTERS:
-                    case IWEnumBackStageViewFilter.IW_BSV_SAVE_RECENT_MATTERS:
-                    case IWEnumBackStageViewFilter.IW_BSV_RECENT_MATTERS_INWORDEXCEL:
+                    case IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_ALL:
+                    case IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_LIMITED:
+                    case IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_LOCAL:
                         if ((ServerMgr.PreferredServer != null) && (ContextItems.ObjectByName("weldaVo.UnitTest") == null))
                         {
-                            menuLabel = GetCaptions()?.GetLabelByID(IWEnumCaptionID.lid_My, Properties.LocalizableResources.IDS_SUB_FILTER_MYMATTERS);
+                            menuLabel = GetCaptions()?.GetLabelByID(IWEnumCaptionID.lblMatters, Properties.LocalizableResources.IDS_SUB_FILTER_MYMATTERS);
                         }
                         if (!string.IsNullOrEmpty(menuLabel))
                             break;

@@ -184,7 +184,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                         // Short-circuit order matters: IsServerReachable is evaluated before the
                         // null check on PreferredServer, so it must accept a null server. A server
                         // that is reachable but not connected still disables the open buttons.
-                        if (!IsServerReachable(ServerMgr.PreferredServer, false, false) || ServerMgr.PreferredServer == null || ServerMgr.PreferredServer.IsConnected == IWEnumConnectionMode.IWEnumConnectionModeNotConnected)
+                        if (!IsServerReachable(ServerMgr.PreferredServer, false, false) || ServerMgr.PreferredServer == null || ServerMgr.PreferredServer.IsConnected == IWEnumConnectionMode.iwOffline)
                         {
                             bEnabled = false;
                             // The filter is only set while it is still None, so a filter the user
@@ -334,7 +334,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                             ribbonID.StartsWith("weldaVo.Versions", StringComparison.OrdinalIgnoreCase))
                         {
                             //resolve file type if not known
-                            if (wsFile.FileType == EnumFileType.None)
+                            if (wsFile.FileType == EnumFileType.Unknown)
                             {
                                 // The resolved type is stored on the file, so the inspection runs
                                 // only while the type is still None.
@@ -344,7 +344,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                             Log.Debug($"wsFile.FileType: {wsFile.FileType}");
                             switch (wsFile.FileType)
                             {
-                                case EnumFileType.WELDAVO_DOC:
+                                case EnumFileType.Online:
                                     Log.Debug("Set " + ribbonID + " enabled to true");
                                     bEnabled = true;
                                     // Virtual documents stay disabled for every task pane command,
@@ -361,8 +361,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
                                     }
                                     break;
                                 case EnumFileType.OUTLOOK:
-                                case EnumFileType.NGC_EMAIL:
-                                case EnumFileType.WELDAVO_EMAIL:
+                                case EnumFileType.NgcFile:
+                                case EnumFileType.SmartDocument:
                                     Log.Debug("Set " + ribbonID + " enabled to true");
                                     bEnabled = true;
                                     if (ribbonID.StartsWith("weldaVo.EditProfile", StringComparison.OrdinalIgnoreCase) &&

@@ -335,7 +335,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
         /// </summary>
         private void OnAction(string ID)
         {
-            IW.IWEnumAttemptFileOperation op = IW.IWEnumAttemptFileOperation.IW_FILEOP_NONE;
+            IW.IWEnumAttemptFileOperation op = IW.IWEnumAttemptFileOperation.IW_ATTEMPT_OPERATION_NONE;
             bool Cancel = true;
             OnAction(ID, string.Empty, true, ref op, out IWAddinInterfaces.IWAddinFiles ppwFiles4Op, out object ptag4Op, ref Cancel);
         }
@@ -574,7 +574,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     _wsFileCaptionHandler.ActiveFile = wsFile;
 
                     object newSessionParams = null;
-                    IW.IWEnumCallbackStatusType CallbackStatus = IW.IWEnumCallbackStatusType.IW_CALLBACK_STATUS_NONE;
+                    IW.IWEnumCallbackStatusType CallbackStatus = IW.IWEnumCallbackStatusType.Continue;
                     // Extensibility pre- and post-execute events surround Execute. Only the
                     // success notification is fired; if Execute throws, the catch block handles
                     // it. The caption is read from the handler's Description after it runs.
@@ -638,7 +638,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     _filePrintHandler.ActiveFile = wsFile;
                     // The audit type and printed-page count are passed to the handler as context
                     // items before Execute records the print.
-                    _filePrintHandler.ContextItems.Add("weldaVo.AuditTrailType", IW.IWDocumentHistoryType.IW_DOC_PRINT);
+                    _filePrintHandler.ContextItems.Add("weldaVo.AuditTrailType", IW.IWDocumentHistoryType.eHistActivityPrint);
                     _filePrintHandler.ContextItems.Add("weldaVo.AuditPrintedPages", printedPages);
                     lReturnV = _filePrintHandler.Execute();
                 }

@@ -107,7 +107,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     {
                         cancelDefault = true;
                         Canceled = false;
-                        IWEnumCallbackStatusType res = IWEnumCallbackStatusType.WContinuePostExecute;
+                        IWEnumCallbackStatusType res = IWEnumCallbackStatusType.Continue;
                         // Subscribers are told before execution only when the extensibility object
                         // exists; without it res keeps its default and the command always
                         // proceeds.
@@ -119,7 +119,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                         // This is the only early exit that returns false after the handler was
                         // recognised, so the caller treats the command as not handled while
                         // Canceled is true and the default action is allowed.
-                        if (res == IWEnumCallbackStatusType.WCancelAllDefaultActions)
+                        if (res == IWEnumCallbackStatusType.Cancel)
                         {
                             cancelDefault = false;
                             Canceled = true;
@@ -128,7 +128,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                         }
                         
                         // Because of getaddins, list protocol, etc., we can get into the link situation where the file isn't CI'd yet.  Deal with that here
-                        if (filesHandler.AttemptFileOperation == IWEnumAttemptFileOperation.WAddinInsertHyperlinkAttemptOp)
+                        if (filesHandler.AttemptFileOperation == IWEnumAttemptFileOperation.IW_ATTEMPT_FILE_INSERTHYPERLINK)
                         {
                             // check to see if we can insert a link because this could be hi2 fillform and the wdoc could be read-only
                             // or the document could be read only.  Either way, we don't want to go any further because it'll mess up the
@@ -181,9 +181,9 @@ namespace Com.weldaVo.WorkOfficeAddIn
             // Post-processing happens only after a successful run with a non-null selection;
             // failed or cancelled runs and a null SelectedFiles skip both the notification and the
             // insert steps.
-            if (wsFilesHandler != null && wsFilesHandler.CommandExecuteStatus == IWCommandExecuteStatus.WCommandExecuteSucceeded && wsFilesHandler.SelectedFiles != null)
+            if (wsFilesHandler != null && wsFilesHandler.CommandExecuteStatus == IWCommandExecuteStatus.Completed && wsFilesHandler.SelectedFiles != null)
             {
-                IWEnumCallbackStatusType res = IWEnumCallbackStatusType.WContinuePostExecute;
+                IWEnumCallbackStatusType res = IWEnumCallbackStatusType.Continue;
                 // Unlike the pre-execute call, this dereferences the extensibility object without
                 // a null check, so it must be set whenever a command can succeed here.
                 g_objWSExtensibility.Fire_CommandPostExecuteSucceeded(wsFilesHandler, ref res);
@@ -239,7 +239,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                         }
                     }
                 }
-                else if (wsFilesHandler.AttemptFileOperation == IWEnumAttemptFileOperation.WAddinInsertHyperlinkAttemptOp ||
+                else if (wsFilesHandler.AttemptFileOperation == IWEnumAttemptFileOperation.IW_ATTEMPT_FILE_INSERTHYPERLINK ||
                          wsFilesHandler.AttemptFileOperation == IWEnumAttemptFileOperation.WAddinInsertAsLinkAttemptOp ||
                          wsFilesHandler.AttemptFileOperation == IWEnumAttemptFileOperation.WAddinInsertAsWordAttachmentAttemptOp)
                 {
@@ -355,7 +355,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 bReturn = true;
                 // Operations outside this list need a document that can be saved; if saving is not
                 // allowed the handler is recognised, returns true and never runs.
-                if (fileHandler.AttemptFileOperation != IWEnumAttemptFileOperation.WAddinNoOperation &&
+                if (fileHandler.AttemptFileOperation != IWEnumAttemptFileOperation.IW_ATTEMPT_OPERATION_NONE &&
                     fileHandler.AttemptFileOperation != IWEnumAttemptFileOperation.WAddinNotifyForProperties &&
                     fileHandler.AttemptFileOperation != IWEnumAttemptFileOperation.WAddinReplaceStationery &&
                     fileHandler.AttemptFileOperation != IWEnumAttemptFileOperation.WAddinNotifyFileEncrypting &&
@@ -398,13 +398,13 @@ namespace Com.weldaVo.WorkOfficeAddIn
                         fileHandler.Execute();
                         // After success the caller gets the handler's ActiveFile, which may differ
                         // from the file passed in because the command can replace it.
-                        if (fileHandler.CommandExecuteStatus == IWCommandExecuteStatus.WCommandExecuteSucceeded)
+                        if (fileHandler.CommandExecuteStatus == IWCommandExecuteStatus.Completed)
                         {
                             // if the command may result in changing / adding target file object, 
                             // the user of the addin should update the original object
                             returnAddinFile = fileHandler.ActiveFile;
                         }
-                        else if (fileHandler.CommandExecuteStatus == IWCommandExecuteStatus.WCommandExecuteFailed)
+                        else if (fileHandler.CommandExecuteStatus == IWCommandExecuteStatus.Failed)
                         {
                             // Canceled is left as set earlier so the caller can still post-process
                             // a failed command; a true return is all it needs to check.
@@ -469,7 +469,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                         Canceled = false;
                         footerHandler.Execute();
 
-                        if (footerHandler.CommandExecuteStatus == IWCommandExecuteStatus.WCommandExecuteSucceeded)
+                        if (footerHandler.CommandExecuteStatus == IWCommandExecuteStatus.Completed)
                         {
                             // The footer is applied only when the file still carries an Office
                             // object; a successful run without one changes nothing.
@@ -555,7 +555,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             {
                 // The CommandExecuteStatus is used in the PostExecute method,
                 // it must be initialized in each command.
-                baseObject.CommandExecuteStatus = IWCommandExecuteStatus.WCommandExecuteNone;
+                baseObject.CommandExecuteStatus = IWCommandExecuteStatus.None;
                 // Set ApplicationReference
                 baseObject.IntegratedApplication = OfficeApplication;
                 // Also no need to set the application object for some non-Office commands,
@@ -693,19 +693,19 @@ namespace Com.weldaVo.WorkOfficeAddIn
             {
                 CancelDefault = true;
                 Cancel = false;
-                IWEnumCallbackStatusType res = IWEnumCallbackStatusType.WContinuePostExecute;
+                IWEnumCallbackStatusType res = IWEnumCallbackStatusType.Continue;
                 object UI = null;
                 // Unlike the files handler, a cancellation result from subscribers is not checked
                 // here; Execute always runs once the command is enabled.
                 g_objWSExtensibility?.Fire_CommandPreExecute(baseObject, ref UI, ref res);
 
                 baseObject.Execute();
-                if (baseObject.CommandExecuteStatus == IWCommandExecuteStatus.WCommandExecuteSucceeded)
+                if (baseObject.CommandExecuteStatus == IWCommandExecuteStatus.Completed)
                 {
                     // A successful command blocks the built-in Office operation.
                     _bEnableInvokeBuildInOp = false;
                 }
-                else if (baseObject.CommandExecuteStatus == IWCommandExecuteStatus.WCommandExecuteCanceled)
+                else if (baseObject.CommandExecuteStatus == IWCommandExecuteStatus.Cancelled)
                 {
                     Cancel = true;
                 }

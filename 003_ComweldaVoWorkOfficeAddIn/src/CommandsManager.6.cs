@@ -52,9 +52,9 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
 
             // An undefined operation defaults to open before the command runs.
-            if (op == IWEnumAttemptFileOperation.IW_OF_UNDEFINED)
+            if (op == IWEnumAttemptFileOperation.IW_ATTEMPT_OPERATION_NONE)
             {
-                op = IWEnumAttemptFileOperation.IW_OF_OPEN;
+                op = IWEnumAttemptFileOperation.IW_ATTEMPT_OPEN;
             }
 
             retVal = true;
@@ -241,15 +241,15 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 wsFileHandler.Execute();
                 // The default conversion is suppressed unless the user cancelled. The window
                 // caption is updated only after a successful conversion.
-                if (wsFileHandler.CommandExecuteStatus != IWCommandExecuteStatus.IW_CES_CANCELLED)
+                if (wsFileHandler.CommandExecuteStatus != IWCommandExecuteStatus.Cancelled)
                 {
                     cancelDefault = true;
 
-                    if (wsFileHandler.CommandExecuteStatus == IWCommandExecuteStatus.IW_CES_OK)
+                    if (wsFileHandler.CommandExecuteStatus == IWCommandExecuteStatus.Completed)
                     {
                         UpdateWindowCaption(wFile.Object, wFile.FullName, wFile.WDocument);
                     }
-                    else if (wsFileHandler.CommandExecuteStatus == IWCommandExecuteStatus.IW_CES_FAILED)
+                    else if (wsFileHandler.CommandExecuteStatus == IWCommandExecuteStatus.Failed)
                     {
                         Log.Debug($"return : interface is true, but command {wBase.Name} failed");
                     }
@@ -312,12 +312,12 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 wsFileHandler.Execute();
                 // Both success and cancel suppress the default send. Only a failure lets the
                 // application's own send run.
-                if (wsFileHandler.CommandExecuteStatus == IWCommandExecuteStatus.IW_CES_OK ||
-                    wsFileHandler.CommandExecuteStatus == IWCommandExecuteStatus.IW_CES_CANCELLED) //both overrides translate to cancelDefault
+                if (wsFileHandler.CommandExecuteStatus == IWCommandExecuteStatus.Completed ||
+                    wsFileHandler.CommandExecuteStatus == IWCommandExecuteStatus.Cancelled) //both overrides translate to cancelDefault
                 {
                     cancelDefault = true;
                 }
-                else if (wsFileHandler.CommandExecuteStatus == IWCommandExecuteStatus.IW_CES_FAILED)
+                else if (wsFileHandler.CommandExecuteStatus == IWCommandExecuteStatus.Failed)
                 {
                     Log.Debug($"return : interface is true, but command {wBase.Name} failed");
                 }
@@ -490,26 +490,26 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 // IsServerReachable is called before the null test on PreferredServer. It
                 // therefore receives a possibly null server.
                 if (!IsServerReachable(ServerMgr.PreferredServer, false, false) || ServerMgr.PreferredServer == null ||
-                    ServerMgr.PreferredServer.IsConnected == IWEnumConnectionMode.IW_CM_OFFLINE)
+                    ServerMgr.PreferredServer.IsConnected == IWEnumConnectionMode.iwOffline)
                 {
                     // The Id is read without a null check here, although the later calls use
                     // ribbonControl?.Id.
-                    if (ribbonControl.Id == "imGrpOpenInfo" && BSOpenFilter == IWEnumBackStageViewFilter.IW_BSVF_UNDEFINED)
+                    if (ribbonControl.Id == "imGrpOpenInfo" && BSOpenFilter == IWEnumBackStageViewFilter.IWEnumBackStageViewFilter_None)
                     {
-                        BSOpenFilter = IWEnumBackStageViewFilter.IW_BSVF_NRTS;
+                        BSOpenFilter = IWEnumBackStageViewFilter.IWEnumBackStageViewFilter_DisconnectedServer;
                     }
-                    else if (ribbonControl.Id == "imGrpSaveInfo" && _enumBSSaveViewFilter == IWEnumBackStageViewFilter.IW_BSVF_UNDEFINED)
+                    else if (ribbonControl.Id == "imGrpSaveInfo" && _enumBSSaveViewFilter == IWEnumBackStageViewFilter.IWEnumBackStageViewFilter_None)
                     {
-                        _enumBSSaveViewFilter = IWEnumBackStageViewFilter.IW_BSVF_NRTS_CURRENT_APPLICATION;
+                        _enumBSSaveViewFilter = IWEnumBackStageViewFilter.IWEnumBackStageViewFilter_SaveDisconnectedServer;
                     }
                 }
-                else if (ribbonControl.Id == "imGrpOpenInfo" && BSOpenFilter == IWEnumBackStageViewFilter.IW_BSVF_UNDEFINED)
+                else if (ribbonControl.Id == "imGrpOpenInfo" && BSOpenFilter == IWEnumBackStageViewFilter.IWEnumBackStageViewFilter_None)
                 {
-                    BSOpenFilter = IWEnumBackStageViewFilter.IW_BSVF_WS_OPEN_ATTACHMENTS;
+                    BSOpenFilter = IWEnumBackStageViewFilter.IWEnumBackStageViewFilter_Recents;
                 }
-                else if (ribbonControl.Id == "imGrpSaveInfo" && _enumBSSaveViewFilter == IWEnumBackStageViewFilter.IW_BSVF_UNDEFINED)
+                else if (ribbonControl.Id == "imGrpSaveInfo" && _enumBSSaveViewFilter == IWEnumBackStageViewFilter.IWEnumBackStageViewFilter_None)
                 {
-                    _enumBSSaveViewFilter = IWEnumBackStageViewFilter.IW_BSVF_WS_CURRENT_APPLICATION;
+                    _enumBSSaveViewFilter = IWEnumBackStageViewFilter.IWEnumBackStageViewFilter_Clients;
                 }
             }
 
@@ -845,7 +845,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     // afterwards so the next caller starts empty.
                     _actionParams.ActionType = IWEnumBackstageViewActions.IW_BSVA_UNDEFINED;
                     _actionParams.ActionId = string.Empty;
-                    _actionParams.WSType = WSTypes.IW_UNDEFINED;
+                    _actionParams.WSType = WSTypes.WST_UNKNOWN;
                     _actionParams.WObject = null;
                     interfaceWSOpen.OnControlAction(ribbonControlID, viewFilter, out _actionParams);
                     // A command runs only if the backstage view reported an ActionId. A command
@@ -853,11 +853,11 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     // and any other type stays undefined.
                     if (!string.IsNullOrEmpty(_actionParams.ActionId))
                     {
-                        ops = IWEnumAttemptFileOperation.IW_OF_UNDEFINED;
+                        ops = IWEnumAttemptFileOperation.IW_ATTEMPT_OPERATION_NONE;
                         switch (_actionParams.ActionType)
                         {
                             case IWEnumBackstageViewActions.IW_BSVA_COMMAND:
-                                ops = IWEnumAttemptFileOperation.IW_OF_OPEN;
+                                ops = IWEnumAttemptFileOperation.IW_ATTEMPT_OPEN;
                                 break;
                             case IWEnumBackstageViewActions.IW_BSVA_WAPPLICATION:
                                 ops = IWEnumAttemptFileOperation.IW_OF_CHANGE_APPLICATION;
@@ -867,7 +867,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     }
                     _actionParams.ActionType = IWEnumBackstageViewActions.IW_BSVA_UNDEFINED;
                     _actionParams.ActionId = string.Empty;
-                    _actionParams.WSType = WSTypes.IW_UNDEFINED;
+                    _actionParams.WSType = WSTypes.WST_UNKNOWN;
                     _actionParams.WObject = null;
                 }
             }

@@ -161,7 +161,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     // UNKNOWN is accepted only for documents, so Limit can take a documents view
                     // out of the unknown state. No matters counterpart is tested.
                     if (BSOpenFilter == IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_ALL ||
-                        BSOpenFilter == IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_UNKNOWN ||
+                        BSOpenFilter == IWEnumBackStageViewFilter.IWEnumBackStageViewFilter_None ||
                         BSOpenFilter == IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_LOCAL)
                     {
                         if (boolReachable)

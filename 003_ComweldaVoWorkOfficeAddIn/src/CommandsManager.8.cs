@@ -158,7 +158,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 return;
 			}
 
-			IWEnumCallbackStatusType status = IWEnumCallbackStatusType.IW_CALLBACKSTATUS_CONTINUE;
+			IWEnumCallbackStatusType status = IWEnumCallbackStatusType.Continue;
 			// This tells the host that its built-in open is replaced. It is reset to false only
 			// when the command is disabled, which leaves the host's default open in place.
 			CancelDefault = true;
@@ -190,7 +190,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					g_objWSExtensibility.Fire_CommandPreExecute(wsOpenFiles, ref UI, ref status);
 				}
 
-				if (status == IWEnumCallbackStatusType.IW_CALLBACKSTATUS_CANCEL)
+				if (status == IWEnumCallbackStatusType.Cancel)
 				{
 					Cancel = true;
 					Log.TraceExit();
@@ -206,7 +206,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
 				// A result of 1 or a cancel status both count as a user cancel. Extensions are
 				// notified, and no files are returned.
-				if (execResult == 1 || wsOpenFiles.CommandExecuteStatus == IWCommandExecuteStatus.IW_EXEC_STATUS_CANCEL)
+				if (execResult == 1 || wsOpenFiles.CommandExecuteStatus == IWCommandExecuteStatus.Cancelled)
 				{
 					Cancel = true;
 					if (g_objWSExtensibility != null)
@@ -231,7 +231,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
 					// An extension can still veto the result after success. The file list then
 					// stays null and nothing is opened.
-					if (status != IWEnumCallbackStatusType.IW_CALLBACKSTATUS_CANCEL)
+					if (status != IWEnumCallbackStatusType.Cancel)
 					{
 						wFilesToOpen = wAddinFiles;
 					}
@@ -488,7 +488,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			// On cancel or a result of -1, the file the command prepared is released again.
 			if (cancelOpen || openDocResult == -1)
 			{
-				IWCommandExecuteStatus execStatus = IWCommandExecuteStatus.IW_EXEC_STATUS_ENABLED;
+				IWCommandExecuteStatus execStatus = IWCommandExecuteStatus.None;
 				this._fileReleaseManager.ReleaseExistingFile(wFilesToOpen, wFilesToOpen.FullName, ref cancelOpen, ref execStatus, false);
 				return false;
 			}
@@ -703,7 +703,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				WAddinFiles filesToOpen = wsOpenFiles.FilesToOpen as WAddinFiles;
 				if (filesToOpen != null && filesToOpen.Count == 1)
 				{
-					IWEnumCallbackStatusType status = IWEnumCallbackStatusType.IW_CALLBACKSTATUS_CONTINUE;
+					IWEnumCallbackStatusType status = IWEnumCallbackStatusType.Continue;
 					this.g_objWSExtensibility?.Fire_CommandPostExecuteSucceeded(wsOpenFiles, ref status);
 
 					outFile = filesToOpen.ItemByIndex(0);
@@ -762,7 +762,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				Log.Debug($"There is one FilesToOpen: {filesToReopen.Count} : FileOp: {openType}.");
 				foreach (IWDocument wDocToReopen in filesToReopen)
 				{
-					execStatus = IWCommandExecuteStatus.IW_EXEC_STATUS_ENABLED;
+					execStatus = IWCommandExecuteStatus.None;
 					// The entry for the opened document is reused when the paths match. Otherwise
 					// an entry for the other path is looked up or added.
 					IWAddinFile addInFile = objDocumentBeingOpened;

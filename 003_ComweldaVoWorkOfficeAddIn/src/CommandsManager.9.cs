@@ -367,14 +367,14 @@ namespace Com.weldaVo.WorkOfficeAddIn
             if (wFile != null)
             {
                 //it looks like that WAddinFile could not recognized this file type,so return null document.
-                if (wFile.FileType == EnumFileType.IW_FILETYPE_UNKNOWN)
+                if (wFile.FileType == EnumFileType.Unknown)
                 {
                     (wFile as IWAddinFileCache)?.DisposeCachedOfficeDocument();
                     Log.TraceExit("return null : not supported type.", (int)EnumIWApplication.IW_APPLICATION_WAUTOOFFICE);
                     return null;
                 }
 
-                if (checkWorkDrive && wFile.FileType == EnumFileType.IW_FILETYPE_WORK_DRIVE)
+                if (checkWorkDrive && wFile.FileType == EnumFileType.Drive)
                 {
                     if (wFile.DriveDocument?.DocumentProfile != null)
                     {
@@ -563,7 +563,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 SnapConnect(imanServer);
             }
 
-            return refreshToken && (imanServer.IsConnected == IWEnumConnectionMode.CONNECTED);
+            return refreshToken && (imanServer.IsConnected == IWEnumConnectionMode.eOnline);
         }
 
         public void UpdateLinkStreamInfo(IWDocument wDoc, object objOfficeDocument, string fullName)

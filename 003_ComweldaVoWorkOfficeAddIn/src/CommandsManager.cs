@@ -160,8 +160,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
             ServerMgr.PreferredServerChanged += Instance_PreferredServerChanged;
 
-            BSOpenFilter = IWEnumBackStageViewFilter.WEnumBackStageViewFilterUnassigned;
-           _enumBSSaveViewFilter = IWEnumBackStageViewFilter.WEnumBackStageViewFilterUnassigned;
+            BSOpenFilter = IWEnumBackStageViewFilter.IWEnumBackStageViewFilter_None;
+           _enumBSSaveViewFilter = IWEnumBackStageViewFilter.IWEnumBackStageViewFilter_None;
             _openedFiles = new List<string>();
 
             // This timer is created in both modes, unlike the close-monitor timer.
@@ -320,12 +320,12 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
             if(server == null)
             {
-                return IWEnumConnectionMode.WOffline;
+                return IWEnumConnectionMode.iwOffline;
             }
 
             // Only a server reporting WNotConnected gets a reachability probe, with UI refresh and
             // token refresh. The returned mode is read after that probe.
-            if (server.IsConnected == IWEnumConnectionMode.WNotConnected)
+            if (server.IsConnected == IWEnumConnectionMode.iwOffline)
             {
                 IsServerReachable(server, true, true);
             }
@@ -624,7 +624,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             if (string.Compare(ribbonID, "weldaVo.GetWServers", StringComparison.OrdinalIgnoreCase) == 0)
             {
                 if(ServerMgr.PreferredServer != null
-                    && ServerMgr.PreferredServer.IsConnected == IWEnumConnectionMode.WConnected)
+                    && ServerMgr.PreferredServer.IsConnected == IWEnumConnectionMode.eOnline)
                 {
                     resBmp = Resources.ResourceManager.GetObject("Connect");
                 }
@@ -643,15 +643,15 @@ namespace Com.weldaVo.WorkOfficeAddIn
             // A filter radio shows as selected when its group's current filter matches it. Work
             // and WorkRecent both select FilterTypeAll on the open page, and Offline and
             // OfflineRecent both select FilterTypeOffline.
-            if (ribbonID == "imGrpOpenInfo.FilterTypeAll" && BSOpenFilter == IWEnumBackStageViewFilter.WEnumBackStageViewFilterWork ||
-                        ribbonID == "imGrpOpenInfo.FilterTypeLimit" && BSOpenFilter == IWEnumBackStageViewFilter.WEnumBackStageViewFilterWorkLimitedToMatter ||
-                        ribbonID == "imGrpOpenInfo.FilterTypeAll" && BSOpenFilter == IWEnumBackStageViewFilter.WEnumBackStageViewFilterWorkRecent ||
-                        ribbonID == "imGrpOpenInfo.FilterTypeLimit" && BSOpenFilter == IWEnumBackStageViewFilter.WEnumBackStageViewFilterWorkRecentLimitedToMatter ||
-                        ribbonID == "imGrpOpenInfo.FilterTypeOffline" && BSOpenFilter == IWEnumBackStageViewFilter.WEnumBackStageViewFilterOfflineRecent ||
-                        ribbonID == "imGrpOpenInfo.FilterTypeOffline" && BSOpenFilter == IWEnumBackStageViewFilter.WEnumBackStageViewFilterOffline ||
-                        ribbonID == "imGrpSaveInfo.FilterTypeAll" && _enumBSSaveViewFilter == IWEnumBackStageViewFilter.WEnumBackStageViewFilterWorkRecent ||
-                        ribbonID == "imGrpSaveInfo.FilterTypeLimit" && _enumBSSaveViewFilter == IWEnumBackStageViewFilter.WEnumBackStageViewFilterWorkRecentLimitedToMatter ||
-                        ribbonID == "imGrpSaveInfo.FilterTypeOffline" && _enumBSSaveViewFilter == IWEnumBackStageViewFilter.WEnumBackStageViewFilterOfflineRecent
+            if (ribbonID == "imGrpOpenInfo.FilterTypeAll" && BSOpenFilter == IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_ALL ||
+                        ribbonID == "imGrpOpenInfo.FilterTypeLimit" && BSOpenFilter == IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_LIMITED ||
+                        ribbonID == "imGrpOpenInfo.FilterTypeAll" && BSOpenFilter == IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_ALL ||
+                        ribbonID == "imGrpOpenInfo.FilterTypeLimit" && BSOpenFilter == IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_LIMITED ||
+                        ribbonID == "imGrpOpenInfo.FilterTypeOffline" && BSOpenFilter == IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_LOCAL ||
+                        ribbonID == "imGrpOpenInfo.FilterTypeOffline" && BSOpenFilter == IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_LOCAL ||
+                        ribbonID == "imGrpSaveInfo.FilterTypeAll" && _enumBSSaveViewFilter == IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_ALL ||
+                        ribbonID == "imGrpSaveInfo.FilterTypeLimit" && _enumBSSaveViewFilter == IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_LIMITED ||
+                        ribbonID == "imGrpSaveInfo.FilterTypeOffline" && _enumBSSaveViewFilter == IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_LOCAL
                         )
             {
                 resBmp = Resources.ResourceManager.GetObject("rdSelected");
@@ -670,10 +670,10 @@ namespace Com.weldaVo.WorkOfficeAddIn
             {
                 // Unassigned counts as the documents view, so the documents button is highlighted
                 // before any filter is chosen.
-                if (BSOpenFilter == IWEnumBackStageViewFilter.WEnumBackStageViewFilterWork ||
-                    BSOpenFilter == IWEnumBackStageViewFilter.WEnumBackStageViewFilterOffline ||
-                    BSOpenFilter == IWEnumBackStageViewFilter.WEnumBackStageViewFilterWorkLimitedToMatter ||
-                    BSOpenFilter == IWEnumBackStageViewFilter.WEnumBackStageViewFilterUnassigned)
+                if (BSOpenFilter == IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_ALL ||
+                    BSOpenFilter == IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_LOCAL ||
+                    BSOpenFilter == IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_LIMITED ||
+                    BSOpenFilter == IWEnumBackStageViewFilter.IWEnumBackStageViewFilter_None)
                 {
                     resBmp = Resources.ResourceManager.GetObject("documents_color");
                 }
@@ -687,10 +687,10 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 // On the save page, Unassigned counts as the folder view, so the save folder
                 // button starts highlighted.
                 if ((ribbonID == "imTopButtons.BrowseFolders" &&
-                   BSOpenFilter == IWEnumBackStageViewFilter.WEnumBackStageViewFilterFolder) ||
+                   BSOpenFilter == IWEnumBackStageViewFilter.ENUM_VF_DOCUMENT_FOLDER) ||
                     (ribbonID == "imTopSaveButtons.BrowseFolders" &&
-                        (_enumBSSaveViewFilter == IWEnumBackStageViewFilter.WEnumBackStageViewFilterFolder ||
-                            _enumBSSaveViewFilter == IWEnumBackStageViewFilter.WEnumBackStageViewFilterUnassigned)))
+                        (_enumBSSaveViewFilter == IWEnumBackStageViewFilter.ENUM_VF_DOCUMENT_FOLDER ||
+                            _enumBSSaveViewFilter == IWEnumBackStageViewFilter.IWEnumBackStageViewFilter_None)))
                 {
                     resBmp = Resources.ResourceManager.GetObject("folder_color");
                 }
@@ -703,14 +703,14 @@ namespace Com.weldaVo.WorkOfficeAddIn
                            ribbonID == "imTopSaveButtons.BrowseMatters")
             {
                 if ((ribbonID == "imTopButtons.BrowseMatters" &&
-                                        (BSOpenFilter == IWEnumBackStageViewFilter.WEnumBackStageViewFilterWorkRecent ||
-                                         BSOpenFilter == IWEnumBackStageViewFilter.WEnumBackStageViewFilterOfflineRecent ||
-                                         BSOpenFilter == IWEnumBackStageViewFilter.WEnumBackStageViewFilterWorkRecentLimitedToMatter))
+                                        (BSOpenFilter == IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_ALL ||
+                                         BSOpenFilter == IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_LOCAL ||
+                                         BSOpenFilter == IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_LIMITED))
                     ||
                      (ribbonID == "imTopSaveButtons.BrowseMatters" &&
-                                        (_enumBSSaveViewFilter == IWEnumBackStageViewFilter.WEnumBackStageViewFilterWorkRecent ||
-                                         _enumBSSaveViewFilter == IWEnumBackStageViewFilter.WEnumBackStageViewFilterOfflineRecent ||
-                                         _enumBSSaveViewFilter == IWEnumBackStageViewFilter.WEnumBackStageViewFilterWorkRecentLimitedToMatter)))
+                                        (_enumBSSaveViewFilter == IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_ALL ||
+                                         _enumBSSaveViewFilter == IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_LOCAL ||
+                                         _enumBSSaveViewFilter == IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_LIMITED)))
                 {
                     resBmp = Resources.ResourceManager.GetObject("matters_color");
                 }
@@ -721,7 +721,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             else if (ribbonID == "imTopButtons.BrowseFavorites")
             {
-                if (BSOpenFilter == IWEnumBackStageViewFilter.WEnumBackStageViewFilterFavorite)
+                if (BSOpenFilter == IWEnumBackStageViewFilter.ENUM_OPEN_VF_FAVORITES)
                 {
                     resBmp = Resources.ResourceManager.GetObject("favorites_color");
                 }

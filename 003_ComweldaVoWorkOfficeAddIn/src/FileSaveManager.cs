@@ -356,13 +356,13 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				}
 				_cmdMgr.RemoveCachedFile(wCurrentFile);
 				Cancel = false;
-				IWEnumCallbackStatusType cmdOpCallback = IWEnumCallbackStatusType.iwContinue;
+				IWEnumCallbackStatusType cmdOpCallback = IWEnumCallbackStatusType.Continue;
 				_cmdMgr.GetAddinCommandExtensibility()?.Fire_DocumentBeforeSaveAsOptions(wCurrentFile.Object, _cmdMgr.WOptions, _cmdMgr.ContextItems, ref cmdOpCallback);
-				if (cmdOpCallback == IWEnumCallbackStatusType.iwCancel)
+				if (cmdOpCallback == IWEnumCallbackStatusType.Cancel)
 				{
 					Cancel = true;
 					CancelDefault = false;
-					Log.Debug("cmdOpCallback == IWEnumCallbackStatusType.iwCancel by DocumentBeforeSaveAsOptions event.");
+					Log.Debug("cmdOpCallback == IWEnumCallbackStatusType.Cancel by DocumentBeforeSaveAsOptions event.");
 					_cmdMgr.ContextItems.RemoveByName("weldaVo.SelectedWObject");
 					Log.TraceExit();
 					return null;
@@ -381,11 +381,11 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					Log.TraceExit();
 					return null;
 				}
-				if (virtualDocumentPreSave == 1L || ((IWCommand)wSave2Server).CommandExecuteStatus == IWCommandExecuteStatus.iwCanceled)
+				if (virtualDocumentPreSave == 1L || ((IWCommand)wSave2Server).CommandExecuteStatus == IWCommandExecuteStatus.Cancelled)
 				{
 					Cancel = true;
 					CancelDefault = true;
-					Log.Debug("SaveToweldaVo: wSave2Server.CommandExecuteStatus == IWCommandExecuteStatus.iwCanceled, canceled by the user.");
+					Log.Debug("SaveToweldaVo: wSave2Server.CommandExecuteStatus == IWCommandExecuteStatus.Cancelled, canceled by the user.");
 					_cmdMgr.ContextItems.RemoveByName("weldaVo.SelectedWObject");
 					_cmdMgr.UpdateGlobalCache(wSave2Server);
 					Log.TraceExit();
@@ -504,7 +504,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			if (SaveVirtualFileLocally(virtualDoc, wCurrentFile, exportAsFixedFormatParameters, ref Cancel))
 			{
 				_cmdMgr.RemoveCachedFile(virtualDoc.FilePath);
-				if (wCurrentFile.FileType == EnumFileType.iwFileTypeOLEObject && wCurrentFile.DriveDocument?.DocumentProfile?.content_type=="5" && wCurrentFile.DriveDocument.DocumentProfile.HasWorkSiteLink && WOfficeSettings.OleLinking.FeatureEnabled)
+				if (wCurrentFile.FileType == EnumFileType.Drive && wCurrentFile.DriveDocument?.DocumentProfile?.content_type=="5" && wCurrentFile.DriveDocument.DocumentProfile.HasWorkSiteLink && WOfficeSettings.OleLinking.FeatureEnabled)
 				{
 					virtualDoc.InheritiMangeLink(wCurrentFile.DriveDocument.DocumentProfile);
 				}
@@ -541,7 +541,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
 		public bool HandleFileClose(IWAddinFile wAddinFile, ref bool Cancel)
 		{
-			IWCommandExecuteStatus status = IWCommandExecuteStatus.iwNone;
+			IWCommandExecuteStatus status = IWCommandExecuteStatus.None;
 			// A document listed in the conflict map is being saved from SavenSyncToweldaVo.
 			// Closing it during that save unlocks it with conflict detection switched off, and the
 			// flag is removed right away so later unlocks check conflicts again. wAddinFile and
@@ -674,7 +674,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				}
 				long returnCode = wSave2Server.Execute();
 				// A return code of 1 or a cancelled command status both count as cancel.
-				Cancel = (returnCode == 1 || ((IWCommand)wSave2Server).CommandExecuteStatus == IWCommandExecuteStatus.iwCanceled);
+				Cancel = (returnCode == 1 || ((IWCommand)wSave2Server).CommandExecuteStatus == IWCommandExecuteStatus.Cancelled);
 				if (Cancel)
 				{
 					Log.TraceExit();
@@ -904,7 +904,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 		{
 			// The default is to check the document in. A fixed-format export, or an existing file
 			// that Office does not have open, leaves the lock unchanged.
-			IWEnumFileLockOption result = IWEnumFileLockOption.iwFileLockOption_CheckIn;
+			IWEnumFileLockOption result = IWEnumFileLockOption.iwFileUnlock;
 			if (exportAsFixedFormatParameters != null)
 			{
 				result = IWEnumFileLockOption.iwFileLockOption_DoNotDoAnything;

@@ -299,7 +299,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				auditCommand.Initialize(leftContextItems);
 
 				leftContextItems.Add("weldaVo.SelectedWObject", document);
-				leftContextItems.Add("weldaVo.AuditTrailType", IWinterfaces.IWDocumentHistoryType.DocumentHistory_Edited);
+				leftContextItems.Add("weldaVo.AuditTrailType", IWinterfaces.IWDocumentHistoryType.iwHistoryEdit);
 				leftContextItems.Add("weldaVo.AuditEditDuration", duration);
 
 				// Success needs both a non-error return and the audit-inserted status; either

@@ -56,7 +56,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			driveDoc = null;
 			ngcFile = null;
 
-			EnumFileType fileType = EnumFileType.Type_Unknown;
+			EnumFileType fileType = EnumFileType.Unknown;
 
 			try
 			{
@@ -74,7 +74,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				{
 					Log.Debug("xxx.tmp file, ignored");
 					Log.TraceExit(fileType.ToString());
-					return EnumFileType.Type_Temporary;
+					return EnumFileType.Temporary;
 				}			
 
 				if (!getDatabase && _inspectedFiles.ContainsKey(lookupKey))
@@ -84,16 +84,16 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
 					// Drive and Unknown entries are rechecked so a file that has since become a
 					// drive document is upgraded to Drive.
-					if (fileType == EnumFileType.Type_Drive || fileType == EnumFileType.Type_Unknown)
+					if (fileType == EnumFileType.Drive || fileType == EnumFileType.Unknown)
 					{
 						driveDoc = iwObjects.WGlobals.DriveDocumentFactory.CreateDocumentByFilePath(fullFileName);
-						if (driveDoc != null && fileType == EnumFileType.Type_Unknown)
+						if (driveDoc != null && fileType == EnumFileType.Unknown)
 						{
-							fileType = EnumFileType.Type_Drive;
+							fileType = EnumFileType.Drive;
 							_inspectedFiles[lookupKey] = fileType;
 						}
 					}
-					else if (fileType == EnumFileType.Type_Ngc)
+					else if (fileType == EnumFileType.NgcFile)
 					{
 						if (NgcUtility.IsNgcFile(fullFileName, out ngcFile))
 							_inspectedFiles[lookupKey] = fileType;
@@ -101,7 +101,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
 					// A cached Temporary entry is dropped once the file is in the recent list, and
 					// the full inspection below runs again.
-					if (fileType == EnumFileType.Type_Temporary && WDocumentManager.IsDocumentInRecent(null, fullFileName))
+					if (fileType == EnumFileType.Temporary && WDocumentManager.IsDocumentInRecent(null, fullFileName))
 					{
 						_inspectedFiles.Remove(lookupKey);
 					}
@@ -118,12 +118,12 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					if (getDatabase)
 						database = codoc.DatabaseName;
 
-					fileType = EnumFileType.Type_Codoc;
+					fileType = EnumFileType.SharePointCoauthoredDocument;
 				}
 
 				// Checks run in priority order: coauthored, managed or portable, Ngc, email, then
 				// drive; a later check runs only while the type is still Unknown or Temporary.
-				if (fileType == EnumFileType.Type_Unknown || fileType == EnumFileType.Type_Temporary)
+				if (fileType == EnumFileType.Unknown || fileType == EnumFileType.Temporary)
 				{
 					if (FileUtil.FileExists(fullFileName) == 1)
 					{
@@ -135,28 +135,28 @@ namespace Com.weldaVo.WorkOfficeAddIn
 								database = wDoc.Database;
 
 							fileType = WPortableManager.IsPortableDocument(wDoc) ?
-										EnumFileType.Type_Portable : EnumFileType.Type_WeldaVo;
+										EnumFileType.Offline : EnumFileType.Online;
 						}
-						else if(fileType == EnumFileType.Type_Unknown && FileUtil.FileSize(fullFileName) > 0)
+						else if(fileType == EnumFileType.Unknown && FileUtil.FileSize(fullFileName) > 0)
 						{
 							// A non-empty file with no profile is treated as Temporary so the
 							// email and drive checks can still reclassify it.
-							fileType = EnumFileType.Type_Temporary;
+							fileType = EnumFileType.Temporary;
 						}	
 					}
 				}
 
-				if (fileType == EnumFileType.Type_Unknown)
+				if (fileType == EnumFileType.Unknown)
 				{
 					if (NgcUtility.IsNgcFile(fullFileName, out ngcFile))
 					{
 						ngcFile.ReadOnly = BaseOfficeAppPatcher.IsDocumentReadOnly(oApp, oDocument);
 						wDoc = ngcFile.GetWDocument();
-						fileType = EnumFileType.Type_Ngc;
+						fileType = EnumFileType.NgcFile;
 					}
 				}
 
-				if (fileType == EnumFileType.Type_Unknown || fileType == EnumFileType.Type_Temporary)
+				if (fileType == EnumFileType.Unknown || fileType == EnumFileType.Temporary)
 				{
 					// check for email
 					string documentCustomXmlParts = BaseOfficeAppPatcher.GetWMailFileProperties(oApp, oDocument, iwObjects.WServerMgr.Instance.PreferredServer?.LoginUser?.email);
@@ -168,16 +168,16 @@ namespace Com.weldaVo.WorkOfficeAddIn
 							database = mailFileProperties.Database;
 						}
 
-						fileType = EnumFileType.Type_Email;
+						fileType = EnumFileType.SmartDocument;
 					}
 				}
 
-				if (fileType == EnumFileType.Type_Temporary)
+				if (fileType == EnumFileType.Temporary)
 				{
 					driveDoc = iwObjects.WGlobals.DriveDocumentFactory.CreateDocumentByFilePath(fullFileName);
 					if (driveDoc != null)
 					{
-						fileType = EnumFileType.Type_Drive;
+						fileType = EnumFileType.Drive;
 					}
 				}
 

@@ -222,9 +222,9 @@ namespace Com.weldaVo.WorkOfficeAddIn
             IExportAsFixedFormatParams pFixedFormat = args.FixedFormatParams;
             // The file type is resolved only when still unknown, and the result is stored back on
             // the file.
-            if (preSaveFile.FileType == EnumFileType.EnumNone)
+            if (preSaveFile.FileType == EnumFileType.Unknown)
                 preSaveFile.FileType = OfficeFileInspector.GetFileType(args.OfficeApplication, preSaveFile.Object, preSaveFile.FullName);
-            if (preSaveFile.FileType != EnumFileType.EnumDocument)
+            if (preSaveFile.FileType != EnumFileType.Online)
                 return false;
 
             if (preSaveFile.ReadOnly)

@@ -245,7 +245,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
             // 3) In any other case verify file type in not set by IWAddinFile instance self and
             // set it as weldaVo Work file type
-            if (wAddinFile.FileType == EnumFileType.DriveFile && wAddinFile.DriveDocument is null)
+            if (wAddinFile.FileType == EnumFileType.Drive && wAddinFile.DriveDocument is null)
             {
                 wAddinFile.FileType = OfficeFileInspector.GetFileType(_cmdMgr.Application, officeObject, fileName, out _, out var wDriveDocument, out _);
                 wAddinFile.DriveDocument = wDriveDocument;

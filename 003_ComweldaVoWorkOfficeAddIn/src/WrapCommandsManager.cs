@@ -333,7 +333,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
                 // The filter is reset to none before the control action runs, and the same value
                 // is then passed to UpdateOpenMenu below.
-                this.wsCmdMgr.BSOpenFilter = IWEnumBackStageViewFilter.imBackStageOpenFilterNone;
+                this.wsCmdMgr.BSOpenFilter = IWEnumBackStageViewFilter.IWEnumBackStageViewFilter_None;
                 IWEnumAttemptFileOperation eAttemptResult = default(IWEnumAttemptFileOperation);
                 IWAddinFiles wAddinFiles;
                 // Switch context

@@ -161,8 +161,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
                         weldaVo.IWInterfaces.IWCommandExecuteStatus status = 0;
                         _wsCmdMgr.HandleOpenedFile(wAddinFile, ref status,
 	                        IsWorkbookVisible(workbook) && !BaseOfficeAppPatcher.IsDocumentReadOnly(_xlThisAddin.Application, workbook)
-		                        ? weldaVo.IWInterfaces.IWEnumAttemptFileOperation.E_ATTEMPT_CHECKOUT
-		                        : weldaVo.IWInterfaces.IWEnumAttemptFileOperation.E_ATTEMPT_DRIVE_LOCAL_ONLY, out var activeAddInFile,
+		                        ? weldaVo.IWInterfaces.IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT
+		                        : weldaVo.IWInterfaces.IWEnumAttemptFileOperation.IW_ATTEMPT_READONLY, out var activeAddInFile,
                             out _, out _);
                         RaiseOfficeFileOpenEvent(activeAddInFile);
 
@@ -193,7 +193,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     if (currentWb != null)
                     {
 	                    var wAddinFile = _wsCmdMgr.GetOrAddWAddinFile(currentWb, currentWb.FullName, false);
-                        if (wAddinFile != null && wAddinFile.FileType == weldaVo.IWInterfaces.EnumFileType.EnumSmartDocument)
+                        if (wAddinFile != null && wAddinFile.FileType == weldaVo.IWInterfaces.EnumFileType.SmartDocument)
                         {
                             // smart document is opened
                             HandleOpenedSmartDocumentOnStartup(wAddinFile, pvw);
@@ -210,7 +210,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					if (currentWb != null)
 					{
 						var wAddinFile = _wsCmdMgr.GetOrAddWAddinFile(currentWb, currentWb.FullName);
-						if (wAddinFile != null && wAddinFile.FileType == weldaVo.IWInterfaces.EnumFileType.EnumSmartDocument)
+						if (wAddinFile != null && wAddinFile.FileType == weldaVo.IWInterfaces.EnumFileType.SmartDocument)
 						{
 							// smart document is opened
 							HandleOpenedSmartDocumentOnStartup(wAddinFile, pvw);
@@ -248,7 +248,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 }
                 // A file closed because of an NDA status is closed through its protected view
                 // window if there is one, and otherwise by path.
-                if (status == weldaVo.IWInterfaces.IWCommandExecuteStatus.EnumFileClosedDueNDA)
+                if (status == weldaVo.IWInterfaces.IWCommandExecuteStatus.FileClosed)
                 {
                     if (pvw != null)
                     {
@@ -414,28 +414,28 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			var wAddinFile = _wsCmdMgr.GetOrAddWAddinFile(Wb, fileFullName);
 			switch (wAddinFile?.FileType)
 			{
-				case weldaVo.IWInterfaces.EnumFileType.EnumOnlineFile:
-				case weldaVo.IWInterfaces.EnumFileType.EnumNgcFile:
+				case weldaVo.IWInterfaces.EnumFileType.Online:
+				case weldaVo.IWInterfaces.EnumFileType.NgcFile:
 					OnOnlineWorkbookOpen(wAddinFile, ref fileFullName, out activeFileClosed);
 					if (!activeFileClosed)
 					{
 						_wsCmdMgr.HandleOleLinksOnOpen(wAddinFile);
 					}
                     break;
-				case weldaVo.IWInterfaces.EnumFileType.EnumOfflineFile:
+				case weldaVo.IWInterfaces.EnumFileType.Offline:
 					OnOfflineWorkbookOpen(wAddinFile, out activeFileClosed);
 					break;
-				case weldaVo.IWInterfaces.EnumFileType.EnumSmartDocument:
+				case weldaVo.IWInterfaces.EnumFileType.SmartDocument:
 					OnSmartWorkbookOpen(wAddinFile, out activeFileClosed);
 					break;
-				case weldaVo.IWInterfaces.EnumFileType.EnumCoAuthoredFile:
+				case weldaVo.IWInterfaces.EnumFileType.SharePointCoauthoredDocument:
 					OnCoauthoredWorkbookOpen(wAddinFile);
 					break;
-				case weldaVo.IWInterfaces.EnumFileType.EnumDriveFile:
+				case weldaVo.IWInterfaces.EnumFileType.Drive:
 					IWAddinDetectConflictWithDrive outAddinDetectConflictWithDrive;
 					_wsCmdMgr.DetectConflictWithDrive(wAddinFile, wAddinFile.ReadOnly || !IsWorkbookVisible(Wb)
-						? weldaVo.IWInterfaces.IWEnumAttemptFileOperation.E_ATTEMPT_DRIVE_LOCAL_ONLY
-						: weldaVo.IWInterfaces.IWEnumAttemptFileOperation.E_ATTEMPT_CHECKOUT, 
+						? weldaVo.IWInterfaces.IWEnumAttemptFileOperation.IW_ATTEMPT_READONLY
+						: weldaVo.IWInterfaces.IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT, 
 						out outAddinDetectConflictWithDrive, out activeFileClosed);
 					if (!activeFileClosed)
 					{
@@ -494,8 +494,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				return;
 			}
             if (!_wsCmdMgr.DetectConflictWithDrive(addinFile, addinFile.ReadOnly || !IsWorkbookVisible(readonlyWb)
-				    ? weldaVo.IWInterfaces.IWEnumAttemptFileOperation.E_ATTEMPT_DRIVE_LOCAL_ONLY
-				    : weldaVo.IWInterfaces.IWEnumAttemptFileOperation.E_ATTEMPT_CHECKOUT, out _, out activeFileClosed))
+				    ? weldaVo.IWInterfaces.IWEnumAttemptFileOperation.IW_ATTEMPT_READONLY
+				    : weldaVo.IWInterfaces.IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT, out _, out activeFileClosed))
             {
                 UpdateWindowCaption(addinFile);
             }
@@ -517,7 +517,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 weldaVo.IWInterfaces.IWCommandExecuteStatus status = 0;
                 IWAddinFile activeAddInFile;
                 _wsCmdMgr.HandleOpenedSmartDocument(addinFile, ref status, out activeAddInFile);
-                if (status == weldaVo.IWInterfaces.IWCommandExecuteStatus.EnumFileClosedDueNDA && activeAddInFile != null)
+                if (status == weldaVo.IWInterfaces.IWCommandExecuteStatus.FileClosed && activeAddInFile != null)
                 {
 					activeFileClosed = true;
 					_wsCmdMgr.OfficeApplication.CloseFile(addinFile.FullName);
@@ -561,10 +561,10 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
             _wsCmdMgr.HandleOpenedFile(wAddinFile, ref status,
                 wb.ReadOnly || !IsWorkbookVisible(wb)
-                    ? weldaVo.IWInterfaces.IWEnumAttemptFileOperation.E_ATTEMPT_DRIVE_LOCAL_ONLY
-                    : weldaVo.IWInterfaces.IWEnumAttemptFileOperation.E_ATTEMPT_CHECKOUT, out activeAddInFile,
+                    ? weldaVo.IWInterfaces.IWEnumAttemptFileOperation.IW_ATTEMPT_READONLY
+                    : weldaVo.IWInterfaces.IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT, out activeAddInFile,
                     out _, out activeFileClosed);
-            if (status == weldaVo.IWInterfaces.IWCommandExecuteStatus.EnumFileClosedDueNDA && activeAddInFile != null)
+            if (status == weldaVo.IWInterfaces.IWCommandExecuteStatus.FileClosed && activeAddInFile != null)
             {
 	            // If the document that ended up open has a different path from the one Excel
 	            // opened, the original workbook is closed. Its cache entry and recent-file entry
@@ -579,7 +579,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					if (_wsCmdMgr.HandleFileClose(wb, fileFullName, activeAddInFile.FullName, ref alreadyClosingOld,
 						ref closeStatus, false, false))
                     {
-                        if (closeStatus != weldaVo.IWInterfaces.IWCommandExecuteStatus.EnumFileCloseCancelled)
+                        if (closeStatus != weldaVo.IWInterfaces.IWCommandExecuteStatus.Cancelled)
                         {
                             _wsCmdMgr.RemoveCachedFile(wAddinFile);
 							OnOfficeFileClose?.Invoke(this, new OfficeDocumentCallbackEventArgs(wb, fileFullName));
@@ -703,15 +703,15 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					return;
 				}
 
-				if (wAddinFile == null || wAddinFile.FileType == weldaVo.IWInterfaces.EnumFileType.EnumClosedByUser ||
-					wAddinFile.FileType == weldaVo.IWInterfaces.EnumFileType.EnumNewFile)
+				if (wAddinFile == null || wAddinFile.FileType == weldaVo.IWInterfaces.EnumFileType.Temporary ||
+					wAddinFile.FileType == weldaVo.IWInterfaces.EnumFileType.Unknown)
 				{
 					weldaVo.Utilities.Log.TraceExit($@"weldaVo will not support {fileFullName} for this event.");
 					return;
 				}
 
-				if (wAddinFile.FileType != weldaVo.IWInterfaces.EnumFileType.EnumOnlineFile &&
-				    wAddinFile.FileType != weldaVo.IWInterfaces.EnumFileType.EnumDriveFile)
+				if (wAddinFile.FileType != weldaVo.IWInterfaces.EnumFileType.Online &&
+				    wAddinFile.FileType != weldaVo.IWInterfaces.EnumFileType.Drive)
 				{
 					weldaVo.Utilities.Log.TraceExit($@"{fileFullName} will not be supported in this event due to type is : {wAddinFile.FileType}.");
 					return;
@@ -727,8 +727,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 
 				switch (wAddinFile.FileType)
 				{
-					case weldaVo.IWInterfaces.EnumFileType.EnumOnlineFile:
-					case weldaVo.IWInterfaces.EnumFileType.EnumDriveFile:
+					case weldaVo.IWInterfaces.EnumFileType.Online:
+					case weldaVo.IWInterfaces.EnumFileType.Drive:
 						OnOnlineWorkbookBeforePrint(wAddinFile, ref Cancel, out workBooks);
 						break;
 				}
@@ -794,7 +794,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             bool allPages = false;
             object oPrintOption = weldaVo.iwObjects.WOptionsManager.GetOptionValue(weldaVo.iwObjects.WServerMgr.Instance.Options, "audit", "AuditExcelPrintPages", 
-				weldaVo.IWInterfaces.IWEnumAuditPrintPageType.IWEnumAuditPrintPageTypeAll.ToString());
+				weldaVo.IWInterfaces.IWEnumAuditPrintPageType.AllPages.ToString());
             if (oPrintOption != null)
             {
                 string printOption = (string)Convert.ChangeType(oPrintOption, typeof(string));
@@ -802,7 +802,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 // all select full-print auditing. The Current value is compared case-sensitively.
                 if (string.Compare(printOption, "All", StringComparison.OrdinalIgnoreCase) == 0
                     || string.Compare(printOption, "IWEnumAuditPrintPageType.All", StringComparison.OrdinalIgnoreCase) == 0 // for servers cached e.g. by WC
-                    || string.Compare(printOption, weldaVo.IWInterfaces.IWEnumAuditPrintPageType.IWEnumAuditPrintPageTypeCurrent.ToString(), StringComparison.Ordinal) == 0)
+                    || string.Compare(printOption, weldaVo.IWInterfaces.IWEnumAuditPrintPageType.AllPages.ToString(), StringComparison.Ordinal) == 0)
                 {
                     allPages = true;
                 }
@@ -823,7 +823,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			_wsCmdMgr.GetAddinCommandExtensibility().Fire_DocumentBeforePrint(
 				wAddinFile!.Object, _wsCmdMgr.WOptions, _wsCmdMgr.ContextItems, out CBState);
             // A cancel from the callback stops the print before anything is audited.
-            if (CBState == weldaVo.IWInterfaces.IWEnumCallbackStatusType.IWEnumCallbackStatusTypeCancel)
+            if (CBState == weldaVo.IWInterfaces.IWEnumCallbackStatusType.Cancel)
             {
                 Cancel = true;
                 return;
@@ -831,7 +831,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
             // A callback result of CompleteContinue audits with 0 unless full-print auditing is
             // set. In that case the value from the Excel 4 macro is used instead.
-            if (CBState == weldaVo.IWInterfaces.IWEnumCallbackStatusType.IWEnumCallbackStatusTypeCompleteContinue && !allPages)
+            if (CBState == weldaVo.IWInterfaces.IWEnumCallbackStatusType.Continue && !allPages)
             {
                 _wsCmdMgr.FilePrintOut(wAddinFile, 0);
             }
@@ -884,8 +884,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				}
 
 				var wAddinFile = _wsCmdMgr.GetOrAddWAddinFile(Wb, fileFullName, false);
-				if (wAddinFile == null || wAddinFile.FileType == weldaVo.IWInterfaces.EnumFileType.EnumClosedByUser ||
-				    wAddinFile.FileType == weldaVo.IWInterfaces.EnumFileType.EnumNewFile)
+				if (wAddinFile == null || wAddinFile.FileType == weldaVo.IWInterfaces.EnumFileType.Temporary ||
+				    wAddinFile.FileType == weldaVo.IWInterfaces.EnumFileType.Unknown)
 				{
                     Raise_PluginBeforeSaveEvent(Wb, SaveAsUI, wAddinFile?.WDocument, ref Cancel);
 					weldaVo.Utilities.Log.TraceExit($@"BeforeSave : file {fileFullName}'s FileType is not supported.");
@@ -935,10 +935,10 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				
                 switch (wAddinFile.FileType)
 				{
-					case weldaVo.IWInterfaces.EnumFileType.EnumOnlineFile:
+					case weldaVo.IWInterfaces.EnumFileType.Online:
 						OnOnlineWorkbookBeforeSave(Wb, srcWorkSiteDocument);
                         break;
-                    case weldaVo.IWInterfaces.EnumFileType.EnumDriveFile:
+                    case weldaVo.IWInterfaces.EnumFileType.Drive:
                         _wsCmdMgr.OnDriveFileBeforeSave(wAddinFile);
                         break;
                 }
@@ -1212,7 +1212,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
 				weldaVo.Utilities.Log.Debug($@"BeforeClose: - WeldaVo IWEnumCallbackStatusType's status :{CBState}");
 
-				if (CBState == weldaVo.IWInterfaces.IWEnumCallbackStatusType.IWEnumCallbackStatusTypeCancel)
+				if (CBState == weldaVo.IWInterfaces.IWEnumCallbackStatusType.Cancel)
 				{
 					weldaVo.Utilities.Log.Debug($@"Closing the workbook : {fileFullName} has been canceled.");
 					Cancel = true;
@@ -1331,9 +1331,9 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     }
 
                     weldaVo.IWInterfaces.EnumFileType fileType = OfficeFileInspector.GetFileType(_xlThisAddin.Application, Wb, Wb.FullName, out var databaseName, out weldaVo.IWInterfaces.IWDocument wDoc, out weldaVo.IWInterfaces.IWDriveDocument wDriveDocument, out weldaVo.IWInterfaces.IWNgcFile wNgcFile);
-                    if (fileType == weldaVo.IWInterfaces.EnumFileType.EnumOnlineFile ||
-                        fileType == weldaVo.IWInterfaces.EnumFileType.EnumOfflineFile ||
-                        fileType == weldaVo.IWInterfaces.EnumFileType.EnumSmartDocument)
+                    if (fileType == weldaVo.IWInterfaces.EnumFileType.Online ||
+                        fileType == weldaVo.IWInterfaces.EnumFileType.Offline ||
+                        fileType == weldaVo.IWInterfaces.EnumFileType.SmartDocument)
                     {
                         Com.weldaVo.iwCommandUtilities.WDocProfileManager.WriteDocumentProfile(wDoc, Wb.FullName);
                     }
@@ -1359,10 +1359,10 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
                     switch (fileType)
                     {
-                        case weldaVo.IWInterfaces.EnumFileType.EnumOnlineFile:
+                        case weldaVo.IWInterfaces.EnumFileType.Online:
                             OnOnlineProtectedViewWindowOpen(Pvw, Wb);
                             break;
-                        case weldaVo.IWInterfaces.EnumFileType.EnumSmartDocument:
+                        case weldaVo.IWInterfaces.EnumFileType.SmartDocument:
                             OnSmartProtectedViewWindowOpen(Pvw, Wb);
                             break;
                     }
@@ -1392,7 +1392,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             IWAddinFile addinFile = _wsCmdMgr.GetOrAddWAddinFile(wb, wb.FullName, false);
             IWAddinFile activeAddInFile;
             _wsCmdMgr.HandleOpenedSmartDocument(addinFile, ref status, out activeAddInFile);
-            if (status == weldaVo.IWInterfaces.IWCommandExecuteStatus.EnumFileClosedDueNDA)
+            if (status == weldaVo.IWInterfaces.IWCommandExecuteStatus.FileClosed)
             {
                 Pvw.Close();
             }
@@ -1456,10 +1456,10 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     wAddinFile = _wsCmdMgr.GetOrAddWAddinFile(Wb, Wb.FullName, false);
                     switch (wAddinFile?.FileType)
                     {
-                        case weldaVo.IWInterfaces.EnumFileType.EnumOnlineFile:
+                        case weldaVo.IWInterfaces.EnumFileType.Online:
                             OnOnlineProtectedViewWindowBeforeEdit(wAddinFile);
                             break;
-                        case weldaVo.IWInterfaces.EnumFileType.EnumDriveFile:
+                        case weldaVo.IWInterfaces.EnumFileType.Drive:
                             // update the pane
                             OnWorkDriveProtectedViewWindowBeforeEdit(Pvw, Wb, wAddinFile.DriveDocument);
                             break;
@@ -1525,7 +1525,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
             bool alreadyClosing;
             IWAddinDetectConflictWithDrive wAddinDetectConflictWithDrive;
-            _wsCmdMgr.DetectConflictWithDrive(wAddinFile, weldaVo.IWInterfaces.IWEnumAttemptFileOperation.E_ATTEMPT_CHECKOUT, out wAddinDetectConflictWithDrive, out alreadyClosing);
+            _wsCmdMgr.DetectConflictWithDrive(wAddinFile, weldaVo.IWInterfaces.IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT, out wAddinDetectConflictWithDrive, out alreadyClosing);
             (wAddinFile as IWAddinFileCache)?.DisposeCachedOfficeDocument();
         }
 
@@ -1601,10 +1601,10 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
                     switch (OfficeFileInspector.GetFileType(_xlThisAddin.Application, Wb, fileFullName))
                     {
-                        case weldaVo.IWInterfaces.EnumFileType.EnumOnlineFile:
+                        case weldaVo.IWInterfaces.EnumFileType.Online:
                             OnOnlineProtectedViewWindowBeforeClose(Wb, fileFullName, ref Cancel);
                             break;
-                        case weldaVo.IWInterfaces.EnumFileType.EnumDriveFile:
+                        case weldaVo.IWInterfaces.EnumFileType.Drive:
                             AddDocumentToPostProtected(fileFullName);
                             break;
                     }
@@ -1693,8 +1693,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
 		{
             var appXl = _xlThisAddin.Application;
             if (addinFile != null && addinFile.Object != null && appXl.Visible 
-				&& addinFile.FileType != weldaVo.IWInterfaces.EnumFileType.EnumClosedByUser 
-				&& addinFile.FileType != weldaVo.IWInterfaces.EnumFileType.EnumNewFile )
+				&& addinFile.FileType != weldaVo.IWInterfaces.EnumFileType.Temporary 
+				&& addinFile.FileType != weldaVo.IWInterfaces.EnumFileType.Unknown )
             {
                 _wsCmdMgr.UpdateWindowCaption(addinFile.Object, addinFile.FullName);
             }
@@ -1952,11 +1952,11 @@ namespace Com.weldaVo.WorkOfficeAddIn
 								fileFullName, ref Cancel, ref status, false, false);
 
 							weldaVo.Utilities.Log.Debug($@"Excel::SaveDirtyWorkbooks:  - is AutoVersioning Succeeded: {AutoVersioningSucceeded}");
-							if (AutoVersioningSucceeded && status != weldaVo.IWInterfaces.IWCommandExecuteStatus.EnumFileCloseCancelled)
+							if (AutoVersioningSucceeded && status != weldaVo.IWInterfaces.IWCommandExecuteStatus.Cancelled)
 							{
 								OnOfficeFileClose?.Invoke(this, new OfficeDocumentCallbackEventArgs(Wb, string.Empty));
 							}
-							else if (status != weldaVo.IWInterfaces.IWCommandExecuteStatus.EnumSuccessNoVersioning)
+							else if (status != weldaVo.IWInterfaces.IWCommandExecuteStatus.Failed)
 							{
 								// bug 3137502 - handle cases where the document was saved but the versioning was never triggered (bad profile)
 								// the only cases we have seen where this happens is where the profile has a con db mismatch
@@ -2046,12 +2046,12 @@ namespace Com.weldaVo.WorkOfficeAddIn
 						Wb.FullName, ref Cancel, ref status, false, false);
 				}
 
-				if (AutoVersioningSucceeded && status != weldaVo.IWInterfaces.IWCommandExecuteStatus.EnumFileCloseCancelled)
+				if (AutoVersioningSucceeded && status != weldaVo.IWInterfaces.IWCommandExecuteStatus.Cancelled)
 				{
 					// raise OnClose event to notify plugins
 					OnOfficeFileClose?.Invoke(this, new OfficeDocumentCallbackEventArgs(Wb, string.Empty));
 				}
-				else if (status != weldaVo.IWInterfaces.IWCommandExecuteStatus.EnumSuccessNoVersioning)
+				else if (status != weldaVo.IWInterfaces.IWCommandExecuteStatus.Failed)
 				{
 					// bug 3137502 - handle cases where the document was saved but the versioning was never triggered (bad profile)
 					// the only cases we have seen where this happens is where the profile has a con db mismatch
@@ -2095,7 +2095,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			// the method returns before the local save switch runs.
 			if (addinFile?.WDocument != null && addinFile.WDocument.Is_Declared && !Wb.ReadOnly)
 			{
-				_wsCmdMgr.SaveToweldaVo(addinFile, null, weldaVo.IWInterfaces.IWEnumSaveDisposition.E_SAVE_DISPO_SAME_DOC,
+				_wsCmdMgr.SaveToweldaVo(addinFile, null, weldaVo.IWInterfaces.IWEnumSaveDisposition.iwSaveAsNewVersion,
 					appXl.Visible, string.Empty, out isRecordDeclared, out Cancel);
 				(addinFile as IWAddinFileCache)?.DisposeCachedOfficeDocument();
 				weldaVo.Utilities.Log.TraceExit($@"File {fileFullName} has been declared as a record. Save as new version cancelled flag = {Cancel}");
@@ -2116,7 +2116,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				case 0: // save the file to the workspace		
 					weldaVo.Utilities.Log.Debug($@"Save {addinFile?.FullName} as a new document to WorkSite");
 
-					_wsCmdMgr.SaveToweldaVo(addinFile, null, weldaVo.IWInterfaces.IWEnumSaveDisposition.E_SAVE_DISPO_NEW_DOC,
+					_wsCmdMgr.SaveToweldaVo(addinFile, null, weldaVo.IWInterfaces.IWEnumSaveDisposition.WS_SaveDisposition_NewDoc,
 						appXl.Visible, string.Empty, out isRecordDeclared, out Cancel);
 
 					break;
@@ -2141,7 +2141,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					if (Wb.Saved)
 					{
 						// Bug 13573: Check the stream info even if it is a new file.
-						if ((addinFile?.FileType != weldaVo.IWInterfaces.EnumFileType.EnumDriveFile))
+						if ((addinFile?.FileType != weldaVo.IWInterfaces.EnumFileType.Drive))
 						{
 							_wsCmdMgr.UpdateLinkStreamInfo(addinFile);
 						}
@@ -2498,9 +2498,9 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 // Files closed by the user, and new files, are skipped only if they have a path.
                 // Unsaved new workbooks without a path carry on, so they can still be offered for
                 // saving.
-                if (wAddinFile is { FileType: weldaVo.IWInterfaces.EnumFileType.EnumClosedByUser }
+                if (wAddinFile is { FileType: weldaVo.IWInterfaces.EnumFileType.Temporary }
                     ||
-                    wAddinFile is {FileType: weldaVo.IWInterfaces.EnumFileType.EnumNewFile})
+                    wAddinFile is {FileType: weldaVo.IWInterfaces.EnumFileType.Unknown})
                 {
                     if (!string.IsNullOrEmpty(Wb.Path))
                     {
@@ -2525,7 +2525,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					// 'temp.xls' any file that has no profile even if it has not been saved yet 
 					// should not run _wsCmdMgr.UpdateLinkStreamInfo (), even though 
 					// attemptSaveNonWorkFiles flag is true 
-					if (wAddinFile is { FileType: weldaVo.IWInterfaces.EnumFileType.EnumDriveFile } == false)
+					if (wAddinFile is { FileType: weldaVo.IWInterfaces.EnumFileType.Drive } == false)
 					{
 						_wsCmdMgr.UpdateLinkStreamInfo(wAddinFile);
 					}
@@ -2533,7 +2533,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
 				// Drive files are saved if dirty and then closed by the drive handler here. The
 				// method returns false so the general close path does not process them again.
-				if (wAddinFile is {FileType: weldaVo.IWInterfaces.EnumFileType.EnumDriveFile})
+				if (wAddinFile is {FileType: weldaVo.IWInterfaces.EnumFileType.Drive})
 				{
 					// Bug 13481 - Excel Automation close doc auto saves the doc though user chooses not to save
 					if (!Wb.Saved)
@@ -2607,7 +2607,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
 							if (_wsCmdMgr.HandleFileClose(null, fileFullName, ref alreadyClosing,
 								    ref closeFileStatus, false, false) &&
-							    closeFileStatus != weldaVo.IWInterfaces.IWCommandExecuteStatus.EnumFileCloseCancelled)
+							    closeFileStatus != weldaVo.IWInterfaces.IWCommandExecuteStatus.Cancelled)
 							{
 								// update the event so the plugin update after save and the latestVersion button in the Insta toolbar
 								OnOfficeFileUpdated?.Invoke(this,
@@ -2616,7 +2616,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 							}
 
 							// file is no longer declared as a work document
-							if (remove && closeFileStatus == weldaVo.IWInterfaces.IWCommandExecuteStatus.EnumFileNotSaved)
+							if (remove && closeFileStatus == weldaVo.IWInterfaces.IWCommandExecuteStatus.Failed)
 							{
 								remove = false;
 							}
@@ -2741,8 +2741,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
                                 if (addinDoc is weldaVo.IWInterfaces.IWExcelDocument excelDoc && !excelDoc.IsProtected())
                                 {
                                     IWAddinFile addinFile = _wsCmdMgr.GetOrAddWAddinFile(addinDoc.NativeObject, preProcessedFileName);
-                                    if (addinFile?.FileType == weldaVo.IWInterfaces.EnumFileType.EnumOnlineFile
-                                        || addinFile?.FileType == weldaVo.IWInterfaces.EnumFileType.EnumDriveFile)
+                                    if (addinFile?.FileType == weldaVo.IWInterfaces.EnumFileType.Online
+                                        || addinFile?.FileType == weldaVo.IWInterfaces.EnumFileType.Drive)
                                     {
                                         bool activeFileClosed;
                                         OnOnlineWorkbookOpen(addinFile, ref preProcessedFileName, out activeFileClosed);

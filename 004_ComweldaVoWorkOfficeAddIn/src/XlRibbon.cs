@@ -603,7 +603,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 return;
             }
 
-            IWEnumAttemptFileOperation attemptFileOp = IWEnumAttemptFileOperation.ATTEMPTED_FILE_OPERATION_NONE;
+            IWEnumAttemptFileOperation attemptFileOp = IWEnumAttemptFileOperation.IW_ATTEMPT_OPERATION_NONE;
             Application xlApp = _xlThisAddin.Application;
             AddinInterfaces.IWAddinFiles newfiles = null;
             object files = null;
@@ -659,7 +659,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             if (UpgradeDocument(ribbonControlId))
                 return;
 
-            IWEnumAttemptFileOperation attemptFileOp = IWEnumAttemptFileOperation.ATTEMPTED_FILE_OPERATION_NONE;
+            IWEnumAttemptFileOperation attemptFileOp = IWEnumAttemptFileOperation.IW_ATTEMPT_OPERATION_NONE;
             Application xlApp = _xlThisAddin.Application;
             AddinInterfaces.IWAddinFiles newfiles = null;
             object files = null;
@@ -1029,7 +1029,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
         {
             try
             {
-                IWEnumAttemptFileOperation attemptFileOp = IWEnumAttemptFileOperation.ATTEMPTED_FILE_OPERATION_NONE;
+                IWEnumAttemptFileOperation attemptFileOp = IWEnumAttemptFileOperation.IW_ATTEMPT_OPERATION_NONE;
                 Application xlApp = _xlThisAddin.Application;
                 AddinInterfaces.IWAddinFiles newfiles = null;
                 object files = null;
@@ -1439,7 +1439,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             DocWebControl docWebCtrl = docTaskPane.Control as DocWebControl;
             // The URL is loaded only for a reachable, connected server that is not in homepage
             // mode; otherwise the pane keeps what it already showed.
-            if ((docWebCtrl != null) && (server != null) && _wsCmdMgr.IsServerReachable(server, true, true) && (server.IsConnected != IWEnumConnectionMode.homepage))
+            if ((docWebCtrl != null) && (server != null) && _wsCmdMgr.IsServerReachable(server, true, true) && (server.IsConnected != IWEnumConnectionMode.iwOffline))
             {
                 docWebCtrl.InitDocumentUrl(baseUrl, docURL, server.Token, officeDoc.FullName);
                 docWebCtrl.PatchKeyboardFocus = true;

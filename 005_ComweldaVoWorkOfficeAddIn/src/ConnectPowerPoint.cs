@@ -209,7 +209,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     }
                     // Presentations in protected view are handled first, before the regular
                     // presentations collection.
-                    HandleOpenedPresentation(pvw.Presentation, IWEnumAttemptFileOperation.FILE_OPERATION_CHECK_PROMPTLY, out activeFileClosed);
+                    HandleOpenedPresentation(pvw.Presentation, IWEnumAttemptFileOperation.IW_ATTEMPT_FILE_OPEN_PROTECTEDMODE, out activeFileClosed);
                 }
                 foreach (PowerPoint.Presentation pres in _pptThisAddin.Application.Presentations)
                 {
@@ -222,8 +222,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     HandleOpenedPresentation(
                         pres,
                         pres.ReadOnly == Microsoft.Office.Core.MsoTriState.msoTrue
-                            ? IWEnumAttemptFileOperation.FILE_OPERATION_READ_STATUS_ONLY
-                            : IWEnumAttemptFileOperation.FILE_OPERATION_CHECK_WRITE_STATUS,
+                            ? IWEnumAttemptFileOperation.IW_ATTEMPT_READONLY
+                            : IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT,
                         out activeFileClosed);
                 }
             }
@@ -253,25 +253,25 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 string preProcessedFileName = pres.FullName;
                 newFile = _wsCmdMgr.GetOrAddWAddinFile(pres, pres.FullName);
 
-                IWCommandExecuteStatus status = IWCommandExecuteStatus.SUCCESS;
+                IWCommandExecuteStatus status = IWCommandExecuteStatus.None;
 
                 bool isVisible = pres.Application.Visible == Microsoft.Office.Core.MsoTriState.msoTrue;
                 // The operation passed here is derived from visibility and read-only state alone;
                 // the attempt parameter is used only for the drive-conflict step below.
                 _wsCmdMgr.HandleOpenedFile(newFile, ref status,
-                    isVisible && pres.ReadOnly != Microsoft.Office.Core.MsoTriState.msoTrue ? IWEnumAttemptFileOperation.FILE_OPERATION_CHECK_WRITE_STATUS : IWEnumAttemptFileOperation.FILE_OPERATION_READ_STATUS_ONLY,
+                    isVisible && pres.ReadOnly != Microsoft.Office.Core.MsoTriState.msoTrue ? IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT : IWEnumAttemptFileOperation.IW_ATTEMPT_READONLY,
                     out IWAddinFile outNewFile, out IWAddinDetectConflictWithDrive outWDetectFile, out activeFileClosed);
                 // The original presentation is closed only when the open was cancelled and a file
                 // under a different name (case-insensitive) took its place.
-                if (status == IWCommandExecuteStatus.CANCEL
+                if (status == IWCommandExecuteStatus.FileClosed
                     && outNewFile != null
                     && !string.Equals(preProcessedFileName, outNewFile.FullName, StringComparison.OrdinalIgnoreCase))
                 {
-                    IWCommandExecuteStatus status1 = IWCommandExecuteStatus.SUCCESS;
+                    IWCommandExecuteStatus status1 = IWCommandExecuteStatus.None;
                     bool cancel = false;
                     if (_wsCmdMgr.HandleFileClose(pres, preProcessedFileName, outNewFile.FullName, ref cancel, ref status1, false, false))
                     {
-                        if (status1 != IWCommandExecuteStatus.FAILURE)
+                        if (status1 != IWCommandExecuteStatus.Cancelled)
                         {
                             activeFileClosed = true;
                             // The replaced file goes on the post-open list so a timer closes it
@@ -490,8 +490,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 // A null add-in file falls to default, like an unsupported file type.
                 switch (wAddin?.FileType)
                 {
-                    case EnumFileType.ONLINE:
-                    case EnumFileType.COAUTHORING:
+                    case EnumFileType.Online:
+                    case EnumFileType.NgcFile:
                         OnOnlinePresentationOpen(wAddin, out activeFileClosed);
                         // OLE links are handled only when the presentation stayed open; a closed
                         // one has no links to update.
@@ -500,18 +500,18 @@ namespace Com.weldaVo.WorkOfficeAddIn
                             _wsCmdMgr.HandleOleLinksOnOpen(wAddin);
                         }
                         break;
-                    case EnumFileType.OFFLINE:
+                    case EnumFileType.Offline:
                         OnOfflinePresentationOpen(wAddin, out activeFileClosed);
                         break;
-                    case EnumFileType.SMART:
+                    case EnumFileType.SmartDocument:
                         OnSmartPresentationOpen(wAddin, out activeFileClosed);
                         break;
-                    case EnumFileType.COAUTHORED:
+                    case EnumFileType.SharePointCoauthoredDocument:
                         // Co-authored files only get their caption updated; there is no conflict
                         // or status handling for them.
                         OnCoauthoredPresentationOpen(Pres);
                         break;
-                    case EnumFileType.DRIVE:
+                    case EnumFileType.Drive:
                         OnWorkDrivePresentationOpen(wAddin, out activeFileClosed);
                         if (!activeFileClosed)
                         {
@@ -618,14 +618,14 @@ namespace Com.weldaVo.WorkOfficeAddIn
             if (!BaseOfficeAppPatcher.IsProtectedViewActivated(_pptThisAddin.Application, wAddinFile.Object)
                 && !ShouldIgnoreSmartDocument(wAddinFile.FullName))
             {
-                IWCommandExecuteStatus status1 = IWCommandExecuteStatus.SUCCESS;
+                IWCommandExecuteStatus status1 = IWCommandExecuteStatus.None;
                 // The native object is kept before the call because wAddinFile may be replaced by
                 // newFile.
                 object pvw = wAddinFile.Object;
                 _wsCmdMgr.HandleOpenedSmartDocument(wAddinFile, ref status1, out IWAddinFile newFile);
                 // A cancel together with a replacement file means the opened copy must be closed;
                 // it is closed from a timer, not inside the open event.
-                if (status1 == IWCommandExecuteStatus.CANCEL && newFile != null)
+                if (status1 == IWCommandExecuteStatus.FileClosed && newFile != null)
                 {
                     activeFileClosed = true;
                     BackgroundCloseDocument(pvw);
@@ -650,8 +650,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
             // Offline files with read-only state only have their status read; writable ones have
             // their write status checked.
             DetectingDriveConflictOnOpen(addinFile, addinFile.ReadOnly
-                ? IWEnumAttemptFileOperation.FILE_OPERATION_READ_STATUS_ONLY
-                : IWEnumAttemptFileOperation.FILE_OPERATION_CHECK_WRITE_STATUS,
+                ? IWEnumAttemptFileOperation.IW_ATTEMPT_READONLY
+                : IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT,
                 out activeFileClosed);
         }
 
@@ -671,8 +671,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             HandleOpenedPresentation(pres,
                 addinFile.ReadOnly
-                    ? IWEnumAttemptFileOperation.FILE_OPERATION_READ_STATUS_ONLY
-                    : IWEnumAttemptFileOperation.FILE_OPERATION_CHECK_WRITE_STATUS,
+                    ? IWEnumAttemptFileOperation.IW_ATTEMPT_READONLY
+                    : IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT,
                 out activeFileClosed);
         }
 
@@ -680,7 +680,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
         {
             // Drive files always have their write status checked, whatever their read-only state.
             DetectingDriveConflictOnOpen(addinFile,
-                IWEnumAttemptFileOperation.FILE_OPERATION_CHECK_WRITE_STATUS,
+                IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT,
                 out activeFileClosed);
         }
         private void DetectingDriveConflictOnOpen(IWAddinFile addinFile, IWEnumAttemptFileOperation op, out bool activeFileClosed)
@@ -726,7 +726,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             if (!string.IsNullOrEmpty(wAddinDetectFile.TargetFile2Close))
             {
                 IWAddinFile newFile = _wsCmdMgr.GetOrAddWAddinFile(null, wAddinDetectFile.TargetFile2Close);
-                IWCommandExecuteStatus status0 = IWCommandExecuteStatus.SUCCESS;
+                IWCommandExecuteStatus status0 = IWCommandExecuteStatus.None;
                 // Only a close that succeeded and was not cancelled notifies subscribers and
                 // queues the target.
                 if (_wsCmdMgr.HandleFileClose(newFile.Object, wAddinDetectFile.TargetFile2Close, out bool outCancel, out status0, false, false)
@@ -858,15 +858,15 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 // third-party and unknown files.
                 Raise_PluginPrintEvent(Pres, wAddinFile?.WDocument);
                 if (wAddinFile == null ||
-                    wAddinFile.FileType == EnumFileType.THIRDPARTY ||
-                    wAddinFile.FileType == EnumFileType.UNKNOWN)
+                    wAddinFile.FileType == EnumFileType.Temporary ||
+                    wAddinFile.FileType == EnumFileType.Unknown)
                 {
                     Log.TraceExit("abort, reason: null add-in file object or not supported add-in file type");
                     return;
                 }
                 // Print auditing applies only to online and drive files, and only when the audit
                 // option is on (default on).
-                if (!(wAddinFile.FileType == EnumFileType.ONLINE || wAddinFile.FileType == EnumFileType.DRIVE)
+                if (!(wAddinFile.FileType == EnumFileType.Online || wAddinFile.FileType == EnumFileType.Drive)
                     || !_wsCmdMgr.IsOptionEnabled("audit", "EnableAuditPowerPointPrint", true))
                 {
                     Log.TraceExit("abort, reason: not supported add-in file type or print auditing is disabled");
@@ -884,8 +884,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
                 switch (wAddinFile.FileType)
                 {
-                    case EnumFileType.ONLINE:
-                    case EnumFileType.DRIVE:
+                    case EnumFileType.Online:
+                    case EnumFileType.Drive:
                         OnOnlinePresentationPrint(wAddinFile);
                         break;
                 }
@@ -950,22 +950,22 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 // enum name.
                 if (string.Compare(s, "All", true) == 0
                     || string.Compare(s, "IWEnumAuditPrintPageType.All", true) == 0
-                    || string.Compare(s, IWEnumAuditPrintPageType.PAll.ToString()) == 0)
+                    || string.Compare(s, IWEnumAuditPrintPageType.AllPages.ToString()) == 0)
                 {
                     isEnabled = true;
                 }
             }
 
-            IWEnumCallbackStatusType status1 = IWEnumCallbackStatusType.SUCCESS;
+            IWEnumCallbackStatusType status1 = IWEnumCallbackStatusType.Continue;
             // Extensions may cancel the print audit; CANCEL skips it.
             _wsCmdMgr.GetAddinCommandExtensibility().Fire_DocumentBeforePrint(wAddinFile.Object, _wsCmdMgr.WOptions, _wsCmdMgr.ContextItems, out status1);
-            if (status1 == IWEnumCallbackStatusType.CANCEL)
+            if (status1 == IWEnumCallbackStatusType.Cancel)
             {
                 return;
             }
 
             //fire audit events first then open print dialog
-            if (status1 == IWEnumCallbackStatusType.SUCCESS)
+            if (status1 == IWEnumCallbackStatusType.Continue)
             {
                 if (!isEnabled)
                 {
@@ -1019,8 +1019,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 Raise_PluginBeforeSaveEvent(Pres, wDoc, ref Cancel);
 
                 if (wAddinFile == null
-                    || wAddinFile.FileType == EnumFileType.THIRDPARTY
-                    || wAddinFile.FileType == EnumFileType.UNKNOWN
+                    || wAddinFile.FileType == EnumFileType.Temporary
+                    || wAddinFile.FileType == EnumFileType.Unknown
                     || Cancel)
                 {
                     Log.TraceExit("abort, reason: null add-in file object, not supported add-in file type or cancelled");
@@ -1042,12 +1042,12 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
                 switch (wAddinFile.FileType)
                 {
-                    case EnumFileType.ONLINE:
+                    case EnumFileType.Online:
                         // Online presentations are queued for the post-save check together with
                         // the profile held before the save.
                         OnOnlinePresentationBeforeSave(Pres, wDoc);
                         break;
-                    case EnumFileType.DRIVE:
+                    case EnumFileType.Drive:
                         _wsCmdMgr.OnDriveFileBeforeSave(wAddinFile);
                         break;
                 }
@@ -1247,7 +1247,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 wAddinFile = _wsCmdMgr.GetOrAddWAddinFile(Pres, fileName);
                 // Third-party and unknown types go through only when the presentation is new.
                 if (wAddinFile == null
-                    || ((wAddinFile.FileType == EnumFileType.THIRDPARTY || wAddinFile.FileType == EnumFileType.UNKNOWN) && !IsNewPresentation(Pres)))
+                    || ((wAddinFile.FileType == EnumFileType.Temporary || wAddinFile.FileType == EnumFileType.Unknown) && !IsNewPresentation(Pres)))
                 {
                     Raise_PluginBeforeCloseEvent(Pres, wAddinFile, ref Cancel);
                     Log.TraceExit(string.Format("This file {0}'s type {1} don't need to be supported. Cancel: {2}.", fileName, wAddinFile?.FileType, Cancel));
@@ -1267,13 +1267,13 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 }
 
                 //InternalPresentationBeforeClose() is handling internally as it has condition to check whether the latest version is being linked or not.
-                if (!IsNewPresentation(Pres) && ((PowerPoint.Presentation)Pres).Saved == Microsoft.Office.Core.MsoTriState.msoTrue && wAddinFile.FileType != EnumFileType.DRIVE)
+                if (!IsNewPresentation(Pres) && ((PowerPoint.Presentation)Pres).Saved == Microsoft.Office.Core.MsoTriState.msoTrue && wAddinFile.FileType != EnumFileType.Drive)
                 {
                     _wsCmdMgr.UpdateLinkStreamInfo(wAddinFile);
                 }
                 // Drive files skip the close prompt and auto-versioning here; they are handled in
                 // PresentationCloseFinal.
-                if (wAddinFile != null && wAddinFile.FileType == EnumFileType.DRIVE)
+                if (wAddinFile != null && wAddinFile.FileType == EnumFileType.Drive)
                 {
                     Log.TraceExit("Return false, will not handle weldaVo Drive at " + fileName + ".");
                     return;
@@ -1297,12 +1297,12 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 }
 
                 Log.Debug("Fire DocumentBeforeClose events");
-                IWEnumCallbackStatusType status0 = IWEnumCallbackStatusType.SUCCESS;
+                IWEnumCallbackStatusType status0 = IWEnumCallbackStatusType.Continue;
                 // Extensions may cancel the close before the save prompt is shown.
                 _wsCmdMgr.GetAddinCommandExtensibility().Fire_DocumentBeforeClose(Pres, _wsCmdMgr.WOptions, _wsCmdMgr.ContextItems, out status0);
                 Log.Debug(string.Format("BeforeClose: - WeldaVo IWEnumCallbackStatusType's status :{0}", status0));
 
-                if (status0 == IWEnumCallbackStatusType.CANCEL)
+                if (status0 == IWEnumCallbackStatusType.Cancel)
                 {
                     Log.Debug("Closing the presentation : " + fileName + " has been canceled.");
                     Cancel = true;
@@ -1439,8 +1439,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 wAddin = _wsCmdMgr.GetOrAddWAddinFile(Pres, fileName);
                 wDoc = wAddin?.WDocument;
                 if (wAddin == null ||
-                    wAddin.FileType == EnumFileType.THIRDPARTY ||
-                    wAddin.FileType == EnumFileType.UNKNOWN)
+                    wAddin.FileType == EnumFileType.Temporary ||
+                    wAddin.FileType == EnumFileType.Unknown)
                 {
                     Log.TraceExit(string.Format("This file {0}'s type {1} don't need to be supported. saved : {2} ", fileName, wAddin?.FileType, Pres.Saved));
                     return;
@@ -1448,7 +1448,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 // Link stream info is refreshed only for existing, saved, non-drive files.
                 if (!IsNewPresentation(Pres) && ((PowerPoint.Presentation)Pres).Saved == Microsoft.Office.Core.MsoTriState.msoTrue)
                 {
-                    if (wAddin?.FileType != EnumFileType.DRIVE)
+                    if (wAddin?.FileType != EnumFileType.Drive)
                     {
                         _wsCmdMgr.UpdateLinkStreamInfo(wAddin);
                     }
@@ -1596,8 +1596,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
                 wAddin = _wsCmdMgr.GetOrAddWAddinFile(Pres, Pres.FullName);
                 if (wAddin == null ||
-                    wAddin.FileType == EnumFileType.THIRDPARTY ||
-                    wAddin.FileType == EnumFileType.UNKNOWN)
+                    wAddin.FileType == EnumFileType.Temporary ||
+                    wAddin.FileType == EnumFileType.Unknown)
                 {
                     Raise_PluginCloseFinalEvent(Pres, wAddin?.WDocument);
                     Log.TraceExit(string.Format("This file {0}'s type {1} don't need to be supported. ", FullName, wAddin?.FileType));
@@ -1606,7 +1606,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 IWDocument wDoc = wAddin.WDocument;
                 if (Pres.Saved == Microsoft.Office.Core.MsoTriState.msoTrue)
                 {
-                    if (wAddin.FileType != EnumFileType.DRIVE)
+                    if (wAddin.FileType != EnumFileType.Drive)
                     {
                         _wsCmdMgr.UpdateLinkStreamInfo(wAddin);
                     }
@@ -1630,16 +1630,16 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
                 switch (wAddin.FileType)
                 {
-                    case EnumFileType.ONLINE:
-                    case EnumFileType.OFFLINE:
-                    case EnumFileType.SMART:
-                    case EnumFileType.COAUTHORING:
+                    case EnumFileType.Online:
+                    case EnumFileType.Offline:
+                    case EnumFileType.SmartDocument:
+                    case EnumFileType.NgcFile:
                         Log.Debug("fire OnOfficeFileClose event, file: " + Pres.FullName);
                         OnOfficeFileClose?.Invoke(this, new OfficeDocumentCallbackEventArgs(Pres, Pres.FullName));
                         break;
                     // Drive files get their close handling here, then the same notification as the
                     // other types.
-                    case EnumFileType.DRIVE:
+                    case EnumFileType.Drive:
                         _wsCmdMgr.HandleDriveFileBeforeClose(wAddin);
                         Log.Debug("fire OnOfficeFileClose event, file: " + Pres.FullName);
                         OnOfficeFileClose?.Invoke(this, new OfficeDocumentCallbackEventArgs(Pres, Pres.FullName));
@@ -1698,9 +1698,9 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     }
                 }
                 EnumFileType fileType = OfficeFileInspector.GetFileType(_pptThisAddin.Application, Pres, Pres.FullName, out string databaseName, out IWDocument wDoc, out IWDriveDocument wDriveDocument, out IWNgcFile wNgcFile);
-                if (fileType == EnumFileType.ONLINE
-                    || fileType == EnumFileType.OFFLINE
-                    || fileType == EnumFileType.SMART)
+                if (fileType == EnumFileType.Online
+                    || fileType == EnumFileType.Offline
+                    || fileType == EnumFileType.SmartDocument)
                 {
                     // The profile is written for online, offline and smart files even if the
                     // server check below then aborts.
@@ -1724,10 +1724,10 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 }
                 switch (fileType)
                 {
-                    case EnumFileType.ONLINE:
+                    case EnumFileType.Online:
                         OnOnlineProtectedViewWindowOpen(Pvw, Pres);
                         break;
-                    case EnumFileType.SMART:
+                    case EnumFileType.SmartDocument:
                         OnSmartProtectedViewWindowOpen(Pvw, Pres);
                         break;
                 }
@@ -1751,12 +1751,12 @@ namespace Com.weldaVo.WorkOfficeAddIn
         private void OnSmartProtectedViewWindowOpen(PowerPoint.ProtectedViewWindow Pvw, PowerPoint.Presentation pres)
         {
             Log.TraceEnter();
-            IWCommandExecuteStatus status1 = IWCommandExecuteStatus.SUCCESS;
+            IWCommandExecuteStatus status1 = IWCommandExecuteStatus.None;
             var wDriveDocument = _wsCmdMgr.GetOrAddWAddinFile(pres, pres.FullName, false);
             _wsCmdMgr.HandleOpenedSmartDocument(wDriveDocument, ref status1, out IWAddinFile newFile);
             // A cancel together with a replacement means the protected-view window is closed from
             // a timer.
-            if (status1 == IWCommandExecuteStatus.CANCEL && newFile != null)
+            if (status1 == IWCommandExecuteStatus.FileClosed && newFile != null)
             {
                 BackgroundCloseDocument(Pvw);
             }
@@ -1827,10 +1827,10 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     EnumFileType fileType = OfficeFileInspector.GetFileType(_pptThisAddin.Application, Pres, Pres.FullName, out IWDocument wDoc, out IWDriveDocument wDriveDocument, out IWNgcFile wNgcFile);
                     switch (fileType)
                     {
-                        case EnumFileType.ONLINE:
+                        case EnumFileType.Online:
                             OnOnlineProtectedViewWindowBeforeEdit(Pres);
                             break;
-                        case EnumFileType.DRIVE:
+                        case EnumFileType.Drive:
                             // Here the closed flag is not used, since protected-view editing has
                             // no follow-up step.
                             OnWorkDriveProtectedViewWindowBeforeEdit(Pvw, Pres, wDriveDocument, out bool activeFileClosed);
@@ -1887,11 +1887,11 @@ namespace Com.weldaVo.WorkOfficeAddIn
             // it.
             addin.DriveDocument = wDriveDocument;
 
-            if (_wsCmdMgr.DetectConflictWithDrive(addin, IWEnumAttemptFileOperation.FILE_OPERATION_CHECK_WRITE_STATUS,
+            if (_wsCmdMgr.DetectConflictWithDrive(addin, IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT,
                 out IWAddinDetectConflictWithDrive wAddinDetectFile, out activeFileClosed)
                 && wAddinDetectFile != null)
             {
-                HandleConflictWithDrive(addin, wAddinDetectFile, IWEnumAttemptFileOperation.FILE_OPERATION_CHECK_WRITE_STATUS, out activeFileClosed);
+                HandleConflictWithDrive(addin, wAddinDetectFile, IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT, out activeFileClosed);
             }
             (addin as IWAddinFileCache)?.Dispose();
         }
@@ -1967,7 +1967,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     }
                     // The cached entry is dropped so the type check below reads the current file.
                     _wsCmdMgr.RemoveCachedFile(filename);
-                    if (OfficeFileInspector.GetFileType(_pptThisAddin.Application, pres, filename) == EnumFileType.ONLINE)
+                    if (OfficeFileInspector.GetFileType(_pptThisAddin.Application, pres, filename) == EnumFileType.Online)
                     {
                         OnOnlineProtectedViewWindowBeforeClose(pres, filename, ref Cancel);
                     }
@@ -1999,7 +1999,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     fullName = pres.FullName;
                 }
                 OnOfficeFileClose?.Invoke(this, new OfficeDocumentCallbackEventArgs(pres, fullName));
-                IWCommandExecuteStatus status0 = IWCommandExecuteStatus.SUCCESS;
+                IWCommandExecuteStatus status0 = IWCommandExecuteStatus.None;
                 _wsCmdMgr.HandleFileClose(pres, fullName, out Cancel, out status0, false, false);
 
                 // Queued so PostProtectedTimer_Tick can handle OLE links once the file is open
@@ -2065,8 +2065,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 }
 
                 // Local files must not be third-party or unknown (unless new), URL files must be co-authoring or co-authored.
-                if ((!isFileURL && (wAddinFile.FileType == EnumFileType.THIRDPARTY || wAddinFile.FileType == EnumFileType.UNKNOWN) && !isNewDoc) ||
-                  (isFileURL && (wAddinFile.FileType != EnumFileType.COAUTHORING && wAddinFile.FileType != EnumFileType.COAUTHORED)))
+                if ((!isFileURL && (wAddinFile.FileType == EnumFileType.Temporary || wAddinFile.FileType == EnumFileType.Unknown) && !isNewDoc) ||
+                  (isFileURL && (wAddinFile.FileType != EnumFileType.NgcFile && wAddinFile.FileType != EnumFileType.SharePointCoauthoredDocument)))
                 {
                     // If the addin file object is not available or file type is not supported,
                     // return false.
@@ -2281,7 +2281,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             Log.TraceEnter();
             bSavedDoc = false;
 
-            IWCommandExecuteStatus status0 = IWCommandExecuteStatus.SUCCESS;
+            IWCommandExecuteStatus status0 = IWCommandExecuteStatus.None;
             string fileFullName = BaseOfficeAppPatcher.GetDocumentFullName(_pptThisAddin.Application, null, Pres);
 
             Log.Debug(string.Format("name : {0}, saved : {1}", fileFullName, Pres.Saved));
@@ -2354,11 +2354,11 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
                             Log.Debug($"Excel::SaveDirtyPresentations:  - is AutoVersioning Succeeded: {isAutoVersioningSuccess}");
 
-                            if (!isAutoVersioningSuccess || status0 == IWCommandExecuteStatus.FAILURE)
+                            if (!isAutoVersioningSuccess || status0 == IWCommandExecuteStatus.Cancelled)
                             {
                                 // An ABORT status, or a file that no longer has a profile, still
                                 // lets the close go ahead.
-                                if (!(status0 == IWCommandExecuteStatus.ABORT) &&
+                                if (!(status0 == IWCommandExecuteStatus.Failed) &&
                                                 _wsCmdMgr.GetWDocumentByPath(Pres.FullName) != null)
                                 {
                                     CanFileClose = false;
@@ -2372,9 +2372,9 @@ namespace Com.weldaVo.WorkOfficeAddIn
                             bool isAutoVersioningSuccess =
                                 _wsCmdMgr.HandleFileClose(Pres, Pres.FullName, out Cancel, out status0, false, false);
 
-                            if (!isAutoVersioningSuccess || status0 == IWCommandExecuteStatus.FAILURE)
+                            if (!isAutoVersioningSuccess || status0 == IWCommandExecuteStatus.Cancelled)
                             {
-                                if (!(status0 == IWCommandExecuteStatus.ABORT) && _wsCmdMgr.GetWDocumentByPath(Pres.FullName) != null)
+                                if (!(status0 == IWCommandExecuteStatus.Failed) && _wsCmdMgr.GetWDocumentByPath(Pres.FullName) != null)
                                 {
                                     CanFileClose = false;
                                     bSavedDoc = false;
@@ -2439,9 +2439,9 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     bSavedDoc = true;
                     bool isAutoVersioningSuccess = _wsCmdMgr.HandleFileClose(Pres, fileFullName, out Cancel, out status0, false, false);
 
-                    if (!isAutoVersioningSuccess || status0 == IWCommandExecuteStatus.FAILURE)
+                    if (!isAutoVersioningSuccess || status0 == IWCommandExecuteStatus.Cancelled)
                     {
-                        if (status0 != IWCommandExecuteStatus.ABORT)
+                        if (status0 != IWCommandExecuteStatus.Failed)
                         {
                             IWDocument wb = _wsCmdMgr.GetWDocumentByPath(Pres.FullName);
                             if (wb != null)
@@ -2551,7 +2551,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             if (wAddinFile?.WDocument != null && wAddinFile.WDocument.Is_Declared && Pres.ReadOnly == Microsoft.Office.Core.MsoTriState.msoFalse)
             {
                 // Save as new version
-                _wsCmdMgr.SaveToweldaVo(wAddinFile, null, IWEnumSaveDisposition.SaveNewVersion, IsAppVisible(), string.Empty, out openSourceLocation, out Cancel);
+                _wsCmdMgr.SaveToweldaVo(wAddinFile, null, IWEnumSaveDisposition.iwSaveAsNewVersion, IsAppVisible(), string.Empty, out openSourceLocation, out Cancel);
                 Log.TraceExit(string.Format("File {0} has been declared as a record. Save as new version cancelled flag = {1}", fullname, Cancel));
                 return;
             }
@@ -2567,7 +2567,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             {
                 /*Save as a new document*/
                 Log.Debug(string.Format("Save {0} as a new document to WorkSite", wAddinFile?.FullName));
-                _wsCmdMgr.SaveToweldaVo(wAddinFile, null, IWEnumSaveDisposition.SaveAs, IsAppVisible(), string.Empty, out openSourceLocation, out Cancel);
+                _wsCmdMgr.SaveToweldaVo(wAddinFile, null, IWEnumSaveDisposition.WS_SaveDisposition_NewDoc, IsAppVisible(), string.Empty, out openSourceLocation, out Cancel);
             }
             else if (intValue == -1)//File is locked by other process, restore the saved state to msofaluse and then retrun
             {
@@ -2728,7 +2728,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
         {
             if (wAddinFile != null && wAddinFile.Object != null && IsAppVisible())
             {
-                if (alwaysUpdate || (wAddinFile.FileType != EnumFileType.THIRDPARTY && wAddinFile.FileType != EnumFileType.UNKNOWN))
+                if (alwaysUpdate || (wAddinFile.FileType != EnumFileType.Temporary && wAddinFile.FileType != EnumFileType.Unknown))
                 {
                     _wsCmdMgr.UpdateWindowCaption(wAddinFile.Object, wAddinFile.FullName);
                 }
@@ -2903,17 +2903,17 @@ namespace Com.weldaVo.WorkOfficeAddIn
                         // the close handling runs from here.
                         if (wad == null)
                         {
-                            IWCommandExecuteStatus status0 = IWCommandExecuteStatus.SUCCESS;
+                            IWCommandExecuteStatus status0 = IWCommandExecuteStatus.None;
                             bool handled = false;
                             if (_wsCmdMgr.HandleFileClose(null, name, out handled, out status0, false, false)
-                                && status0 != IWCommandExecuteStatus.FAILURE)
+                                && status0 != IWCommandExecuteStatus.Cancelled)
                             {
                                 OnOfficeFileUpdated?.Invoke(this, new OfficeDocumentCallbackEventArgs(null, name));
                                 // Despite its name, a false removeFromAPSD means the entry is
                                 // dropped from the list; true keeps it for the next tick.
                                 removeFromAPSD = false;
                             }
-                            if (removeFromAPSD && status0 == IWCommandExecuteStatus.IGNORED)
+                            if (removeFromAPSD && status0 == IWCommandExecuteStatus.Failed)
                             {
                                 removeFromAPSD = false;
                             }
@@ -3044,7 +3044,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     bool newlyOpen = false;
                     // A return of 0 from OpenDocument counts as opened; other values keep the file
                     // queued.
-                    if (BaseOfficeAppPatcher.OpenDocument(_pptThisAddin.Application, filename, IWEnumAttemptFileOperation.FILE_OPERATION_CHECK_WRITE_STATUS, ref newlyOpen) == 0)
+                    if (BaseOfficeAppPatcher.OpenDocument(_pptThisAddin.Application, filename, IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT, ref newlyOpen) == 0)
                     {
                         Log.Debug($"closed post-open presentation file - {filename}");
                         filesOpened.Add(filename);
@@ -3120,7 +3120,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                             if (iwOfficeDocument is IWPowerPointDocument pres && !pres.IsProtected())
                             {
                                 var addinFile = _wsCmdMgr.GetOrAddWAddinFile(iwOfficeDocument.NativeObject, filename);
-                                if (addinFile?.FileType == EnumFileType.ONLINE)
+                                if (addinFile?.FileType == EnumFileType.Online)
                                 {
                                     Log.Warn($"handle post-protected document file - {filename}");
                                     _wsCmdMgr.HandleOleLinksOnOpen(addinFile);

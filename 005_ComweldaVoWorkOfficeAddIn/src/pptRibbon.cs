@@ -690,7 +690,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 return;
             }
 
-            IWEnumAttemptFileOperation AttemptedFileOperation = IWEnumAttemptFileOperation.AttemptNoFileOperation;
+            IWEnumAttemptFileOperation AttemptedFileOperation = IWEnumAttemptFileOperation.IW_ATTEMPT_OPERATION_NONE;
             IWAddinFiles iWAddinFiles = null;
             object targetToSave = null;
             // The visibility flag tells the manager whether this is an interactive session.
@@ -750,7 +750,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 return;
             }
 
-            IWEnumAttemptFileOperation AttemptedFileOperation = IWEnumAttemptFileOperation.AttemptNoFileOperation;
+            IWEnumAttemptFileOperation AttemptedFileOperation = IWEnumAttemptFileOperation.IW_ATTEMPT_OPERATION_NONE;
             IWAddinFiles iWAddinFiles = null;
             object targetToSave = null;
             _wsCmdMgr.OnCommandAction(ribbonControlId, _pptThisAddIn.Application.Visible == MsoTriState.msoTrue,
@@ -1201,7 +1201,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
         public void OnWBSControlAction(IRibbonControl ribbonControl)
         {
-            IWEnumAttemptFileOperation AttemptedFileOperation = IWEnumAttemptFileOperation.AttemptNoFileOperation;
+            IWEnumAttemptFileOperation AttemptedFileOperation = IWEnumAttemptFileOperation.IW_ATTEMPT_OPERATION_NONE;
             IWAddinFiles iWAddinFiles = null;
             object targetToSave = null;
             try
@@ -1625,7 +1625,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
             // Check whether the document is on FW and we can get WorkSite URL.
             if (docTaskPane.Control is DocWebControl docWebControl && server != null && _wsCmdMgr.IsServerReachable(server, true, true) &&
-                server.IsConnected != IWEnumConnectionMode.Offline)
+                server.IsConnected != IWEnumConnectionMode.iwOffline)
             {
                 /// Here We have to always use document server's token
                 docWebControl.InitDocumentUrl(baseUrl, docURL, server.Token, officeDoc.FullName);

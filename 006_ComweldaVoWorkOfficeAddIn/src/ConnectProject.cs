@@ -91,7 +91,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 						IWAddinFile newFile;
 						IWAddinDetectConflictWithDrive detectConflict;
 						bool activeFileClosed;
-						this._wsCmdMgr.HandleOpenedFile(orAddWAddinFile, out executeStatus, IWEnumAttemptFileOperation.Open, out newFile, out detectConflict, out activeFileClosed);
+						this._wsCmdMgr.HandleOpenedFile(orAddWAddinFile, out executeStatus, IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT, out newFile, out detectConflict, out activeFileClosed);
 						this.RaiseOfficeFileOpenEvent(newFile);
 					}
 				}
@@ -155,7 +155,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			this._wsCmdMgr.HandleOpenedSmartDocument(addinFile, out executeStatus, out iwaddinFile);
 			// The original is closed only when the smart document was replaced and a replacement
 			// file came back.
-			if (executeStatus == IWCommandExecuteStatus.FileReplaced && iwaddinFile != null)
+			if (executeStatus == IWCommandExecuteStatus.FileClosed && iwaddinFile != null)
 			{
 				this._wsCmdMgr.OfficeApplication.CloseFile(addinFile.FullName);
 			}
@@ -323,7 +323,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					bool saved;
 					bool saveCanceled;
 					this._preSavedFileName = pj.FullName;
-					this._wsCmdMgr.SaveToweldaVo(iwaddinFile, null, IWEnumSaveDisposition.NewVersion, this._pjThisAddIn.Application.Visible, string.Empty, out saved, out saveCanceled);
+					this._wsCmdMgr.SaveToweldaVo(iwaddinFile, null, IWEnumSaveDisposition.iwSaveAsNewVersion, this._pjThisAddIn.Application.Visible, string.Empty, out saved, out saveCanceled);
 					this._preSavedFileName = string.Empty;
 					if (saveCanceled)
 					{
@@ -596,7 +596,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				}
 				else if (enumFileType == EnumFileType.Drive)
 				{
-					this._wsCmdMgr.DetectConflictWithDrive(iwaddinFile, pj.ReadOnly ? IWEnumAttemptFileOperation.OpenReadOnly : IWEnumAttemptFileOperation.Open, out activeFileClosed);
+					this._wsCmdMgr.DetectConflictWithDrive(iwaddinFile, pj.ReadOnly ? IWEnumAttemptFileOperation.IW_ATTEMPT_READONLY : IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT, out activeFileClosed);
 				}
 				else
 				{
@@ -848,7 +848,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				bool saved;
 				bool saveCanceled;
 				this._preSavedFileName = pj.FullName;
-				this._wsCmdMgr.SaveToweldaVo(orAddWAddinFile, null, IWEnumSaveDisposition.NewVersion, this._pjThisAddIn.Application.Visible, string.Empty, out saved, out saveCanceled);
+				this._wsCmdMgr.SaveToweldaVo(orAddWAddinFile, null, IWEnumSaveDisposition.iwSaveAsNewVersion, this._pjThisAddIn.Application.Visible, string.Empty, out saved, out saveCanceled);
 				this._preSavedFileName = string.Empty;
 				if (saveCanceled)
 				{
@@ -987,11 +987,11 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			IWAddinFile iwaddinFile;
 			IWAddinDetectConflictWithDrive detectConflict;
 			Project newProject;
-			this._wsCmdMgr.HandleOpenedFile(wAddinFile, out executeStatus, project.ReadOnly ? IWEnumAttemptFileOperation.OpenReadOnly : IWEnumAttemptFileOperation.Open, out iwaddinFile, out detectConflict, out activeFileClosed);
+			this._wsCmdMgr.HandleOpenedFile(wAddinFile, out executeStatus, project.ReadOnly ? IWEnumAttemptFileOperation.IW_ATTEMPT_READONLY : IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT, out iwaddinFile, out detectConflict, out activeFileClosed);
 			// When the open replaced the file with a copy at a different path, the original is
 			// closed. Close listeners hear about it, and the misplaced path is taken out of the
 			// recent-file list.
-			if (executeStatus == IWCommandExecuteStatus.FileReplaced && (newProject = (((iwaddinFile != null) ? iwaddinFile.Object : null) as Project)) != null)
+			if (executeStatus == IWCommandExecuteStatus.FileClosed && (newProject = (((iwaddinFile != null) ? iwaddinFile.Object : null) as Project)) != null)
 			{
 				string documentFullName = BaseOfficeAppPatcher.GetDocumentFullName(this._pjThisAddIn.Application, null, newProject);
 				// The paths are compared case-insensitively, so a difference only in case does not
@@ -1001,7 +1001,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					this._wsCmdMgr.RemoveCachedFile(wAddinFile);
 					IWCommandExecuteStatus closeStatus;
 					bool cancel;
-					if (this._wsCmdMgr.HandleFileClose(project, fullName, documentFullName, out cancel, out closeStatus, false, false) && closeStatus != IWCommandExecuteStatus.Canceled)
+					if (this._wsCmdMgr.HandleFileClose(project, fullName, documentFullName, out cancel, out closeStatus, false, false) && closeStatus != IWCommandExecuteStatus.Cancelled)
 					{
 						OnOfficeFileCloseHandler onOfficeFileClose = this.OnOfficeFileClose;
 						if (onOfficeFileClose != null)
@@ -1018,7 +1018,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
 		private void OnOfflineProjectOpen(IWAddinFile addinFile, out bool activeFileClosed)
 		{
-			this._wsCmdMgr.DetectConflictWithDrive(addinFile, addinFile.ReadOnly ? IWEnumAttemptFileOperation.OpenReadOnly : IWEnumAttemptFileOperation.Open, out activeFileClosed);
+			this._wsCmdMgr.DetectConflictWithDrive(addinFile, addinFile.ReadOnly ? IWEnumAttemptFileOperation.IW_ATTEMPT_READONLY : IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT, out activeFileClosed);
 		}
 
 		private void OnOnlineProjectBeforePrint(IWAddinFile wAddinFile, EventInfo Info)
@@ -1101,7 +1101,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					Log.Debug(string.Format("Update UpdatePostSaveFile : {0}", fileName), 0);
 					IWCommandExecuteStatus executeStatus;
 					bool cancel;
-					if (this._wsCmdMgr.HandleFileClose(pj, fileName, out cancel, out executeStatus, false, false) && executeStatus != IWCommandExecuteStatus.Canceled)
+					if (this._wsCmdMgr.HandleFileClose(pj, fileName, out cancel, out executeStatus, false, false) && executeStatus != IWCommandExecuteStatus.Cancelled)
 					{
 						OnOfficeFileUpdatedHandler onOfficeFileUpdated = this.OnOfficeFileUpdated;
 						if (onOfficeFileUpdated != null)

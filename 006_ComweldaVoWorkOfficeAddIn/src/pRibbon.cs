@@ -1236,7 +1236,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     // which will alway cause stop code
                     // use wait method for 2s
 
-                    if (server != null && _wsCmdMgr.IsServerReachable(server, wait4ConnectionSwitch: true, wait4VersionMatch: true) && (server.IsConnected != IWEnumConnectionMode.NEW))
+                    if (server != null && _wsCmdMgr.IsServerReachable(server, wait4ConnectionSwitch: true, wait4VersionMatch: true) && (server.IsConnected != IWEnumConnectionMode.iwOffline))
                     {
                         var current = customTaskPane.Control as DocWebControl;
                         if (current != null)

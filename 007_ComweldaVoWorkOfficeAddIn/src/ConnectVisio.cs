@@ -101,14 +101,14 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     _officeFileVisibleCache.OnFileNewOrOpen((addinFile as IWAddinFileCache).CachedOfficeDocument);
 
                     // This 'HandleOpenedFile' is needed to prompt for filing option at the office startup in certain conditions.
-                    var handleWeldaVoStatus = IWCommandExecuteStatus.No_Action;
+                    var handleWeldaVoStatus = IWCommandExecuteStatus.None;
                     IWAddinFile newAddinFile;
                     IWAddinDetectConflictWithDrive returnFromAttemptResolveConflict;
                     bool activeFileClosed;
                     _wsCmdMgr.HandleOpenedFile(
                         addinFile,
                         ref handleWeldaVoStatus,
-                        IWEnumAttemptFileOperation.at_opening_file,
+                        IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT,
                         out newAddinFile /* unused because replaced files not supported for open in Visio */,
                         out returnFromAttemptResolveConflict /* unused for Visio, does not report the output */,
                         out activeFileClosed /* unused for opening at startup*/);
@@ -298,17 +298,17 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
 				switch (addinFile?.FileType)
 				{
-					case EnumFileType.enOnlineFile:
+					case EnumFileType.Online:
 						OnOnlineDocumentOpen(addinFile, out activeFileClosed);
 						break;
-					case EnumFileType.enSmartDocument:
+					case EnumFileType.SmartDocument:
 						OnSmartDocumentOpen(doc, out activeFileClosed);
 						break;
-					case EnumFileType.enLocalFile:
+					case EnumFileType.Temporary:
 					case EnumFileType.enReferencedFile:
 						// A read-only drawing is checked against the drive as a read-only open.
 						_wsCmdMgr.DetectConflictWithDrive(addinFile,
-							doc.ReadOnly != 0 ? IWEnumAttemptFileOperation.at_opening_file_readonly : IWEnumAttemptFileOperation.at_opening_file,
+							doc.ReadOnly != 0 ? IWEnumAttemptFileOperation.IW_ATTEMPT_READONLY : IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT,
 							out activeFileClosed);
 						break;
 
@@ -414,8 +414,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				// Those file types, and any plug-in cancel, end the handling here.
 				if (args.Cancel ||
 					addinFile == null ||
-                    addinFile.FileType == EnumFileType.enTemplateDocument ||
-					addinFile.FileType == EnumFileType.enLocalFile)
+                    addinFile.FileType == EnumFileType.Unknown ||
+					addinFile.FileType == EnumFileType.Temporary)
 				{
 					Log.TraceExit("Plugin canceled BeforeDocSaveAs : name: " + doc.FullName);
 					return;
@@ -427,7 +427,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					return;
 				}
 
-				if (addinFile.FileType == EnumFileType.enOnlineFile)
+				if (addinFile.FileType == EnumFileType.Online)
 				{
 					OnOnlineBeforeDocumentSave(doc, existingDoc);
 				}
@@ -486,8 +486,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				// Those file types, and any plug-in cancel, end the handling here.
 				if (args.Cancel ||
 					addinFile == null ||
-                    addinFile.FileType == EnumFileType.enTemplateDocument ||
-					addinFile.FileType == EnumFileType.enLocalFile)
+                    addinFile.FileType == EnumFileType.Unknown ||
+					addinFile.FileType == EnumFileType.Temporary)
 				{
 					Log.TraceExit("Plugin cancel " + doc.FullName + " in the BeforeSave event");
 					return;
@@ -512,7 +512,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				    {
 				        _wsCmdMgr.SaveToweldaVo(addinFile,
 				            null,
-				            IWEnumSaveDisposition.AddnewVersion,
+				            IWEnumSaveDisposition.iwSaveAsNewVersion,
 				            _visThisAddin.VisApplication.Visible, string.Empty, out bClose, out bRetry);
 				    } while (bRetry);
 
@@ -520,7 +520,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					return;
 				}
 
-				if (addinFile.FileType == EnumFileType.enOnlineFile)
+				if (addinFile.FileType == EnumFileType.Online)
 				{
 					OnOnlineBeforeDocumentSave(doc, existingDoc);
 				}
@@ -595,7 +595,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				RemoveFromIgnoredSmartDocumentList(doc.FullName);
 				cancel = false;
 				Raise_PluginBeforeCloseEvent(doc, ownerFile, ref cancel);
-				if ((ownerFile.FileType == EnumFileType.enTemplateDocument && !string.IsNullOrEmpty(doc.Path)) || cancel)
+				if ((ownerFile.FileType == EnumFileType.Unknown && !string.IsNullOrEmpty(doc.Path)) || cancel)
 				{
 					Log.TraceExit(string.Format("DocumentBeforeClose {0}, will not be handle for {1}.", curDocName, ownerFile.FileType));
 					return;
@@ -624,7 +624,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				}
 
 				Log.Debug("Fire DocumentBeforeClose events");
-				IWEnumCallbackStatusType callbackStatusType = IWEnumCallbackStatusType.Check_Evoke_Default;
+				IWEnumCallbackStatusType callbackStatusType = IWEnumCallbackStatusType.Continue;
 
 				_wsCmdMgr.GetAddinCommandExtensibility()
 					.Fire_DocumentBeforeClose(doc, _wsCmdMgr.WOptions, _wsCmdMgr.ContextItems, out callbackStatusType);
@@ -632,7 +632,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				Log.Debug(string.Format("BeforeClose: - WeldaVo IWEnumCallbackStatusType's status :{0}",
 						   callbackStatusType));
 
-				if (callbackStatusType == IWEnumCallbackStatusType.Check_Silently_Cancel)
+				if (callbackStatusType == IWEnumCallbackStatusType.Cancel)
 				{
 					cancel = true;
 					Log.TraceExit("DocumentBeforeClose No action if user choose to cancel the Close = " + curDocName);
@@ -867,7 +867,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 						if (visioDoc.Application.ActiveWindow.Visible)
 						{
 							if (OfficeFileInspector.GetFileType(visioApp, visioDoc, visioDoc?.FullName) ==
-								EnumFileType.enSmartDocument)
+								EnumFileType.SmartDocument)
 							{
 								HandleOpenedSmartDocumentOnStartup(visioDoc);
 								handled = true;
@@ -887,14 +887,14 @@ namespace Com.weldaVo.WorkOfficeAddIn
 		void HandleOpenedSmartDocumentOnStartup(Document doc)
 		{
 			Log.TraceEnter();
-			IWCommandExecuteStatus status = IWCommandExecuteStatus.No_Action;
+			IWCommandExecuteStatus status = IWCommandExecuteStatus.None;
 			IWAddinFile addinFile = _wsCmdMgr.GetOrAddWAddinFile(doc, doc.FullName);
 
 			IWAddinFile replacedFile;
 			_wsCmdMgr.HandleOpenedSmartDocument(addinFile, out status, out replacedFile);
 			// The drawing is closed only when the user renamed the runaway copy and a replacement
 			// exists.
-			if (status == IWCommandExecuteStatus.User_hasChanged_RunawayDocument &&
+			if (status == IWCommandExecuteStatus.FileClosed &&
 				replacedFile != null)
 			{
 				//Close opened document - we are not going to show timeout message for this case.
@@ -957,14 +957,14 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
 			string docOldFullName = doc.FullName;
 			Microsoft.Office.Interop.Visio.Application app = doc.Application;
-			IWCommandExecuteStatus handleWeldaVoStatus = IWCommandExecuteStatus.No_Action;
+			IWCommandExecuteStatus handleWeldaVoStatus = IWCommandExecuteStatus.None;
 			IWAddinFile addinFileReplaced;
 			IWAddinDetectConflictWithDrive newAddinFile;
 
 			// When Visio is hidden or the drawing is read-only, the file is opened as read-only in
 			// the DMS.
-			_wsCmdMgr.HandleOpenedFile(addinFile, ref handleWeldaVoStatus, !app.Visible || doc.ReadOnly != 0 ? IWEnumAttemptFileOperation.at_opening_file_readonly : IWEnumAttemptFileOperation.at_opening_file, out addinFileReplaced, out newAddinFile, out activeFileClosed);
-			if (handleWeldaVoStatus == IWCommandExecuteStatus.User_hasChanged_RunawayDocument)
+			_wsCmdMgr.HandleOpenedFile(addinFile, ref handleWeldaVoStatus, !app.Visible || doc.ReadOnly != 0 ? IWEnumAttemptFileOperation.IW_ATTEMPT_READONLY : IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT, out addinFileReplaced, out newAddinFile, out activeFileClosed);
+			if (handleWeldaVoStatus == IWCommandExecuteStatus.FileClosed)
 			{
 				// User has renamed the file based on our advice, we will need to close it here
 				// and will open the true one later on
@@ -973,14 +973,14 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				// Otherwise the open drawing is the correct one.
 				if (replacedDoc != null && String.Compare(docOldFullName, replacedDoc.FullName, StringComparison.OrdinalIgnoreCase) != 0)
 				{
-					IWCommandExecuteStatus tmp = IWCommandExecuteStatus.No_Action;
+					IWCommandExecuteStatus tmp = IWCommandExecuteStatus.None;
 					bool cancel = false;
 
 					if (_wsCmdMgr.HandleFileClose(doc, docOldFullName, replacedDoc.FullName, ref cancel, out tmp, false, false))
 					{
 						// Bug 39382 - Visio close does not properly notify us.
 						// So we will always fire the event
-						if (tmp != IWCommandExecuteStatus.Failed_DMS_Connection_Lost)
+						if (tmp != IWCommandExecuteStatus.Cancelled)
 						{
 							// The order matters: the file is marked as closed, its cache is
 							// dropped, plug-ins are told, then the file closes and its misplaced
@@ -1005,12 +1005,12 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
 			if (!ShouldIgnoreSmartDocument(doc.FullName))
 			{
-				var status = IWCommandExecuteStatus.No_Action;
+				var status = IWCommandExecuteStatus.None;
 				var addinFile = _wsCmdMgr.GetOrAddWAddinFile(doc, doc.FullName);
 
                 IWAddinFile replacedAddinFile;
                 _wsCmdMgr.HandleOpenedSmartDocument(addinFile, out status, out replacedAddinFile);
-				if (status == IWCommandExecuteStatus.User_hasChanged_RunawayDocument &&
+				if (status == IWCommandExecuteStatus.FileClosed &&
 					replacedAddinFile != null)
 				{
 					//Close opened document
@@ -1155,7 +1155,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				wAddinFile = _wsCmdMgr.GetOrAddWAddinFile(doc, doc.FullName);
 
 				// Drive files are not handled on close, and their cached entry is released.
-				if (wAddinFile.FileType == EnumFileType.enLocalFile)
+				if (wAddinFile.FileType == EnumFileType.Temporary)
 				{
 					_wsCmdMgr.RemoveCachedFile(wAddinFile);
 					wAddinFile = null;
@@ -1181,7 +1181,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
 				// After closing the file, we should update the monitor stream information. Since we will lose
 				// the file path of the file.
-				if (doc.Saved && wAddinFile?.FileType != EnumFileType.enLocalFile)
+				if (doc.Saved && wAddinFile?.FileType != EnumFileType.Temporary)
 				{
 					_wsCmdMgr.UpdateLinkStreamInfo(wAddinFile);
 				}

@@ -898,7 +898,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 IWWeldaVoServer iWWeldaVo = WServerMgr.Instance.GetServer(currentIWDoc);
                 // Offline or unreachable servers are skipped silently; the pane needs a live
                 // server to load its page.
-                if (iWWeldaVo == null || _wsCmdMgr.IsServerReachable(iWWeldaVo) == false || iWWeldaVo.IsConnected == IWEnumConnectionMode.IW_MODE_OFFLINE)
+                if (iWWeldaVo == null || _wsCmdMgr.IsServerReachable(iWWeldaVo) == false || iWWeldaVo.IsConnected == IWEnumConnectionMode.iwOffline)
                 {
                     return true;
                 }

@@ -170,7 +170,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                                 break;
                             case EnumFileType.Online:
                             case EnumFileType.Drive:
-                                _wsCmdMgr.DetectConflictWithDrive(addinFile, IWEnumAttemptFileOperation.ProtectedView, out bool protectedFileClosed);
+                                _wsCmdMgr.DetectConflictWithDrive(addinFile, IWEnumAttemptFileOperation.IW_ATTEMPT_FILE_OPEN_PROTECTEDMODE, out bool protectedFileClosed);
 
                                 if (!protectedFileClosed)
                                 {
@@ -206,7 +206,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                                 case EnumFileType.Drive:
                                     _wsCmdMgr.DetectConflictWithDrive(
                                         addinFile,
-                                        activeDoc.ReadOnly ? IWEnumAttemptFileOperation.View : IWEnumAttemptFileOperation.Edit, 
+                                        activeDoc.ReadOnly ? IWEnumAttemptFileOperation.IW_ATTEMPT_READONLY : IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT, 
                                         out activeFileClosed);
 
                                     if (!activeFileClosed)
@@ -257,7 +257,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                             IWAddinFile newAddinFile = null;
                             IWAddinDetectConflictWithDrive detectConflictOnDrive = null;
                             bool activeFileClosed = false;
-                            _wsCmdMgr.HandleOpenedFile(addinFile, ref status, IWEnumAttemptFileOperation.Edit, out newAddinFile, out detectConflictOnDrive, out activeFileClosed);
+                            _wsCmdMgr.HandleOpenedFile(addinFile, ref status, IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT, out newAddinFile, out detectConflictOnDrive, out activeFileClosed);
                             RaiseFileOpenedEvent(newAddinFile);
                             (addinFile as IWAddinFileCache)?.DisposeCachedOfficeDocument();
 
@@ -469,7 +469,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             switch (addinFile?.FileType)
             {
                 case EnumFileType.Online:
-                case EnumFileType.WrongVersion:
+                case EnumFileType.NgcFile:
                     OnOnlineDocumentOpen(addinFile, out activeFileClosed);
 
                     if (!activeFileClosed)
@@ -487,7 +487,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     OnCoauthoredDocumentOpen(addinFile);
                     break;
                 case EnumFileType.Drive:
-                    _wsCmdMgr.DetectConflictWithDrive(addinFile, addinFile.ReadOnly ? IWEnumAttemptFileOperation.View : IWEnumAttemptFileOperation.Edit, out activeFileClosed);
+                    _wsCmdMgr.DetectConflictWithDrive(addinFile, addinFile.ReadOnly ? IWEnumAttemptFileOperation.IW_ATTEMPT_READONLY : IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT, out activeFileClosed);
 
                     if (!activeFileClosed)
                     {
@@ -589,7 +589,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
             // A hidden window or a read-only document is treated as a view, not an edit.
             _wsCmdMgr.HandleOpenedFile(addinFile, ref status,
-                                       (!win.Visible || BaseOfficeAppPatcher.IsDocumentReadOnly(_wdThisAddin.Application, doc)) ? IWEnumAttemptFileOperation.View : IWEnumAttemptFileOperation.Edit,
+                                       (!win.Visible || BaseOfficeAppPatcher.IsDocumentReadOnly(_wdThisAddin.Application, doc)) ? IWEnumAttemptFileOperation.IW_ATTEMPT_READONLY : IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT,
                                        out newAddinFile, out detectConflictOnDrive, out activeFileClosed);
             
             // status == FileClosed can be closed by OnOpen action, auto versioning, in which case newAddinFile should be null.
@@ -662,7 +662,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
             Word.Window win = doc.ActiveWindow;
 
-            if(!_wsCmdMgr.DetectConflictWithDrive(addinFile, addinFile.ReadOnly || !win.Visible ? IWEnumAttemptFileOperation.View : IWEnumAttemptFileOperation.Edit, out activeFileClosed))
+            if(!_wsCmdMgr.DetectConflictWithDrive(addinFile, addinFile.ReadOnly || !win.Visible ? IWEnumAttemptFileOperation.IW_ATTEMPT_READONLY : IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT, out activeFileClosed))
             {
                 UpdateWindowCaption(addinFile);
             }
@@ -872,7 +872,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 // should be true and we have a non-empty Document.Path for each virgin or already saved
                 // document, so it can be used to prevent the event from firing twice
                 if (string.IsNullOrEmpty(Doc?.Path) || FileUtil.FileExists(docFullName) != FileUtil.FileExistsResult.Exists
-                      || addinFile.FileType == EnumFileType.NotDefined || addinFile.FileType == EnumFileType.NativeOffice)
+                      || addinFile.FileType == EnumFileType.Unknown || addinFile.FileType == EnumFileType.Temporary)
                 {
                     Log.TraceExit("abort, reason: empty Doc.Path or file not exist");
                     return;
@@ -1531,7 +1531,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             IWAddinFile newAddinFile = null;
             IWAddinDetectConflictWithDrive detectConflictOnDrive = null;
             bool activeFileClosed = false;
-            _wsCmdMgr.HandleOpenedFile(addinFile, ref status, IWEnumAttemptFileOperation.Edit,
+            _wsCmdMgr.HandleOpenedFile(addinFile, ref status, IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT,
                                        out newAddinFile, out detectConflictOnDrive, out activeFileClosed);
 
             if (status == IWCommandExecuteStatus.FileClosed)
@@ -1576,7 +1576,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
             IWAddinDetectConflictWithDrive detectConflictOnDrive = null;
             bool activeFileClosed = false;
-            _wsCmdMgr.DetectConflictWithDrive(addinFile, IWEnumAttemptFileOperation.Edit, out detectConflictOnDrive, out activeFileClosed);
+            _wsCmdMgr.DetectConflictWithDrive(addinFile, IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT, out detectConflictOnDrive, out activeFileClosed);
 
             (addinFile as IWAddinFileCache)?.DisposeCachedOfficeDocument();
         }
@@ -1849,7 +1849,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                         // user clicks on start mail merge using wizard.
                         if (toState == 2)
                         {
-                            IWEnumAttemptFileOperation newAttemptOperation = IWEnumAttemptFileOperation.Edit;
+                            IWEnumAttemptFileOperation newAttemptOperation = IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT;
                             Word.Application app = _wdThisAddin.Application;
 
                             IWAddinFiles dummyFiles = null; object dummyObject = null;
@@ -2115,7 +2115,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                             Log.Debug(string.Format("Is AutoVersioning Succeeded: {0}", IWbSavedDoc));
 
                             if (IWbSavedDoc == true
-                                 && dummyCommandExecutionStatus != IWCommandExecuteStatus.FileNotManaged)
+                                 && dummyCommandExecutionStatus != IWCommandExecuteStatus.Cancelled)
                             {
                                 OnOfficeFileClose?.Invoke(this, new OfficeDocumentCallbackEventArgs(Doc, Doc.FullName));
                             }
@@ -2127,7 +2127,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                             Log.Debug(string.Format("Is AutoVersioning Succeeded: {0}", IWbSavedDoc));
 
                             if (IWbSavedDoc == true
-                                 && dummyCommandExecutionStatus != IWCommandExecuteStatus.FileNotManaged)
+                                 && dummyCommandExecutionStatus != IWCommandExecuteStatus.Cancelled)
                             {
                                 OnOfficeFileClose?.Invoke(this, new OfficeDocumentCallbackEventArgs(Doc, Doc.FullName));
                             }
@@ -2141,8 +2141,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
                             // 09192902: FileNotManaged also means done at co-authored no
                             // checkout doc process successfully
                             if ((IWbSavedDoc == false
-                                 || dummyCommandExecutionStatus == IWCommandExecuteStatus.FileNotManaged)
-                                && dummyCommandExecutionStatus != IWCommandExecuteStatus.Cancel
+                                 || dummyCommandExecutionStatus == IWCommandExecuteStatus.Cancelled)
+                                && dummyCommandExecutionStatus != IWCommandExecuteStatus.Failed
                                 && _wsCmdMgr.GetWDocumentByPath(Doc.FullName) != null)
                             {
                                 CanWordClose = false;
@@ -2196,7 +2196,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 IWbSavedDoc = _wsCmdMgr.HandleFileClose(Doc,
                     docFullName, ref Cancel, out dummyCommandExecutionStatus);
                 Log.Debug(string.Format("Is AutoVersioning Succeeded: {0}", IWbSavedDoc));
-                if (IWbSavedDoc == true && dummyCommandExecutionStatus != IWCommandExecuteStatus.FileNotManaged)
+                if (IWbSavedDoc == true && dummyCommandExecutionStatus != IWCommandExecuteStatus.Cancelled)
                 {
                     OnOfficeFileClose?.Invoke(this, new OfficeDocumentCallbackEventArgs(Doc, Doc.FullName));
                 }
@@ -2204,7 +2204,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 {
                     // For example: a new word document under cloud site, with a Required Profile field
                     // not filled.
-                    if (dummyCommandExecutionStatus != IWCommandExecuteStatus.Cancel)
+                    if (dummyCommandExecutionStatus != IWCommandExecuteStatus.Failed)
                     {
                         IWDocument iwDoc = wDoc;
 
@@ -2280,7 +2280,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     _wsCmdMgr.SaveToweldaVo(
                         addinFile,
                         null,
-                        IWEnumSaveDisposition.SaveAsNewVersion,
+                        IWEnumSaveDisposition.iwSaveAsNewVersion,
                         _wdThisAddin.Application.Visible, string.Empty,
                         out saveAsSucceeded, out Cancel);
                     Log.TraceExit(string.Format("File {0} has been declared as a record. Save as new version cancelled flag = {1}", Document.FullName, Cancel));
@@ -2301,7 +2301,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     _wsCmdMgr.SaveToweldaVo(
                         addinFile,
                         null,
-                        IWEnumSaveDisposition.SaveAsNew,
+                        IWEnumSaveDisposition.WS_SaveDisposition_NewDoc,
                         _wdThisAddin.Application.Visible, string.Empty,
                         out saveAsSucceeded, out Cancel);
                 }
@@ -2582,8 +2582,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
             if (addinFile != null)
             {
                 if (_wdThisAddin.Application.Visible
-                    && addinFile.FileType != EnumFileType.NotDefined
-                    && addinFile.FileType != EnumFileType.NativeOffice)
+                    && addinFile.FileType != EnumFileType.Unknown
+                    && addinFile.FileType != EnumFileType.Temporary)
                 {
                     _wsCmdMgr.UpdateWindowCaption(addinFile.Object, addinFile.FullName);
                 }
@@ -2724,7 +2724,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 // Unmanaged file types are skipped only once the document has a path. A new
                 // unsaved document still goes on to be handled.
                 if (addinFile == null ||
-                    (addinFile.FileType == EnumFileType.NotDefined || addinFile.FileType == EnumFileType.NativeOffice)
+                    (addinFile.FileType == EnumFileType.Unknown || addinFile.FileType == EnumFileType.Temporary)
                     && !string.IsNullOrEmpty(Doc.Path))
                 {
                     (addinFile as IWAddinFileCache)?.DisposeCachedOfficeDocument();
@@ -2851,14 +2851,14 @@ namespace Com.weldaVo.WorkOfficeAddIn
                             // A null Word document with only the file name means HandleFileClose
                             // works from the saved path; it handles the file only once Word no
                             // longer reports it as open.
-                            if (_wsCmdMgr.HandleFileClose(dummyDoc, fileFullName, ref IWbClosed, out status) && status !=  IWCommandExecuteStatus.FileNotManaged)
+                            if (_wsCmdMgr.HandleFileClose(dummyDoc, fileFullName, ref IWbClosed, out status) && status !=  IWCommandExecuteStatus.Cancelled)
                             {
                                 OnOfficeFileUpdated?.Invoke(this, new OfficeDocumentCallbackEventArgs(dummyDoc, fileFullName));
 
                                 proceed = false;
                             }
                             // Abort stops retries for this file, just as a handled close does.
-                            if (proceed && status == IWCommandExecuteStatus.Abort)
+                            if (proceed && status == IWCommandExecuteStatus.Failed)
                             {
                                 proceed = false;
                             }
@@ -2997,7 +2997,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             IWDocument datasourceWDoc = addinFile?.WDocument;
 
             // 10162201: close relevant weldaVo properties for mail merge source file
-            if (cmdMgr.ConnectionMode(null) == IWEnumConnectionMode.Online
+            if (cmdMgr.ConnectionMode(null) == IWEnumConnectionMode.eOnline
                 && datasourceWDoc != null
                 && datasourceWDoc.IsVirtual == false
                 && WCoauthoredDocument.IsCoauthoredDocument(datasourceName) == false)

@@ -528,7 +528,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				return;
 			}
 
-			IWEnumAttemptFileOperation opAttempted = IWEnumAttemptFileOperation.efileopNone;
+			IWEnumAttemptFileOperation opAttempted = IWEnumAttemptFileOperation.IW_ATTEMPT_OPERATION_NONE;
 			IWAddinFiles newAddinFiles = null;
 			object extendedData = null;
 
@@ -579,7 +579,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				return;
 			}
 
-			IWEnumAttemptFileOperation opAttempted = IWEnumAttemptFileOperation.efileopNone;
+			IWEnumAttemptFileOperation opAttempted = IWEnumAttemptFileOperation.IW_ATTEMPT_OPERATION_NONE;
 			IWAddinFiles newAddinFiles = null;
 			object extendedData = null;
 			bool visible = _wdThisAddIn.Application.Visible;
@@ -617,7 +617,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			{
 				using (IWOfficeDocument officeDoc = officeApplication.ActiveDocument)
 				{
-					if (officeDoc != null && OfficeFileInspector.GetFileType(_wdThisAddIn.Application, officeDoc.NativeObject, officeDoc.FullName) == EnumFileType.efilOnline)
+					if (officeDoc != null && OfficeFileInspector.GetFileType(_wdThisAddIn.Application, officeDoc.NativeObject, officeDoc.FullName) == EnumFileType.Online)
 					{
 						IWObject docObj = OfficeFileInspector.GetDocumentOnlineObject(_wdThisAddIn.Application, officeDoc.NativeObject,
 							officeDoc.FullName, _wsCmdMgr);
@@ -771,7 +771,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 		{
 			try
 			{
-				IWEnumAttemptFileOperation opAttempted = IWEnumAttemptFileOperation.efileopNone;
+				IWEnumAttemptFileOperation opAttempted = IWEnumAttemptFileOperation.IW_ATTEMPT_OPERATION_NONE;
 				IWAddinFiles newAddinFiles = null;
 				object extendedData = null;
 				_wsCmdMgr.OnWBSControlAction(ribbonControl.Id, _wdThisAddIn.Application.Visible,
@@ -1424,7 +1424,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				webControl.DocumentClause = (clauseFinder && docclauses != null) ? docclauses.ToString() : string.Empty;
 				// The URL is loaded and the pane shown only when the server is reachable and not
 				// disconnected. Otherwise the pane's visibility is left as it was.
-				if (docServer != null && _wsCmdMgr.IsServerReachable(docServer) && docServer.IsConnected != IWEnumConnectionMode.iwcmDisconnected)
+				if (docServer != null && _wsCmdMgr.IsServerReachable(docServer) && docServer.IsConnected != IWEnumConnectionMode.iwOffline)
 				{
 
 					webControl.InitDocumentUrl(baseUrl, docURL,

@@ -2261,7 +2261,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                 }
 
                 bool nullFormatIsUsed = false;
-                if (wsOpenType == IWEnumAttemptFileOperation.IW_ATTEMPT_FILE_OPEN_EDIT)
+                if (wsOpenType == IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT)
                 {
                     isOpenForEdit = true;
                 }

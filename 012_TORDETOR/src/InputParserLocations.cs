@@ -191,7 +191,7 @@ namespace TORDETOR
         /// Only public, private, view and inherit map to a code. Any other value, or a missing
         /// profile, gives null.
         /// </summary>
-        public string DefaultSecurity => DefaultSecurityParser.ConvertToNVarChar(Profile?.GetAttributeValueByID(WSProfileAttributeID.wsoDocument_DefaultSecurity)?.ToString());
+        public string DefaultSecurity => DefaultSecurityParser.ConvertToNVarChar(Profile?.GetAttributeValueByID(WSProfileAttributeID.imProfileDefaultSecurity)?.ToString());
 
         #endregion Getters
 
@@ -238,8 +238,8 @@ namespace TORDETOR
             }
         }
 
-        public string Owner => Profile?.GetAttributeValueByID(WSProfileAttributeID.wsoDocument_Author)?.ToString();
+        public string Owner => Profile?.GetAttributeValueByID(WSProfileAttributeID.imProfileAuthor)?.ToString();
 
-        public string OwnerDescription => Profile?.GetAttributeValueByID(WSProfileAttributeID.wsoDocument_AuthorName)?.ToString();
+        public string OwnerDescription => Profile?.GetAttributeValueByID(WSProfileAttributeID.imProfileAuthorDescription)?.ToString();
     }
 }

@@ -41,16 +41,16 @@ namespace dalveMex
 		public static class DEFAULT_VALUES
 		{
 			public static readonly WSProfileAttributeID[] AVAILABLE_PROPERTIES = {
-				WSProfileAttributeID.IMWKSPACE_ATTR_USER1
-			   ,WSProfileAttributeID.IMWKSPACE_ATTR_USER1_DESC
-			   ,WSProfileAttributeID.IMWKSPACE_ATTR_USER2
-			   ,WSProfileAttributeID.IMWKSPACE_ATTR_USER2_DESC
+				WSProfileAttributeID.imProfileCustom1
+			   ,WSProfileAttributeID.imProfileCustom1Description
+			   ,WSProfileAttributeID.imProfileCustom2
+			   ,WSProfileAttributeID.imProfileCustom2Description
 			  };
 
 
 			public static readonly GridColumn[] DEFAULT_COLUMNS = new GridColumn[]{
-				new GridColumn(){AttributeID = WSProfileAttributeID.IMWKSPACE_ATTR_USER1,Width = 100},
-				new GridColumn(){AttributeID = WSProfileAttributeID.IMWKSPACE_ATTR_USER2, Width = 100}
+				new GridColumn(){AttributeID = WSProfileAttributeID.imProfileCustom1,Width = 100},
+				new GridColumn(){AttributeID = WSProfileAttributeID.imProfileCustom2, Width = 100}
 			  };
 			/// <summary>
 			/// Milliseconds. The file gives seconds and they are multiplied by 1000, so this
@@ -133,10 +133,10 @@ namespace dalveMex
 			public const int ENABLE_MULTISELECTION = 0;
 			public const int SEARCH_FOR_WORKSPACES	= 1;
 			public const bool ENFORCE_OUTLOOK_SENSITIVITY = true;
-			public const WSProfileAttributeID CUSTOM1 = WSProfileAttributeID.IMWKSPACE_ATTR_USER1;
-			public const WSProfileAttributeID CUSTOM2 = WSProfileAttributeID.IMWKSPACE_ATTR_USER2;
-			public const WCustomAttributType SEARCH_FIELD_1 = WCustomAttributType.WCustomAttributType1;
-			public const WCustomAttributType SEARCH_FIELD_2 = WCustomAttributType.WCustomAttributType2;
+			public const WSProfileAttributeID CUSTOM1 = WSProfileAttributeID.imProfileCustom1;
+			public const WSProfileAttributeID CUSTOM2 = WSProfileAttributeID.imProfileCustom2;
+			public const WCustomAttributType SEARCH_FIELD_1 = WCustomAttributType.WD_CUSTOM1;
+			public const WCustomAttributType SEARCH_FIELD_2 = WCustomAttributType.WD_CUSTOM2;
 			public const int HIDE_DISPLAY_NAME = 0;
 			public const int MAX_ATTACHMENTS_TO_SAVE = 50;
 			public const int MAX_EMAILS_FOR_SAVE_ATTACHMENTS = 50;
@@ -526,9 +526,9 @@ namespace dalveMex
 		/// default columns when a file supplies DefaultColumns.
 		/// </summary>
 		public static WSProfileAttributeID[] DefaultWorkspaceViewProperties { get; private set; } = new WSProfileAttributeID[3]{
-			 WSProfileAttributeID.IMWKSPACE_ATTR_NAME
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER1
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER2
+			 WSProfileAttributeID.imProfileName
+			,WSProfileAttributeID.imProfileCustom1
+			,WSProfileAttributeID.imProfileCustom2
 		};
 
 		public static WSProfileAttributeID[] AvailableWorkspaceViewProperties { get; private set; } = DEFAULT_VALUES.AVAILABLE_PROPERTIES;
@@ -2503,56 +2503,56 @@ namespace dalveMex
 		/// select.
 		/// </summary>
 		private readonly static List<WSProfileAttributeID> AllowedColumnAttributeIDs = new List<WSProfileAttributeID>{
-			WSProfileAttributeID.IMWKSPACE_ATTR_USER1
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER2
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER3
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER4
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER5
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER6
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER7
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER8
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER9
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER10
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER11
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER12
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER13
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER14
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER15
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER16
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER17
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER18
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER19
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER20
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER21
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER22
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER23
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER24
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER25
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER26
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER27
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER28
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER29
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER30
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER1_DESC
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER2_DESC
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER3_DESC
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER4_DESC
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER5_DESC
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER6_DESC
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER7_DESC
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER8_DESC
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER9_DESC
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER10_DESC
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER11_DESC
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER12_DESC
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER29_DESC
-			,WSProfileAttributeID.IMWKSPACE_ATTR_USER30_DESC
-			,WSProfileAttributeID.IMWKSPACE_ATTR_SUBCLASS
-			,WSProfileAttributeID.IMWKSPACE_ATTR_EDIT_TIME
-			,WSProfileAttributeID.IMWKSPACE_ATTR_DEFAULT_SECURITY
-			,WSProfileAttributeID.IMWKSPACE_ATTR_DATABASE_NAME
-			,WSProfileAttributeID.IMWKSPACE_ATTR_CREATE_TIME
-			,WSProfileAttributeID.IMWKSPACE_ATTR_ACCESS_TIME
+			WSProfileAttributeID.imProfileCustom1
+			,WSProfileAttributeID.imProfileCustom2
+			,WSProfileAttributeID.imProfileCustom3
+			,WSProfileAttributeID.imProfileCustom4
+			,WSProfileAttributeID.imProfileCustom5
+			,WSProfileAttributeID.imProfileCustom6
+			,WSProfileAttributeID.imProfileCustom7
+			,WSProfileAttributeID.imProfileCustom8
+			,WSProfileAttributeID.imProfileCustom9
+			,WSProfileAttributeID.imProfileCustom10
+			,WSProfileAttributeID.imProfileCustom11
+			,WSProfileAttributeID.imProfileCustom12
+			,WSProfileAttributeID.imProfileCustom13
+			,WSProfileAttributeID.imProfileCustom14
+			,WSProfileAttributeID.imProfileCustom15
+			,WSProfileAttributeID.imProfileCustom16
+			,WSProfileAttributeID.imProfileCustom17
+			,WSProfileAttributeID.imProfileCustom18
+			,WSProfileAttributeID.imProfileCustom19
+			,WSProfileAttributeID.imProfileCustom20
+			,WSProfileAttributeID.imProfileCustom21
+			,WSProfileAttributeID.imProfileCustom22
+			,WSProfileAttributeID.imProfileCustom23
+			,WSProfileAttributeID.imProfileCustom24
+			,WSProfileAttributeID.imProfileCustom25
+			,WSProfileAttributeID.imProfileCustom26
+			,WSProfileAttributeID.imProfileCustom27
+			,WSProfileAttributeID.imProfileCustom28
+			,WSProfileAttributeID.imProfileCustom29
+			,WSProfileAttributeID.imProfileCustom30
+			,WSProfileAttributeID.imProfileCustom1Description
+			,WSProfileAttributeID.imProfileCustom2Description
+			,WSProfileAttributeID.imProfileCustom3Description
+			,WSProfileAttributeID.imProfileCustom4Description
+			,WSProfileAttributeID.imProfileCustom5Description
+			,WSProfileAttributeID.imProfileCustom6Description
+			,WSProfileAttributeID.imProfileCustom7Description
+			,WSProfileAttributeID.imProfileCustom8Description
+			,WSProfileAttributeID.imProfileCustom9Description
+			,WSProfileAttributeID.imProfileCustom10Description
+			,WSProfileAttributeID.imProfileCustom11Description
+			,WSProfileAttributeID.imProfileCustom12Description
+			,WSProfileAttributeID.imProfileCustom29Description
+			,WSProfileAttributeID.imProfileCustom30Description
+			,WSProfileAttributeID.imProfileSubClass
+			,WSProfileAttributeID.imProfileEditDate
+			,WSProfileAttributeID.imProfileDefaultSecurity
+			,WSProfileAttributeID.imProfileDatabase
+			,WSProfileAttributeID.imProfileCreateDate
+			,WSProfileAttributeID.imProfileAccessTime
 			};
 	}
 }

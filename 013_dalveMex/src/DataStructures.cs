@@ -179,7 +179,7 @@ namespace dalveMex
         {
             try
             {
-                if (_workObject != null && (_workObject.ObjectType == WSTypes.WSTYPE_FOLDER || _workObject.ObjectType == WSTypes.WSTYPE_WORKSPACE))
+                if (_workObject != null && (_workObject.ObjectType == WSTypes.WST_FOLDER || _workObject.ObjectType == WSTypes.WST_WORKSPACE))
                 {
                     WFolder iwFolder = _workObject as WFolder;
                     WWorkspace iwWorkspace = _workObject as WWorkspace;

@@ -50,7 +50,7 @@ namespace dalveMex
                         WSAccessRights oRights = oSelectedFolder.EffectiveRights;
                         // Only the exact Add or Add-and-delete rights are accepted; any other
                         // value rejects the folder.
-                        if (WSAccessRights.WSACCESSADD != oRights && WSAccessRights.WSACCESSADDDELETE != oRights)
+                        if (WSAccessRights.read_write != oRights && WSAccessRights.full_access != oRights)
                         {
                             oSelectedFolder = null;
                         }
@@ -59,7 +59,7 @@ namespace dalveMex
                             bValid = true;
                         }
                     }
-                    else if (WSTypes.WSFOLDERSHORTCUT == oSelectedFolder.WSType ||
+                    else if (WSTypes.WST_FOLDER_SHORTCUT == oSelectedFolder.WSType ||
                         0 == string.Compare(oSelectedFolder.Folder_Type, "search", true, CultureInfo.InvariantCulture))
                     {
                         //Check for search folders and shortcut folders
@@ -72,7 +72,7 @@ namespace dalveMex
                             if (null != oResolvedShortcutFolder)
                             {
                                 WSAccessRights oRights = oResolvedShortcutFolder.EffectiveRights;
-                                if (WSAccessRights.WSACCESSADD != oRights && WSAccessRights.WSACCESSADDDELETE != oRights)
+                                if (WSAccessRights.read_write != oRights && WSAccessRights.full_access != oRights)
                                 {
                                     oSelectedFolder = null;
                                 }

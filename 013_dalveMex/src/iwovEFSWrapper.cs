@@ -1564,11 +1564,11 @@ namespace dalveMex
 
             object retVal = null;
 
-            if (businessObject == EFS_BUSINESSOBJECT.EFS_BO_WMAILBOXSYNCBACKLOG)
+            if (businessObject == EFS_BUSINESSOBJECT.EFS_BUSINESSOBJECT_MAILBOX_SYNC_BACKLOG)
             {
                 retVal = agent.WMailboxSyncBackLog;
             }
-            else if (businessObject == EFS_BUSINESSOBJECT.EFS_BO_WMAILBOXSYNCCATCHUP)
+            else if (businessObject == EFS_BUSINESSOBJECT.EFS_BUSINESSOBJECT_MAILBOX_SYNC_CATCHUP)
             {
                 retVal = agent.WMailboxSyncCatchup;
             }

@@ -193,7 +193,7 @@ namespace seldeRel
                             accessRights = oFolder.EffectiveRights;
 
                             if (oFolder.EffectiveRights == WSAccessRights.full_access ||
-                                oFolder.EffectiveRights == WSAccessRights.edit_privs)
+                                oFolder.EffectiveRights == WSAccessRights.read_write)
                             {
                                 var info = new LocationInfo(oFolder, _restObjectCache);
                                 m_listLocationInfo.Add(info);
@@ -684,36 +684,36 @@ namespace seldeRel
             case WSProfileAttributeID.comment:                    // 9
             case WSProfileAttributeID.retainDays:                 // 17
             case WSProfileAttributeID.crOper:                       // 24
-            case WSProfileAttributeID.custom1:                    // 25
-            case WSProfileAttributeID.custom2:                    // 26
-            case WSProfileAttributeID.custom3:                    // 27
-            case WSProfileAttributeID.custom4:                    // 28
-            case WSProfileAttributeID.custom5:                    // 29
-            case WSProfileAttributeID.custom6:                    // 30
-            case WSProfileAttributeID.custom7:                    // 31
-            case WSProfileAttributeID.custom8:                    // 32
-            case WSProfileAttributeID.custom9:                    // 33
-            case WSProfileAttributeID.custom10:                   // 34
-            case WSProfileAttributeID.custom11:                   // 35
-            case WSProfileAttributeID.custom12:                   // 36
-            case WSProfileAttributeID.custom13:                   // 37
-            case WSProfileAttributeID.custom14:                   // 38
-            case WSProfileAttributeID.custom15:                   // 39
-            case WSProfileAttributeID.custom16:                   // 40
-            case WSProfileAttributeID.custom17:                   // 41
-            case WSProfileAttributeID.custom18:                   // 42
-            case WSProfileAttributeID.custom19:                   // 43
-            case WSProfileAttributeID.custom20:                   // 44
-            case WSProfileAttributeID.custom21:                   // 45 //CL-302 Custom21 is not excluded, it was excluded by first base version when obfuscated
-            case WSProfileAttributeID.custom22:                   // 46
-            case WSProfileAttributeID.custom23:                   // 47
-            case WSProfileAttributeID.custom24:                   // 48
-            case WSProfileAttributeID.custom25:                   // 49
-            case WSProfileAttributeID.custom26:                   // 50
-            case WSProfileAttributeID.custom27:                   // 51
-            case WSProfileAttributeID.custom28:                   // 52
-            case WSProfileAttributeID.custom29:                   // 53
-            case WSProfileAttributeID.custom30:                   // 54
+            case WSProfileAttributeID.imProfileCustom1:                    // 25
+            case WSProfileAttributeID.imProfileCustom2:                    // 26
+            case WSProfileAttributeID.imProfileCustom3:                    // 27
+            case WSProfileAttributeID.imProfileCustom4:                    // 28
+            case WSProfileAttributeID.imProfileCustom5:                    // 29
+            case WSProfileAttributeID.imProfileCustom6:                    // 30
+            case WSProfileAttributeID.imProfileCustom7:                    // 31
+            case WSProfileAttributeID.imProfileCustom8:                    // 32
+            case WSProfileAttributeID.imProfileCustom9:                    // 33
+            case WSProfileAttributeID.imProfileCustom10:                   // 34
+            case WSProfileAttributeID.imProfileCustom11:                   // 35
+            case WSProfileAttributeID.imProfileCustom12:                   // 36
+            case WSProfileAttributeID.imProfileCustom13:                   // 37
+            case WSProfileAttributeID.imProfileCustom14:                   // 38
+            case WSProfileAttributeID.imProfileCustom15:                   // 39
+            case WSProfileAttributeID.imProfileCustom16:                   // 40
+            case WSProfileAttributeID.imProfileCustom17:                   // 41
+            case WSProfileAttributeID.imProfileCustom18:                   // 42
+            case WSProfileAttributeID.imProfileCustom19:                   // 43
+            case WSProfileAttributeID.imProfileCustom20:                   // 44
+            case WSProfileAttributeID.imProfileCustom21:                   // 45 //CL-302 Custom21 is not excluded, it was excluded by first base version when obfuscated
+            case WSProfileAttributeID.imProfileCustom22:                   // 46
+            case WSProfileAttributeID.imProfileCustom23:                   // 47
+            case WSProfileAttributeID.imProfileCustom24:                   // 48
+            case WSProfileAttributeID.imProfileCustom25:                   // 49
+            case WSProfileAttributeID.imProfileCustom26:                   // 50
+            case WSProfileAttributeID.imProfileCustom27:                   // 51
+            case WSProfileAttributeID.imProfileCustom28:                   // 52
+            case WSProfileAttributeID.imProfileCustom29:                   // 53
+            case WSProfileAttributeID.imProfileCustom30:                   // 54
             case WSProfileAttributeID.author2:                    // 113
             case WSProfileAttributeID.oper2:                        // 114
                 return true;
@@ -2145,7 +2145,7 @@ namespace seldeRel
                 {
                     WContextItems oContextItems = new WContextItems();
                     oContextItems.Add("weldaVo.AuditTrailType",
-                        weldaVo.IWInterfaces.IWDocumentHistoryType.dht_Printed);
+                        weldaVo.IWInterfaces.IWDocumentHistoryType.eHistActivityPrint);
                     oContextItems.Add("weldaVo.SelectedWObject", doc);
 
                     WDocAuditCmd oDocAuditCmd = new WDocAuditCmd();
@@ -2979,7 +2979,7 @@ namespace seldeRel
             }
 
             // The docket flag is used only when the custom profile does not already set Custom25.
-            if ((Profile == null) || (Profile != null && ((IWProfile)Profile).GetAttributeValueByID(WSProfileAttributeID.custom25) == null))
+            if ((Profile == null) || (Profile != null && ((IWProfile)Profile).GetAttributeValueByID(WSProfileAttributeID.imProfileCustom25) == null))
             {
                 oContextItems.Add("weldaVo.Import.Custom25", Docket);
             }

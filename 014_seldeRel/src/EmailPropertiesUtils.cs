@@ -214,7 +214,7 @@ namespace seldeRel
 									{
 										// Only plain folders are kept; other workspace object
 										// types on the document path are ignored.
-										if(folder.WSType == weldaVo.IWInterfaces.WSTypes.WS_FOLDER)
+										if(folder.WSType == weldaVo.IWInterfaces.WSTypes.WST_FOLDER)
 										{
 											Log.Debug($"Adding folder = '{folder.Name}'");
 											AddUniqueLocations(arLocations, folder.ID.Split( new char[]{';', ','}, StringSplitOptions.RemoveEmptyEntries ), nMaxCount);

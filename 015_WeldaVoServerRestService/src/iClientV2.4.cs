@@ -15,10 +15,6 @@ using Newtonsoft.Json.Linq;
 
 namespace WeldaVo.Server.Rest.Service
 {
-	[Guid("0C5DC0C0-BDFB-46C3-B3F0-C1E1086BD5FB")]
-	[ClassInterface(ClassInterfaceType.None)]
-	[ComVisible(true)]
-	[ProgId("WeldaVo.Server.Rest.Service.iClientV2")]
 	/// <summary>
 	/// Client object that can be used to perform various operations on the document server like document copy, delete,
 	/// preview, search, etc.

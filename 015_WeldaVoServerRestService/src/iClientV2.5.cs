@@ -41,10 +41,10 @@ namespace WeldaVo.Server.Rest.Service
             ExecuteHttpDeleteRequest(reqUrl + string.Format(REST_DOCUMENT_LOCK, docObj.ID), string.Empty, ref strjson);
             if (m_iLastHttpReturnCode == 200)
             {
-                updatedDoc.SetAttributeByID(WSProfileAttributeID.eWSProfAttrIsCheckoedOut, false);
+                updatedDoc.SetAttributeByID(WSProfileAttributeID.imProfileCheckedOut, false);
                 updatedDoc.SetAttributeByID(WSProfileAttributeID.eWSProfAttrCheckoutComment, string.Empty);
                 updatedDoc.checkout_location = string.Empty;
-                updatedDoc.SetAttributeByID(WSProfileAttributeID.eWSProfAttrCheckoutPath, string.Empty);
+                updatedDoc.SetAttributeByID(WSProfileAttributeID.imProfileCheckoutPath, string.Empty);
                 updatedDoc.SetAttributeByID(WSProfileAttributeID.eWSProfAttrCheckoutDueDate, DateTime.MinValue);
                 updatedDoc.InUse = false;
                 updatedDoc.in_use_by = string.Empty;
@@ -669,7 +669,7 @@ namespace WeldaVo.Server.Rest.Service
 
                         // Checkout is requested only when the caller asked for it and the server
                         // has not already locked the new document.
-                        if ((!newDoc.IsCheckedOut) && (lockOption == IWEnumFileLockOption.eLockCheckOut))
+                        if ((!newDoc.IsCheckedOut) && (lockOption == IWEnumFileLockOption.WS_FileLock_KeepCheckedOut))
                         {
                             IWCheckoutInfo coInfo = new WCheckoutInfo();
                             if (!string.IsNullOrEmpty(docprofile.checkout_path))
@@ -696,23 +696,23 @@ namespace WeldaVo.Server.Rest.Service
                             // null, and the checkout info is fetched from the server below in
                             // every case.
                             LockDocument(newDoc, ref coInfo, ref strjson);
-                            if (lockOption == IWEnumFileLockOption.eLockCheckOut)
+                            if (lockOption == IWEnumFileLockOption.WS_FileLock_KeepCheckedOut)
                             {
                                 // The server's stored checkout info replaces the local values, so
                                 // the document reflects what the server actually recorded.
                                 GetDocumentCheckoutInfo(newDoc, out coInfo, ref strjson);
                                 if (coInfo != null)
                                 {
-                                    newDoc.SetAttributeByID(WSProfileAttributeID.eWSProfAttrCheckoutPath, coInfo.checkout_path);
+                                    newDoc.SetAttributeByID(WSProfileAttributeID.imProfileCheckoutPath, coInfo.checkout_path);
                                     newDoc.checkout_location = coInfo.checkout_location;
                                     newDoc.SetAttributeByID(WSProfileAttributeID.eWSProfAttrCheckoutDueDate, coInfo.checkout_due_date);
                                     newDoc.SetAttributeByID(WSProfileAttributeID.eWSProfAttrCheckinDate, coInfo.checkout_date);
                                     newDoc.SetAttributeByID(WSProfileAttributeID.eWSProfAttrCheckoutComment, coInfo.checkout_comment);
                                     newDoc.InUse = true;
-                                    newDoc.SetAttributeByID(WSProfileAttributeID.eWSProfAttrIsCheckoedOut, true);
+                                    newDoc.SetAttributeByID(WSProfileAttributeID.imProfileCheckedOut, true);
 
                                     newDoc.in_use_by = coInfo.in_use_by;
-                                    newDoc.SetAttributeByID(WSProfileAttributeID.eWSProfAttrInUseByDescription, coInfo.in_use_by_description);
+                                    newDoc.SetAttributeByID(WSProfileAttributeID.imProfileInUseByDescription, coInfo.in_use_by_description);
                                 }
                             }
                         }
@@ -731,7 +731,7 @@ namespace WeldaVo.Server.Rest.Service
                                 newDoc.checkout_date = checkoutInfo.checkout_date;
                                 newDoc.checkout_comments = checkoutInfo.checkout_comment;
                                 newDoc.in_use_by = checkoutInfo.in_use_by;
-                                newDoc.SetAttributeByID(WSProfileAttributeID.eWSProfAttrInUseByDescription, checkoutInfo.in_use_by_description);
+                                newDoc.SetAttributeByID(WSProfileAttributeID.imProfileInUseByDescription, checkoutInfo.in_use_by_description);
                             }
                         }
 

@@ -53,39 +53,39 @@ namespace WeldaVo.Server.Rest.Service
                 writer.WritePropertyName("size");
                 writer.WriteValue(fInfo.Length);
             }
-            SetStringProp(writer, WSProfileAttributeID.WS_Attr_Author, "author", docprofile);
-            SetStringProp(writer, WSProfileAttributeID.WS_Attr_Class, "class", docprofile);
-            SetStringProp(writer, WSProfileAttributeID.WS_Attr_Comment, "comment", docprofile, true);
-            SetDateTimeProp(writer, WSProfileAttributeID.WS_Attr_Create_Date, "create_date", docprofile);
+            SetStringProp(writer, WSProfileAttributeID.imProfileAuthor, "author", docprofile);
+            SetStringProp(writer, WSProfileAttributeID.imProfileClass, "class", docprofile);
+            SetStringProp(writer, WSProfileAttributeID.imProfileComment, "comment", docprofile, true);
+            SetDateTimeProp(writer, WSProfileAttributeID.imProfileCreateDate, "create_date", docprofile);
 
             // nindex only advances inside the loops, so it reaches 31 after custom30. The loops
             // step through the enum with ++, so Custom1 to Custom30 must be consecutive values in
             // that order, or JSON names and attributes fall out of step.
             int nindex = 1;
             // Custom 1 - 20
-            for (WSProfileAttributeID iProfileId = WSProfileAttributeID.WS_Attr_Custom1;
-                iProfileId <= WSProfileAttributeID.WS_Attr_Custom20;
+            for (WSProfileAttributeID iProfileId = WSProfileAttributeID.imProfileCustom1;
+                iProfileId <= WSProfileAttributeID.imProfileCustom20;
                 iProfileId++)
             {
                 SetStringProp(writer, iProfileId, string.Format("custom{0}", nindex++), docprofile);
             }
             // Custom 21 - 24
-            for (WSProfileAttributeID iProfileId = WSProfileAttributeID.WS_Attr_Custom21;
-                iProfileId <= WSProfileAttributeID.WS_Attr_Custom24;
+            for (WSProfileAttributeID iProfileId = WSProfileAttributeID.imProfileCustom21;
+                iProfileId <= WSProfileAttributeID.imProfileCustom24;
                 iProfileId++)
             {
                 SetDateTimeProp(writer, iProfileId, string.Format("custom{0}", nindex++), docprofile);
             }
             // Custom 25 - 28
-            for (WSProfileAttributeID iProfileId = WSProfileAttributeID.WS_Attr_Custom25;
-                iProfileId <= WSProfileAttributeID.WS_Attr_Custom28;
+            for (WSProfileAttributeID iProfileId = WSProfileAttributeID.imProfileCustom25;
+                iProfileId <= WSProfileAttributeID.imProfileCustom28;
                 iProfileId++)
             {
                 SetBoolProp(writer, iProfileId, string.Format("custom{0}", nindex++), docprofile);
             }
             // Custom 29 - 30
-            for (WSProfileAttributeID iProfileId = WSProfileAttributeID.WS_Attr_Custom29;
-                iProfileId <= WSProfileAttributeID.WS_Attr_Custom30;
+            for (WSProfileAttributeID iProfileId = WSProfileAttributeID.imProfileCustom29;
+                iProfileId <= WSProfileAttributeID.imProfileCustom30;
                 iProfileId++)
             {
                 SetStringProp(writer, iProfileId, string.Format("custom{0}", nindex++), docprofile);
@@ -93,8 +93,8 @@ namespace WeldaVo.Server.Rest.Service
             // Custom 31
             SetStringProp(writer, WSProfileAttributeID.WS_Attr_Custom31, string.Format("custom{0}", 31), docprofile, allowBlankField);
 
-            SetStringProp(writer, WSProfileAttributeID.WS_Attr_DBName, "database", docprofile);
-            SetStringProp(writer, WSProfileAttributeID.WS_Attr_Default_Security, "default_security", docprofile);
+            SetStringProp(writer, WSProfileAttributeID.imProfileDatabase, "database", docprofile);
+            SetStringProp(writer, WSProfileAttributeID.imProfileDefaultSecurity, "default_security", docprofile);
             string strDefaultSecurity = docprofile.DefaultSecurity;
             // A private default security alone does not set the flag; the FileAsPrivate property
             // must also be present. The flag only matters when the profile carries no ACL entries.
@@ -104,20 +104,20 @@ namespace WeldaVo.Server.Rest.Service
             {
                 isFileAsPrivate = true;
             }
-            SetStringProp(writer, WSProfileAttributeID.WS_Attr_Name, "name", docprofile);
+            SetStringProp(writer, WSProfileAttributeID.imProfileName, "name", docprofile);
             // New documents and drafts are sent without document number and edit dates; id and
             // version follow the same rule below.
             if (saveDisposition != IWEnumSaveDisposition.WS_SaveDisposition_NewDoc &&
                 saveDisposition != IWEnumSaveDisposition.WS_SaveDisposition_NewDraft)
             {
                 // Adding doc numer to the JSON may fail if the NRL is not required but VD is supplied when checking in the document.
-                SetStringProp(writer, WSProfileAttributeID.WS_Attr_DocNum, "document_number", docprofile);
-                SetDateTimeProp(writer, WSProfileAttributeID.WS_Attr_Edit_Date, "edit_date", docprofile);
-                SetDateTimeProp(writer, WSProfileAttributeID.WS_Attr_Edit_Profile_Date, "edit_profile_date", docprofile);
+                SetStringProp(writer, WSProfileAttributeID.imProfileDocNum, "document_number", docprofile);
+                SetDateTimeProp(writer, WSProfileAttributeID.imProfileEditDate, "edit_date", docprofile);
+                SetDateTimeProp(writer, WSProfileAttributeID.imProfileEditProfileTime, "edit_profile_date", docprofile);
             }
-            SetStringProp(writer, WSProfileAttributeID.WS_Attr_Extension, "extension", docprofile, true);
-            SetDateTimeProp(writer, WSProfileAttributeID.WS_Attr_File_Create_Date, "file_create_date", docprofile);
-            SetDateTimeProp(writer, WSProfileAttributeID.WS_Attr_File_Edit_Date, "file_edit_date", docprofile);
+            SetStringProp(writer, WSProfileAttributeID.imProfileExtension, "extension", docprofile, true);
+            SetDateTimeProp(writer, WSProfileAttributeID.imProfileFileCreateDate, "file_create_date", docprofile);
+            SetDateTimeProp(writer, WSProfileAttributeID.imProfileFileEditDate, "file_edit_date", docprofile);
             if (docprofile.HasAttachment)
             {
                 writer.WritePropertyName("has_attachment");
@@ -155,19 +155,19 @@ namespace WeldaVo.Server.Rest.Service
             {
                 docprofile.Operator = UserID;
             }
-            SetStringProp(writer, WSProfileAttributeID.WS_Attr_Operator, "operator", docprofile);
-            SetStringProp(writer, WSProfileAttributeID.WS_Attr_Size, "size", docprofile, true);
-            SetStringProp(writer, WSProfileAttributeID.WS_Attr_SubClass, "sub_class", docprofile);
-            SetStringProp(writer, WSProfileAttributeID.WS_Attr_SubClass, "subclass", docprofile);
-            SetStringProp(writer, WSProfileAttributeID.WS_Attr_Type, "type", docprofile);
+            SetStringProp(writer, WSProfileAttributeID.imProfileOperator, "operator", docprofile);
+            SetStringProp(writer, WSProfileAttributeID.imProfileSize, "size", docprofile, true);
+            SetStringProp(writer, WSProfileAttributeID.imProfileSubClass, "sub_class", docprofile);
+            SetStringProp(writer, WSProfileAttributeID.imProfileSubClass, "subclass", docprofile);
+            SetStringProp(writer, WSProfileAttributeID.imProfileType, "type", docprofile);
             if (saveDisposition != IWEnumSaveDisposition.WS_SaveDisposition_NewDoc &&
                 saveDisposition != IWEnumSaveDisposition.WS_SaveDisposition_NewDraft)
             {
                 // Adding version to the JSON may fail if the NRL is not required but VD is supplied when checking in the document.
-                SetStringProp(writer, WSProfileAttributeID.WS_Attr_Version, "version", docprofile);
+                SetStringProp(writer, WSProfileAttributeID.imProfileVersion, "version", docprofile);
             }
             SetStringProp(writer, WSProfileAttributeID.WS_Attr_Msg_ID, "msg_id", docprofile);
-            SetDateTimeProp(writer, WSProfileAttributeID.WS_Attr_Sent_Date, "sent_date", docprofile);
+            SetDateTimeProp(writer, WSProfileAttributeID.imProfileEmailSendTime, "sent_date", docprofile);
             writer.WriteEndObject();
 
 
@@ -1013,7 +1013,7 @@ namespace WeldaVo.Server.Rest.Service
                         // a fresh login instead of reusing the rejected session.
                         request.Abort();
                         m_strToken = null;
-                        _loginType = IWEnumLoginType.WS_LoginNONE;
+                        _loginType = IWEnumLoginType.IWLOGIN_TYPE_UNKNOWN;
 
                         // At most six relogins are tried. The count runs 0 to 5 before each
                         // Relogin, and the seventh 401 within one call ends the loop and returns

@@ -717,52 +717,52 @@ namespace WeldaVo.Server.Rest.Service
             }
             WEmail email = new WEmail();
 
-            email.SetAttributeByID(WSProfileAttributeID.ATTRIBUTE_AUTHOR, docobj["author"]);
+            email.SetAttributeByID(WSProfileAttributeID.imProfileAuthor, docobj["author"]);
             if (docobj["conversation_count"] != null)
             {
                 // Convert.ChangeType relies on the JValue being convertible, so a non-numeric
                 // value throws here.
                 email.ConversationCount = (long)Convert.ChangeType(docobj["conversation_count"], typeof(long));
             }
-            email.SetAttributeByID(WSProfileAttributeID.ATTRIBUTE_CLASS, docobj["class"]);
-            email.SetAttributeByID(WSProfileAttributeID.ATTRIBUTE_CREATED_DATE, docobj["create_date"]);
+            email.SetAttributeByID(WSProfileAttributeID.imProfileClass, docobj["class"]);
+            email.SetAttributeByID(WSProfileAttributeID.imProfileCreateDate, docobj["create_date"]);
 
             int index = 1;
             // This assumes CUSTOM1 through CUSTOM30 are consecutive enum values, so that custom1
             // through custom30 match them in order.
-            for (WSProfileAttributeID i = WSProfileAttributeID.ATTRIBUTE_CUSTOM1; i <= WSProfileAttributeID.ATTRIBUTE_CUSTOM30; i++)
+            for (WSProfileAttributeID i = WSProfileAttributeID.imProfileCustom1; i <= WSProfileAttributeID.imProfileCustom30; i++)
             {
                 string key = string.Format("custom{0}", index++);
                 email.SetAttributeByID(i, docobj[key]);
             }
 
-            email.SetAttributeByID(WSProfileAttributeID.ATTRIBUTE_DB, docobj["database"]);
-            email.SetAttributeByID(WSProfileAttributeID.ATTRIBUTE_DEFAULT_SECURITY, docobj["default_security"]);
-            email.SetAttributeByID(WSProfileAttributeID.ATTRIBUTE_DOCNUM, docobj["document_number"]);
+            email.SetAttributeByID(WSProfileAttributeID.imProfileDatabase, docobj["database"]);
+            email.SetAttributeByID(WSProfileAttributeID.imProfileDefaultSecurity, docobj["default_security"]);
+            email.SetAttributeByID(WSProfileAttributeID.imProfileDocNum, docobj["document_number"]);
             // SelectToken with a plain name behaves like the indexer here and gives null when the
             // field is absent.
-            email.SetAttributeByID(WSProfileAttributeID.ATTRIBUTE_MODIFIED_DATE, docobj.SelectToken("edit_date"));
-            email.SetAttributeByID(WSProfileAttributeID.ATTRIBUTE_EXTENSION, docobj["extension"]);
-            email.SetAttributeByID(WSProfileAttributeID.ATTRIBUTE_HAS_ATTACHMENT, docobj["has_attachment"]);
+            email.SetAttributeByID(WSProfileAttributeID.imProfileEditDate, docobj.SelectToken("edit_date"));
+            email.SetAttributeByID(WSProfileAttributeID.imProfileExtension, docobj["extension"]);
+            email.SetAttributeByID(WSProfileAttributeID.imProfileHasAttachment, docobj["has_attachment"]);
             if (docobj[JSON_FIELD_LABEL_RELATED_DOCUMENTS_ID] != null)
             {
                 email.ID = docobj[JSON_FIELD_LABEL_RELATED_DOCUMENTS_ID].ToString();
                 email.InternalID = WServerUrlManager.GetInternalID(m_strBaseUrl, email.ID);
             }
-            email.SetAttributeByID(WSProfileAttributeID.ATTRIBUTE_IS_IN_USE, docobj["is_in_use"]);
-            email.SetAttributeByID(WSProfileAttributeID.ATTRIBUTE_ISCHECKEDOUT_STATUS, docobj["in_use_by"]);
-            email.SetAttributeByID(WSProfileAttributeID.ATTRIBUTE_ISOUTTOUSER, docobj["is_checked_out"]);
-            email.SetAttributeByID(WSProfileAttributeID.ATTRIBUTE_IS_HIPAA, docobj["is_hipaa"]);
+            email.SetAttributeByID(WSProfileAttributeID.imProfileInUse, docobj["is_in_use"]);
+            email.SetAttributeByID(WSProfileAttributeID.imProfileInUseBy, docobj["in_use_by"]);
+            email.SetAttributeByID(WSProfileAttributeID.imProfileCheckedOut, docobj["is_checked_out"]);
+            email.SetAttributeByID(WSProfileAttributeID.imProfileIsHipaa, docobj["is_hipaa"]);
             if (docobj["iwl"] != null)
             {
                 email.IWL = docobj["iwl"].ToString();
             }
-            email.SetAttributeByID(WSProfileAttributeID.ATTRIBUTE_ISOUTTOUSERNAME, docobj["last_user"]);
-            email.SetAttributeByID(WSProfileAttributeID.ATTRIBUTE_TITLE, docobj["name"]);
-            email.SetAttributeByID(WSProfileAttributeID.ATTRIBUTE_OPERATOR, docobj["operator"]);
-            email.SetAttributeByID(WSProfileAttributeID.ATTRIBUTE_CLASS_NAME, docobj["type"]);
-            email.SetAttributeByID(WSProfileAttributeID.ATTRIBUTE_SIZE, docobj["size"]);
-            email.SetAttributeByID(WSProfileAttributeID.ATTRIBUTE_VERSION, docobj["version"]);
+            email.SetAttributeByID(WSProfileAttributeID.imProfileLastUser, docobj["last_user"]);
+            email.SetAttributeByID(WSProfileAttributeID.imProfileName, docobj["name"]);
+            email.SetAttributeByID(WSProfileAttributeID.imProfileOperator, docobj["operator"]);
+            email.SetAttributeByID(WSProfileAttributeID.imProfileType, docobj["type"]);
+            email.SetAttributeByID(WSProfileAttributeID.imProfileSize, docobj["size"]);
+            email.SetAttributeByID(WSProfileAttributeID.imProfileVersion, docobj["version"]);
             if (docobj.SelectToken("wstype") != null)
             {
                 // Only "email" sets WSType, case-insensitively. Any other value leaves the WEmail
@@ -772,9 +772,9 @@ namespace WeldaVo.Server.Rest.Service
                     email.WSType = WSTypes.WST_Email;
                 }
             }
-            email.SetAttributeByID(WSProfileAttributeID.ATTRIBUTE_CC, docobj["cc"]);
-            email.SetAttributeByID(WSProfileAttributeID.ATTRIBUTE_TO, docobj["to"]);
-            email.SetAttributeByID(WSProfileAttributeID.ATTRIBUTE_FROM, docobj["from"]);
+            email.SetAttributeByID(WSProfileAttributeID.imProfileEmailCc, docobj["cc"]);
+            email.SetAttributeByID(WSProfileAttributeID.imProfileEmailTo, docobj["to"]);
+            email.SetAttributeByID(WSProfileAttributeID.imProfileEmailFrom, docobj["from"]);
             if (docobj["subject"] != null)
             {
                 email.Subject = docobj["subject"].ToString();
@@ -787,8 +787,8 @@ namespace WeldaVo.Server.Rest.Service
             {
                 email.ConversationName = docobj["conversation_name"].ToString();
             }
-            email.SetAttributeByID(WSProfileAttributeID.ATTRIBUTE_RECEIVED_DATE, docobj["received_date"]);
-            email.SetAttributeByID(WSProfileAttributeID.ATTRIBUTE_SENT_DATE, docobj["sent_date"]);
+            email.SetAttributeByID(WSProfileAttributeID.imProfileEmailReceivedDate, docobj["received_date"]);
+            email.SetAttributeByID(WSProfileAttributeID.imProfileEmailSendTime, docobj["sent_date"]);
 
             // The server name comes from this client's ServerUrl, not from the record.
             email.ServerName = UrlUtil.GetRelativeUrl(ServerUrl, true);

@@ -32,12 +32,12 @@ namespace WeldaVo.Server.Rest.Service
 
             var _folder = new WFolder();
 
-            _folder.SetAttributeByID(WSProfileAttributeID.WS_ATTR_DATABASE_NUMBER, fldobj["database"]);
-            _folder.SetAttributeByID(WSProfileAttributeID.WS_ATTR_DEFAULT_SECURITY, fldobj["default_security"]);
-            _folder.SetAttributeByID(WSProfileAttributeID.WS_ATTR_MODIFY_DATE, fldobj["edit_date"]);
+            _folder.SetAttributeByID(WSProfileAttributeID.imProfileDatabase, fldobj["database"]);
+            _folder.SetAttributeByID(WSProfileAttributeID.imProfileDefaultSecurity, fldobj["default_security"]);
+            _folder.SetAttributeByID(WSProfileAttributeID.imProfileEditDate, fldobj["edit_date"]);
             if (fldobj["effective_security"] != null)
             {
-                _folder.EffectiveRights = WSAccessRights.WSAccessRightNone;
+                _folder.EffectiveRights = WSAccessRights.no_access;
                 string strEffectiveSecurity = fldobj["effective_security"].ToString();
                 if (!String.IsNullOrEmpty(strEffectiveSecurity))
                 {
@@ -77,29 +77,29 @@ namespace WeldaVo.Server.Rest.Service
             {
                 _folder.Is_Hidden = Convert.ToBoolean(fldobj["is_hidden"].ToString());
             }
-            _folder.SetAttributeByID(WSProfileAttributeID.WS_ATTR_DESCRIPTION, fldobj["description"]);
-            _folder.SetAttributeByID(WSProfileAttributeID.WS_ATTR_FOLDER_NAME, fldobj["name"]);
-            _folder.SetAttributeByID(WSProfileAttributeID.WS_ATTR_OWNER, fldobj["owner"]);
+            _folder.SetAttributeByID(WSProfileAttributeID.imProfileDescription, fldobj["description"]);
+            _folder.SetAttributeByID(WSProfileAttributeID.imProfileName, fldobj["name"]);
+            _folder.SetAttributeByID(WSProfileAttributeID.imProfileOwner, fldobj["owner"]);
             if ((fldobj["profile"] != null) && (fldobj["profile"]["class"] != null))
             {
-                _folder.SetAttributeByID(WSProfileAttributeID.WS_ATTR_CLASS, fldobj["profile"]["class"]);
+                _folder.SetAttributeByID(WSProfileAttributeID.imProfileClass, fldobj["profile"]["class"]);
             }
             if ((fldobj["profile"] != null) && (fldobj["profile"]["sub_class"] != null))
             {
-                _folder.SetAttributeByID(WSProfileAttributeID.WS_ATTR_SUBCLASS, fldobj["profile"]["sub_class"]);
+                _folder.SetAttributeByID(WSProfileAttributeID.imProfileSubClass, fldobj["profile"]["sub_class"]);
             }
             if ((fldobj["profile"] != null) && (fldobj["profile"]["subclass"] != null))
             {
                 // Both spellings are accepted. When both appear, "subclass" is applied last and
                 // wins.
-                _folder.SetAttributeByID(WSProfileAttributeID.WS_ATTR_SUBCLASS, fldobj["profile"]["subclass"]);
+                _folder.SetAttributeByID(WSProfileAttributeID.imProfileSubClass, fldobj["profile"]["subclass"]);
             }
 
             if (fldobj["parent_id"] != null)
             {
                 _folder.Parent_ID = fldobj["parent_id"].ToString();
             }
-            _folder.SetAttributeByID(WSProfileAttributeID.WS_ATTR_DOCUMENT_SUBTYPE, fldobj["subtype"]);
+            _folder.SetAttributeByID(WSProfileAttributeID.imProfileSubType, fldobj["subtype"]);
             _folder.Workspace_ID = fldobj.SelectToken("workspace_id")?.ToString();
             _folder.Workspace_Name = fldobj.SelectToken("workspace_name")?.ToString();
             _folder.ServerName = UrlUtil.GetRelativeUrl(ServerUrl, true);
@@ -149,7 +149,7 @@ namespace WeldaVo.Server.Rest.Service
             var profileJson = fldobj["profile"];
             if (profileJson != null)
             {
-                var customProfile = _folder.DefaultDocumentProfile;
+                var customProfile = _folder.DocumentProfile;
                 PopulateDefaultDocumentProfile(profileJson, customProfile);
             }
 
@@ -200,7 +200,7 @@ namespace WeldaVo.Server.Rest.Service
             var classValue = profileJson[classKeyName];
             if (classValue != null)
             {
-                var wsClassAttrId = WSProfileAttributeID.WS_ATTR_CLASS;
+                var wsClassAttrId = WSProfileAttributeID.imProfileClass;
                 customProfile.SetAttributeByID(wsClassAttrId, (string)classValue);
             }
 
@@ -208,7 +208,7 @@ namespace WeldaVo.Server.Rest.Service
             var classDescValue = profileJson[classDescKeyName];
             if (classDescValue != null)
             {
-                var wsClassDescAttrId = WSProfileAttributeID.WS_ATTR_CLASS_DESCRIPTION;
+                var wsClassDescAttrId = WSProfileAttributeID.imProfileClassDescription;
                 customProfile.SetAttributeByID(wsClassDescAttrId, (string)classDescValue);
             }
 
@@ -217,7 +217,7 @@ namespace WeldaVo.Server.Rest.Service
             var subclassValue = profileJson[subclassKeyName];
             if (subclassValue != null)
             {
-                var wsSubclassAttrId = WSProfileAttributeID.WS_ATTR_SUBCLASS;
+                var wsSubclassAttrId = WSProfileAttributeID.imProfileSubClass;
                 customProfile.SetAttributeByID(wsSubclassAttrId, (string)subclassValue);
             }
 
@@ -225,7 +225,7 @@ namespace WeldaVo.Server.Rest.Service
             var subclassDescValue = profileJson[subclassDescKeyName];
             if (subclassDescValue != null)
             {
-                var wsSubclassDescAttrId = WSProfileAttributeID.WS_ATTR_SUBCLASS_DESCRIPTION;
+                var wsSubclassDescAttrId = WSProfileAttributeID.imProfileSubClassDescription;
                 customProfile.SetAttributeByID(wsSubclassDescAttrId, (string)subclassDescValue);
             }
         }
@@ -282,68 +282,68 @@ namespace WeldaVo.Server.Rest.Service
             switch (customIndex)
             {
                 case 1:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM1;
+                    return WSProfileAttributeID.imProfileCustom1;
                 case 2:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM2;
+                    return WSProfileAttributeID.imProfileCustom2;
                 case 3:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM3;
+                    return WSProfileAttributeID.imProfileCustom3;
                 case 4:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM4;
+                    return WSProfileAttributeID.imProfileCustom4;
                 case 5:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM5;
+                    return WSProfileAttributeID.imProfileCustom5;
                 case 6:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM6;
+                    return WSProfileAttributeID.imProfileCustom6;
                 case 7:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM7;
+                    return WSProfileAttributeID.imProfileCustom7;
                 case 8:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM8;
+                    return WSProfileAttributeID.imProfileCustom8;
                 case 9:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM9;
+                    return WSProfileAttributeID.imProfileCustom9;
                 case 10:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM10;
+                    return WSProfileAttributeID.imProfileCustom10;
                 case 11:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM11;
+                    return WSProfileAttributeID.imProfileCustom11;
                 case 12:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM12;
+                    return WSProfileAttributeID.imProfileCustom12;
                 case 13:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM13;
+                    return WSProfileAttributeID.imProfileCustom13;
                 case 14:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM14;
+                    return WSProfileAttributeID.imProfileCustom14;
                 case 15:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM15;
+                    return WSProfileAttributeID.imProfileCustom15;
                 case 16:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM16;
+                    return WSProfileAttributeID.imProfileCustom16;
                 case 17:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM17;
+                    return WSProfileAttributeID.imProfileCustom17;
                 case 18:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM18;
+                    return WSProfileAttributeID.imProfileCustom18;
                 case 19:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM19;
+                    return WSProfileAttributeID.imProfileCustom19;
                 case 20:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM20;
+                    return WSProfileAttributeID.imProfileCustom20;
                 case 21:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM21;
+                    return WSProfileAttributeID.imProfileCustom21;
                 case 22:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM22;
+                    return WSProfileAttributeID.imProfileCustom22;
                 case 23:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM23;
+                    return WSProfileAttributeID.imProfileCustom23;
                 case 24:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM24;
+                    return WSProfileAttributeID.imProfileCustom24;
                 case 25:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM25;
+                    return WSProfileAttributeID.imProfileCustom25;
                 case 26:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM26;
+                    return WSProfileAttributeID.imProfileCustom26;
                 case 27:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM27;
+                    return WSProfileAttributeID.imProfileCustom27;
                 case 28:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM28;
+                    return WSProfileAttributeID.imProfileCustom28;
                 case 29:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM29;
+                    return WSProfileAttributeID.imProfileCustom29;
                 case 30:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM30;
+                    return WSProfileAttributeID.imProfileCustom30;
                 default:
                     Log.Warn($"Encountered the unsupported custom attribute index {customIndex}");
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM30;
+                    return WSProfileAttributeID.imProfileCustom30;
             }
         }
 
@@ -359,36 +359,36 @@ namespace WeldaVo.Server.Rest.Service
             switch (customIndex)
             {
                 case 1:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM1_DESCRIPTION;
+                    return WSProfileAttributeID.imProfileCustom1Description;
                 case 2:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM2_DESCRIPTION;
+                    return WSProfileAttributeID.imProfileCustom2Description;
                 case 3:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM3_DESCRIPTION;
+                    return WSProfileAttributeID.imProfileCustom3Description;
                 case 4:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM4_DESCRIPTION;
+                    return WSProfileAttributeID.imProfileCustom4Description;
                 case 5:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM5_DESCRIPTION;
+                    return WSProfileAttributeID.imProfileCustom5Description;
                 case 6:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM6_DESCRIPTION;
+                    return WSProfileAttributeID.imProfileCustom6Description;
                 case 7:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM7_DESCRIPTION;
+                    return WSProfileAttributeID.imProfileCustom7Description;
                 case 8:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM8_DESCRIPTION;
+                    return WSProfileAttributeID.imProfileCustom8Description;
                 case 9:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM9_DESCRIPTION;
+                    return WSProfileAttributeID.imProfileCustom9Description;
                 case 10:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM10_DESCRIPTION;
+                    return WSProfileAttributeID.imProfileCustom10Description;
                 case 11:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM11_DESCRIPTION;
+                    return WSProfileAttributeID.imProfileCustom11Description;
                 case 12:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM12_DESCRIPTION;
+                    return WSProfileAttributeID.imProfileCustom12Description;
                 case 29:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM29_DESCRIPTION;
+                    return WSProfileAttributeID.imProfileCustom29Description;
                 case 30:
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM30_DESCRIPTION;
+                    return WSProfileAttributeID.imProfileCustom30Description;
                 default:
                     Log.Warn($"Encountered the unsupported custom description index {customIndex}");
-                    return WSProfileAttributeID.WS_ATTR_CUSTOM30_DESCRIPTION;
+                    return WSProfileAttributeID.imProfileCustom30Description;
             }
         }
 
@@ -412,9 +412,9 @@ namespace WeldaVo.Server.Rest.Service
             var _folderShortcut = new WFolderShortcut();
 
             _folderShortcut.ServerName = UrlUtil.GetRelativeUrl(ServerUrl, true);
-            _folderShortcut.SetAttributeByID(WSProfileAttributeID.WS_ATTR_DATABASE_NUMBER, fldobj["database"]);
-            _folderShortcut.SetAttributeByID(WSProfileAttributeID.WS_ATTR_DEFAULT_SECURITY, fldobj["default_security"]);
-            _folderShortcut.SetAttributeByID(WSProfileAttributeID.WS_ATTR_MODIFY_DATE, fldobj["edit_date"]);
+            _folderShortcut.SetAttributeByID(WSProfileAttributeID.imProfileDatabase, fldobj["database"]);
+            _folderShortcut.SetAttributeByID(WSProfileAttributeID.imProfileDefaultSecurity, fldobj["default_security"]);
+            _folderShortcut.SetAttributeByID(WSProfileAttributeID.imProfileEditDate, fldobj["edit_date"]);
             if (fldobj["is_external_as_normal"] != null)
             {
                 _folderShortcut.Is_External_as_normal = Convert.ToBoolean(fldobj["is_external_as_normal"].ToString());
@@ -441,13 +441,13 @@ namespace WeldaVo.Server.Rest.Service
             {
                 _folderShortcut.Is_Hidden = Convert.ToBoolean(fldobj["is_hidden"].ToString());
             }
-            _folderShortcut.SetAttributeByID(WSProfileAttributeID.WS_ATTR_FOLDER_NAME, fldobj["name"]);
-            _folderShortcut.SetAttributeByID(WSProfileAttributeID.WS_ATTR_DESCRIPTION, fldobj["description"]);
-            _folderShortcut.SetAttributeByID(WSProfileAttributeID.WS_ATTR_OWNER, fldobj["owner"]);
+            _folderShortcut.SetAttributeByID(WSProfileAttributeID.imProfileName, fldobj["name"]);
+            _folderShortcut.SetAttributeByID(WSProfileAttributeID.imProfileDescription, fldobj["description"]);
+            _folderShortcut.SetAttributeByID(WSProfileAttributeID.imProfileOwner, fldobj["owner"]);
             _folderShortcut.Parent_ID = fldobj.SelectToken("parent_id")?.ToString();
             if (fldobj["subtype"] != null)
             {
-                _folderShortcut.SetAttributeByID(WSProfileAttributeID.WS_ATTR_DOCUMENT_SUBTYPE, fldobj["subtype"]);
+                _folderShortcut.SetAttributeByID(WSProfileAttributeID.imProfileSubType, fldobj["subtype"]);
             }
             if (fldobj.SelectToken("view_type") != null)
             {
@@ -864,7 +864,7 @@ namespace WeldaVo.Server.Rest.Service
                             // deletion.
                             if (!fetchedFilePaths.Contains(configurationFilePath))
                             {
-                                configurationManifest.AddEntry(WConfigurationManifestEntryTypes.WConfigurationManifestEntryTypes_Deletion, configurationFilePath);
+                                configurationManifest.AddEntry(WConfigurationManifestEntryTypes.Delete, configurationFilePath);
                             }
                         }
                     }

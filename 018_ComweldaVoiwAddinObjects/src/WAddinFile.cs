@@ -52,7 +52,7 @@ namespace Com.weldaVo.iwAddinObjects
         {
             // Read once per instance, so registry changes apply only to files created afterwards.
             _nTimeout = GetTimeOutValue();
-            FileType = EnumFileType.iwOfflineUnknown;
+            FileType = EnumFileType.Unknown;
             // Starts the cache clock at creation, so a profile cached later still counts its age
             // from here until GetWDocument refreshes it.
             _lstCachedUtcTime = DateTime.UtcNow;

@@ -611,11 +611,11 @@ namespace Com.weldaVo.iwCommandUtilities
 
             switch (security.DefaultSecurity)
             {
-                case WSecurityType.ST_PUBLIC:
+                case WSecurityType.kWSecurityTypePublic:
                     permissions.PublicPermission = true;
                     break;
 
-                case WSecurityType.ST_PUBLIC_READONLY:
+                case WSecurityType.kWSecurityTypeView:
                     permissions.ViewPermission = true;
                     break;
             }
@@ -661,15 +661,15 @@ namespace Com.weldaVo.iwCommandUtilities
             VelveMexAccessRight right = VelveMexAccessRight.CO_NONE;
             switch (access)
             {
-                case WSAccessRights.AR_EDIT:
+                case WSAccessRights.read_write:
                     right = VelveMexAccessRight.CO_READ_WRITE;
                     break;
 
-                case WSAccessRights.AR_READ:
+                case WSAccessRights.read:
                     right = VelveMexAccessRight.CO_READ;
                     break;
 
-                case WSAccessRights.AR_NONE:
+                case WSAccessRights.no_access:
                     right = VelveMexAccessRight.CO_NO_ACCESS;
                     break;
             }
@@ -767,7 +767,7 @@ namespace Com.weldaVo.iwCommandUtilities
 
             HistoryRequest.Add(new WDocumentHistory
             {
-                activity_code = IWDocumentHistoryType.HISTORYTYPE_DOC_MODIFIED_VIA_API,
+                activity_code = IWDocumentHistoryType.iwHistoryModify,
                 comments = comments,
                 application = VelveMexProcess.GetCurrentProcess().ProcessName,
                 location = Environment.MachineName,
@@ -786,7 +786,7 @@ namespace Com.weldaVo.iwCommandUtilities
 
             HistoryRequest.Add(new WDocumentHistory
             {
-                activity_code = IWDocumentHistoryType.HISTORYTYPE_DOC_VIEWED,
+                activity_code = IWDocumentHistoryType.iwHistoryView,
                 comments = comments,
                 application = VelveMexProcess.GetCurrentProcess().ProcessName,
                 location = Environment.MachineName,

@@ -161,7 +161,7 @@ namespace weldaVo.iwlBackground
         {
             PrepareRunningContext();
             // A fresh port is chosen on each start, so the port may differ after a restart.
-            HttpServer = HttpServerFactory.GetInstance(HttpServerType.Secured, ListeningAddress, ListeningPort);
+            HttpServer = HttpServerFactory.GetInstance(HttpServerType.IWLServer, ListeningAddress, ListeningPort);
             Log.Debug($"started iwZipHttpServer on port {ListeningPort}");
 
             if (HttpServer is IHttpServerNotify)
@@ -182,16 +182,16 @@ namespace weldaVo.iwlBackground
         {
             switch (e.RequestType)
             {
-                case EHttpServerRequest.IwlLink:
+                case EHttpServerRequest.LaunchIWL:
                     e.Handled = LinkService.ExecuteLink(EWorkLinkType.Iwl, (e as WHttpServerIwlRequestEventArgs)?.Context);
                     break;
-                case EHttpServerRequest.PostIwlLink:
+                case EHttpServerRequest.LaunchPostIWL:
                     e.Handled = LinkService.ExecuteLink(EWorkLinkType.PostIwl, (e as WHttpServerIwlRequestEventArgs)?.Context);
                     break;
-                case EHttpServerRequest.IwlCheckExecutionStatus:
+                case EHttpServerRequest.CheckTaskStatus:
                     e.Handled = LinkService.CheckExecutionStatus((e as WHttpServerIwlRequestEventArgs)?.Context);
                     break;
-                case EHttpServerRequest.RestSdkLink:
+                case EHttpServerRequest.RestSdk:
                     e.Handled = RestSdkService.Execute(e as WHttpServerRestSdkRequestEventArgs);
                     break;
                 default:

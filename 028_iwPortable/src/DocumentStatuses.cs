@@ -18,7 +18,7 @@ namespace iwPortable
 
 		static WDocument GetWDocumentFromJson(string json)
 		{
-			return new WDocument(json, from: null, account: null);
+			return new WDocument(json, serverUrl: null, localDoc: null);
 		}
 
 		static List<WDocument> GetWDocumentListFromJson(string json)
@@ -118,7 +118,7 @@ namespace iwPortable
 		/// </summary>
 		string WSTypeToString(WSTypes type)
 		{
-			if (type != WSTypes.wsTypeEmail)
+			if (type != WSTypes.WST_Email)
 			{
 				return "document";
 			}

@@ -317,7 +317,15 @@ namespace weldaVo.Work.FileUpload
                 var progress = new Progress<Share.Rest.FileUploadEventArgs>(ReportProgress);
                 try
                 {
-                    await task.StartAsync(restClient, progress);
+                    try
+                    {
+                        await task.StartAsync(restClient, progress);
+                    }
+                    catch (Exception e) when (Unauthorized(e))
+                    {
+                        RefreshToken(restClient);
+                        await task.StartAsync(restClient, progress);
+                    }
                 }
                 catch (Exception e)
                 {

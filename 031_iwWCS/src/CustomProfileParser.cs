@@ -99,20 +99,20 @@ namespace iwWCS
             // field, including 1 to 16 and 29 to 30, is text.
             switch (nAttrId)
             {
-                case WSProfileAttributeID.WSPROFILE_CUSTOM17:
-                case WSProfileAttributeID.WSPROFILE_CUSTOM18:
-                case WSProfileAttributeID.WSPROFILE_CUSTOM19:
-                case WSProfileAttributeID.WSPROFILE_CUSTOM20:
+                case WSProfileAttributeID.imProfileCustom17:
+                case WSProfileAttributeID.imProfileCustom18:
+                case WSProfileAttributeID.imProfileCustom19:
+                case WSProfileAttributeID.imProfileCustom20:
                     return WCustomAttributeFieldType.Long;
-                case WSProfileAttributeID.WSPROFILE_CUSTOM21:
-                case WSProfileAttributeID.WSPROFILE_CUSTOM22:
-                case WSProfileAttributeID.WSPROFILE_CUSTOM23:
-                case WSProfileAttributeID.WSPROFILE_CUSTOM24:
+                case WSProfileAttributeID.imProfileCustom21:
+                case WSProfileAttributeID.imProfileCustom22:
+                case WSProfileAttributeID.imProfileCustom23:
+                case WSProfileAttributeID.imProfileCustom24:
                     return WCustomAttributeFieldType.DateTime;
-                case WSProfileAttributeID.WSPROFILE_CUSTOM25:
-                case WSProfileAttributeID.WSPROFILE_CUSTOM26:
-                case WSProfileAttributeID.WSPROFILE_CUSTOM27:
-                case WSProfileAttributeID.WSPROFILE_CUSTOM28:
+                case WSProfileAttributeID.imProfileCustom25:
+                case WSProfileAttributeID.imProfileCustom26:
+                case WSProfileAttributeID.imProfileCustom27:
+                case WSProfileAttributeID.imProfileCustom28:
                     return WCustomAttributeFieldType.Bool;
                 default:
                     return WCustomAttributeFieldType.String;
@@ -178,36 +178,36 @@ namespace iwWCS
         {
             return new Dictionary<string, WSProfileAttributeID>()
             {
-                { "custom1", WSProfileAttributeID.WSPROFILE_CUSTOM1 },
-                { "custom2", WSProfileAttributeID.WSPROFILE_CUSTOM2 },
-                { "custom3", WSProfileAttributeID.WSPROFILE_CUSTOM3 },
-                { "custom4", WSProfileAttributeID.WSPROFILE_CUSTOM4 },
-                { "custom5", WSProfileAttributeID.WSPROFILE_CUSTOM5 },
-                { "custom6", WSProfileAttributeID.WSPROFILE_CUSTOM6 },
-                { "custom7", WSProfileAttributeID.WSPROFILE_CUSTOM7 },
-                { "custom8", WSProfileAttributeID.WSPROFILE_CUSTOM8 },
-                { "custom9", WSProfileAttributeID.WSPROFILE_CUSTOM9 },
-                { "custom10", WSProfileAttributeID.WSPROFILE_CUSTOM10 },
-                { "custom11", WSProfileAttributeID.WSPROFILE_CUSTOM11 },
-                { "custom12", WSProfileAttributeID.WSPROFILE_CUSTOM12 },
-                { "custom13", WSProfileAttributeID.WSPROFILE_CUSTOM13 },
-                { "custom14", WSProfileAttributeID.WSPROFILE_CUSTOM14 },
-                { "custom15", WSProfileAttributeID.WSPROFILE_CUSTOM15 },
-                { "custom16", WSProfileAttributeID.WSPROFILE_CUSTOM16 },
-                { "custom17", WSProfileAttributeID.WSPROFILE_CUSTOM17 },
-                { "custom18", WSProfileAttributeID.WSPROFILE_CUSTOM18 },
-                { "custom19", WSProfileAttributeID.WSPROFILE_CUSTOM19 },
-                { "custom20", WSProfileAttributeID.WSPROFILE_CUSTOM20 },
-                { "custom21", WSProfileAttributeID.WSPROFILE_CUSTOM21 },
-                { "custom22", WSProfileAttributeID.WSPROFILE_CUSTOM22 },
-                { "custom23", WSProfileAttributeID.WSPROFILE_CUSTOM23 },
-                { "custom24", WSProfileAttributeID.WSPROFILE_CUSTOM24 },
-                { "custom25", WSProfileAttributeID.WSPROFILE_CUSTOM25 },
-                { "custom26", WSProfileAttributeID.WSPROFILE_CUSTOM26 },
-                { "custom27", WSProfileAttributeID.WSPROFILE_CUSTOM27 },
-                { "custom28", WSProfileAttributeID.WSPROFILE_CUSTOM28 },
-                { "custom29", WSProfileAttributeID.WSPROFILE_CUSTOM29 },
-                { "custom30", WSProfileAttributeID.WSPROFILE_CUSTOM30 },
+                { "custom1", WSProfileAttributeID.imProfileCustom1 },
+                { "custom2", WSProfileAttributeID.imProfileCustom2 },
+                { "custom3", WSProfileAttributeID.imProfileCustom3 },
+                { "custom4", WSProfileAttributeID.imProfileCustom4 },
+                { "custom5", WSProfileAttributeID.imProfileCustom5 },
+                { "custom6", WSProfileAttributeID.imProfileCustom6 },
+                { "custom7", WSProfileAttributeID.imProfileCustom7 },
+                { "custom8", WSProfileAttributeID.imProfileCustom8 },
+                { "custom9", WSProfileAttributeID.imProfileCustom9 },
+                { "custom10", WSProfileAttributeID.imProfileCustom10 },
+                { "custom11", WSProfileAttributeID.imProfileCustom11 },
+                { "custom12", WSProfileAttributeID.imProfileCustom12 },
+                { "custom13", WSProfileAttributeID.imProfileCustom13 },
+                { "custom14", WSProfileAttributeID.imProfileCustom14 },
+                { "custom15", WSProfileAttributeID.imProfileCustom15 },
+                { "custom16", WSProfileAttributeID.imProfileCustom16 },
+                { "custom17", WSProfileAttributeID.imProfileCustom17 },
+                { "custom18", WSProfileAttributeID.imProfileCustom18 },
+                { "custom19", WSProfileAttributeID.imProfileCustom19 },
+                { "custom20", WSProfileAttributeID.imProfileCustom20 },
+                { "custom21", WSProfileAttributeID.imProfileCustom21 },
+                { "custom22", WSProfileAttributeID.imProfileCustom22 },
+                { "custom23", WSProfileAttributeID.imProfileCustom23 },
+                { "custom24", WSProfileAttributeID.imProfileCustom24 },
+                { "custom25", WSProfileAttributeID.imProfileCustom25 },
+                { "custom26", WSProfileAttributeID.imProfileCustom26 },
+                { "custom27", WSProfileAttributeID.imProfileCustom27 },
+                { "custom28", WSProfileAttributeID.imProfileCustom28 },
+                { "custom29", WSProfileAttributeID.imProfileCustom29 },
+                { "custom30", WSProfileAttributeID.imProfileCustom30 },
             };
         }
 

@@ -445,7 +445,7 @@ namespace iwWCS
                             continue;
                         }
 
-                        if (!String.IsNullOrEmpty(ConfigFileReader.SentFilerCustomHeader) && MessageUploader.GetFilingType(wrapper.MXMessage) == WSFilingTypes.csFileTypeLog)
+                        if (!String.IsNullOrEmpty(ConfigFileReader.SentFilerCustomHeader) && MessageUploader.GetFilingType(wrapper.MXMessage) == WSFilingTypes.SentItem)
                         {
                             var headerValue = wrapper.MXMessage.SafeGetCustomProp(ConfigFileReader.SentFilerCustomHeader);
                             // Skipped here without saving any property, so the message stays in

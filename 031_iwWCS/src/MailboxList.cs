@@ -253,7 +253,7 @@ namespace iwWCS
                 // not connected are skipped and "" is returned if none match.
                 foreach (IWWeldaVoServer server in servers)
                 {
-                    if (IWEnumConnectionMode.ICM_CONNECTED == server.IsConnected)
+                    if (IWEnumConnectionMode.eOnline == server.IsConnected)
                     {
                         IiClientV2 restService = server.RestService;
                         sWorkUser = StoreOwnerCache.GetStoreOwner(sStoreID, restService, Scheduler.Instance.m_MXSession, "");

@@ -134,7 +134,7 @@ namespace iwWCS
                                             {
                                                 break;
                                             }
-                                            if (IWEnumConnectionMode.IWEnumLoggedIn == oWServer.IsConnected)
+                                            if (IWEnumConnectionMode.eOnline == oWServer.IsConnected)
                                             {
                                                 if (string.IsNullOrEmpty(m_sWorkSiteUserId))
                                                 {

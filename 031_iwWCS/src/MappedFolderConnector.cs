@@ -256,7 +256,7 @@ namespace iwWCS
                             continue;
                         }
 
-                        if (IWEnumConnectionMode.IWEnumConnectionModeOffline == server.IsConnected)
+                        if (IWEnumConnectionMode.iwOffline == server.IsConnected)
                             continue;
 
                         // Falls back to the login ID only when other-mailbox processing is on. The

@@ -229,7 +229,7 @@ namespace iwWCS
 		{
 			foreach (IWFolder folder in listFolders)
 			{
-				if (folder.EffectiveRights == WSAccessRights.Write || folder.EffectiveRights == WSAccessRights.Delete)
+				if (folder.EffectiveRights == WSAccessRights.read_write || folder.EffectiveRights == WSAccessRights.full_access)
 				{
 					return true;
 				}

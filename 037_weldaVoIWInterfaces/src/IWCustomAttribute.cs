@@ -5,7 +5,7 @@ namespace weldaVo.IWInterfaces
     {
         string Description { get; set; }
         bool Enabled { set; }
-        string Name { get; }
+        string Name { get; set; }
         IWCustomAttribute Parent { get; }
         WCustomAttributType WSType { set; }
     }

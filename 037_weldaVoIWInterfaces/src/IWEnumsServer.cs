@@ -3,46 +3,29 @@ namespace weldaVo.IWInterfaces
     /// <summary>Connection state of a server (online, offline, …).</summary>
     public enum IWEnumConnectionMode
     {
-        CONNECTED,
-        eOnline,
-        homepage,
-        ICM_CONNECTED,
-        IW_C_dmsExtendedWorking,
-        IW_CM_OFFLINE,
-        IW_MODE_OFFLINE,
-        iwcmDisconnected,
-        IWEnumConnectionModeNotConnected,
-        IWEnumConnectionModeOffline,
-        IWEnumLoggedIn,
-        iwOffline,
-        NEW,
-        Offline,
-        Online,
-        WConnected,
-        WEnumCMOnline,
-        WNotConnected,
-        WOffline,
+        iwOffline = 0,
+        eOnline = 1,
+        IW_C_dmsExtendedWorking = 2,
     }
 
     /// <summary>How a user signs in to a server.</summary>
     public enum IWEnumLoginType
     {
-        IWLOGIN_TYPE_UNKNOWN,
-        iwLoginTypeAuto,
-        iwLoginTypeKerberos,
-        iwLoginTypeNetwork,
-        iwLoginTypeOAuth2,
-        iwLoginTypeSaml,
-        iwLoginTypeVirtual,
-        WS_LoginNONE,
+        IWLOGIN_TYPE_UNKNOWN = 0,
+        iwLoginTypeAuto = 1,
+        iwLoginTypeKerberos = 2,
+        iwLoginTypeNetwork = 3,
+        iwLoginTypeOAuth2 = 4,
+        iwLoginTypeSaml = 5,
+        iwLoginTypeVirtual = 6,
     }
 
     /// <summary>Last known reachability of a server.</summary>
     public enum IWEnumLastReachableStatus
     {
+        ServerUnreachable = 0,
         IW_REACH_SERVER_LAST_ONLINE = 1,
         NotSet = 2,
-        ServerUnreachable = 0,
     }
 
     /// <summary>States of an OLE link.</summary>
@@ -54,8 +37,6 @@ namespace weldaVo.IWInterfaces
     /// <summary>Business objects of the email filing service's repository.</summary>
     public enum EFS_BUSINESSOBJECT
     {
-        EFS_BO_WMAILBOXSYNCBACKLOG,
-        EFS_BO_WMAILBOXSYNCCATCHUP,
         EFS_BUSINESSOBJECT_MAILBOX_SYNC_BACKLOG,
         EFS_BUSINESSOBJECT_MAILBOX_SYNC_CATCHUP,
     }

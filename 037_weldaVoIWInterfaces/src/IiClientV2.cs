@@ -12,6 +12,16 @@ namespace weldaVo.IWInterfaces
         object Token { get; set; }
         IWUser LoginUser { get; set; }
         string UserID { get; }
+        string CustomerID { get; }
+        string[] Databases { get; }
+        string[] FarDatabases { get; }
+        string RestHostUrl { get; }
+        string RestUrl { get; }
+        string LastError { get; }
+        int Initialize(string resturl, string serverUrl, string appkey, string clientkey);
+        int AutoLogin(bool bSilentLogin = false);
+        void Logout();
+        int GetConfigurations(out Dictionary<string, string> configurations, out string strjson);
         void RefreshToken();
         int EmailFilingRequest(IWObjects requestList, string database, ref string strjson);
         int GetConfigFilesInfo(string appname, string database, out IWConfigFileInfos fileinfos, ref string strjson);

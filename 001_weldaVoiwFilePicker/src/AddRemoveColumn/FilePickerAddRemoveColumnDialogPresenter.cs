@@ -476,7 +476,7 @@ namespace weldaVo.iwFilePicker.AddRemoveColumn
                     case WSProfileAttributeID.WSPROFATTR_DOCNAME:
                         // For email views the document name column is labelled as the subject.
                         if (container is CFilePickerEMails ||
-                        FilePickerDataServiceBase.GetViewType(container) == WSTypes.WS_TYPE_EMAIL)
+                        FilePickerDataServiceBase.GetViewType(container) == WSTypes.WST_Email)
                         {
                             cols.ColumnDisplayName = weldaVo.Common.Properties.LocalizableResources.NATIVE_FILE_PICKER_SUBJECT;
                         }

@@ -27,15 +27,15 @@ namespace weldaVo.iwFilePicker.Common
     {
         private static readonly Dictionary<string, WSTypes> WsTypeMapping = new Dictionary<string, WSTypes>
         {
-            {"document", WSTypes.kWSDOCUMENT},
-            {"document_shortcut", WSTypes.kWSDOCUMENT_SHORTCUT},
-            {"documentSearchFolder", WSTypes.kWSDOCUMENTSEARCHFOLDER},
-            {"email", WSTypes.kWSEMAIL },
-            {"folder", WSTypes.kWSFOLDER},
-            {"folder_shortcut", WSTypes.kWSFOLDER_SHORTCUT},
-            {"tab", WSTypes.kWSTAB},
-            {"workspace", WSTypes.kWSWORKSPACE },
-            {"workspace_shortcut", WSTypes.kWSWORKSPACE_SHORTCUT},
+            {"document", WSTypes.WSTypes_Document},
+            {"document_shortcut", WSTypes.WSTypes_DocumentShortcut},
+            {"documentSearchFolder", WSTypes.WST_DOCUMENTSEARCH_FOLDER},
+            {"email", WSTypes.WST_Email },
+            {"folder", WSTypes.WST_FOLDER},
+            {"folder_shortcut", WSTypes.WST_FOLDER_SHORTCUT},
+            {"tab", WSTypes.WST_TAB},
+            {"workspace", WSTypes.WST_WORKSPACE },
+            {"workspace_shortcut", WSTypes.WST_WORKSPACE_SHORTCUT},
         };
 
         private static readonly Dictionary<string, IWObject> ResolvedShortcut = new Dictionary<string, IWObject>();
@@ -327,7 +327,7 @@ namespace weldaVo.iwFilePicker.Common
         {
             // Unknown type names map to kWSTYPES_EMPTY instead of throwing, so the result always
             // has one element per input. A non-string element makes Cast throw.
-            return types.Cast<string>().Select(type => WsTypeMapping.ContainsKey(type) ? WsTypeMapping[type] : WSTypes.kWSTYPES_EMPTY).ToArray();
+            return types.Cast<string>().Select(type => WsTypeMapping.ContainsKey(type) ? WsTypeMapping[type] : WSTypes.WST_UNKNOWN).ToArray();
         }
 
         /// <summary>
@@ -591,13 +591,13 @@ namespace weldaVo.iwFilePicker.Common
             switch (oContainer)
             {
                 case IFilePickerMyMatters _:
-                    return WSTypes.kWSWORKSPACE_SHORTCUT;
+                    return WSTypes.WST_WORKSPACE_SHORTCUT;
 
                 case IFilePickerRecentWorkSpaces _:
                 case IFilePickerWorkSpace _:
                 case IFilePickerWorkspaces _:
                 case CFilePickerClient _:
-                    return WSTypes.kWSWORKSPACE;
+                    return WSTypes.WST_WORKSPACE;
 
                 case IFilePickerRecentDocuments _:
                 case IFilePickerSearchDocuments _:
@@ -608,21 +608,21 @@ namespace weldaVo.iwFilePicker.Common
                     // Search results use the email layout only when the selected scope is Emails;
                     // every other scope uses the document layout.
                     return !(oContainer is IFilePickerSearchDocuments iPFSearchDocuments) ||
-                        iPFSearchDocuments.SelectedScope != SearchType.Emails ? WSTypes.kWSDOCUMENT : WSTypes.kWSEMAIL;
+                        iPFSearchDocuments.SelectedScope != SearchType.Emails ? WSTypes.WSTypes_Document : WSTypes.WST_Email;
 
                 case IFilePickerRecentFolders _:
                 case IFilePickerBrowseFolders _:
                 case IFilePickerWorkSpaceRootFolders _:
                 case IFilePickerFolders _:
-                    return WSTypes.kWSFOLDER;
+                    return WSTypes.WST_FOLDER;
 
                 case IFilePickerRecentEMails _:
                 case CFilePickerEMails _:
                 case IFilePickerEMails _:
-                    return WSTypes.kWSEMAIL;
+                    return WSTypes.WST_Email;
 
                 case IFilePickerFolder folder when folder.ViewType == "email" && !folder.IsCategory:
-                    return WSTypes.kWSEMAIL;
+                    return WSTypes.WST_Email;
 
                 case IFilePickerMyFavorites _:
                 case IFilePickerFolder categoryFolder when categoryFolder.IsCategory:
@@ -630,11 +630,11 @@ namespace weldaVo.iwFilePicker.Common
 
                 case IFilePickerRecentClients _:
                 case IFilePickerBrowseClients _:
-                    return WSTypes.kWSCLIENT;
+                    return WSTypes.WST_Client;
 
                 default:
                     // Any container not listed here shares the document view settings.
-                    return WSTypes.kWSDOCUMENT;
+                    return WSTypes.WSTypes_Document;
             }
         }
 
@@ -648,7 +648,7 @@ namespace weldaVo.iwFilePicker.Common
         {
             List<string> result = new List<string>();
             // An empty type has no stored view, so the registry is not read.
-            if (wsType == WSTypes.kWSTYPES_EMPTY)
+            if (wsType == WSTypes.WST_UNKNOWN)
             {
                 return result;
             }
@@ -676,13 +676,13 @@ namespace weldaVo.iwFilePicker.Common
             // is not defined returns empty instead of letting Enum.Parse throw.
             if (string.IsNullOrEmpty(gridId) || !Enum.IsDefined(typeof(DataGridWSTypesRef), gridId))
             {
-                return WSTypes.kWSTYPES_EMPTY;
+                return WSTypes.WST_UNKNOWN;
             }
             // The DataGridWSTypesRef member's numeric value must also exist in WSTypes, because
             // the cast at the end reuses that number.
             if (!Enum.IsDefined(typeof(WSTypes), (int)Enum.Parse(typeof(DataGridWSTypesRef), gridId)))
             {
-                return WSTypes.kWSTYPES_EMPTY;
+                return WSTypes.WST_UNKNOWN;
             }
             return (WSTypes)Enum.Parse(typeof(DataGridWSTypesRef), gridId);
         }
@@ -1106,7 +1106,7 @@ namespace weldaVo.iwFilePicker.Common
         public static void WriteViewColumnWidthByType(WSTypes wSTypes, string[] columns)
         {
             // The empty type is never persisted, so widths are not shared under a meaningless key.
-            if (wSTypes == WSTypes.kWSTYPES_EMPTY)
+            if (wSTypes == WSTypes.WST_UNKNOWN)
             {
                 return;
             }

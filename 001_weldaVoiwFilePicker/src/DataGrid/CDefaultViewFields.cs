@@ -87,7 +87,7 @@ namespace weldaVo.iwFilePicker.DataGrid
         public static void FindMissingFields(System.Collections.Generic.Dictionary<string, WSProfileAttributeID> mapFields)
         {
             
-            for (WSProfileAttributeID wsField = WSProfileAttributeID.RECORD_ATTR_DOCNUM; wsField <= WSProfileAttributeID.DOC_ATTR_WKLAST_ACCESSED; wsField++)
+            for (WSProfileAttributeID wsField = WSProfileAttributeID.imProfileDocNum; wsField <= WSProfileAttributeID.DOC_ATTR_WKLAST_ACCESSED; wsField++)
             {
                 mapFields.ContainsValue(wsField);
             }

@@ -28,7 +28,7 @@ namespace weldaVo.iwFilePicker.DataGrid
         {
             // Uses the server caption when captions are loaded, otherwise the local resource
             // string. The setter ignores assignments.
-            get => _serverInstance.Captions?.GetLabelByID(IWEnumCaptionID.CaptionCheckedOut) ?? LocalizableResources.IDS_SUB_FILTER_MYCHECKEDOUT;
+            get => _serverInstance.Captions?.GetLabelByID(IWEnumCaptionID.lblCheckouts) ?? LocalizableResources.IDS_SUB_FILTER_MYCHECKEDOUT;
             set { }
         }
         #endregion

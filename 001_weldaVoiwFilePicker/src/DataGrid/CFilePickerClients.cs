@@ -55,7 +55,7 @@ namespace weldaVo.iwFilePicker.DataGrid
         #region {IFilePickerFilterableItem}
         public override string Name
         {
-            get => _serverInstance.Captions?.GetLabelByID(IWEnumCaptionID.CaptionRecentClients) ?? LocalizableResources.IDS_FILTER_RECENT_CLIENTS;
+            get => _serverInstance.Captions?.GetLabelByID(IWEnumCaptionID.lblClients) ?? LocalizableResources.IDS_FILTER_RECENT_CLIENTS;
             set { }
         }
         public override List<Dictionary<string, object>> GetRawObjectFieldData()

@@ -45,7 +45,7 @@ namespace weldaVo.iwFilePicker.DataGrid
         {
             // Items typed as e-mail take their icon from the e-mail type mapping, and all others
             // use the file extension. Assignments are ignored.
-            get { return _oDoc.WSType == WSTypes.wsTYPE_EMAIL ? CFilePickerEMail.MapTypeToImageKey(_oDoc.Type) : _oDoc.DocExtension; }
+            get { return _oDoc.WSType == WSTypes.WST_Email ? CFilePickerEMail.MapTypeToImageKey(_oDoc.Type) : _oDoc.DocExtension; }
             set { }
         }
 
@@ -63,7 +63,7 @@ namespace weldaVo.iwFilePicker.DataGrid
         {
             get
             {
-                var attributeValue = _oDoc.GetAttributeValueByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_OTHER_IS_EXTERNAL);
+                var attributeValue = _oDoc.GetAttributeValueByID(WSProfileAttributeID.imProfileIsExternal);
                 // A missing attribute counts as false. A non-null value is cast to bool directly
                 // and throws if it is any other type.
                 return attributeValue != null && (bool)attributeValue;
@@ -123,90 +123,90 @@ namespace weldaVo.iwFilePicker.DataGrid
         public static IFilePickerDocument Convert(IWWeldaVoServer server, iwPortable.iwPortableDocument portableDoc)
         {
             var doc = new iwObjects.WDocument();
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_ACTIVITY_DATE, portableDoc.activity_date);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_AUTHOR, portableDoc.author);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_CLASS, portableDoc.@class);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_CREATE_DATE, portableDoc.create_date);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_COMMENT, portableDoc.comment);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_ONE, portableDoc.custom1);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_TWO, portableDoc.custom2);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_THREE, portableDoc.custom3);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_FOUR, portableDoc.custom4);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_FIVE, portableDoc.custom5);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_SIX, portableDoc.custom6);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_SEVEN, portableDoc.custom7);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_EIGHT, portableDoc.custom8);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_NINE, portableDoc.custom9);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_TEN, portableDoc.custom10);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_ELEVEN, portableDoc.custom11);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_TWELVE, portableDoc.custom12);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_THIRTEEN, portableDoc.custom13);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_FOURTEEN, portableDoc.custom14);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_FIFTEEN, portableDoc.custom15);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_SIXTEEN, portableDoc.custom16);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_SEVENTEEN, portableDoc.custom17);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_EIGHTEEN, portableDoc.custom18);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_NINETEEN, portableDoc.custom19);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_TWENTY, portableDoc.custom20);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_TWENTY_ONE, portableDoc.custom21);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_TWENTY_TWO, portableDoc.custom22);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_TWENTY_THREE, portableDoc.custom23);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_TWENTY_FOUR, portableDoc.custom24);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_TWENTY_FIVE, portableDoc.custom25);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_TWENTY_SIX, portableDoc.custom26);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_TWENTY_SEVEN, portableDoc.custom27);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_TWENTY_EIGHT, portableDoc.custom28);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_TWENTY_NINE, portableDoc.custom29);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_THIRTY, portableDoc.custom30);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileAccessTime, portableDoc.activity_date);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileAuthor, portableDoc.author);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileClass, portableDoc.@class);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCreateDate, portableDoc.create_date);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileComment, portableDoc.comment);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom1, portableDoc.custom1);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom2, portableDoc.custom2);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom3, portableDoc.custom3);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom4, portableDoc.custom4);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom5, portableDoc.custom5);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom6, portableDoc.custom6);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom7, portableDoc.custom7);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom8, portableDoc.custom8);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom9, portableDoc.custom9);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom10, portableDoc.custom10);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom11, portableDoc.custom11);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom12, portableDoc.custom12);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom13, portableDoc.custom13);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom14, portableDoc.custom14);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom15, portableDoc.custom15);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom16, portableDoc.custom16);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom17, portableDoc.custom17);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom18, portableDoc.custom18);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom19, portableDoc.custom19);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom20, portableDoc.custom20);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom21, portableDoc.custom21);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom22, portableDoc.custom22);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom23, portableDoc.custom23);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom24, portableDoc.custom24);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom25, portableDoc.custom25);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom26, portableDoc.custom26);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom27, portableDoc.custom27);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom28, portableDoc.custom28);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom29, portableDoc.custom29);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom30, portableDoc.custom30);
 
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_AUTHOR_DESCRIPTION, portableDoc.author_description);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_OPERATOR_DESCRIPTION, portableDoc.operator_description);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileAuthorDescription, portableDoc.author_description);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileOperatorDescription, portableDoc.operator_description);
             // Description values are copied only for custom1 to custom12, custom29 and custom30.
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_ONE_DESCRIPTION, portableDoc.custom1_description);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_TWO_DESCRIPTION, portableDoc.custom2_description);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_THREE_DESCRIPTION, portableDoc.custom3_description);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_FOUR_DESCRIPTION, portableDoc.custom4_description);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_FIVE_DESCRIPTION, portableDoc.custom5_description);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_SIX_DESCRIPTION, portableDoc.custom6_description);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_SEVEN_DESCRIPTION, portableDoc.custom7_description);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_EIGHT_DESCRIPTION, portableDoc.custom8_description);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_NINE_DESCRIPTION, portableDoc.custom9_description);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_TEN_DESCRIPTION, portableDoc.custom10_description);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_ELEVEN_DESCRIPTION, portableDoc.custom11_description);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_TWELVE_DESCRIPTION, portableDoc.custom12_description);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_TWENTY_NINE_DESCRIPTION, portableDoc.custom29_description);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_GENERAL_THIRTY_DESCRIPTION, portableDoc.custom30_description);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom1Description, portableDoc.custom1_description);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom2Description, portableDoc.custom2_description);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom3Description, portableDoc.custom3_description);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom4Description, portableDoc.custom4_description);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom5Description, portableDoc.custom5_description);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom6Description, portableDoc.custom6_description);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom7Description, portableDoc.custom7_description);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom8Description, portableDoc.custom8_description);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom9Description, portableDoc.custom9_description);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom10Description, portableDoc.custom10_description);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom11Description, portableDoc.custom11_description);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom12Description, portableDoc.custom12_description);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom29Description, portableDoc.custom29_description);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCustom30Description, portableDoc.custom30_description);
 
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_DATABASE, portableDoc.database);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_DEFAULT_SECURITY, portableDoc.default_security);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileDatabase, portableDoc.database);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileDefaultSecurity, portableDoc.default_security);
             // The portable name feeds both DESCRIPTION and NAME, so Name and Description both show
             // it.
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_DESCRIPTION, portableDoc.name);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_DOC_NUMBER, portableDoc.document_number);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_EDIT_DATE, portableDoc.edit_date);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_EDIT_PROFILE_DATE, portableDoc.edit_profile_date);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_EXTENSION, portableDoc.@extension);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_FILE_CREATE_DATE, portableDoc.file_create_date);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_FILE_EDIT_DATE, portableDoc.file_edit_date);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_HAS_ATTACHMENT, portableDoc.has_attachment);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileDescription, portableDoc.name);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileDocNum, portableDoc.document_number);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileEditDate, portableDoc.edit_date);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileEditProfileTime, portableDoc.edit_profile_date);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileExtension, portableDoc.@extension);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileFileCreateDate, portableDoc.file_create_date);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileFileEditDate, portableDoc.file_edit_date);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileHasAttachment, portableDoc.has_attachment);
             // The id is URL-decoded before StripLeadingBang runs, so that method sees decoded text
             // and not percent-encoded text.
             doc.ID = iwPortable.iwPortableDataModel.StripLeadingBang(System.Net.WebUtility.UrlDecode(portableDoc.id));
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_DOCUMENT_STATUS, portableDoc.in_use);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_CHECKED_OUT, portableDoc.is_checked_out);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileInUse, portableDoc.in_use);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileCheckedOut, portableDoc.is_checked_out);
             doc.IsHiPaa = portableDoc.is_hipaa;
             doc.IsMostRecentActivity = portableDoc.is_most_recent_activity;
             doc.IWL = portableDoc.iwl;
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_LAST_USER, portableDoc.last_user);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_NAME, portableDoc.name);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_OPERATOR, portableDoc.@operator);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_SIZE, portableDoc.size);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_SUBCLASS, portableDoc.subclass);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_TYPE, portableDoc.type);
-            doc.SetAttributeByID(WSProfileAttributeID.wsPROFILE_ATTRIBUTE_VERSION, portableDoc.version);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileLastUser, portableDoc.last_user);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileName, portableDoc.name);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileOperator, portableDoc.@operator);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileSize, portableDoc.size);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileSubClass, portableDoc.subclass);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileType, portableDoc.type);
+            doc.SetAttributeByID(WSProfileAttributeID.imProfileVersion, portableDoc.version);
             doc.workspace_id = portableDoc.workspace_id;
             doc.workspace_name = portableDoc.workspace_name;
-            doc.WSType = WSTypes.wsTYPE_DOCUMENT;
+            doc.WSType = WSTypes.WSTypes_Document;
           
             // This goes through the constructor's IWDocument case, so IsShortCut stays false.
             return new CFilePickerDocument(server, doc);

@@ -218,7 +218,7 @@ namespace weldaVo.iwFilePicker.DataGrid
 					continue;
 				}
 
-				if ((int)folderArray[i].ObjectType == (int)WSTypes.WORKSPACE_OBJECT || folderArray[i].ObjectType == WSTypes.OLD_WORKSPACE_OBJECT)
+				if ((int)folderArray[i].ObjectType == (int)WSTypes.WST_WORKSPACE || folderArray[i].ObjectType == WSTypes.OLD_WORKSPACE_OBJECT)
 				{
 					CFilePickerWorkspace oWOrkspaceObject = new CFilePickerWorkspace(_serverInstance, folderArray[i]);
 					_listItems.Add(oWOrkspaceObject);
@@ -350,7 +350,7 @@ namespace weldaVo.iwFilePicker.DataGrid
 			{
 				case WSTypes.OLD_WORKSPACE_OBJECT:
 					return new CFilePickerWorkspace(_serverInstance, folder);
-				case WSTypes.FOLDER_OBJECT:
+				case WSTypes.WST_FOLDER:
 					return new CFilePickerFolder(_agency, _serverInstance, folder);
 				default:
 					return null;

@@ -154,7 +154,7 @@ namespace weldaVo.iwFilePicker.DataGrid
 
 				// Relies on the enum values running in one contiguous range from
 				// RECORD_ATTR_DOCNUM to DOC_ATTR_WKLAST_ACCESSED.
-				for (var i = WSProfileAttributeID.RECORD_ATTR_DOCNUM; i <= WSProfileAttributeID.DOC_ATTR_WKLAST_ACCESSED; i++)	{
+				for (var i = WSProfileAttributeID.imProfileDocNum; i <= WSProfileAttributeID.DOC_ATTR_WKLAST_ACCESSED; i++)	{
 					var a_sCaption = _serverInstance.Captions.GetLabelByID(i);
 					if (string.IsNullOrEmpty(a_sCaption))
 						continue;

@@ -179,7 +179,7 @@ namespace weldaVo.iwFilePicker.DataGrid
                         var w = new CFilePickerWorkspace(_serverInstance, iWWorkspaceShortcut);
                         this._listItems.Add(w);
                     }
-                    else if (objectArray[i] is IWFolder && ((IWFolder)objectArray[i]).WSType == WSTypes.WS_SHORTCUT_CATEGORY)
+                    else if (objectArray[i] is IWFolder && ((IWFolder)objectArray[i]).WSType == WSTypes.kWSCATEGORY)
                     {
                         var w = new CFilePickerMyFavoritesCategory(_agency, _serverInstance, objectArray[i] as IWFolder);
                         this._listItems.Add(w);
@@ -402,7 +402,7 @@ namespace weldaVo.iwFilePicker.DataGrid
                             // Matter objects become workspaces; a WFolder is kept only when its
                             // Folder_Type is not "regular", so regular folders and other objects
                             // are left out.
-                            if (librariesObject[objectArrayIndex].ObjectType == WSTypes.WS_MATTER)
+                            if (librariesObject[objectArrayIndex].ObjectType == WSTypes.WST_WORKSPACE)
                             {
                                 var workspace = new CFilePickerWorkspace(_serverInstance, librariesObject[objectArrayIndex]);
                                 this._listItems.Add(workspace);

@@ -30,7 +30,7 @@ namespace weldaVo.iwFilePicker.DataGrid
             FilterSpecialNames = FilterFunctions.GetSearchDocumentsFilterSpecialNames();
             ExcludedFilters = FilterFunctions.GetSearchDocumentsExcludedFilters();
             //Remove Scope filter if Search workspace documents
-            if (SearchItem.ContainerWSTypes == WSTypes.wsWorkspace)
+            if (SearchItem.ContainerWSTypes == WSTypes.WST_WORKSPACE)
             {
                 // In a workspace search the scope is already fixed by the workspace, so the Scope
                 // default filter is dropped; it is removed at most once, and only if it is

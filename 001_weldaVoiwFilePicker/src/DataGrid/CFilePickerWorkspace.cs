@@ -136,47 +136,47 @@ namespace weldaVo.iwFilePicker.DataGrid
         /// </summary>
         public static IFilePickerWorkSpace Convert(IWWeldaVoServer server, iwPortableCache service, iwPortableWorkspace portableWs) {
             var ws = new WWorkspace();
-            ws.SetAttributeByID(WSProfileAttributeID.wsActivityDate, portableWs.activity_date);
-            ws.SetAttributeByID(WSProfileAttributeID.wsAuthor, portableWs.author);
-            ws.SetAttributeByID(WSProfileAttributeID.wsClass, portableWs.@class);
-            ws.SetAttributeByID(WSProfileAttributeID.wsCreateDate, portableWs.create_date);
-            ws.SetAttributeByID(WSProfileAttributeID.wsCustom1, portableWs.custom1);
-            ws.SetAttributeByID(WSProfileAttributeID.wsCustom2, portableWs.custom2);
-            ws.SetAttributeByID(WSProfileAttributeID.wsDatabase, portableWs.database);
-            ws.SetAttributeByID(WSProfileAttributeID.wsDefaultSecurity, portableWs.default_security);
-            ws.SetAttributeByID(WSProfileAttributeID.wsDescription, portableWs.description);
-            ws.SetAttributeByID(WSProfileAttributeID.wsDocNumber, portableWs.document_number);
-            ws.SetAttributeByID(WSProfileAttributeID.wsEditDate, portableWs.edit_date);
-            ws.SetAttributeByID(WSProfileAttributeID.wsEditProfileDate, portableWs.edit_profile_date);
-            ws.SetAttributeByID(WSProfileAttributeID.wsFileCreateDate, portableWs.file_create_date);
-            ws.SetAttributeByID(WSProfileAttributeID.wsFileEditDate, portableWs.file_edit_date);
-            ws.SetAttributeByID(WSProfileAttributeID.wsHasAttachment, portableWs.has_attachment);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileAccessTime, portableWs.activity_date);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileAuthor, portableWs.author);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileClass, portableWs.@class);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileCreateDate, portableWs.create_date);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileCustom1, portableWs.custom1);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileCustom2, portableWs.custom2);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileDatabase, portableWs.database);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileDefaultSecurity, portableWs.default_security);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileDescription, portableWs.description);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileDocNum, portableWs.document_number);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileEditDate, portableWs.edit_date);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileEditProfileTime, portableWs.edit_profile_date);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileFileCreateDate, portableWs.file_create_date);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileFileEditDate, portableWs.file_edit_date);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileHasAttachment, portableWs.has_attachment);
             ws.Has_SubFolders = portableWs.has_subfolders;
             // The cached ID is URL-decoded first and then has a leading "!" removed; for example
             // "%21123" becomes "!123" and then "123".
             ws.ID = iwPortableDataModel.StripLeadingBang(System.Net.WebUtility.UrlDecode(portableWs.id));
-            ws.SetAttributeByID(WSProfileAttributeID.wsInUse, portableWs.in_use);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileInUse, portableWs.in_use);
             ws.SetAttributeByID(WSProfileAttributeID.wsIndexable, portableWs.indexable);
-            ws.SetAttributeByID(WSProfileAttributeID.wsIsCheckedOut, portableWs.is_checked_out);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileCheckedOut, portableWs.is_checked_out);
             ws.Is_Container_Saved_Search = portableWs.is_contained_saved_search;
             ws.Is_Content_Saved_Search = portableWs.is_content_saved_search;
-            ws.SetAttributeByID(WSProfileAttributeID.wsIsExternal, portableWs.is_external);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileIsExternal, portableWs.is_external);
             ws.Is_External_as_normal = portableWs.is_external_as_normal;
             ws.Is_Hidden = portableWs.is_hidden;
             ws.IsHiPaa = portableWs.is_hipaa;
             ws.IWL= portableWs.iwl;
-            ws.SetAttributeByID(WSProfileAttributeID.wsLastUser, portableWs.last_user);
-            ws.SetAttributeByID(WSProfileAttributeID.wsLocation, portableWs.location);
-            ws.SetAttributeByID(WSProfileAttributeID.wsName, portableWs.name);
-            ws.SetAttributeByID(WSProfileAttributeID.wsOperator, portableWs.@operator);
-            ws.SetAttributeByID(WSProfileAttributeID.wsOwner, portableWs.owner);
-            ws.SetAttributeByID(WSProfileAttributeID.wsRetainDays, portableWs.retain_days);
-            ws.SetAttributeByID(WSProfileAttributeID.wsSize, portableWs.size);
-            ws.SetAttributeByID(WSProfileAttributeID.wsSubType, portableWs.subtype);
-            ws.SetAttributeByID(WSProfileAttributeID.wsType, portableWs.type);
-            ws.SetAttributeByID(WSProfileAttributeID.wsVersion, portableWs.version);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileLastUser, portableWs.last_user);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileLocation, portableWs.location);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileName, portableWs.name);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileOperator, portableWs.@operator);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileOwner, portableWs.owner);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileRetainDays, portableWs.retain_days);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileSize, portableWs.size);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileSubType, portableWs.subtype);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileType, portableWs.type);
+            ws.SetAttributeByID(WSProfileAttributeID.imProfileVersion, portableWs.version);
             // Cached entries are always typed as plain workspaces, never as shortcuts.
-            ws.WSType = WSTypes.wsWorkspace;
+            ws.WSType = WSTypes.WST_WORKSPACE;
             var child = new CFilePickerPortableWorkspace(server, service, ws);
             return child;
         }

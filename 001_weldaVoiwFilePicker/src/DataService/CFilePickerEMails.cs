@@ -39,7 +39,7 @@ namespace weldaVo.iwFilePicker.DataService
         /// </summary>
         public override string Name
         {
-            get => ServerInstance.Captions?.GetLabelByID(IWEnumCaptionID.IWEnumCaptionIDRecentlyFiledEMails) ??
+            get => ServerInstance.Captions?.GetLabelByID(IWEnumCaptionID.lblRecentEmails) ??
                    "Recently Filed Emails";
             set { }
         }

@@ -51,7 +51,7 @@ namespace weldaVo.iwFilePicker.DataService
                         case IWFolder wFolder:
                             // Only category folders are kept; they nest as further favourites
                             // categories, and every other folder type is ignored.
-                            if (wFolder.WSType == WSTypes.wsCategory)
+                            if (wFolder.WSType == WSTypes.kWSCATEGORY)
                             {
                                 returnValue.Add(new CFilePickerMyFavoritesCategory(_server.RestAgency, _server, wObject));
                             }

@@ -123,7 +123,7 @@ namespace weldaVo.iwFilePicker.DataService
         {
             // Offline workspaces read the saved document view, matching the "Documents" type
             // chosen in GetContainerColumnConfigurations.
-            var columns = _serverInstance.IsReachable is false && oContainer is IFilePickerWorkSpace ? FilePickerDataServiceBase.ReadViewByType(WSTypes.WS_TYPE_DOCUMENT) : FilePickerDataServiceBase.ReadViewByType(oContainer);
+            var columns = _serverInstance.IsReachable is false && oContainer is IFilePickerWorkSpace ? FilePickerDataServiceBase.ReadViewByType(WSTypes.WSTypes_Document) : FilePickerDataServiceBase.ReadViewByType(oContainer);
             return GetColumns(columns.ToList());
         }
 

@@ -158,11 +158,11 @@ namespace weldaVo.iwFilePicker.DataService
                 // report "save".
                 switch (EnumFormType)
                 {
-                    case IWEnumFormType.IWEnumFormTypeOpen:
+                    case IWEnumFormType.FormType_Open:
                         return "browse";
                     case IWEnumFormType.IWEnumFormTypeOpenFV:
                         return "open";
-                    case IWEnumFormType.IWEnumFormTypeSaveAs:
+                    case IWEnumFormType.FormType_Save:
                         return "save";
                     case IWEnumFormType.IWEnumFormTypeOpenFileRetriCtx:
                         return "open";

@@ -20,39 +20,39 @@ namespace weldaVo.iwFilePicker.DisplayLocation
         private static readonly Dictionary<string, WSProfileAttributeID> CustomTabMetadataField =
             new Dictionary<string, WSProfileAttributeID>
             {
-                {"custom1", WSProfileAttributeID.Custom1},
-                {"custom2", WSProfileAttributeID.Custom2},
-                {"custom3", WSProfileAttributeID.Custom3},
-                {"custom4", WSProfileAttributeID.Custom4},
-                {"custom5", WSProfileAttributeID.Custom5},
-                {"custom6", WSProfileAttributeID.Custom6},
-                {"custom7", WSProfileAttributeID.Custom7},
-                {"custom8", WSProfileAttributeID.Custom8},
-                {"custom9", WSProfileAttributeID.Custom9},
-                {"custom10", WSProfileAttributeID.Custom10},
-                {"custom11", WSProfileAttributeID.Custom11},
-                {"custom12", WSProfileAttributeID.Custom12},
-                {"custom29", WSProfileAttributeID.Custom29},
-                {"custom30", WSProfileAttributeID.Custom30}
+                {"custom1", WSProfileAttributeID.imProfileCustom1},
+                {"custom2", WSProfileAttributeID.imProfileCustom2},
+                {"custom3", WSProfileAttributeID.imProfileCustom3},
+                {"custom4", WSProfileAttributeID.imProfileCustom4},
+                {"custom5", WSProfileAttributeID.imProfileCustom5},
+                {"custom6", WSProfileAttributeID.imProfileCustom6},
+                {"custom7", WSProfileAttributeID.imProfileCustom7},
+                {"custom8", WSProfileAttributeID.imProfileCustom8},
+                {"custom9", WSProfileAttributeID.imProfileCustom9},
+                {"custom10", WSProfileAttributeID.imProfileCustom10},
+                {"custom11", WSProfileAttributeID.imProfileCustom11},
+                {"custom12", WSProfileAttributeID.imProfileCustom12},
+                {"custom29", WSProfileAttributeID.imProfileCustom29},
+                {"custom30", WSProfileAttributeID.imProfileCustom30}
             };
 
         private static readonly Dictionary<string, WSProfileAttributeID> CustomTabMetadataDescription =
             new Dictionary<string, WSProfileAttributeID>
             {
-                {"custom1", WSProfileAttributeID.Custom1Description},
-                {"custom2", WSProfileAttributeID.Custom2Description},
-                {"custom3", WSProfileAttributeID.Custom3Description},
-                {"custom4", WSProfileAttributeID.Custom4Description},
-                {"custom5", WSProfileAttributeID.Custom5Description},
-                {"custom6", WSProfileAttributeID.Custom6Description},
-                {"custom7", WSProfileAttributeID.Custom7Description},
-                {"custom8", WSProfileAttributeID.Custom8Description},
-                {"custom9", WSProfileAttributeID.Custom9Description},
-                {"custom10", WSProfileAttributeID.Custom10Description},
-                {"custom11", WSProfileAttributeID.Custom11Description},
-                {"custom12", WSProfileAttributeID.Custom12Description},
-                {"custom29", WSProfileAttributeID.Custom29Description},
-                {"custom30", WSProfileAttributeID.Custom30Description}
+                {"custom1", WSProfileAttributeID.imProfileCustom1Description},
+                {"custom2", WSProfileAttributeID.imProfileCustom2Description},
+                {"custom3", WSProfileAttributeID.imProfileCustom3Description},
+                {"custom4", WSProfileAttributeID.imProfileCustom4Description},
+                {"custom5", WSProfileAttributeID.imProfileCustom5Description},
+                {"custom6", WSProfileAttributeID.imProfileCustom6Description},
+                {"custom7", WSProfileAttributeID.imProfileCustom7Description},
+                {"custom8", WSProfileAttributeID.imProfileCustom8Description},
+                {"custom9", WSProfileAttributeID.imProfileCustom9Description},
+                {"custom10", WSProfileAttributeID.imProfileCustom10Description},
+                {"custom11", WSProfileAttributeID.imProfileCustom11Description},
+                {"custom12", WSProfileAttributeID.imProfileCustom12Description},
+                {"custom29", WSProfileAttributeID.imProfileCustom29Description},
+                {"custom30", WSProfileAttributeID.imProfileCustom30Description}
             };
 
         public Folder()
@@ -200,10 +200,10 @@ namespace weldaVo.iwFilePicker.DisplayLocation
             var path = "";
             switch (folder.WSType)
             {
-                case WSTypes.Workspace:
+                case WSTypes.WST_WORKSPACE:
                     path = "../images/Matter.png";
                     break;
-                case WSTypes.Folder: //Regular folder
+                case WSTypes.WST_FOLDER: //Regular folder
                     path = "../images/Folder.png";
                     break;
                 case WSTypes.CustomFolder: // Custom Folder
@@ -216,7 +216,7 @@ namespace weldaVo.iwFilePicker.DisplayLocation
                         path = "../images/TabFolder24.png";
                     }
                     break;
-                case WSTypes.ClientFolder: // Client folder
+                case WSTypes.WST_Client: // Client folder
                     path = "../images/Client24.png";
                     break;
             }

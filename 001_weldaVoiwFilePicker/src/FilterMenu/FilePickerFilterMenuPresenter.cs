@@ -1001,9 +1001,9 @@ namespace weldaVo.iwFilePicker.FilterMenu
         {
             if (!(container is IFilePickerDocuments) && !(container is IFilePickerRecentDocuments)
                 && !(container is IFilePickerSearchDocuments)) return;
-            var subclassFilter = filterProperties.Find(x => x.ProfileAttributeID == WSProfileAttributeID.WSPA_SubClass);
+            var subclassFilter = filterProperties.Find(x => x.ProfileAttributeID == WSProfileAttributeID.imProfileSubClass);
             if(subclassFilter == null) return;
-            var classFilter = filterProperties.Find(x => x.ProfileAttributeID == WSProfileAttributeID.WSPA_Class);
+            var classFilter = filterProperties.Find(x => x.ProfileAttributeID == WSProfileAttributeID.imProfileClass);
             if (classFilter != null) return;
             filterProperties.Remove(subclassFilter);
         }
@@ -1273,9 +1273,9 @@ namespace weldaVo.iwFilePicker.FilterMenu
                     {
                         var containerType = CurrentContext.SelectedContainerWSTypes switch
                         {
-                            WSTypes.WST_Workspace => FilterContainerType.Workspace,
+                            WSTypes.WST_WORKSPACE => FilterContainerType.Workspace,
                             WSTypes.WST_Client => FilterContainerType.Client,
-                            WSTypes.WST_Folder => FilterContainerType.Folder,
+                            WSTypes.WST_FOLDER => FilterContainerType.Folder,
                             _ => FilterContainerType.None
                         };
                         scopeOptions.Add($"{LocalizableResources.NATIVE_FILE_IN_LABEL} {CurrentContext.SelectedContainerName}",
@@ -1285,7 +1285,7 @@ namespace weldaVo.iwFilePicker.FilterMenu
             }
             // The recent-matters option is always present, so the scope list has at least one
             // entry.
-            var recentMatterName = $"{LocalizableResources.NATIVE_FILE_IN_LABEL} {Server.Captions?.GetLabelByID(IWEnumCaptionID.iwenumCaptionYourRecentMatters)}";
+            var recentMatterName = $"{LocalizableResources.NATIVE_FILE_IN_LABEL} {Server.Captions?.GetLabelByID(IWEnumCaptionID.lblWorkList)}";
             scopeOptions.Add(recentMatterName, GetOption(ScopeSearch.InRecentMatters, FilterContainerType.RecentMatters));
             return scopeOptions;
         }

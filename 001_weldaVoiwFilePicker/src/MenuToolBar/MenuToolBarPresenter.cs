@@ -140,7 +140,7 @@ namespace weldaVo.iwFilePicker.MenuToolBar
             }
             // Any right other than none or read-only keeps the button; a lookup that returns null
             // hides it.
-            if (parentFolderData != null && parentFolderData.EffectiveRights != WSAccessRights.WSAccessNone && parentFolderData.EffectiveRights != WSAccessRights.WSAccessRead)
+            if (parentFolderData != null && parentFolderData.EffectiveRights != WSAccessRights.no_access && parentFolderData.EffectiveRights != WSAccessRights.read)
             {
                 return;
             }

@@ -26,17 +26,17 @@ namespace weldaVo.iwFilePicker.ProfilePanel
 
         public Task<WSProfileAttributeID[]> GetDocumentVisibleAttributes(IWRestFormAgent agent, string database)
         {
-            return GetVisibleAttributesAsync(agent, database, WSTypes.DOCUMENT);
+            return GetVisibleAttributesAsync(agent, database, WSTypes.WSTypes_Document);
         }
 
         public Task<WSProfileAttributeID[]> GetWorkspaceVisibleAttributes(IWRestFormAgent agent, string database)
         {
-            return GetVisibleAttributesAsync(agent, database, WSTypes.WORKSPACE);
+            return GetVisibleAttributesAsync(agent, database, WSTypes.WST_WORKSPACE);
         }
 
         public Task<WSProfileAttributeID[]> GetFolderVisibleAttributes(IWRestFormAgent agent, string database)
         {
-            return GetVisibleAttributesAsync(agent, database, WSTypes.FOLDER);
+            return GetVisibleAttributesAsync(agent, database, WSTypes.WST_FOLDER);
         }
 
         /// <summary>
@@ -47,11 +47,11 @@ namespace weldaVo.iwFilePicker.ProfilePanel
         {
             switch (type)
             {
-                case WSTypes.DOCUMENT:
+                case WSTypes.WSTypes_Document:
                     return await Task.Run(()=>agent.GetDocumentVisibleFields(database));
-                case WSTypes.WORKSPACE:
+                case WSTypes.WST_WORKSPACE:
                     return await Task.Run(()=> agent.GetWorkspaceVisibleFields(database));
-                case WSTypes.FOLDER:
+                case WSTypes.WST_FOLDER:
                     return await Task.Run(() => agent.GetNewDocumentFields(database));
             }
             return Array.Empty<WSProfileAttributeID>();
@@ -82,7 +82,7 @@ namespace weldaVo.iwFilePicker.ProfilePanel
             var value = GetAttributeValueById(wObject, attributeId);
             IFilePickerProfileViewModel viewModel;
 
-            if (attributeId == WSProfileAttributeID.DefaultSecurity)
+            if (attributeId == WSProfileAttributeID.imProfileDefaultSecurity)
             {
                 viewModel = new FilePickerDefaultSecurityViewModel
                 {
@@ -143,28 +143,28 @@ namespace weldaVo.iwFilePicker.ProfilePanel
         private static readonly Dictionary<WSProfileAttributeID, WSProfileAttributeID> SProfileDescriptionMapping =
             new Dictionary<WSProfileAttributeID, WSProfileAttributeID>
             {
-                {WSProfileAttributeID.Author, WSProfileAttributeID.AuthorDescription},
+                {WSProfileAttributeID.imProfileAuthor, WSProfileAttributeID.imProfileAuthorDescription},
                 {WSProfileAttributeID.IntendedRecipientUser, WSProfileAttributeID.IntendedRecipient},
-                {WSProfileAttributeID.Operator, WSProfileAttributeID.OperatorDescription},
-                {WSProfileAttributeID.LastUser, WSProfileAttributeID.LastUserDescription},
-                {WSProfileAttributeID.InUseBy, WSProfileAttributeID.InUseByDescription},
-                {WSProfileAttributeID.Type, WSProfileAttributeID.TypeDescription},
-                {WSProfileAttributeID.Class, WSProfileAttributeID.ClassDescription},
-                {WSProfileAttributeID.SubClass, WSProfileAttributeID.SubClassDescription},
-                {WSProfileAttributeID.DocAttribute1, WSProfileAttributeID.DocAttribute1Name},
-                {WSProfileAttributeID.DocAttribute2, WSProfileAttributeID.DocAttribute2Name},
-                {WSProfileAttributeID.DocAttribute3, WSProfileAttributeID.DocAttribute3Name},
-                {WSProfileAttributeID.DocAttribute4, WSProfileAttributeID.DocAttribute4Name},
-                {WSProfileAttributeID.DocAttribute5, WSProfileAttributeID.DocAttribute5Name},
-                {WSProfileAttributeID.DocAttribute6, WSProfileAttributeID.DocAttribute6Name},
-                {WSProfileAttributeID.DocAttribute7, WSProfileAttributeID.DocAttribute7Name},
-                {WSProfileAttributeID.DocAttribute8, WSProfileAttributeID.DocAttribute8Name},
-                {WSProfileAttributeID.DocAttribute9, WSProfileAttributeID.DocAttribute9Name},
-                {WSProfileAttributeID.DocAttribute10, WSProfileAttributeID.DocAttribute10Name},
-                {WSProfileAttributeID.DocAttribute11, WSProfileAttributeID.DocAttribute11Name},
-                {WSProfileAttributeID.DocAttribute12, WSProfileAttributeID.DocAttribute12Name},
-                {WSProfileAttributeID.DocAttribute13, WSProfileAttributeID.DocAttribute13Name},
-                {WSProfileAttributeID.DocAttribute14, WSProfileAttributeID.DocAttribute14Name}
+                {WSProfileAttributeID.imProfileOperator, WSProfileAttributeID.imProfileOperatorDescription},
+                {WSProfileAttributeID.imProfileLastUser, WSProfileAttributeID.imProfileLastUserDescription},
+                {WSProfileAttributeID.imProfileInUseBy, WSProfileAttributeID.imProfileInUseByDescription},
+                {WSProfileAttributeID.imProfileType, WSProfileAttributeID.imProfileTypeDescription},
+                {WSProfileAttributeID.imProfileClass, WSProfileAttributeID.imProfileClassDescription},
+                {WSProfileAttributeID.imProfileSubClass, WSProfileAttributeID.imProfileSubClassDescription},
+                {WSProfileAttributeID.imProfileCustom1, WSProfileAttributeID.imProfileCustom1Description},
+                {WSProfileAttributeID.imProfileCustom2, WSProfileAttributeID.imProfileCustom2Description},
+                {WSProfileAttributeID.imProfileCustom3, WSProfileAttributeID.imProfileCustom3Description},
+                {WSProfileAttributeID.imProfileCustom4, WSProfileAttributeID.imProfileCustom4Description},
+                {WSProfileAttributeID.imProfileCustom5, WSProfileAttributeID.imProfileCustom5Description},
+                {WSProfileAttributeID.imProfileCustom6, WSProfileAttributeID.imProfileCustom6Description},
+                {WSProfileAttributeID.imProfileCustom7, WSProfileAttributeID.imProfileCustom7Description},
+                {WSProfileAttributeID.imProfileCustom8, WSProfileAttributeID.imProfileCustom8Description},
+                {WSProfileAttributeID.imProfileCustom9, WSProfileAttributeID.imProfileCustom9Description},
+                {WSProfileAttributeID.imProfileCustom10, WSProfileAttributeID.imProfileCustom10Description},
+                {WSProfileAttributeID.imProfileCustom11, WSProfileAttributeID.imProfileCustom11Description},
+                {WSProfileAttributeID.imProfileCustom12, WSProfileAttributeID.imProfileCustom12Description},
+                {WSProfileAttributeID.imProfileCustom29, WSProfileAttributeID.imProfileCustom29Description},
+                {WSProfileAttributeID.imProfileCustom30, WSProfileAttributeID.imProfileCustom30Description}
             };
 
         private static void ReviseViewModel(IFilePickerProfileViewModel viewModel, object wObject, WSProfileAttributeID attributeId)
@@ -195,11 +195,11 @@ namespace weldaVo.iwFilePicker.ProfilePanel
 
             switch (attributeId)
             {
-                case WSProfileAttributeID.Description when wObject is IWDocument:
+                case WSProfileAttributeID.imProfileDescription when wObject is IWDocument:
                     viewModel.Caption = LocalizableResources.NATIVE_FILE_PICKER_TITLE;
                     break;
                 // Applied after numeric formatting, so 1234 shows as "#1,234" under en-US.
-                case WSProfileAttributeID.DocNumber:
+                case WSProfileAttributeID.imProfileDocNum:
                     viewModel.Value = $"#{viewModel.Value}";
                     break;
                 case WSProfileAttributeID.WHEREUSED:
@@ -207,7 +207,7 @@ namespace weldaVo.iwFilePicker.ProfilePanel
                     viewModel.Value = LocalizableResources.NATIVE_FILE_PICKER_VIEW_LOCATIONS_LABEL;
                     break;
                 // A folder set to "inherit" shows its parent's default security instead.
-                case WSProfileAttributeID.DefaultSecurity when originalValue != null:
+                case WSProfileAttributeID.imProfileDefaultSecurity when originalValue != null:
                     viewModel.Value = ToDefaultSecurityDescription(originalValue.ToString());
                     if (wObject is IWFolder iwFolder && originalValue.ToString() == "inherit")
                     {
@@ -217,23 +217,23 @@ namespace weldaVo.iwFilePicker.ProfilePanel
                     break;
                 // Any non-null status shows as available. Only a true bool shows the checked-out
                 // text with the user's description.
-                case WSProfileAttributeID.CheckoutStatus when originalValue != null:
+                case WSProfileAttributeID.imProfileCheckedOut when originalValue != null:
                     viewModel.Caption = LocalizableResources.NATIVE_FILE_PICKER_STATUS_LABEL;
                     viewModel.Value = LocalizableResources.AppMode_Available;
                     if (originalValue is bool isCheckedOut && isCheckedOut)
                     {
                         viewModel.Value =
-                            $"{LocalizableResources.NATIVE_FILE_PICKER_CHECKED_OUT_BY_LABEL} {GetAttributeValueById(wObject, WSProfileAttributeID.InUseByDescription)}";
+                            $"{LocalizableResources.NATIVE_FILE_PICKER_CHECKED_OUT_BY_LABEL} {GetAttributeValueById(wObject, WSProfileAttributeID.imProfileInUseByDescription)}";
                     }
                     break;
                 // Replaces the N0 text with a size string, and only when the raw value was a long.
-                case WSProfileAttributeID.Size
+                case WSProfileAttributeID.imProfileSize
                     when originalValue is long value:
                     viewModel.Value = FileUtil.DeriveFileSizeString(value);
                     break;
                 // On documents, this entry shows the doc-link caption, with the doc-link value in
                 // brackets.
-                case WSProfileAttributeID.CreationDate 
+                case WSProfileAttributeID.imProfileCreateDate 
                     when originalValue != null && wObject is IWDocument iwDoc:
                     viewModel.Caption = GetCaptionByAttributeId(iwDoc, WSProfileAttributeID.DocLinkData, string.Empty);
                     viewModel.Value = $"[{iwDoc.GetAttributeValueByID(WSProfileAttributeID.DocLinkData)}]";
@@ -302,11 +302,11 @@ namespace weldaVo.iwFilePicker.ProfilePanel
             // and description format.
             switch (attributeId)
             {
-                case WSProfileAttributeID.Author:
+                case WSProfileAttributeID.imProfileAuthor:
                 case WSProfileAttributeID.IntendedRecipientUser:
-                case WSProfileAttributeID.Operator:
-                case WSProfileAttributeID.LastUser:
-                case WSProfileAttributeID.InUseBy:
+                case WSProfileAttributeID.imProfileOperator:
+                case WSProfileAttributeID.imProfileLastUser:
+                case WSProfileAttributeID.imProfileInUseBy:
                     viewModel.Value = FormatUserIdFullName($"{viewModel.Value}", viewModel.Description ?? "");
                     break;
                 default:

@@ -98,7 +98,7 @@ namespace weldaVo.iwFilePicker.ProfilePanel
             // The checkout path field is kept only for checked-out documents.
             if (!document.IsCheckedOut)
             {
-                profileFields.Remove(WSProfileAttributeID.DOC_CHECKOUT_PATH);
+                profileFields.Remove(WSProfileAttributeID.imProfileCheckoutPath);
             }
             else if (string.IsNullOrEmpty(document.checkout_location)) // no location help.
             {
@@ -111,8 +111,8 @@ namespace weldaVo.iwFilePicker.ProfilePanel
                         ID = ((IWObject) document).ID
                     }), token);
 
-                document.SetAttributeByID(WSProfileAttributeID.DOC_CHECKOUT_PATH, checkoutInfo?.checkout_path);
-                document.SetAttributeByID(WSProfileAttributeID.DOC_CHECKOUT_LOCATION, checkoutInfo?.checkout_location);
+                document.SetAttributeByID(WSProfileAttributeID.imProfileCheckoutPath, checkoutInfo?.checkout_path);
+                document.SetAttributeByID(WSProfileAttributeID.imProfileCheckoutLocation, checkoutInfo?.checkout_location);
             }
 
             if (OfflineMode) // don't show location when offline
@@ -146,25 +146,25 @@ namespace weldaVo.iwFilePicker.ProfilePanel
             var fields = new System.Collections.Generic.List<WSProfileAttributeID>(workspaceFields);
 
             // adding security attribute if not already present
-            if (!fields.Contains(WSProfileAttributeID.SECURITY))
+            if (!fields.Contains(WSProfileAttributeID.imProfileDefaultSecurity))
             {
                 // If LOCATION is absent, FindIndex returns -1 and SECURITY goes to position 0.
-                var index = fields.FindIndex(x => x == WSProfileAttributeID.LOCATION);
-                fields.Insert(index + 1, WSProfileAttributeID.SECURITY);
+                var index = fields.FindIndex(x => x == WSProfileAttributeID.imProfileLocation);
+                fields.Insert(index + 1, WSProfileAttributeID.imProfileDefaultSecurity);
                 // Refreshed so the NAME check below sees the list including SECURITY; either way
                 // it tests the same items as the list.
                 workspaceFields = fields.ToArray();
             }
 
             // adding name if not already present
-            if (!workspaceFields.Contains(WSProfileAttributeID.NAME))
+            if (!workspaceFields.Contains(WSProfileAttributeID.imProfileName))
             {
-                fields.Insert(0, WSProfileAttributeID.NAME);
+                fields.Insert(0, WSProfileAttributeID.imProfileName);
             }
 
             if (OfflineMode) // don't show location/security when offline
             {
-                fields.Remove(WSProfileAttributeID.SECURITY);
+                fields.Remove(WSProfileAttributeID.imProfileDefaultSecurity);
                 fields.Remove(WSProfileAttributeID.Document_Location);
             }
 
@@ -186,9 +186,9 @@ namespace weldaVo.iwFilePicker.ProfilePanel
             // The inserts below use fixed positions 0 to 5. Each slot assumes the earlier ones are
             // filled, and an insert past the end of a short list throws.
             var fields = new System.Collections.Generic.List<WSProfileAttributeID>(_folderFields);
-            if (!fields.Contains(WSProfileAttributeID.NAME))
+            if (!fields.Contains(WSProfileAttributeID.imProfileName))
             {
-                fields.Insert(0, WSProfileAttributeID.NAME);
+                fields.Insert(0, WSProfileAttributeID.imProfileName);
             }
 
             if (!fields.Contains(WSProfileAttributeID.FOLDER_PARENT_ID))
@@ -196,14 +196,14 @@ namespace weldaVo.iwFilePicker.ProfilePanel
                 fields.Insert(1, WSProfileAttributeID.FOLDER_PARENT_ID);
             }
 
-            if (!fields.Contains(WSProfileAttributeID.DESCRIPTION))
+            if (!fields.Contains(WSProfileAttributeID.imProfileDescription))
             {
-                fields.Insert(2, WSProfileAttributeID.DESCRIPTION);
+                fields.Insert(2, WSProfileAttributeID.imProfileDescription);
             }
 
-            if (!fields.Contains(WSProfileAttributeID.SECURITY))
+            if (!fields.Contains(WSProfileAttributeID.imProfileDefaultSecurity))
             {
-                fields.Insert(3, WSProfileAttributeID.SECURITY);
+                fields.Insert(3, WSProfileAttributeID.imProfileDefaultSecurity);
             }
 
             if (!fields.Contains(WSProfileAttributeID.Document_Location))
@@ -232,10 +232,10 @@ namespace weldaVo.iwFilePicker.ProfilePanel
             }
             _view.Clear();
 
-            IFilePickerCtrl description = CreateProfileCtrl(WSProfileAttributeID.DESCRIPTION);
+            IFilePickerCtrl description = CreateProfileCtrl(WSProfileAttributeID.imProfileDescription);
             description.DataContext = new FilePickerProfileViewModel
             {
-                Id = WSProfileAttributeID.DESCRIPTION,
+                Id = WSProfileAttributeID.imProfileDescription,
                 Caption = LocalizableResources.DESCRIPTION,
                 Value = client.Description
             };
@@ -299,7 +299,7 @@ namespace weldaVo.iwFilePicker.ProfilePanel
                 }
 
                 // "PROFILE_VISIBLE" is not displayed for client and personal/dedicated workspace
-                if (field == WSProfileAttributeID.PROFILE_VISIBLE && targetWObject is IWFolder folder && folder.WSType == WSTypes.WS_TYPE_CLIENT)
+                if (field == WSProfileAttributeID.PROFILE_VISIBLE && targetWObject is IWFolder folder && folder.WSType == WSTypes.WST_Client)
                 {
                     break;
                 }
@@ -337,12 +337,12 @@ namespace weldaVo.iwFilePicker.ProfilePanel
 
         private void CreateShortcutControl(IWObject wObject, IFilePickerProfilesDataService service)
         {
-            var ctrl = CreateProfileCtrl(WSProfileAttributeID.NAME);
+            var ctrl = CreateProfileCtrl(WSProfileAttributeID.imProfileName);
             _view.Add(ctrl);
 
             // For document shortcuts the name shown is the document's DESCRIPTION attribute; other
             // types use NAME.
-            var profileViewModel = CreateProfileViewModel(wObject, wObject is IWDocument ? WSProfileAttributeID.DESCRIPTION : WSProfileAttributeID.NAME, service);
+            var profileViewModel = CreateProfileViewModel(wObject, wObject is IWDocument ? WSProfileAttributeID.imProfileDescription : WSProfileAttributeID.imProfileName, service);
             if (profileViewModel == null)
             {
                 return;
@@ -367,38 +367,38 @@ namespace weldaVo.iwFilePicker.ProfilePanel
             // Removed first so the inserts below do not create duplicates; List.Remove drops only
             // the first match.
             profileFields.Remove(WSProfileAttributeID.DOC_ID);
-            profileFields.Remove(WSProfileAttributeID.DOC_NUM);
-            profileFields.Remove(WSProfileAttributeID.DOC_VERSION);
-            profileFields.Remove(WSProfileAttributeID.DESCRIPTION);
-            profileFields.Remove(WSProfileAttributeID.NAME);
-            profileFields.Remove(WSProfileAttributeID.DOC_TYPE);
-            profileFields.Remove(WSProfileAttributeID.DOC_LAST_MOD);
+            profileFields.Remove(WSProfileAttributeID.imProfileDocNum);
+            profileFields.Remove(WSProfileAttributeID.imProfileVersion);
+            profileFields.Remove(WSProfileAttributeID.imProfileDescription);
+            profileFields.Remove(WSProfileAttributeID.imProfileName);
+            profileFields.Remove(WSProfileAttributeID.imProfileType);
+            profileFields.Remove(WSProfileAttributeID.imProfileEditDate);
 
-            profileFields.Insert(0, WSProfileAttributeID.DOC_LAST_MOD);
-            profileFields.Insert(0, WSProfileAttributeID.DOC_TYPE);
-            profileFields.Insert(0, WSProfileAttributeID.DOC_VERSION);
-            profileFields.Insert(0, WSProfileAttributeID.DOC_NUM);
+            profileFields.Insert(0, WSProfileAttributeID.imProfileEditDate);
+            profileFields.Insert(0, WSProfileAttributeID.imProfileType);
+            profileFields.Insert(0, WSProfileAttributeID.imProfileVersion);
+            profileFields.Insert(0, WSProfileAttributeID.imProfileDocNum);
             profileFields.Insert(0, WSProfileAttributeID.DOC_ID);
-            profileFields.Insert(0, WSProfileAttributeID.DESCRIPTION);
+            profileFields.Insert(0, WSProfileAttributeID.imProfileDescription);
 
-            if (!profileFields.Contains(WSProfileAttributeID.SECURITY))
+            if (!profileFields.Contains(WSProfileAttributeID.imProfileDefaultSecurity))
             {
-                var index = profileFields.FindIndex(x => x == WSProfileAttributeID.LOCATION);
+                var index = profileFields.FindIndex(x => x == WSProfileAttributeID.imProfileLocation);
                 if (index == -1)
                 {
                     // location is not available.
-                    index = profileFields.FindIndex(x => x == WSProfileAttributeID.DOC_LAST_MOD);
+                    index = profileFields.FindIndex(x => x == WSProfileAttributeID.imProfileEditDate);
                 }
 
                 // With no LOCATION, SECURITY follows DOC_LAST_MOD at index 6, which is always
                 // present after the inserts above.
-                profileFields.Insert(index + 1, WSProfileAttributeID.SECURITY);
+                profileFields.Insert(index + 1, WSProfileAttributeID.imProfileDefaultSecurity);
             }
 
             if (!profileFields.Contains(WSProfileAttributeID.Document_Location))
             {
                 // SECURITY is always in the list by now, so location lands right after it.
-                var index = profileFields.FindIndex(x => x == WSProfileAttributeID.SECURITY);
+                var index = profileFields.FindIndex(x => x == WSProfileAttributeID.imProfileDefaultSecurity);
                 profileFields.Insert(index + 1, WSProfileAttributeID.Document_Location);
             }
 
@@ -416,7 +416,7 @@ namespace weldaVo.iwFilePicker.ProfilePanel
                 case WSProfileAttributeID.Document_Location:
                     return ControlFactory.CreateControl(ProfileControlType.Location);
 
-                case WSProfileAttributeID.SECURITY:
+                case WSProfileAttributeID.imProfileDefaultSecurity:
                     return ControlFactory.CreateControl(ProfileControlType.Security);
 
                 case WSProfileAttributeID.DOC_CHECKED_OUT_STATUS:
@@ -424,7 +424,7 @@ namespace weldaVo.iwFilePicker.ProfilePanel
                 case WSProfileAttributeID.CLIENT_DEFAULT:
                 case WSProfileAttributeID.CLIENT_RESTRICTED:
                 case WSProfileAttributeID.IS_HIDDEN:
-                case WSProfileAttributeID.CUSTOM30:
+                case WSProfileAttributeID.imProfileCustom30:
                     return ControlFactory.CreateControl(ProfileControlType.Boolean);
 
                 default:

@@ -165,21 +165,21 @@ namespace weldaVo.iwFilePicker.SecurityPanel
             FilePickerSecurityViewModel viewModel = new FilePickerSecurityViewModel
             {
                 Title = captions.GetLabelByID(wObject is IWDocument
-                        ? WSProfileAttributeID.profAttrMAIN_ID_DESC
-                        : WSProfileAttributeID.profAttrWORKSPACE_ID_NAME,
+                        ? WSProfileAttributeID.imProfileDescription
+                        : WSProfileAttributeID.imProfileName,
                     LocalizableResources.DESCRIPTION),
                 Description = GetDescription(wObject),
                 DefaultSecurityTitle =
-                    captions.GetLabelByID(WSProfileAttributeID.profAttrDEFAULT_SEC,
+                    captions.GetLabelByID(WSProfileAttributeID.imProfileDefaultSecurity,
                         LocalizableResources.DefaultSecurity),
                 DefaultSecurityDescription = ToDefaultSecurityDescription(
-                    security != null && security.DefaultSecurity == WSecurityType.sectypeDefault
+                    security != null && security.DefaultSecurity == WSecurityType.kWSecurityTypeInherit
                         ? security.InheritedSecurity
                         : defaultSecurity
                 ),
                 OwnerTitle = GetOwnerTitle(wObject, captions),
                 SelectedDefaultSecurity =
-                    security != null && security.DefaultSecurity == WSecurityType.sectypeDefault
+                    security != null && security.DefaultSecurity == WSecurityType.kWSecurityTypeInherit
                         ? security.InheritedSecurity
                         : defaultSecurity,
                 Owner = new AclViewModel
@@ -284,7 +284,7 @@ namespace weldaVo.iwFilePicker.SecurityPanel
                 case IWFolder folder:
                     return ToWSecurityType(folder.DefaultSecurity);
                 default:
-                    return WSecurityType.sectypePublic;
+                    return WSecurityType.kWSecurityTypePublic;
             }
         }
 
@@ -340,11 +340,11 @@ namespace weldaVo.iwFilePicker.SecurityPanel
             switch (wObject)
             {
                 case IWDocument _:
-                    return captions.GetLabelByID(WSProfileAttributeID.profAttrMAIN_ID_AUTHOR,
+                    return captions.GetLabelByID(WSProfileAttributeID.imProfileAuthor,
                         LocalizableResources.TOOLTIP_AUTHOR);
                 case IWWorkspace _:
                 case IWFolder _:
-                    return captions.GetLabelByID(WSProfileAttributeID.profAttrAUTHOR_ID_OWNER,
+                    return captions.GetLabelByID(WSProfileAttributeID.imProfileOwner,
                         LocalizableResources.IDS_LABEL_OWNER);
                 default:
                     return string.Empty;
@@ -378,11 +378,11 @@ namespace weldaVo.iwFilePicker.SecurityPanel
             switch (wObject)
             {
                 case IWDocument document:
-                    return document.GetAttributeValueByID(WSProfileAttributeID.profAttrMAIN_ID_OWNERDESC)?.ToString();
+                    return document.GetAttributeValueByID(WSProfileAttributeID.imProfileOwnerDescription)?.ToString();
                 case IWWorkspace workspace:
-                    return workspace.GetAttributeValueByID(WSProfileAttributeID.profAttrMAIN_ID_OWNERDESC)?.ToString();
+                    return workspace.GetAttributeValueByID(WSProfileAttributeID.imProfileOwnerDescription)?.ToString();
                 case IWFolder folder:
-                    return folder.GetAttributeValueByID(WSProfileAttributeID.profAttrMAIN_ID_OWNERDESC)?.ToString();
+                    return folder.GetAttributeValueByID(WSProfileAttributeID.imProfileOwnerDescription)?.ToString();
                 default:
                     return string.Empty;
             }

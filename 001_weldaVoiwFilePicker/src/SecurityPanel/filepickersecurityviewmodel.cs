@@ -92,22 +92,22 @@ namespace weldaVo.iwFilePicker.SecurityPanel
             {
                 new RightViewModel
                 {
-                    Id = WSAccessRights.fullAccess,
+                    Id = WSAccessRights.full_access,
                     Description = LocalizableResources.NATIVE_FILE_PICKER_SEC_PANEL_FULL_ACCESS_LABEL
                 },
                 new RightViewModel
                 {
-                    Id = WSAccessRights.details,
+                    Id = WSAccessRights.read_write,
                     Description = LocalizableResources.NATIVE_FILE_PICKER_SEC_PANEL_R_W_LABEL
                 },
                 new RightViewModel
                 {
-                    Id = WSAccessRights.retrieval,
+                    Id = WSAccessRights.read,
                     Description = LocalizableResources.NATIVE_FILE_PICKER_SEC_PANEL_R_ONLY_LABEL
                 },
                 new RightViewModel
                 {
-                    Id = WSAccessRights.noaccess,
+                    Id = WSAccessRights.no_access,
                     Description = LocalizableResources.NATIVE_FILE_PICKER_SEC_NO_ACCESS_LABEL
                 }
             };

@@ -49,8 +49,8 @@ namespace weldaVo.iwFilePicker.WorkPanel
 
             // Only these two form types count as offline. Offline mode hides preview and limits
             // the security tab to documents.
-            OfflineMode = formType is IWEnumFormType.IWEnumFormType_OfflineOpenAs
-                or IWEnumFormType.IWEnumFormType_OfflineCheckIn;
+            OfflineMode = formType is IWEnumFormType.FormType_Open_Offline
+                or IWEnumFormType.FormType_Save_Offline;
 
             _profilesPresenter = FilePickerProfilesPresenter.CreateInstance(paneView.ProfilesPanel, FilePickerProfileDataService.Instance);
             _profilesPresenter.OfflineMode = OfflineMode;
@@ -99,7 +99,7 @@ namespace weldaVo.iwFilePicker.WorkPanel
             try
             {
                 // Shortcut documents get no version tab.
-                _workPaneView.ShowVersionTab(iWObject is IWDocument b && b.WSType != WSTypes.WSTYPE_SHORTCUT_DOCS);
+                _workPaneView.ShowVersionTab(iWObject is IWDocument b && b.WSType != WSTypes.WSTypes_DocumentShortcut);
                 _workPaneView.ShowPreviewTab(iWObject is IWDocument && !OfflineMode);
 
                 // Offline, only documents show security. Online, every type except clients does.

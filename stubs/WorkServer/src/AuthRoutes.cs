@@ -12,7 +12,8 @@ namespace WorkServer
     /// rebuilt): user name and password checked against the seeded users, answered with a token
     /// in the X-Auth-Token cookie, header and body, and the URLs the client needs after login.
     /// Also the session's API description (RestApiJsonData), logout, the web-app version and
-    /// an admin route that expires every token so the client's 401 → relogin path can run.
+    /// admin routes that expire every token (so the client's 401 → relogin path can run) or
+    /// replace each token at its next use (so the client takes a new token from Set-Cookie).
     /// </summary>
     public static class AuthRoutes
     {
@@ -23,6 +24,7 @@ namespace WorkServer
             router.Add("GET", "weldavo/api", Api);
             router.Add("GET", "work/web/version-info", call => call.Data(new JObject { ["version"] = Assembly.GetExecutingAssembly().GetName().Version.ToString() }));
             router.Add("POST", "admin/expire-tokens", call => call.Data(new JObject { ["expired"] = call.Store.ExpireTokens() }), anonymous: true);
+            router.Add("POST", "admin/rotate-tokens", call => call.Data(new JObject { ["rotating"] = call.Store.RotateTokens() }), anonymous: true);
         }
 
         /// <summary>POST work/api/v2/session/login with JSON {user_id, password} or the same as a form.</summary>

@@ -62,6 +62,8 @@ namespace WorkServer
 
         public string ContentType => _context.Request.ContentType ?? string.Empty;
 
+        public string RequestHeader(string name) => _context.Request.Headers[name];
+
         public byte[] Body
         {
             get

@@ -32,7 +32,7 @@ namespace WorkServer
         }
 
         /// <summary>
-        /// Body [{doc_profile, properties, filters, email_profile{msg_id, folder_id | project_id, …}}].
+        /// Body [{doc_profile, properties, filters, email_profile{msg_id, project_id (the server folder; else folder_id), …}}].
         /// Every target folder is checked before anything is filed.
         /// </summary>
         private static void FilingRequest(Call call)
@@ -41,7 +41,7 @@ namespace WorkServer
             var targets = requests.Children<JObject>().Select(r =>
             {
                 var email = r["email_profile"] as JObject ?? new JObject();
-                string folderId = (string)email["folder_id"] ?? (string)email["project_id"];
+                string folderId = (string)email["project_id"] ?? (string)email["folder_id"];
                 return (Request: r, Email: email, Folder: call.Store.TryContainer(call.Library, folderId) ?? throw ApiException.NotFound("filing folder " + folderId));
             }).ToList();
             var results = new JArray();

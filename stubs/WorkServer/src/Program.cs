@@ -46,6 +46,7 @@ namespace WorkServer
             DocumentRoutes.Register(router);
             EmailRoutes.Register(router);
             SettingsRoutes.Register(router);
+            ShareRoutes.Register(router);
 
             var listener = new HttpListener();
             listener.Prefixes.Add(baseUrl);

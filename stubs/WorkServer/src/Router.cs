@@ -12,7 +12,8 @@ namespace WorkServer
     /// path of literal segments and <c>{name}</c> parameters; where several match, the one with the
     /// most literal segments wins, so <c>documents/reserve</c> beats <c>documents/{id}</c>.
     /// <c>{customer}</c> must be the store's customer id and <c>{library}</c> a known library.
-    /// Every route except the anonymous ones needs a live X-Auth-Token (cookie or header), else 401.
+    /// Every route except the anonymous ones needs a live X-Auth-Token (cookie or header), else 401;
+    /// a token marked for rotation is replaced and the new one sent back in Set-Cookie.
     /// Requests run one at a time against the store, which is saved after each change.
     /// </summary>
     public sealed class Router
@@ -80,6 +81,11 @@ namespace WorkServer
                         if (call.User == null)
                         {
                             throw new ApiException(401, "unauthorized", "missing, unknown or expired X-Auth-Token");
+                        }
+                        string renewed = Store.Renew(call.Token);
+                        if (renewed != null)
+                        {
+                            call.Header("Set-Cookie", Call.TokenName + "=" + renewed + "; Path=/; HttpOnly");
                         }
                     }
                     CheckScope(call);

@@ -22,6 +22,7 @@ namespace WorkServer
     {
         private readonly string _folder;
         private readonly Dictionary<string, string> _tokens = new Dictionary<string, string>();
+        private readonly HashSet<string> _rotating = new HashSet<string>();
         private JObject _state;
 
         private Store(string folder)
@@ -121,14 +122,37 @@ namespace WorkServer
             {
                 return null;
             }
+            return NewToken((string)user["id"]);
+        }
+
+        private string NewToken(string userId)
+        {
             var bytes = new byte[24];
             using (var random = RandomNumberGenerator.Create())
             {
                 random.GetBytes(bytes);
             }
             string token = string.Concat(bytes.Select(b => b.ToString("x2")));
-            _tokens[token] = (string)user["id"];
+            _tokens[token] = userId;
             return token;
+        }
+
+        /// <summary>Marks every live token to be replaced at its next use; answers how many.</summary>
+        public int RotateTokens()
+        {
+            _rotating.UnionWith(_tokens.Keys);
+            return _rotating.Count;
+        }
+
+        /// <summary>A marked token is replaced by a new one for the same user (returned); the old one ends. Else null.</summary>
+        public string Renew(string token)
+        {
+            if (token == null || !_rotating.Remove(token) || !_tokens.TryGetValue(token, out string userId))
+            {
+                return null;
+            }
+            _tokens.Remove(token);
+            return NewToken(userId);
         }
 
         public JObject UserForToken(string token)
@@ -145,6 +169,7 @@ namespace WorkServer
         {
             int count = _tokens.Count;
             _tokens.Clear();
+            _rotating.Clear();
             return count;
         }
 

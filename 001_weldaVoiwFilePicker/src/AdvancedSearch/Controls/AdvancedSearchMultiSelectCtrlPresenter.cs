@@ -557,34 +557,34 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
         {
             switch (wSProfileAttributeID)
             {
-                case WSProfileAttributeID.CUSTOM1:
-                    return WCustomAttributType.WCA_CUSTOM1;
-                case WSProfileAttributeID.CUSTOM2:
-                    return WCustomAttributType.WCA_CUSTOM2;
-                case WSProfileAttributeID.CUSTOM3:
-                    return WCustomAttributType.WCA_CUSTOM3;
-                case WSProfileAttributeID.CUSTOM4:
-                    return WCustomAttributType.WCA_CUSTOM4;
-                case WSProfileAttributeID.CUSTOM5:
-                    return WCustomAttributType.WCA_CUSTOM5;
-                case WSProfileAttributeID.CUSTOM6:
-                    return WCustomAttributType.WCA_CUSTOM6;
-                case WSProfileAttributeID.CUSTOM7:
-                    return WCustomAttributType.WCA_CUSTOM7;
-                case WSProfileAttributeID.CUSTOM8:
-                    return WCustomAttributType.WCA_CUSTOM8;
-                case WSProfileAttributeID.CUSTOM9:
-                    return WCustomAttributType.WCA_CUSTOM9;
-                case WSProfileAttributeID.CUSTOM10:
-                    return WCustomAttributType.WCA_CUSTOM10;
-                case WSProfileAttributeID.CUSTOM11:
-                    return WCustomAttributType.WCA_CUSTOM11;
-                case WSProfileAttributeID.CUSTOM12:
-                    return WCustomAttributType.WCA_CUSTOM12;
-                case WSProfileAttributeID.CUSTOM29:
-                    return WCustomAttributType.WCA_CUSTOM29;
-                case WSProfileAttributeID.CUSTOM30:
-                    return WCustomAttributType.WCA_CUSTOM30;
+                case WSProfileAttributeID.imProfileCustom1:
+                    return WCustomAttributType.WD_CUSTOM1;
+                case WSProfileAttributeID.imProfileCustom2:
+                    return WCustomAttributType.WD_CUSTOM2;
+                case WSProfileAttributeID.imProfileCustom3:
+                    return WCustomAttributType.WD_CUSTOM3;
+                case WSProfileAttributeID.imProfileCustom4:
+                    return WCustomAttributType.WD_CUSTOM4;
+                case WSProfileAttributeID.imProfileCustom5:
+                    return WCustomAttributType.WD_CUSTOM5;
+                case WSProfileAttributeID.imProfileCustom6:
+                    return WCustomAttributType.WD_CUSTOM6;
+                case WSProfileAttributeID.imProfileCustom7:
+                    return WCustomAttributType.WD_CUSTOM7;
+                case WSProfileAttributeID.imProfileCustom8:
+                    return WCustomAttributType.WD_CUSTOM8;
+                case WSProfileAttributeID.imProfileCustom9:
+                    return WCustomAttributType.WD_CUSTOM9;
+                case WSProfileAttributeID.imProfileCustom10:
+                    return WCustomAttributType.WD_CUSTOM10;
+                case WSProfileAttributeID.imProfileCustom11:
+                    return WCustomAttributType.WD_CUSTOM11;
+                case WSProfileAttributeID.imProfileCustom12:
+                    return WCustomAttributType.WD_CUSTOM12;
+                case WSProfileAttributeID.imProfileCustom29:
+                    return WCustomAttributType.WD_CUSTOM29;
+                case WSProfileAttributeID.imProfileCustom30:
+                    return WCustomAttributType.WD_CUSTOM30;
             }
 
             return null;
@@ -602,33 +602,33 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
                 return new List<IAdvancedSearchMultiSelectWndwRecordModel>();
             switch (ConvertToWsProfileAttributeId(_advancedSearchCtrlViewModel.Id))
             {
-                case WSProfileAttributeID.PROFILE_AUTHOR:
-                case WSProfileAttributeID.PROFILE_OPERATOR:
-                case WSProfileAttributeID.PROFILE_EXTENSION:
-                case WSProfileAttributeID.PROFILE_CLASS:
-                case WSProfileAttributeID.PROFILE_LASTUSER:
+                case WSProfileAttributeID.imProfileAuthor:
+                case WSProfileAttributeID.imProfileOperator:
+                case WSProfileAttributeID.imProfileType:
+                case WSProfileAttributeID.imProfileClass:
+                case WSProfileAttributeID.imProfileLastUser:
                 case WSProfileAttributeID.PROFILE_ANYUSER:
                     ctrlRecordModels = GetData(ViewModel.SearchText, ConvertToWsProfileAttributeId(_advancedSearchCtrlViewModel.Id), _server.RestAgency);
                     break;
-                case WSProfileAttributeID.PROFILE_SUBCLASS:
+                case WSProfileAttributeID.imProfileSubClass:
                     // Document sub-classes are searched within the parent class held in
                     // ThirdValue.
                     ctrlRecordModels = GetData(ViewModel.SearchText, ConvertToWsProfileAttributeId(_advancedSearchCtrlViewModel.Id), _server.RestAgency, _advancedSearchCtrlViewModel.ThirdValue);
                     break;
-                case WSProfileAttributeID.CUSTOM1:
-                case WSProfileAttributeID.CUSTOM2:
-                case WSProfileAttributeID.CUSTOM3:
-                case WSProfileAttributeID.CUSTOM4:
-                case WSProfileAttributeID.CUSTOM5:
-                case WSProfileAttributeID.CUSTOM6:
-                case WSProfileAttributeID.CUSTOM7:
-                case WSProfileAttributeID.CUSTOM8:
-                case WSProfileAttributeID.CUSTOM9:
-                case WSProfileAttributeID.CUSTOM10:
-                case WSProfileAttributeID.CUSTOM11:
-                case WSProfileAttributeID.CUSTOM12:
-                case WSProfileAttributeID.CUSTOM29:
-                case WSProfileAttributeID.CUSTOM30:
+                case WSProfileAttributeID.imProfileCustom1:
+                case WSProfileAttributeID.imProfileCustom2:
+                case WSProfileAttributeID.imProfileCustom3:
+                case WSProfileAttributeID.imProfileCustom4:
+                case WSProfileAttributeID.imProfileCustom5:
+                case WSProfileAttributeID.imProfileCustom6:
+                case WSProfileAttributeID.imProfileCustom7:
+                case WSProfileAttributeID.imProfileCustom8:
+                case WSProfileAttributeID.imProfileCustom9:
+                case WSProfileAttributeID.imProfileCustom10:
+                case WSProfileAttributeID.imProfileCustom11:
+                case WSProfileAttributeID.imProfileCustom12:
+                case WSProfileAttributeID.imProfileCustom29:
+                case WSProfileAttributeID.imProfileCustom30:
                     if (GetCusomAttributeType(ConvertToWsProfileAttributeId(_advancedSearchCtrlViewModel.Id)) == null)
                     {
                         ctrlRecordModels = new List<IAdvancedSearchMultiSelectWndwRecordModel>();
@@ -650,29 +650,29 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
             var restQuery = new WRestQuery();
             switch (wSProfileAttributeID)
             {
-                case WSProfileAttributeID.PROFILE_AUTHOR:
-                case WSProfileAttributeID.PROFILE_OPERATOR:
-                case WSProfileAttributeID.PROFILE_EXTENSION:
-                case WSProfileAttributeID.PROFILE_CLASS:
-                case WSProfileAttributeID.PROFILE_SUBCLASS:
-                case WSProfileAttributeID.PROFILE_LASTUSER:
+                case WSProfileAttributeID.imProfileAuthor:
+                case WSProfileAttributeID.imProfileOperator:
+                case WSProfileAttributeID.imProfileType:
+                case WSProfileAttributeID.imProfileClass:
+                case WSProfileAttributeID.imProfileSubClass:
+                case WSProfileAttributeID.imProfileLastUser:
                 case WSProfileAttributeID.PROFILE_ANYUSER:
                     SetQueryParByContainsOption(wSProfileAttributeID, restQuery, query);
                     break;
-                case WSProfileAttributeID.CUSTOM1:
-                case WSProfileAttributeID.CUSTOM2:
-                case WSProfileAttributeID.CUSTOM3:
-                case WSProfileAttributeID.CUSTOM4:
-                case WSProfileAttributeID.CUSTOM5:
-                case WSProfileAttributeID.CUSTOM6:
-                case WSProfileAttributeID.CUSTOM7:
-                case WSProfileAttributeID.CUSTOM8:
-                case WSProfileAttributeID.CUSTOM9:
-                case WSProfileAttributeID.CUSTOM10:
-                case WSProfileAttributeID.CUSTOM11:
-                case WSProfileAttributeID.CUSTOM12:
-                case WSProfileAttributeID.CUSTOM29:
-                case WSProfileAttributeID.CUSTOM30:
+                case WSProfileAttributeID.imProfileCustom1:
+                case WSProfileAttributeID.imProfileCustom2:
+                case WSProfileAttributeID.imProfileCustom3:
+                case WSProfileAttributeID.imProfileCustom4:
+                case WSProfileAttributeID.imProfileCustom5:
+                case WSProfileAttributeID.imProfileCustom6:
+                case WSProfileAttributeID.imProfileCustom7:
+                case WSProfileAttributeID.imProfileCustom8:
+                case WSProfileAttributeID.imProfileCustom9:
+                case WSProfileAttributeID.imProfileCustom10:
+                case WSProfileAttributeID.imProfileCustom11:
+                case WSProfileAttributeID.imProfileCustom12:
+                case WSProfileAttributeID.imProfileCustom29:
+                case WSProfileAttributeID.imProfileCustom30:
 
                     SetQueryParByContainsOption(wSProfileAttributeID, restQuery, query);
                     if (_server.CloudWeldaVo)
@@ -689,7 +689,7 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
             }
 
             // CUSTOM2 values are narrowed to the chosen parent value held in ThirdValue.
-            if (wSProfileAttributeID == WSProfileAttributeID.CUSTOM2 && parentIdAlias != null && !string.IsNullOrEmpty(parentIdAlias.ToString()))
+            if (wSProfileAttributeID == WSProfileAttributeID.imProfileCustom2 && parentIdAlias != null && !string.IsNullOrEmpty(parentIdAlias.ToString()))
                 restQuery.Add("parent_alias", parentIdAlias.ToString());
             restQuery.Add("limit", 125);
             return restQuery;
@@ -699,32 +699,32 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
         {
             switch (wSProfileAttributeID)
             {
-                case WSProfileAttributeID.PROFILE_AUTHOR:
-                case WSProfileAttributeID.PROFILE_OPERATOR:
-                case WSProfileAttributeID.PROFILE_EXTENSION:
-                case WSProfileAttributeID.PROFILE_CLASS:
-                case WSProfileAttributeID.PROFILE_SUBCLASS:
-                case WSProfileAttributeID.PROFILE_LASTUSER:
+                case WSProfileAttributeID.imProfileAuthor:
+                case WSProfileAttributeID.imProfileOperator:
+                case WSProfileAttributeID.imProfileType:
+                case WSProfileAttributeID.imProfileClass:
+                case WSProfileAttributeID.imProfileSubClass:
+                case WSProfileAttributeID.imProfileLastUser:
                 case WSProfileAttributeID.PROFILE_ANYUSER:
                     if (_viewModel.ContainsRadioButtonIsChecked)
                         restQuery.Add("query", string.IsNullOrEmpty(query) ? "*" : query);
                     else
                         restQuery.Add("query", string.IsNullOrEmpty(query) ? "*" : query + "*");
                     break;
-                case WSProfileAttributeID.CUSTOM1:
-                case WSProfileAttributeID.CUSTOM2:
-                case WSProfileAttributeID.CUSTOM3:
-                case WSProfileAttributeID.CUSTOM4:
-                case WSProfileAttributeID.CUSTOM5:
-                case WSProfileAttributeID.CUSTOM6:
-                case WSProfileAttributeID.CUSTOM7:
-                case WSProfileAttributeID.CUSTOM8:
-                case WSProfileAttributeID.CUSTOM9:
-                case WSProfileAttributeID.CUSTOM10:
-                case WSProfileAttributeID.CUSTOM11:
-                case WSProfileAttributeID.CUSTOM12:
-                case WSProfileAttributeID.CUSTOM29:
-                case WSProfileAttributeID.CUSTOM30:
+                case WSProfileAttributeID.imProfileCustom1:
+                case WSProfileAttributeID.imProfileCustom2:
+                case WSProfileAttributeID.imProfileCustom3:
+                case WSProfileAttributeID.imProfileCustom4:
+                case WSProfileAttributeID.imProfileCustom5:
+                case WSProfileAttributeID.imProfileCustom6:
+                case WSProfileAttributeID.imProfileCustom7:
+                case WSProfileAttributeID.imProfileCustom8:
+                case WSProfileAttributeID.imProfileCustom9:
+                case WSProfileAttributeID.imProfileCustom10:
+                case WSProfileAttributeID.imProfileCustom11:
+                case WSProfileAttributeID.imProfileCustom12:
+                case WSProfileAttributeID.imProfileCustom29:
+                case WSProfileAttributeID.imProfileCustom30:
                     if (_viewModel.ContainsRadioButtonIsChecked)
                         restQuery.Add("query_match_type", "contains");
                     else
@@ -853,19 +853,19 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
         {
             switch (wSProfileAttributeID)
             {
-                case WSProfileAttributeID.PROFILE_AUTHOR:
-                case WSProfileAttributeID.PROFILE_OPERATOR:
-                case WSProfileAttributeID.PROFILE_LASTUSER:
+                case WSProfileAttributeID.imProfileAuthor:
+                case WSProfileAttributeID.imProfileOperator:
+                case WSProfileAttributeID.imProfileLastUser:
                 case WSProfileAttributeID.PROFILE_ANYUSER:
                     return agency.UserAgent.LookupUsers(restQuery);
-                case WSProfileAttributeID.PROFILE_CLASS:
+                case WSProfileAttributeID.imProfileClass:
                     return agency.DocumentAgent.GetDocumentClasses(restQuery);
-                case WSProfileAttributeID.PROFILE_SUBCLASS:
+                case WSProfileAttributeID.imProfileSubClass:
                     if (parentIdAlias != null && !string.IsNullOrEmpty(parentIdAlias.ToString()))
                         return agency.DocumentAgent.GetDocumentSubClasses(parentIdAlias.ToString(), restQuery);
                     else
                         return null;
-                case WSProfileAttributeID.PROFILE_EXTENSION:
+                case WSProfileAttributeID.imProfileType:
                     return agency.MiscAgent.GetDocumentTypes(_server?.LoginUser?.preferred_database, restQuery);
                 default:
                     return agency.SearchAgent.SearchCustomProperty((WCustomAttributType)customAttributeType, restQuery);

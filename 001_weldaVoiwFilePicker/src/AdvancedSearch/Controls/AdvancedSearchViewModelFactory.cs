@@ -178,7 +178,7 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
             {
                 // The SUBJECT field is relabelled for the type being built, since
                 // GetSearchCriteriaCaptionById uses the current SearchType instead.
-                if (advancedSearchCtrlViewModel.Id.ToString() == $"{WSProfileAttributeID.SUBJECT}")
+                if (advancedSearchCtrlViewModel.Id.ToString() == $"{WSProfileAttributeID.imProfileDescription}")
                 {
                     advancedSearchCtrlViewModel.FirstValue = GetTitle(searchType);
                 }
@@ -371,7 +371,7 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
             {
                 // SUBJECT takes its caption from the current SearchType, not the one the list is
                 // being built for.
-                if (wsProfileAttributeId == WSProfileAttributeID.SUBJECT)
+                if (wsProfileAttributeId == WSProfileAttributeID.imProfileDescription)
                 {
                     return GetTitle(SearchType);
                 }

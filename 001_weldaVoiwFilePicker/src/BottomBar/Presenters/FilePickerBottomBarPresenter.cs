@@ -463,7 +463,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
                         ID = "new",
                         ServerName = ServerInstance.Display_name,
                         DefaultSecurity = "public", 
-                        EffectiveRights = WSAccessRights.ACCESS_ALL
+                        EffectiveRights = WSAccessRights.full_access
                     }, ServerInstance);
             }
         }
@@ -730,11 +730,11 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             int propertyDataItemIndex = GetPropertiesDataRecordIndex(propertyDataItem.ProfileAttributeId);
             switch (propertyDataItem.ProfileAttributeId)
             {
-                case WSProfileAttributeID.WSProfileAttributeID_UserID:
+                case WSProfileAttributeID.imProfileAuthor:
                     OnProfileAuthorSelectionChanged(propertyDataItemIndex, ((Selector)comboBox).SelectedItem);
                     break;
                 
-                case WSProfileAttributeID.WSProfileAttributeID_DocType:
+                case WSProfileAttributeID.imProfileClass:
                     // In SaveOffline the class is the fixed DOC entry, so class changes are
                     // ignored.
                     if (FilePickerMode != DialogMode.SaveOffline)
@@ -743,24 +743,24 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
                     }
                     break;
                 
-                case WSProfileAttributeID.WSProfileAttributeID_SubType:
+                case WSProfileAttributeID.imProfileSubClass:
                     ProfileSubClass_weldaVoComboBoxSelectionChanged(propertyDataItemIndex, ((Selector)comboBox).SelectedValue);
                     break;
                 
-                case WSProfileAttributeID.WSProfileAttributeID_Custom1:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom3:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom4:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom5:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom6:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom7:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom8:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom9:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom10:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom11:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom12:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom2:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom29:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom30:
+                case WSProfileAttributeID.imProfileCustom1:
+                case WSProfileAttributeID.imProfileCustom3:
+                case WSProfileAttributeID.imProfileCustom4:
+                case WSProfileAttributeID.imProfileCustom5:
+                case WSProfileAttributeID.imProfileCustom6:
+                case WSProfileAttributeID.imProfileCustom7:
+                case WSProfileAttributeID.imProfileCustom8:
+                case WSProfileAttributeID.imProfileCustom9:
+                case WSProfileAttributeID.imProfileCustom10:
+                case WSProfileAttributeID.imProfileCustom11:
+                case WSProfileAttributeID.imProfileCustom12:
+                case WSProfileAttributeID.imProfileCustom2:
+                case WSProfileAttributeID.imProfileCustom29:
+                case WSProfileAttributeID.imProfileCustom30:
                     // Custom2 and Custom30 use this handler too, but only Custom1 and Custom29
                     // drive a child list.
                     ProfileCustom1To30_weldaVoComboBoxSelectionChanged(propertyDataItem.ProfileAttributeId, propertyDataItemIndex,((Selector)comboBox).SelectedValue, comboBox);
@@ -786,43 +786,43 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             int propertyDataItemIndex = GetPropertiesDataRecordIndex(propertyDataItem.ProfileAttributeId);
             switch (propertyDataItem.ProfileAttributeId)
             {
-                case WSProfileAttributeID.WSProfileAttributeID_UserID:
+                case WSProfileAttributeID.imProfileAuthor:
                     // The author, class and subclass flag fields are passed by ref so the shared
                     // helper can consume the one-shot Initial and User flags.
                     PopulateProfileItemsSource(comboBox, propertyDataItem.ProfileAttributeId, propertyDataItemIndex, ref _authorInitialSelectedValue, ref _authorSelectedValue);
                     break;
                 
-                case WSProfileAttributeID.WSProfileAttributeID_DocType:
+                case WSProfileAttributeID.imProfileClass:
                     PopulateProfileItemsSource(comboBox, propertyDataItem.ProfileAttributeId, propertyDataItemIndex, ref _classInitialSelectedValue, ref _classUserSelectedValue);
                     break;
                 
-                case WSProfileAttributeID.WSProfileAttributeID_SubType:
+                case WSProfileAttributeID.imProfileSubClass:
                     PopulateProfileItemsSource(comboBox, propertyDataItem.ProfileAttributeId, propertyDataItemIndex, ref _subClassInitialSelectedValue, ref _subClassUserSelectedValue);
                     break;
                 
-                case WSProfileAttributeID.WSProfileAttributeID_Custom1:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom3:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom4:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom5:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom6:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom7:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom8:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom9:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom10:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom11:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom12:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom29:
+                case WSProfileAttributeID.imProfileCustom1:
+                case WSProfileAttributeID.imProfileCustom3:
+                case WSProfileAttributeID.imProfileCustom4:
+                case WSProfileAttributeID.imProfileCustom5:
+                case WSProfileAttributeID.imProfileCustom6:
+                case WSProfileAttributeID.imProfileCustom7:
+                case WSProfileAttributeID.imProfileCustom8:
+                case WSProfileAttributeID.imProfileCustom9:
+                case WSProfileAttributeID.imProfileCustom10:
+                case WSProfileAttributeID.imProfileCustom11:
+                case WSProfileAttributeID.imProfileCustom12:
+                case WSProfileAttributeID.imProfileCustom29:
                     // Custom2 and Custom30 are left out here because their lookups also need the
                     // parent alias from Custom1 or Custom29.
                     PopulateCustomPropertyItemsSource(comboBox, propertyDataItem.ProfileAttributeId, propertyDataItemIndex, supportedAttribute);
                     break;
                 
-                case WSProfileAttributeID.WSProfileAttributeID_Custom2:
-                    PopulateCustomPropertyItemsSourceWithAlias(comboBox, propertyDataItem.ProfileAttributeId, WSProfileAttributeID.WSProfileAttributeID_Custom1, propertyDataItemIndex, supportedAttribute, ref _custom2InitialSelectedValue, ref _custom2UserSelectedValue);
+                case WSProfileAttributeID.imProfileCustom2:
+                    PopulateCustomPropertyItemsSourceWithAlias(comboBox, propertyDataItem.ProfileAttributeId, WSProfileAttributeID.imProfileCustom1, propertyDataItemIndex, supportedAttribute, ref _custom2InitialSelectedValue, ref _custom2UserSelectedValue);
                     break;
                 
-                case WSProfileAttributeID.WSProfileAttributeID_Custom30:
-                    PopulateCustomPropertyItemsSourceWithAlias(comboBox, propertyDataItem.ProfileAttributeId, WSProfileAttributeID.WSProfileAttributeID_Custom29, propertyDataItemIndex, supportedAttribute, ref _custom30InitialSelectedValue, ref _custom30UserSelectedValue);
+                case WSProfileAttributeID.imProfileCustom30:
+                    PopulateCustomPropertyItemsSourceWithAlias(comboBox, propertyDataItem.ProfileAttributeId, WSProfileAttributeID.imProfileCustom29, propertyDataItemIndex, supportedAttribute, ref _custom30InitialSelectedValue, ref _custom30UserSelectedValue);
                     break;
             }
         }
@@ -902,9 +902,9 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
         {
             // Only the subclass lookup is scoped by a parent, namely the ID of the class currently
             // selected in the DocType row.
-            if (wSProfileAttributeID == WSProfileAttributeID.WSProfileAttributeID_SubType)
+            if (wSProfileAttributeID == WSProfileAttributeID.imProfileSubClass)
             {
-                IFilePickerBottomBarPropertyModel controlSelectedValue = GetPropertiesDataRecord(WSProfileAttributeID.WSProfileAttributeID_DocType);
+                IFilePickerBottomBarPropertyModel controlSelectedValue = GetPropertiesDataRecord(WSProfileAttributeID.imProfileClass);
                 
                 if (!(controlSelectedValue?.ControlSelectedValue is IWDocumentClass controlSelectedClass) || string.IsNullOrEmpty(controlSelectedClass.Id))
                 {
@@ -934,11 +934,11 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             IFilePickerBottomBarPropertyModel controlSelectedValue = null;
             switch (wSProfileAttributeID)
             {
-                case WSProfileAttributeID.WSProfileAttributeID_Custom2:
-                    controlSelectedValue = GetPropertiesDataRecord(WSProfileAttributeID.WSProfileAttributeID_Custom1);
+                case WSProfileAttributeID.imProfileCustom2:
+                    controlSelectedValue = GetPropertiesDataRecord(WSProfileAttributeID.imProfileCustom1);
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom30:
-                    controlSelectedValue = GetPropertiesDataRecord(WSProfileAttributeID.WSProfileAttributeID_Custom29);
+                case WSProfileAttributeID.imProfileCustom30:
+                    controlSelectedValue = GetPropertiesDataRecord(WSProfileAttributeID.imProfileCustom29);
                     break;
             }
             // For attributes other than Custom2 and Custom30 the record stays null, so this
@@ -1067,8 +1067,8 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
                 return;
             }
 
-            Document.SetAttributeByID(WSProfileAttributeID.WSProfileAttributeID_UserID, selectedUser.id);
-            UpdateDocComboBoxAttriDesc(WSProfileAttributeID.WSProfileAttributeID_UserID, selectedUser.full_name);
+            Document.SetAttributeByID(WSProfileAttributeID.imProfileAuthor, selectedUser.id);
+            UpdateDocComboBoxAttriDesc(WSProfileAttributeID.imProfileAuthor, selectedUser.full_name);
         }
 
         private void OnProfileClassSelectionChanged(int propertyDataRecordIndex, object selectedValue)
@@ -1088,7 +1088,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
                 propertyDataItem.ControlSelectedValue = selectedValue;
             }
 
-            IFilePickerBottomBarPropertyModel subClassPropertyDataItem = GetPropertiesDataRecord(WSProfileAttributeID.WSProfileAttributeID_SubType);
+            IFilePickerBottomBarPropertyModel subClassPropertyDataItem = GetPropertiesDataRecord(WSProfileAttributeID.imProfileSubClass);
             
             // The handler names are swapped relative to the branches. "NotSelt" runs when a class
             // is selected and rebuilds the dependents, while "Selt" runs when the class is empty
@@ -1107,8 +1107,8 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
                 return;
             }
             
-            Document.SetAttributeByID(WSProfileAttributeID.WSProfileAttributeID_DocType, selectedClass.Id);
-            UpdateDocComboBoxAttriDesc(WSProfileAttributeID.WSProfileAttributeID_DocType, selectedClass.Description);
+            Document.SetAttributeByID(WSProfileAttributeID.imProfileClass, selectedClass.Id);
+            UpdateDocComboBoxAttriDesc(WSProfileAttributeID.imProfileClass, selectedClass.Description);
         }
 
         private void ProfileClassNotSeltValRecIdx_weldaVoComboBoxSelectionChanged(IFilePickerBottomBarPropertyModel subClassPropertyDataItem, int propertyDataRecordIndex)
@@ -1122,7 +1122,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
                     RemovePropertyPropertyData(requiredProperty);
                 }
 
-                RemovePropertyPropertyData(WSProfileAttributeID.WSProfileAttributeID_SubType);
+                RemovePropertyPropertyData(WSProfileAttributeID.imProfileSubClass);
             }
 
             foreach (WSProfileAttributeID requiredProperty in _bottomBarViewModel.PropertiesData[propertyDataRecordIndex].ControlRequiredProperties)
@@ -1136,7 +1136,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             {
                 // The required-property list is not cleared before this Add. Repeated class
                 // changes can list SubType more than once.
-                _bottomBarViewModel.PropertiesData[propertyDataRecordIndex].ControlRequiredProperties.Add(WSProfileAttributeID.WSProfileAttributeID_SubType);
+                _bottomBarViewModel.PropertiesData[propertyDataRecordIndex].ControlRequiredProperties.Add(WSProfileAttributeID.imProfileSubClass);
                 SetUpSubClassProperty(_bottomBarViewModel.PropertiesData[propertyDataRecordIndex].WObject,
                     ((IWDocumentClass)_bottomBarViewModel.PropertiesData[propertyDataRecordIndex].ControlSelectedValue).Id);
             }
@@ -1158,7 +1158,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
                 // Unlike the other path, the lists are cleared here as well, so a cleared class
                 // leaves no stale required IDs.
                 subClassPropertyDataItem.ControlRequiredProperties.Clear();
-                RemovePropertyPropertyData(WSProfileAttributeID.WSProfileAttributeID_SubType);
+                RemovePropertyPropertyData(WSProfileAttributeID.imProfileSubClass);
             }
 
             foreach (WSProfileAttributeID requiredProperty in _bottomBarViewModel.PropertiesData[propertyDataRecordIndex].ControlRequiredProperties)
@@ -1207,8 +1207,8 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
                 return;
             }
 
-            Document.SetAttributeByID(WSProfileAttributeID.WSProfileAttributeID_SubType, selectedSubClass.Id);
-            UpdateDocComboBoxAttriDesc(WSProfileAttributeID.WSProfileAttributeID_SubType, selectedSubClass.Description);
+            Document.SetAttributeByID(WSProfileAttributeID.imProfileSubClass, selectedSubClass.Id);
+            UpdateDocComboBoxAttriDesc(WSProfileAttributeID.imProfileSubClass, selectedSubClass.Description);
         }
 
         private void ProfileCustom1To30_weldaVoComboBoxSelectionChanged(WSProfileAttributeID wSProfileAttributeID, int propertyDataRecordIndex, object selectedValue, object source)
@@ -1220,13 +1220,13 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
 
             switch (wSProfileAttributeID)
             {
-                case WSProfileAttributeID.WSProfileAttributeID_Custom1:
-                    customChildMataDataRecordIndex = GetPropertiesDataRecordIndex(WSProfileAttributeID.WSProfileAttributeID_Custom2);
-                    customChildAttributeRecord = GetSupportedAttribute(WSProfileAttributeID.WSProfileAttributeID_Custom2);
+                case WSProfileAttributeID.imProfileCustom1:
+                    customChildMataDataRecordIndex = GetPropertiesDataRecordIndex(WSProfileAttributeID.imProfileCustom2);
+                    customChildAttributeRecord = GetSupportedAttribute(WSProfileAttributeID.imProfileCustom2);
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom29:
-                    customChildMataDataRecordIndex = GetPropertiesDataRecordIndex(WSProfileAttributeID.WSProfileAttributeID_Custom30);
-                    customChildAttributeRecord = GetSupportedAttribute(WSProfileAttributeID.WSProfileAttributeID_Custom30);
+                case WSProfileAttributeID.imProfileCustom29:
+                    customChildMataDataRecordIndex = GetPropertiesDataRecordIndex(WSProfileAttributeID.imProfileCustom30);
+                    customChildAttributeRecord = GetSupportedAttribute(WSProfileAttributeID.imProfileCustom30);
                     break;
             }
 
@@ -1254,7 +1254,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
 
         private void ProfileCustom1To30Custom2_weldaVoComboBoxSelectionChanged(WSProfileAttributeID wSProfileAttributeID, int propertyDataRecordIndex, object source)
         {
-            if ((wSProfileAttributeID != WSProfileAttributeID.WSProfileAttributeID_Custom2) || (propertyDataRecordIndex < 0))
+            if ((wSProfileAttributeID != WSProfileAttributeID.imProfileCustom2) || (propertyDataRecordIndex < 0))
             {
                 return;
             }
@@ -1272,7 +1272,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
 
         private void ProfileCustom1To30Custom1_weldaVoComboBoxSelectionChanged(WSProfileAttributeID wSProfileAttributeID, int propertyDataRecordIndex, int customChildPropertyDataRecordIndex, IFilePickerBottomBarAttributeModel customChildAttributeRecord)
         {
-            if ( (wSProfileAttributeID != WSProfileAttributeID.WSProfileAttributeID_Custom1 && wSProfileAttributeID != WSProfileAttributeID.WSProfileAttributeID_Custom29) || (propertyDataRecordIndex < 0) || (customChildPropertyDataRecordIndex < 0) || (customChildAttributeRecord == null))
+            if ( (wSProfileAttributeID != WSProfileAttributeID.imProfileCustom1 && wSProfileAttributeID != WSProfileAttributeID.imProfileCustom29) || (propertyDataRecordIndex < 0) || (customChildPropertyDataRecordIndex < 0) || (customChildAttributeRecord == null))
             {
                 return;
             }
@@ -1547,7 +1547,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             IWObject obj;
             // A folder location is preferred as the source of defaults. Otherwise Document is
             // used, which may be null when the location is not a folder.
-            if (_setUpProperties != null && _setUpProperties.WObject != null && _setUpProperties.WObject.ObjectType == WSTypes.WSTypes_Folder)
+            if (_setUpProperties != null && _setUpProperties.WObject != null && _setUpProperties.WObject.ObjectType == WSTypes.WST_FOLDER)
             {
                 obj = _setUpProperties.WObject;
             }
@@ -1737,18 +1737,18 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             {
                 switch (Location.WObject.ObjectType)
                 {
-                    case WSTypes.WSTypes_Client:
+                    case WSTypes.WST_Client:
                         SetOpnOpnOffLineInLocGrdSelRecrdClient();
                         break;
-                    case WSTypes.WSTypes_Container:
+                    case WSTypes.WST_TAB:
                         SetOpnOpnOffLineInLocGrdSelRecrdTab();
                         break;
-                    case WSTypes.WSTypes_Database:
-                    case WSTypes.WSTypes_DatabaseShortcut:
+                    case WSTypes.WST_WORKSPACE:
+                    case WSTypes.WST_WORKSPACE_SHORTCUT:
                         SetUpOpneWorkSpaceControls();
                         break;
-                    case WSTypes.WSTypes_Folder:
-                    case WSTypes.WSTypes_FolderShortcut:
+                    case WSTypes.WST_FOLDER:
+                    case WSTypes.WST_FOLDER_SHORTCUT:
                         SetOpnOpnOffLineInLocGrdSelRecrdFldrFldrShrt();
                         break;
                     default:
@@ -1763,12 +1763,12 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
         {
             switch (SelectedGridRecordIWObject.ObjectType)
             {
-                case WSTypes.WSTypes_Database:
-                case WSTypes.WSTypes_DatabaseShortcut:
-                case WSTypes.WSTypes_Folder:
-                case WSTypes.WSTypes_FolderShortcut:
-                case WSTypes.WSTypes_Container:
-                case WSTypes.WSTypes_Client:
+                case WSTypes.WST_WORKSPACE:
+                case WSTypes.WST_WORKSPACE_SHORTCUT:
+                case WSTypes.WST_FOLDER:
+                case WSTypes.WST_FOLDER_SHORTCUT:
+                case WSTypes.WST_TAB:
+                case WSTypes.WST_Client:
                     SetDropDownButton(false, null, _bottomBarViewModel.OpenButtonText, true);
                     _openFolderWorkSpace = true;
                     break;
@@ -1783,12 +1783,12 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
         {
             switch (SelectedGridRecordIWObject.ObjectType)
             {
-                case WSTypes.WSTypes_Database:
-                case WSTypes.WSTypes_DatabaseShortcut:
-                case WSTypes.WSTypes_Folder:
-                case WSTypes.WSTypes_FolderShortcut:
-                case WSTypes.WSTypes_Container:
-                case WSTypes.WSTypes_Client:
+                case WSTypes.WST_WORKSPACE:
+                case WSTypes.WST_WORKSPACE_SHORTCUT:
+                case WSTypes.WST_FOLDER:
+                case WSTypes.WST_FOLDER_SHORTCUT:
+                case WSTypes.WST_TAB:
+                case WSTypes.WST_Client:
                     SetDropDownButton(false, null, _bottomBarViewModel.OpenButtonText, true);
                     _openFolderWorkSpace = true;
                     break;
@@ -1811,15 +1811,15 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
 
             switch (SelectedGridRecordIWObject.ObjectType)
             {
-                case WSTypes.WSTypes_Folder:
-                case WSTypes.WSTypes_FolderShortcut:
-                case WSTypes.WSTypes_Container:
+                case WSTypes.WST_FOLDER:
+                case WSTypes.WST_FOLDER_SHORTCUT:
+                case WSTypes.WST_TAB:
                     SetDropDownButton(false, null, _bottomBarViewModel.OpenButtonText, true);
                     _openFolderWorkSpace = true;
                     break;
                 
                 case WSTypes.WSTypes_Document:
-                case WSTypes.WSTypes_Email:
+                case WSTypes.WST_Email:
                     SetDropDownButton(true, DefaultAction, _bottomBarViewModel.OpenButtonText, AllowSelectionType(SelectedGridRecordIWObject.ObjectType));
                     _openFolderWorkSpace = false;
                     break;
@@ -1832,7 +1832,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
         
         private void SetOpnOpnOffLineInLocGrdSelRecrdFldrFldrShrt()
         {
-            if (SelectedGridRecordIWObject.ObjectType == WSTypes.WSTypes_Folder || SelectedGridRecordIWObject.ObjectType == WSTypes.WSTypes_FolderShortcut)
+            if (SelectedGridRecordIWObject.ObjectType == WSTypes.WST_FOLDER || SelectedGridRecordIWObject.ObjectType == WSTypes.WST_FOLDER_SHORTCUT)
             {
                 SetDropDownButton(false, null, _bottomBarViewModel.OpenButtonText, true);
                 _openFolderWorkSpace = true;
@@ -1848,11 +1848,11 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
         {
             switch (SelectedGridRecordIWObject.ObjectType)
             {
-                case WSTypes.WSTypes_Database:
-                case WSTypes.WSTypes_DatabaseShortcut:
-                case WSTypes.WSTypes_Folder:
-                case WSTypes.WSTypes_FolderShortcut:
-                case WSTypes.WSTypes_Client:
+                case WSTypes.WST_WORKSPACE:
+                case WSTypes.WST_WORKSPACE_SHORTCUT:
+                case WSTypes.WST_FOLDER:
+                case WSTypes.WST_FOLDER_SHORTCUT:
+                case WSTypes.WST_Client:
                     SetDropDownButton(false, null, _bottomBarViewModel.OpenButtonText, true);
                     _openFolderWorkSpace = true;
                     break;
@@ -1884,18 +1884,18 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             {
                 switch (Location.WObject.ObjectType)
                 {
-                    case WSTypes.WSTypes_Container:
-                    case WSTypes.WSTypes_Client:
+                    case WSTypes.WST_TAB:
+                    case WSTypes.WST_Client:
                         SetBrowseInLocGrdSelRecrdClientTab();
                         break;
                     
-                    case WSTypes.WSTypes_Database:
-                    case WSTypes.WSTypes_DatabaseShortcut:
+                    case WSTypes.WST_WORKSPACE:
+                    case WSTypes.WST_WORKSPACE_SHORTCUT:
                         SetBrowseInLocGrdSelRecrdWrkSpcWrkSpcShrt();
                         break;
                     
-                    case WSTypes.WSTypes_Folder:
-                    case WSTypes.WSTypes_FolderShortcut:
+                    case WSTypes.WST_FOLDER:
+                    case WSTypes.WST_FOLDER_SHORTCUT:
                         SetBrowseInLocGrdSelRecrdFldrFldrShrt();
                         break;
                     default:
@@ -1910,16 +1910,16 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
         {
             switch (SelectedGridRecordIWObject.ObjectType)
             {
-                case WSTypes.WSTypes_Folder:
-                case WSTypes.WSTypes_FolderShortcut:
+                case WSTypes.WST_FOLDER:
+                case WSTypes.WST_FOLDER_SHORTCUT:
                     SetDropDownButton(false, null, _bottomBarViewModel.OpenButtonText, AllowSelectionType(SelectedGridRecordIWObject.ObjectType));
                     _openFolderWorkSpace = AllowSelectionType(SelectedGridRecordIWObject.ObjectType);
                     break;
                 
-                case WSTypes.WSTypes_Database:
-                case WSTypes.WSTypes_Container:
-                case WSTypes.WSTypes_Client:
-                case WSTypes.WSTypes_DatabaseShortcut:
+                case WSTypes.WST_WORKSPACE:
+                case WSTypes.WST_TAB:
+                case WSTypes.WST_Client:
+                case WSTypes.WST_WORKSPACE_SHORTCUT:
                     SetDropDownButton(false, null, _bottomBarViewModel.OpenButtonText, true);
                     _openFolderWorkSpace = true;
                     break;
@@ -1934,8 +1934,8 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
         {
             switch (Location.WObject.ObjectType)
             {
-                case WSTypes.WSTypes_Folder:
-                case WSTypes.WSTypes_FolderShortcut:
+                case WSTypes.WST_FOLDER:
+                case WSTypes.WST_FOLDER_SHORTCUT:
                     SetDropDownButton(false, null, _bottomBarViewModel.SelectButtonText, AllowSelectionType(Location.WObject.ObjectType));
                     _openFolderWorkSpace = false;
                     break;
@@ -1955,13 +1955,13 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
         {
             switch (SelectedGridRecordIWObject.ObjectType)
             {
-                case WSTypes.WSTypes_Folder:
-                case WSTypes.WSTypes_FolderShortcut:
+                case WSTypes.WST_FOLDER:
+                case WSTypes.WST_FOLDER_SHORTCUT:
                     SetDropDownButton(false, null, _bottomBarViewModel.OpenButtonText, AllowSelectionType(SelectedGridRecordIWObject.ObjectType));
                     _openFolderWorkSpace = AllowSelectionType(SelectedGridRecordIWObject.ObjectType);
                     break;
                 
-                case WSTypes.WSTypes_Container:
+                case WSTypes.WST_TAB:
                     SetBrowseInLocGrdSelRecrdClientTab();
                     break;
                 default:
@@ -1975,8 +1975,8 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
         {
             switch (SelectedGridRecordIWObject.ObjectType)
             {
-                case WSTypes.WSTypes_Folder:
-                case WSTypes.WSTypes_FolderShortcut:
+                case WSTypes.WST_FOLDER:
+                case WSTypes.WST_FOLDER_SHORTCUT:
                     SetDropDownButton(false, null, _bottomBarViewModel.OpenButtonText, AllowSelectionType(SelectedGridRecordIWObject.ObjectType));
                     _openFolderWorkSpace = false;
                     break;
@@ -2030,19 +2030,19 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             }
 
             // Offline, a database location is accepted without checking rights.
-            if (offlineMode && (selectedFolder.ObjectType == WSTypes.WSTypes_Database || selectedFolder.ObjectType == WSTypes.WSTypes_DatabaseShortcut))
+            if (offlineMode && (selectedFolder.ObjectType == WSTypes.WST_WORKSPACE || selectedFolder.ObjectType == WSTypes.WST_WORKSPACE_SHORTCUT))
             {
                 return true;
             }
 
             // Rights of none or read-only block saving. Any other rights on a real folder or
             // folder shortcut allow it.
-            if (selectedFolder.EffectiveRights == WSAccessRights.ACCESS_NONE || selectedFolder.EffectiveRights == WSAccessRights.ACCESS_READ)
+            if (selectedFolder.EffectiveRights == WSAccessRights.no_access || selectedFolder.EffectiveRights == WSAccessRights.read)
             {
                 return false;
             }
 
-            return (selectedFolder.ObjectType == WSTypes.WSTypes_Folder || selectedFolder.ObjectType == WSTypes.WSTypes_FolderShortcut);
+            return (selectedFolder.ObjectType == WSTypes.WST_FOLDER || selectedFolder.ObjectType == WSTypes.WST_FOLDER_SHORTCUT);
         }
         
         private bool AllowSelectionType(WSTypes wSType)
@@ -2078,46 +2078,46 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
 
             switch (wSProfileAttributeID)
             {
-                case WSProfileAttributeID.WSProfileAttributeID_Custom1:
+                case WSProfileAttributeID.imProfileCustom1:
                     result = _custom1InitialSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom2:
+                case WSProfileAttributeID.imProfileCustom2:
                     result = _custom2InitialSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom3:
+                case WSProfileAttributeID.imProfileCustom3:
                     result = _custom3InitialSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom4:
+                case WSProfileAttributeID.imProfileCustom4:
                     result = _custom4InitialSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom5:
+                case WSProfileAttributeID.imProfileCustom5:
                     result = _custom5InitialSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom6:
+                case WSProfileAttributeID.imProfileCustom6:
                     result = _custom6InitialSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom7:
+                case WSProfileAttributeID.imProfileCustom7:
                     result = _custom7InitialSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom8:
+                case WSProfileAttributeID.imProfileCustom8:
                     result = _custom8InitialSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom9:
+                case WSProfileAttributeID.imProfileCustom9:
                     result = _custom9InitialSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom10:
+                case WSProfileAttributeID.imProfileCustom10:
                     result = _custom10InitialSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom11:
+                case WSProfileAttributeID.imProfileCustom11:
                     result = _custom11InitialSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom12:
+                case WSProfileAttributeID.imProfileCustom12:
                     result = _custom12InitialSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom29:
+                case WSProfileAttributeID.imProfileCustom29:
                     result = _custom29InitialSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom30:
+                case WSProfileAttributeID.imProfileCustom30:
                     result = _custom30InitialSelectedValue;
                     break;
             }
@@ -2131,46 +2131,46 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
 
             switch (wSProfileAttributeID)
             {
-                case WSProfileAttributeID.WSProfileAttributeID_Custom1:
+                case WSProfileAttributeID.imProfileCustom1:
                     result = _custom1UserSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom2:
+                case WSProfileAttributeID.imProfileCustom2:
                     result = _custom2UserSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom3:
+                case WSProfileAttributeID.imProfileCustom3:
                     result = _custom3UserSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom4:
+                case WSProfileAttributeID.imProfileCustom4:
                     result = _custom4UserSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom5:
+                case WSProfileAttributeID.imProfileCustom5:
                     result = _custom5UserSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom6:
+                case WSProfileAttributeID.imProfileCustom6:
                     result = _custom6UserSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom7:
+                case WSProfileAttributeID.imProfileCustom7:
                     result = _custom7UserSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom8:
+                case WSProfileAttributeID.imProfileCustom8:
                     result = _custom8UserSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom9:
+                case WSProfileAttributeID.imProfileCustom9:
                     result = _custom9UserSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom10:
+                case WSProfileAttributeID.imProfileCustom10:
                     result = _custom10UserSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom11:
+                case WSProfileAttributeID.imProfileCustom11:
                     result = _custom11UserSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom12:
+                case WSProfileAttributeID.imProfileCustom12:
                     result = _custom12UserSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom29:
+                case WSProfileAttributeID.imProfileCustom29:
                     result = _custom29UserSelectedValue;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom30:
+                case WSProfileAttributeID.imProfileCustom30:
                     result = _custom30UserSelectedValue;
                     break;
             }
@@ -2182,46 +2182,46 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
         {
             switch (wSProfileAttributeID)
             {
-                case WSProfileAttributeID.WSProfileAttributeID_Custom1:
+                case WSProfileAttributeID.imProfileCustom1:
                     _custom1InitialSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom2:
+                case WSProfileAttributeID.imProfileCustom2:
                     _custom2InitialSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom3:
+                case WSProfileAttributeID.imProfileCustom3:
                     _custom3InitialSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom4:
+                case WSProfileAttributeID.imProfileCustom4:
                     _custom4InitialSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom5:
+                case WSProfileAttributeID.imProfileCustom5:
                     _custom5InitialSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom6:
+                case WSProfileAttributeID.imProfileCustom6:
                     _custom6InitialSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom7:
+                case WSProfileAttributeID.imProfileCustom7:
                     _custom7InitialSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom8:
+                case WSProfileAttributeID.imProfileCustom8:
                     _custom8InitialSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom9:
+                case WSProfileAttributeID.imProfileCustom9:
                     _custom9InitialSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom10:
+                case WSProfileAttributeID.imProfileCustom10:
                     _custom10InitialSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom11:
+                case WSProfileAttributeID.imProfileCustom11:
                     _custom11InitialSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom12:
+                case WSProfileAttributeID.imProfileCustom12:
                     _custom12InitialSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom29:
+                case WSProfileAttributeID.imProfileCustom29:
                     _custom29InitialSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom30:
+                case WSProfileAttributeID.imProfileCustom30:
                     _custom30InitialSelectedValue = value;
                     break;
             }
@@ -2231,46 +2231,46 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
         {
             switch (wSProfileAttributeID)
             {
-                case WSProfileAttributeID.WSProfileAttributeID_Custom1:
+                case WSProfileAttributeID.imProfileCustom1:
                     _custom1UserSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom2:
+                case WSProfileAttributeID.imProfileCustom2:
                     _custom2UserSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom3:
+                case WSProfileAttributeID.imProfileCustom3:
                     _custom3UserSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom4:
+                case WSProfileAttributeID.imProfileCustom4:
                     _custom4UserSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom5:
+                case WSProfileAttributeID.imProfileCustom5:
                     _custom5UserSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom6:
+                case WSProfileAttributeID.imProfileCustom6:
                     _custom6UserSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom7:
+                case WSProfileAttributeID.imProfileCustom7:
                     _custom7UserSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom8:
+                case WSProfileAttributeID.imProfileCustom8:
                     _custom8UserSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom9:
+                case WSProfileAttributeID.imProfileCustom9:
                     _custom9UserSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom10:
+                case WSProfileAttributeID.imProfileCustom10:
                     _custom10UserSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom11:
+                case WSProfileAttributeID.imProfileCustom11:
                     _custom11UserSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom12:
+                case WSProfileAttributeID.imProfileCustom12:
                     _custom12UserSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom29:
+                case WSProfileAttributeID.imProfileCustom29:
                     _custom29UserSelectedValue = value;
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_Custom30:
+                case WSProfileAttributeID.imProfileCustom30:
                     _custom30UserSelectedValue = value;
                     break;
             }
@@ -2308,7 +2308,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             if (filePickerItem != null && filePickerItem.WObject != null)
             {
                 // Navigating onto a folder builds the rows from the folder's own profile values.
-                if (filePickerItem.WObject.ObjectType == WSTypes.WSTypes_Folder)
+                if (filePickerItem.WObject.ObjectType == WSTypes.WST_FOLDER)
                 {
                     SetUpRequiredPropertiesControls(filePickerItem.WObject);
                     SetControlsViewOnNavigationChange();
@@ -2418,12 +2418,12 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             }
 
 
-            if (GetPropertyValue(wObject, WSProfileAttributeID.WSProfileAttributeID_NAME) == null || string.IsNullOrEmpty(GetPropertyValue(wObject, WSProfileAttributeID.WSProfileAttributeID_NAME).ToString()))
+            if (GetPropertyValue(wObject, WSProfileAttributeID.imProfileName) == null || string.IsNullOrEmpty(GetPropertyValue(wObject, WSProfileAttributeID.imProfileName).ToString()))
             {
                 return;
             }
 
-            PresenterDocumentTitle = GetPropertyValue(wObject, WSProfileAttributeID.WSProfileAttributeID_NAME).ToString();
+            PresenterDocumentTitle = GetPropertyValue(wObject, WSProfileAttributeID.imProfileName).ToString();
         }
 
         private bool SaveMode()
@@ -2454,38 +2454,38 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             }
 
             // An author row appears only when the server marks UserID as supported and required.
-            if (!IsSupportedAttribute(WSProfileAttributeID.WSProfileAttributeID_UserID)
-                || !IsRequiredAttribute(WSProfileAttributeID.WSProfileAttributeID_UserID))
+            if (!IsSupportedAttribute(WSProfileAttributeID.imProfileAuthor)
+                || !IsRequiredAttribute(WSProfileAttributeID.imProfileAuthor))
             {
                 return;
             }
 
-            int propertyDataItemIndex = GetPropertiesDataRecordIndex(WSProfileAttributeID.WSProfileAttributeID_UserID);
+            int propertyDataItemIndex = GetPropertiesDataRecordIndex(WSProfileAttributeID.imProfileAuthor);
 
             IFilePickerBottomBarPropertyModel propertyDataItem;
 
             if (propertyDataItemIndex < 0)
             {
-                propertyDataItem = SetBottomBarPropertyModelItem(WSProfileAttributeID.WSProfileAttributeID_UserID);
+                propertyDataItem = SetBottomBarPropertyModelItem(WSProfileAttributeID.imProfileAuthor);
                 propertyDataItem.BindControlItemsSource = true;
                 propertyDataItem.BindControlSelectedValue = false;
                 propertyDataItem.WObject = wObject;
-                propertyDataItem.LabelText = $"{GetPropertyLabelId(WSProfileAttributeID.WSProfileAttributeID_UserID, wObject)}:";
+                propertyDataItem.LabelText = $"{GetPropertyLabelId(WSProfileAttributeID.imProfileAuthor, wObject)}:";
 
             }
             else
             {
-                propertyDataItem = GetPropertiesDataRecord(WSProfileAttributeID.WSProfileAttributeID_UserID);
+                propertyDataItem = GetPropertiesDataRecord(WSProfileAttributeID.imProfileAuthor);
             }
 
-            if (GetPropertyValue(wObject, WSProfileAttributeID.WSProfileAttributeID_UserID) == null
-                || string.IsNullOrEmpty(GetPropertyValue(wObject, WSProfileAttributeID.WSProfileAttributeID_UserID).ToString()))
+            if (GetPropertyValue(wObject, WSProfileAttributeID.imProfileAuthor) == null
+                || string.IsNullOrEmpty(GetPropertyValue(wObject, WSProfileAttributeID.imProfileAuthor).ToString()))
             {
                 // With no stored author, the login user is preselected if known. Otherwise the
                 // full user list is loaded with nothing selected.
                 if (string.IsNullOrEmpty(ServerInstance.LoginUserID))
                 {
-                    propertyDataItem.ControlItemsSource = (IEnumerable)GetBottomBarPropertyDropDownData(null, WSProfileAttributeID.WSProfileAttributeID_UserID, ServerInstance.RestAgency);
+                    propertyDataItem.ControlItemsSource = (IEnumerable)GetBottomBarPropertyDropDownData(null, WSProfileAttributeID.imProfileAuthor, ServerInstance.RestAgency);
                 }
                 else
                 {
@@ -2495,8 +2495,8 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             }
             else
             {
-                propertyDataItem.ControlItemsSource = (IEnumerable)GetBottomBarPropertyDropDownData(GetPropertyValue(wObject, WSProfileAttributeID.WSProfileAttributeID_UserID).ToString(), WSProfileAttributeID.WSProfileAttributeID_UserID, ServerInstance.RestAgency);
-                propertyDataItem.ControlSelectedValue = GetItemsSourceRecord(propertyDataItem.ControlItemsSource, GetPropertyValue(wObject, WSProfileAttributeID.WSProfileAttributeID_UserID));
+                propertyDataItem.ControlItemsSource = (IEnumerable)GetBottomBarPropertyDropDownData(GetPropertyValue(wObject, WSProfileAttributeID.imProfileAuthor).ToString(), WSProfileAttributeID.imProfileAuthor, ServerInstance.RestAgency);
+                propertyDataItem.ControlSelectedValue = GetItemsSourceRecord(propertyDataItem.ControlItemsSource, GetPropertyValue(wObject, WSProfileAttributeID.imProfileAuthor));
             }
 
             // New rows are added only after items and selection are set, so the generated control
@@ -2505,7 +2505,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             {
                 propertyDataItem.ControlDisplayMemberPath = "full_name";
                 _bottomBarViewModel.PropertiesData.Add(propertyDataItem);
-                propertyDataItemIndex = GetPropertiesDataRecordIndex(WSProfileAttributeID.WSProfileAttributeID_UserID);
+                propertyDataItemIndex = GetPropertiesDataRecordIndex(WSProfileAttributeID.imProfileAuthor);
             }
 
             // PropertyControl exists only once the view has built the control. Until then the
@@ -2523,15 +2523,15 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
         {
             if (isDropDownClosed == false)
             {
-                return (IEnumerable)GetBottomBarPropertyDropDownData(ServerInstance.LoginUserID, WSProfileAttributeID.WSProfileAttributeID_UserID, ServerInstance.RestAgency);
+                return (IEnumerable)GetBottomBarPropertyDropDownData(ServerInstance.LoginUserID, WSProfileAttributeID.imProfileAuthor, ServerInstance.RestAgency);
             }
 
             List<object> userSourceList = new List<object>();
-            userSourceList.AddRange((IEnumerable<object>)GetBottomBarPropertyDropDownData(ServerInstance.LoginUserID, WSProfileAttributeID.WSProfileAttributeID_UserID, ServerInstance.RestAgency));
+            userSourceList.AddRange((IEnumerable<object>)GetBottomBarPropertyDropDownData(ServerInstance.LoginUserID, WSProfileAttributeID.imProfileAuthor, ServerInstance.RestAgency));
 
             // When the drop-down closes, the login user's matches come first, followed by every
             // other user from a "*" lookup, with duplicates removed by id.
-            object[] resultList = (object[])GetBottomBarPropertyDropDownData("*", WSProfileAttributeID.WSProfileAttributeID_UserID, ServerInstance.RestAgency);
+            object[] resultList = (object[])GetBottomBarPropertyDropDownData("*", WSProfileAttributeID.imProfileAuthor, ServerInstance.RestAgency);
 
             if (resultList == null)
             {
@@ -2561,7 +2561,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
 
             // Offline, the author is fixed to the logged-in user and the control is disabled.
             IWUser[] controlItemsSource = { ServerInstance.LoginUser };
-            IFilePickerBottomBarPropertyModel propertyDataItem = SetBottomBarPropertyModelItem(WSProfileAttributeID.WSProfileAttributeID_UserID);
+            IFilePickerBottomBarPropertyModel propertyDataItem = SetBottomBarPropertyModelItem(WSProfileAttributeID.imProfileAuthor);
             propertyDataItem.BindControlItemsSource = true;
             propertyDataItem.BindControlSelectedValue = false;
             propertyDataItem.WObject = null;
@@ -2571,7 +2571,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             propertyDataItem.ControlDisplayMemberPath = "full_name";
 
             _bottomBarViewModel.PropertiesData.Add(propertyDataItem);
-            int propertyDataItemIndex = GetPropertiesDataRecordIndex(WSProfileAttributeID.WSProfileAttributeID_UserID);
+            int propertyDataItemIndex = GetPropertiesDataRecordIndex(WSProfileAttributeID.imProfileAuthor);
 
             if (propertyDataItemIndex >= 0 && _bottomBarViewModel.PropertiesData[propertyDataItemIndex].PropertyControl != null)
             {
@@ -2588,43 +2588,43 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
                 return;
             }
             
-            if (!IsSupportedAttribute(WSProfileAttributeID.WSProfileAttributeID_DocType)
-                || !IsRequiredAttribute(WSProfileAttributeID.WSProfileAttributeID_DocType))
+            if (!IsSupportedAttribute(WSProfileAttributeID.imProfileClass)
+                || !IsRequiredAttribute(WSProfileAttributeID.imProfileClass))
             {
                 return;
             }
 
-            int propertyDataItemIndex = GetPropertiesDataRecordIndex(WSProfileAttributeID.WSProfileAttributeID_DocType);
+            int propertyDataItemIndex = GetPropertiesDataRecordIndex(WSProfileAttributeID.imProfileClass);
 
             IFilePickerBottomBarPropertyModel propertyDataItem;
 
             if (propertyDataItemIndex < 0)
             {
-                propertyDataItem = SetBottomBarPropertyModelItem(WSProfileAttributeID.WSProfileAttributeID_DocType);
+                propertyDataItem = SetBottomBarPropertyModelItem(WSProfileAttributeID.imProfileClass);
                 propertyDataItem.BindControlItemsSource = true;
                 propertyDataItem.BindControlSelectedValue = false;
                 propertyDataItem.WObject = wObject;
-                propertyDataItem.LabelText = $"{GetPropertyLabelId(WSProfileAttributeID.WSProfileAttributeID_DocType, wObject)}:";
+                propertyDataItem.LabelText = $"{GetPropertyLabelId(WSProfileAttributeID.imProfileClass, wObject)}:";
             }
             else
             {
-                propertyDataItem = GetPropertiesDataRecord(WSProfileAttributeID.WSProfileAttributeID_DocType);
+                propertyDataItem = GetPropertiesDataRecord(WSProfileAttributeID.imProfileClass);
             }
 
             object controlSelectedValue;
 
-            if (GetPropertyValue(wObject, WSProfileAttributeID.WSProfileAttributeID_DocType) == null
-                || string.IsNullOrEmpty(GetPropertyValue(wObject, WSProfileAttributeID.WSProfileAttributeID_DocType).ToString()))
+            if (GetPropertyValue(wObject, WSProfileAttributeID.imProfileClass) == null
+                || string.IsNullOrEmpty(GetPropertyValue(wObject, WSProfileAttributeID.imProfileClass).ToString()))
             {
                 // A document without a class defaults to the class with ID DOC.
                 controlSelectedValue = "DOC";
             }
             else
             {
-                controlSelectedValue = GetPropertyValue(wObject, WSProfileAttributeID.WSProfileAttributeID_DocType);
+                controlSelectedValue = GetPropertyValue(wObject, WSProfileAttributeID.imProfileClass);
             }
 
-            propertyDataItem.ControlItemsSource = (IEnumerable)GetBottomBarPropertyDropDownData(controlSelectedValue.ToString(), WSProfileAttributeID.WSProfileAttributeID_DocType, ServerInstance.RestAgency);
+            propertyDataItem.ControlItemsSource = (IEnumerable)GetBottomBarPropertyDropDownData(controlSelectedValue.ToString(), WSProfileAttributeID.imProfileClass, ServerInstance.RestAgency);
             propertyDataItem.ControlSelectedValue = GetItemsSourceRecord(propertyDataItem.ControlItemsSource, controlSelectedValue);
 
             if (propertyDataItemIndex < 0)
@@ -2634,7 +2634,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             }
 
             // The index is looked up again because a new row was just added.
-            propertyDataItemIndex = GetPropertiesDataRecordIndex(WSProfileAttributeID.WSProfileAttributeID_DocType);
+            propertyDataItemIndex = GetPropertiesDataRecordIndex(WSProfileAttributeID.imProfileClass);
 
             if (propertyDataItemIndex >= 0 && _bottomBarViewModel.PropertiesData[propertyDataItemIndex].PropertyControl != null)
             {
@@ -2654,7 +2654,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             // subclass is the only choice.
             IWDocumentClass offLineClass = new WDocumentClass() { Id = "DOC", Description = "DOC", RequiredSubClass = false };
             IWDocumentClass[] controlItemsSource = { offLineClass };
-            IFilePickerBottomBarPropertyModel propertyDataItem = SetBottomBarPropertyModelItem(WSProfileAttributeID.WSProfileAttributeID_DocType);
+            IFilePickerBottomBarPropertyModel propertyDataItem = SetBottomBarPropertyModelItem(WSProfileAttributeID.imProfileClass);
             propertyDataItem.BindControlItemsSource = true;
             propertyDataItem.BindControlSelectedValue = false;
             propertyDataItem.WObject = null;
@@ -2664,7 +2664,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             propertyDataItem.ControlDisplayMemberPath = "Description";
 
             _bottomBarViewModel.PropertiesData.Add(propertyDataItem);
-            int propertyDataItemIndex = GetPropertiesDataRecordIndex(WSProfileAttributeID.WSProfileAttributeID_DocType);
+            int propertyDataItemIndex = GetPropertiesDataRecordIndex(WSProfileAttributeID.imProfileClass);
 
             if (propertyDataItemIndex >= 0 && _bottomBarViewModel.PropertiesData[propertyDataItemIndex].PropertyControl != null)
             {
@@ -2678,27 +2678,27 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
         {
             if (ServerInstance != null && ServerInstance.RestAgency != null && wObject != null)
             {
-                IFilePickerBottomBarPropertyModel propertyDataItem = SetBottomBarPropertyModelItem(WSProfileAttributeID.WSProfileAttributeID_SubType);
+                IFilePickerBottomBarPropertyModel propertyDataItem = SetBottomBarPropertyModelItem(WSProfileAttributeID.imProfileSubClass);
                 propertyDataItem.BindControlItemsSource = true;
                 propertyDataItem.BindControlSelectedValue = false;
                 propertyDataItem.WObject = wObject;
-                propertyDataItem.LabelText = $"{GetPropertyLabelId(WSProfileAttributeID.WSProfileAttributeID_SubType, wObject)}:";
+                propertyDataItem.LabelText = $"{GetPropertyLabelId(WSProfileAttributeID.imProfileSubClass, wObject)}:";
 
-                if (GetPropertyValue(wObject, WSProfileAttributeID.WSProfileAttributeID_SubType) == null
-                    || string.IsNullOrEmpty(GetPropertyValue(wObject, WSProfileAttributeID.WSProfileAttributeID_SubType).ToString()))
+                if (GetPropertyValue(wObject, WSProfileAttributeID.imProfileSubClass) == null
+                    || string.IsNullOrEmpty(GetPropertyValue(wObject, WSProfileAttributeID.imProfileSubClass).ToString()))
                 {
-                    propertyDataItem.ControlItemsSource = (IEnumerable)GetBottomBarPropertyDropDownData(null, WSProfileAttributeID.WSProfileAttributeID_SubType, ServerInstance.RestAgency, id);
+                    propertyDataItem.ControlItemsSource = (IEnumerable)GetBottomBarPropertyDropDownData(null, WSProfileAttributeID.imProfileSubClass, ServerInstance.RestAgency, id);
                 }
                 else
                 {
-                    propertyDataItem.ControlItemsSource = (IEnumerable)GetBottomBarPropertyDropDownData(GetPropertyValue(wObject, WSProfileAttributeID.WSProfileAttributeID_SubType).ToString(), WSProfileAttributeID.WSProfileAttributeID_SubType, ServerInstance.RestAgency, id);
-                    propertyDataItem.ControlSelectedValue = GetItemsSourceRecord(propertyDataItem.ControlItemsSource, GetPropertyValue(wObject, WSProfileAttributeID.WSProfileAttributeID_SubType));
+                    propertyDataItem.ControlItemsSource = (IEnumerable)GetBottomBarPropertyDropDownData(GetPropertyValue(wObject, WSProfileAttributeID.imProfileSubClass).ToString(), WSProfileAttributeID.imProfileSubClass, ServerInstance.RestAgency, id);
+                    propertyDataItem.ControlSelectedValue = GetItemsSourceRecord(propertyDataItem.ControlItemsSource, GetPropertyValue(wObject, WSProfileAttributeID.imProfileSubClass));
                 }
 
                 propertyDataItem.ControlDisplayMemberPath = "Description";
 
                 _bottomBarViewModel.PropertiesData.Add(propertyDataItem);
-                int propertyDataItemIndex = GetPropertiesDataRecordIndex(WSProfileAttributeID.WSProfileAttributeID_SubType);
+                int propertyDataItemIndex = GetPropertiesDataRecordIndex(WSProfileAttributeID.imProfileSubClass);
 
                 if (propertyDataItemIndex >= 0 && _bottomBarViewModel.PropertiesData[propertyDataItemIndex].PropertyControl != null)
                 {
@@ -2718,11 +2718,11 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
 
                 switch (propertyDataItem.ProfileAttributeId)
                 {
-                    case WSProfileAttributeID.WSProfileAttributeID_DocType:
+                    case WSProfileAttributeID.imProfileClass:
                         ProfileClassRequiredProp(propertyDataItem, propertyDataItemIndex);
                         break;
                     
-                    case WSProfileAttributeID.WSProfileAttributeID_SubType:
+                    case WSProfileAttributeID.imProfileSubClass:
                         ProfileSubClassRequiredProp(propertyDataItem, propertyDataItemIndex);
                         break;
                 }
@@ -2748,28 +2748,28 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
                     {
                         switch (propertyItem.ProfileAttributeId)
                         {
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom1:
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom3:
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom4:
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom5:
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom6:
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom7:
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom8:
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom9:
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom10:
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom11:
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom12:
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom29:
+                            case WSProfileAttributeID.imProfileCustom1:
+                            case WSProfileAttributeID.imProfileCustom3:
+                            case WSProfileAttributeID.imProfileCustom4:
+                            case WSProfileAttributeID.imProfileCustom5:
+                            case WSProfileAttributeID.imProfileCustom6:
+                            case WSProfileAttributeID.imProfileCustom7:
+                            case WSProfileAttributeID.imProfileCustom8:
+                            case WSProfileAttributeID.imProfileCustom9:
+                            case WSProfileAttributeID.imProfileCustom10:
+                            case WSProfileAttributeID.imProfileCustom11:
+                            case WSProfileAttributeID.imProfileCustom12:
+                            case WSProfileAttributeID.imProfileCustom29:
                                 ProfileClassRequiredCustomProperties(item, propertyDataItemIndex, propertyItem, attributeRecord);
                                 break;
                             
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom2:
+                            case WSProfileAttributeID.imProfileCustom2:
                                 // Custom2 needs Custom1's row to exist already. If the class lists
                                 // Custom2 before Custom1, no Custom2 row is added.
                                 ProfileRequiredCustom2Property(item, propertyDataItemIndex, propertyItem, attributeRecord);
                                 break;
                             
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom30:
+                            case WSProfileAttributeID.imProfileCustom30:
                                 ProfileRequiredCustom29Property(item, propertyDataItemIndex, propertyItem, attributeRecord);
                                 break;
                         }
@@ -2808,23 +2808,23 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
 
             switch (propertyItem.ProfileAttributeId)
             {
-                case WSProfileAttributeID.WSProfileAttributeID_Custom3:
+                case WSProfileAttributeID.imProfileCustom3:
                     // Custom3 displays by a localized member path, while the other custom
                     // attributes display their Description.
                     propertyItem.ControlDisplayMemberPath = LocalizableResources.NATIVE_FILE_PICKER_NAMELABEL;
                     break;
                 
-                case WSProfileAttributeID.WSProfileAttributeID_Custom1:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom4:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom5:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom6:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom7:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom8:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom9:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom10:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom11:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom12:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom29:
+                case WSProfileAttributeID.imProfileCustom1:
+                case WSProfileAttributeID.imProfileCustom4:
+                case WSProfileAttributeID.imProfileCustom5:
+                case WSProfileAttributeID.imProfileCustom6:
+                case WSProfileAttributeID.imProfileCustom7:
+                case WSProfileAttributeID.imProfileCustom8:
+                case WSProfileAttributeID.imProfileCustom9:
+                case WSProfileAttributeID.imProfileCustom10:
+                case WSProfileAttributeID.imProfileCustom11:
+                case WSProfileAttributeID.imProfileCustom12:
+                case WSProfileAttributeID.imProfileCustom29:
                     propertyItem.ControlDisplayMemberPath = "Description";
                     break;
             }
@@ -2843,7 +2843,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
         
         private void ProfileRequiredCustom2Property(WSProfileAttributeID item, int propertyDataItemIndex, IFilePickerBottomBarPropertyModel propertyItem, IFilePickerBottomBarAttributeModel attributeRecord)
         {
-            int propertyCustom1Record = GetPropertiesDataRecordIndex(WSProfileAttributeID.WSProfileAttributeID_Custom1);
+            int propertyCustom1Record = GetPropertiesDataRecordIndex(WSProfileAttributeID.imProfileCustom1);
 
             if (propertyCustom1Record < 0 || propertyDataItemIndex < 0 || ServerInstance == null || ServerInstance.RestAgency == null)
             {
@@ -2887,7 +2887,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
         
         private void ProfileRequiredCustom29Property(WSProfileAttributeID item, int propertyDataItemIndex, IFilePickerBottomBarPropertyModel propertyItem, IFilePickerBottomBarAttributeModel attributeRecord)
         {
-            int propertyCustom29Record = GetPropertiesDataRecordIndex(WSProfileAttributeID.WSProfileAttributeID_Custom29);
+            int propertyCustom29Record = GetPropertiesDataRecordIndex(WSProfileAttributeID.imProfileCustom29);
 
             if (propertyCustom29Record < 0 || propertyDataItemIndex < 0 || ServerInstance == null || ServerInstance.RestAgency == null)
             {
@@ -2956,26 +2956,26 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
                     {
                         switch (propertyItem.ProfileAttributeId)
                         {
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom1:
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom3:
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom4:
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom5:
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom6:
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom7:
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom8:
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom9:
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom10:
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom11:
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom12:
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom29:
+                            case WSProfileAttributeID.imProfileCustom1:
+                            case WSProfileAttributeID.imProfileCustom3:
+                            case WSProfileAttributeID.imProfileCustom4:
+                            case WSProfileAttributeID.imProfileCustom5:
+                            case WSProfileAttributeID.imProfileCustom6:
+                            case WSProfileAttributeID.imProfileCustom7:
+                            case WSProfileAttributeID.imProfileCustom8:
+                            case WSProfileAttributeID.imProfileCustom9:
+                            case WSProfileAttributeID.imProfileCustom10:
+                            case WSProfileAttributeID.imProfileCustom11:
+                            case WSProfileAttributeID.imProfileCustom12:
+                            case WSProfileAttributeID.imProfileCustom29:
                                 ProfileSubClassRequiredCustomProperties(item, propertyDataItemIndex, propertyItem, attributeRecord);
                                 break;
                             
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom2:
+                            case WSProfileAttributeID.imProfileCustom2:
                                 ProfileRequiredCustom2Property(item, propertyDataItemIndex, propertyItem, attributeRecord);
                                 break;
                             
-                            case WSProfileAttributeID.WSProfileAttributeID_Custom30:
+                            case WSProfileAttributeID.imProfileCustom30:
                                 ProfileRequiredCustom29Property(item, propertyDataItemIndex, propertyItem, attributeRecord);
                                 break;
                         }
@@ -3011,21 +3011,21 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
 
             switch (propertyItem.ProfileAttributeId)
             {
-                case WSProfileAttributeID.WSProfileAttributeID_Custom3:
+                case WSProfileAttributeID.imProfileCustom3:
                     propertyItem.ControlDisplayMemberPath = LocalizableResources.NATIVE_FILE_PICKER_NAMELABEL;
                     break;
                 
-                case WSProfileAttributeID.WSProfileAttributeID_Custom1:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom4:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom5:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom6:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom7:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom8:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom9:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom10:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom11:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom12:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom29:
+                case WSProfileAttributeID.imProfileCustom1:
+                case WSProfileAttributeID.imProfileCustom4:
+                case WSProfileAttributeID.imProfileCustom5:
+                case WSProfileAttributeID.imProfileCustom6:
+                case WSProfileAttributeID.imProfileCustom7:
+                case WSProfileAttributeID.imProfileCustom8:
+                case WSProfileAttributeID.imProfileCustom9:
+                case WSProfileAttributeID.imProfileCustom10:
+                case WSProfileAttributeID.imProfileCustom11:
+                case WSProfileAttributeID.imProfileCustom12:
+                case WSProfileAttributeID.imProfileCustom29:
                     propertyItem.ControlDisplayMemberPath = "Description";
                     break;
             }
@@ -3099,17 +3099,17 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             object dropDownData;
             switch (wSProfileAttributeId)
             {
-                case WSProfileAttributeID.WSProfileAttributeID_UserID:
+                case WSProfileAttributeID.imProfileAuthor:
                     // The user, class and subclass lookups always send a query, with "*" when
                     // empty. Classes and subclasses are scoped to the location's database.
                     var userResult = agency.UserAgent.LookupUsers(new WRestQuery().Add("query", string.IsNullOrEmpty(query) ? "*" : query));
                     dropDownData = FormatPropertyResult(userResult);
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_DocType:
+                case WSProfileAttributeID.imProfileClass:
                     var docClassResult = agency.DocumentAgent.GetDocumentClasses(Location?.WObject?.Database, new WRestQuery().Add("query", string.IsNullOrEmpty(query) ? "*" : query));
                     dropDownData = FormatPropertyResult(docClassResult);
                     break;
-                case WSProfileAttributeID.WSProfileAttributeID_SubType:
+                case WSProfileAttributeID.imProfileSubClass:
                     var docSubClassResult = agency.DocumentAgent.GetDocumentSubClasses(Location?.WObject?.Database, parentId, new WRestQuery().Add("query", string.IsNullOrEmpty(query) ? "*" : query));
                     dropDownData = FormatPropertyResult(docSubClassResult);
                     break;
@@ -3162,7 +3162,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
         private object GetBottomBarCustomPropertyDropDownData(string query, WSProfileAttributeID wSProfileAttributeID, IWRestAgency agency, object customAttributeType = null, string parentAlias = null)
         {
 
-            if(wSProfileAttributeID == WSProfileAttributeID.WSProfileAttributeID_Custom2 || wSProfileAttributeID == WSProfileAttributeID.WSProfileAttributeID_Custom30 )
+            if(wSProfileAttributeID == WSProfileAttributeID.imProfileCustom2 || wSProfileAttributeID == WSProfileAttributeID.imProfileCustom30 )
             {
                 // Custom2 and Custom30 without a parent alias return no data rather than an
                 // unfiltered list.
@@ -3182,7 +3182,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
                 restQuery.Add("query", query);
             }
 
-            if (wSProfileAttributeID == WSProfileAttributeID.WSProfileAttributeID_Custom2 || wSProfileAttributeID == WSProfileAttributeID.WSProfileAttributeID_Custom30)
+            if (wSProfileAttributeID == WSProfileAttributeID.imProfileCustom2 || wSProfileAttributeID == WSProfileAttributeID.imProfileCustom30)
             {
                 if (!string.IsNullOrEmpty(parentAlias))
                 {
@@ -3378,7 +3378,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
                     ClearWDocumentProperty(wSProfileAttributeID);
                 }
             }
-            else if (wSProfileAttributeID == WSProfileAttributeID.WSProfileAttributeID_FILE_TYPE)
+            else if (wSProfileAttributeID == WSProfileAttributeID.imProfileType)
             {
                 if (_wDocument != null)
                 {
@@ -3509,12 +3509,12 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             // added only when they can be resolved.
             ObservableCollection<WSProfileAttributeID> toClearDocumentProperties = new ObservableCollection<WSProfileAttributeID>
             {
-                WSProfileAttributeID.WSProfileAttributeID_NAME,
-                WSProfileAttributeID.WSProfileAttributeID_UserID
+                WSProfileAttributeID.imProfileName,
+                WSProfileAttributeID.imProfileAuthor
             };
             
-            if (GetPropertyValue(Document, WSProfileAttributeID.WSProfileAttributeID_DocType) == null
-                || GetPropertyValue(Document, WSProfileAttributeID.WSProfileAttributeID_DocType).ToString().Trim() == string.Empty)
+            if (GetPropertyValue(Document, WSProfileAttributeID.imProfileClass) == null
+                || GetPropertyValue(Document, WSProfileAttributeID.imProfileClass).ToString().Trim() == string.Empty)
             {
                 ClearWDocumentRequiredProperties(toClearDocumentProperties);
                 return;
@@ -3522,9 +3522,9 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
 
             // The document's class is looked up again on the server to learn its required fields,
             // and those fields are cleared so they can be rewritten from the rows.
-            object controlSelectedClassValue = GetItemsSourceRecord((IEnumerable)GetBottomBarPropertyDropDownData(GetPropertyValue(Document, WSProfileAttributeID.WSProfileAttributeID_DocType).ToString(), WSProfileAttributeID.WSProfileAttributeID_DocType, ServerInstance.RestAgency), GetPropertyValue(Document, WSProfileAttributeID.WSProfileAttributeID_DocType));
-            toClearDocumentProperties.Add(WSProfileAttributeID.WSProfileAttributeID_DocType);
-            AddAttributeDescriptionToList(toClearDocumentProperties, WSProfileAttributeID.WSProfileAttributeID_DocType);
+            object controlSelectedClassValue = GetItemsSourceRecord((IEnumerable)GetBottomBarPropertyDropDownData(GetPropertyValue(Document, WSProfileAttributeID.imProfileClass).ToString(), WSProfileAttributeID.imProfileClass, ServerInstance.RestAgency), GetPropertyValue(Document, WSProfileAttributeID.imProfileClass));
+            toClearDocumentProperties.Add(WSProfileAttributeID.imProfileClass);
+            AddAttributeDescriptionToList(toClearDocumentProperties, WSProfileAttributeID.imProfileClass);
             
             if (controlSelectedClassValue == null)
             {
@@ -3539,17 +3539,17 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
 
                 switch (item)
                 {
-                    case WSProfileAttributeID.WSProfileAttributeID_Custom1:
+                    case WSProfileAttributeID.imProfileCustom1:
                         // Each linked pair (Custom1 with Custom2, Custom30 with Custom29) is
                         // cleared together so no child keeps a stale parent alias.
-                        toClearDocumentProperties.Add(WSProfileAttributeID.WSProfileAttributeID_Custom2);
+                        toClearDocumentProperties.Add(WSProfileAttributeID.imProfileCustom2);
                         AddAttributeDescriptionToList(toClearDocumentProperties,
-                            WSProfileAttributeID.WSProfileAttributeID_Custom2);
+                            WSProfileAttributeID.imProfileCustom2);
                         break;
-                    case WSProfileAttributeID.WSProfileAttributeID_Custom30:
-                        toClearDocumentProperties.Add(WSProfileAttributeID.WSProfileAttributeID_Custom29);
+                    case WSProfileAttributeID.imProfileCustom30:
+                        toClearDocumentProperties.Add(WSProfileAttributeID.imProfileCustom29);
                         AddAttributeDescriptionToList(toClearDocumentProperties,
-                            WSProfileAttributeID.WSProfileAttributeID_Custom29);
+                            WSProfileAttributeID.imProfileCustom29);
                         break;
                 }
             }
@@ -3560,14 +3560,14 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
                 return;
             }
 
-            if (GetPropertyValue(Document, WSProfileAttributeID.WSProfileAttributeID_SubType) == null
-                || GetPropertyValue(Document, WSProfileAttributeID.WSProfileAttributeID_SubType).ToString().Trim() == string.Empty)
+            if (GetPropertyValue(Document, WSProfileAttributeID.imProfileSubClass) == null
+                || GetPropertyValue(Document, WSProfileAttributeID.imProfileSubClass).ToString().Trim() == string.Empty)
             {
                 ClearWDocumentRequiredProperties(toClearDocumentProperties);
                 return;
             }
 
-            object controlSelectedSubClassValue = GetItemsSourceRecord((IEnumerable)GetBottomBarPropertyDropDownData(GetPropertyValue(Document, WSProfileAttributeID.WSProfileAttributeID_SubType).ToString(), WSProfileAttributeID.WSProfileAttributeID_SubType, ServerInstance.RestAgency, ((IWDocumentClass)controlSelectedClassValue).Id), GetPropertyValue(Document, WSProfileAttributeID.WSProfileAttributeID_SubType));
+            object controlSelectedSubClassValue = GetItemsSourceRecord((IEnumerable)GetBottomBarPropertyDropDownData(GetPropertyValue(Document, WSProfileAttributeID.imProfileSubClass).ToString(), WSProfileAttributeID.imProfileSubClass, ServerInstance.RestAgency, ((IWDocumentClass)controlSelectedClassValue).Id), GetPropertyValue(Document, WSProfileAttributeID.imProfileSubClass));
 
             if (controlSelectedSubClassValue == null)
             {
@@ -3584,15 +3584,15 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
 
                 switch (item)
                 {
-                    case WSProfileAttributeID.WSProfileAttributeID_Custom1:
-                        toClearDocumentProperties.Add(WSProfileAttributeID.WSProfileAttributeID_Custom2);
+                    case WSProfileAttributeID.imProfileCustom1:
+                        toClearDocumentProperties.Add(WSProfileAttributeID.imProfileCustom2);
                         AddAttributeDescriptionToList(toClearDocumentProperties,
-                            WSProfileAttributeID.WSProfileAttributeID_Custom2);
+                            WSProfileAttributeID.imProfileCustom2);
                         break;
-                    case WSProfileAttributeID.WSProfileAttributeID_Custom30:
-                        toClearDocumentProperties.Add(WSProfileAttributeID.WSProfileAttributeID_Custom29);
+                    case WSProfileAttributeID.imProfileCustom30:
+                        toClearDocumentProperties.Add(WSProfileAttributeID.imProfileCustom29);
                         AddAttributeDescriptionToList(toClearDocumentProperties,
-                            WSProfileAttributeID.WSProfileAttributeID_Custom29);
+                            WSProfileAttributeID.imProfileCustom29);
                         break;
                 }
             }
@@ -3603,8 +3603,8 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             // Old values are cleared first, then the title, the file type and every row are
             // written back, so a field with no current row ends up blank.
             ClearDocumentProperties();
-            UpdateDocumentProperty(WSProfileAttributeID.WSProfileAttributeID_NAME);
-            UpdateDocumentProperty(WSProfileAttributeID.WSProfileAttributeID_FILE_TYPE);
+            UpdateDocumentProperty(WSProfileAttributeID.imProfileName);
+            UpdateDocumentProperty(WSProfileAttributeID.imProfileType);
 
             foreach (IFilePickerBottomBarPropertyModel propertyDataItem in _bottomBarViewModel.PropertiesData)
             {
@@ -3626,7 +3626,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             propertyDataRecordIndex = GetPropertiesDataRecordIndex(wSProfileAttributeID);
             wDocumentPropertyValue = _wDocument.GetAttributeValueByID(wSProfileAttributeID);
 
-            if (wSProfileAttributeID == WSProfileAttributeID.WSProfileAttributeID_FILE_TYPE)
+            if (wSProfileAttributeID == WSProfileAttributeID.imProfileType)
             {
                 UpdateWDocumentProperty(wSProfileAttributeID, SelectedFileTypeFilterIndex);
                 return;
@@ -3653,7 +3653,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             {
                 UpdateDocPropAttr(wSProfileAttributeID, wDocumentPropertyValue, propertyDataRecord);
             }
-            else if(wSProfileAttributeID == WSProfileAttributeID.WSProfileAttributeID_NAME)
+            else if(wSProfileAttributeID == WSProfileAttributeID.imProfileName)
             {
                 // The title has no property row, so it is taken straight from the view model.
                 _wDocument.SetAttributeByID(wSProfileAttributeID, _bottomBarViewModel.DocumentTitle);
@@ -3676,9 +3676,9 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
                 // custom combo values are left unchanged.
                 switch (wSProfileAttributeID)
                 {
-                    case WSProfileAttributeID.WSProfileAttributeID_UserID:
-                    case WSProfileAttributeID.WSProfileAttributeID_DocType:
-                    case WSProfileAttributeID.WSProfileAttributeID_SubType:
+                    case WSProfileAttributeID.imProfileAuthor:
+                    case WSProfileAttributeID.imProfileClass:
+                    case WSProfileAttributeID.imProfileSubClass:
                         UpdateWDocumentProperty(wSProfileAttributeID, null);
                         break;
                 }
@@ -3689,7 +3689,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
         {
             switch (wSProfileAttributeID)
             {
-                case WSProfileAttributeID.WSProfileAttributeID_UserID:
+                case WSProfileAttributeID.imProfileAuthor:
                     // Values are compared after trimming, and the document is written only on a
                     // real change.
                     if (wDocumentPropertyValue.ToString().Trim() != ((IWUser)bottomBarPropertyModel.ControlSelectedValue).id.Trim())
@@ -3698,34 +3698,34 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
                     }
                     break;
                 
-                case WSProfileAttributeID.WSProfileAttributeID_DocType:
+                case WSProfileAttributeID.imProfileClass:
                     if (wDocumentPropertyValue.ToString().Trim() != ((IWDocumentClass)bottomBarPropertyModel.ControlSelectedValue).Id.Trim())
                     {
                         UpdateWDocumentProperty(wSProfileAttributeID, (IWDocumentClass)bottomBarPropertyModel.ControlSelectedValue);
                     }
                     break;
                 
-                case WSProfileAttributeID.WSProfileAttributeID_SubType:
+                case WSProfileAttributeID.imProfileSubClass:
                     if (wDocumentPropertyValue.ToString().Trim() != ((IWDocumentSubClass)bottomBarPropertyModel.ControlSelectedValue).Id.Trim())
                     {
                         UpdateWDocumentProperty(wSProfileAttributeID, (IWDocumentSubClass)bottomBarPropertyModel.ControlSelectedValue);
                     }
                     break;
                 
-                case WSProfileAttributeID.WSProfileAttributeID_Custom1:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom3:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom4:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom5:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom6:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom7:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom8:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom9:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom10:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom11:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom12:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom2:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom29:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom30:
+                case WSProfileAttributeID.imProfileCustom1:
+                case WSProfileAttributeID.imProfileCustom3:
+                case WSProfileAttributeID.imProfileCustom4:
+                case WSProfileAttributeID.imProfileCustom5:
+                case WSProfileAttributeID.imProfileCustom6:
+                case WSProfileAttributeID.imProfileCustom7:
+                case WSProfileAttributeID.imProfileCustom8:
+                case WSProfileAttributeID.imProfileCustom9:
+                case WSProfileAttributeID.imProfileCustom10:
+                case WSProfileAttributeID.imProfileCustom11:
+                case WSProfileAttributeID.imProfileCustom12:
+                case WSProfileAttributeID.imProfileCustom2:
+                case WSProfileAttributeID.imProfileCustom29:
+                case WSProfileAttributeID.imProfileCustom30:
                     if (wDocumentPropertyValue.ToString().Trim() != ((IWCustomAttribute)bottomBarPropertyModel.ControlSelectedValue).Name.Trim())
                     {
                         UpdateWDocumentProperty(wSProfileAttributeID, (IWCustomAttribute)bottomBarPropertyModel.ControlSelectedValue);
@@ -3738,32 +3738,32 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
         {
             switch (wSProfileAttributeID)
             {
-                case WSProfileAttributeID.WSProfileAttributeID_UserID:
+                case WSProfileAttributeID.imProfileAuthor:
                     UpdateWDocumentProperty(wSProfileAttributeID, (IWUser)bottomBarPropertyModel.ControlSelectedValue);
                     break;
                 
-                case WSProfileAttributeID.WSProfileAttributeID_DocType:
+                case WSProfileAttributeID.imProfileClass:
                     UpdateWDocumentProperty(wSProfileAttributeID, (IWDocumentClass)bottomBarPropertyModel.ControlSelectedValue);
                     break;
                 
-                case WSProfileAttributeID.WSProfileAttributeID_SubType:
+                case WSProfileAttributeID.imProfileSubClass:
                     UpdateWDocumentProperty(wSProfileAttributeID, (IWDocumentSubClass)bottomBarPropertyModel.ControlSelectedValue);
                     break;
                 
-                case WSProfileAttributeID.WSProfileAttributeID_Custom1:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom3:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom4:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom5:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom6:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom7:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom8:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom9:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom10:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom11:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom12:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom2:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom29:
-                case WSProfileAttributeID.WSProfileAttributeID_Custom30:
+                case WSProfileAttributeID.imProfileCustom1:
+                case WSProfileAttributeID.imProfileCustom3:
+                case WSProfileAttributeID.imProfileCustom4:
+                case WSProfileAttributeID.imProfileCustom5:
+                case WSProfileAttributeID.imProfileCustom6:
+                case WSProfileAttributeID.imProfileCustom7:
+                case WSProfileAttributeID.imProfileCustom8:
+                case WSProfileAttributeID.imProfileCustom9:
+                case WSProfileAttributeID.imProfileCustom10:
+                case WSProfileAttributeID.imProfileCustom11:
+                case WSProfileAttributeID.imProfileCustom12:
+                case WSProfileAttributeID.imProfileCustom2:
+                case WSProfileAttributeID.imProfileCustom29:
+                case WSProfileAttributeID.imProfileCustom30:
                     UpdateWDocumentProperty(wSProfileAttributeID, (IWCustomAttribute)bottomBarPropertyModel.ControlSelectedValue);
                     break;
             }
@@ -3836,7 +3836,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             ((weldaVoTextBox)BottomBarUserControl.FilePickerBottomBarUserControlweldaVoTextBoxDocTitle).weldaVoTextBoxErrorText = titleError;
             _validationResults.Add(new FilePickerValidationResult()
             {
-                ProfileAttributeId = Enum.GetName(typeof(WSProfileAttributeID), WSProfileAttributeID.WSProfileAttributeID_Description),
+                ProfileAttributeId = Enum.GetName(typeof(WSProfileAttributeID), WSProfileAttributeID.imProfileDescription),
                 HasError = isDocumentTitlehasError,
                 ErrorMessage = titleError,
                 LabelText = _bottomBarView.DocTitleLabelText.Replace(":", "")
@@ -3848,7 +3848,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             ((weldaVoComboBox)BottomBarUserControl.FilePickerBottomBarUserControlweldaVoComboBoxFileType).weldaVoErrorText = fileTypeError;
             _validationResults.Add(new FilePickerValidationResult()
             {
-                ProfileAttributeId = Enum.GetName(typeof(WSProfileAttributeID), WSProfileAttributeID.WSProfileAttributeID_FILE_TYPE),
+                ProfileAttributeId = Enum.GetName(typeof(WSProfileAttributeID), WSProfileAttributeID.imProfileType),
                 HasError = isFileTypehasError,
                 ErrorMessage = fileTypeError,
                 LabelText = _bottomBarView.FileTypeLabelText.Replace(":", "")
@@ -3901,7 +3901,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
                 || filePickerItem.WObject == null
                 || ((filePickerItem.WObject.ObjectType != WSTypes.WSTypes_Document)
                     && (filePickerItem.WObject.ObjectType != WSTypes.WSTypes_DocumentShortcut)
-                    && (filePickerItem.WObject.ObjectType != WSTypes.WSTypes_Email)))
+                    && (filePickerItem.WObject.ObjectType != WSTypes.WST_Email)))
             {
                 return name;
             }
@@ -3909,7 +3909,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             // This condition is never true after the check above, so this branch never runs.
             if ((filePickerItem.WObject.ObjectType != WSTypes.WSTypes_Document)
                 && (filePickerItem.WObject.ObjectType != WSTypes.WSTypes_DocumentShortcut)
-                && (filePickerItem.WObject.ObjectType != WSTypes.WSTypes_Email))
+                && (filePickerItem.WObject.ObjectType != WSTypes.WST_Email))
             {
                 name = filePickerItem.Name;
                 return name;

@@ -104,20 +104,20 @@ namespace weldaVo.iwFilePicker.BottomBar.ViewModels
             _supportedAttributes.Clear();
             // Only NAME, DOCTYPE, CLASS and SUBCLASS are marked required; every other attribute is
             // optional.
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_NAME,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileName,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_NAME,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileName,
                     IsRequired = true,
                     IsComboBoxAttribute = false,
                     IsBooleanAttribute = false,
                     IsDateAttribute = false,
                     CustomAttributeType = null
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_COMMENT,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileComment,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_COMMENT,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileComment,
                     IsRequired = false,
                     IsComboBoxAttribute = false,
                     IsBooleanAttribute = false,
@@ -126,43 +126,43 @@ namespace weldaVo.iwFilePicker.BottomBar.ViewModels
                 });
             // Combo box attributes carry a DescriptionProfileAttributeId naming the paired display
             // attribute that holds the readable text for the selected value.
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_DOCTYPE,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileType,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_DOCTYPE,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileType,
                     IsRequired = true,
                     IsComboBoxAttribute = true,
                     IsBooleanAttribute = false,
                     IsDateAttribute = false,
                     CustomAttributeType = null,
-                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_DOCTYPE_DISPLAY
+                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileTypeDescription
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CLASS,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileClass,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CLASS,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileClass,
                     IsRequired = true,
                     IsComboBoxAttribute = true,
                     IsBooleanAttribute = false,
                     IsDateAttribute = false,
                     CustomAttributeType = null,
-                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CLASS_DISPLAY
+                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileClassDescription
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_SUBCLASS,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileSubClass,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_SUBCLASS,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileSubClass,
                     IsRequired = true,
                     IsComboBoxAttribute = true,
                     IsBooleanAttribute = false,
                     IsDateAttribute = false,
                     CustomAttributeType = null,
-                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_SUBCLASS_DISPLAY
+                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileSubClassDescription
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_DEFAULTSECURITY,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileDefaultSecurity,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_DEFAULTSECURITY,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileDefaultSecurity,
                     IsRequired = false,
                     IsComboBoxAttribute = true,
                     IsBooleanAttribute = false,
@@ -170,10 +170,10 @@ namespace weldaVo.iwFilePicker.BottomBar.ViewModels
                     CustomAttributeType = null,
                     DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_DEFAULTSECURITY_DISPLAY
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_AUTHOR,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileAuthor,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_AUTHOR,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileAuthor,
                     IsRequired = false,
                     IsComboBoxAttribute = false,
                     IsBooleanAttribute = false,
@@ -182,214 +182,214 @@ namespace weldaVo.iwFilePicker.BottomBar.ViewModels
                 });
             // CUSTOM1 to CUSTOM12 and CUSTOM29 to CUSTOM30 are combo box lookups, each tied to its
             // own CustomAttributeType and display attribute.
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM1,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom1,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM1,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom1,
                     IsRequired = false,
                     IsComboBoxAttribute = true,
                     IsBooleanAttribute = false,
                     IsDateAttribute = false,
-                    CustomAttributeType = IWInterfaces.WCustomAttributType.CustomAttributType_CUST1,
-                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM1_DISPLAY
+                    CustomAttributeType = IWInterfaces.WCustomAttributType.WD_CUSTOM1,
+                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom1Description
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM2,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom2,
                new BottomBarAttributeModel
                {
-                   ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM2,
+                   ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom2,
                    IsRequired = false,
                    IsComboBoxAttribute = true,
                    IsBooleanAttribute = false,
                    IsDateAttribute = false,
-                   CustomAttributeType = IWInterfaces.WCustomAttributType.CustomAttributType_CUST2,
-                   DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM2_DISPLAY
+                   CustomAttributeType = IWInterfaces.WCustomAttributType.WD_CUSTOM2,
+                   DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom2Description
                });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM3,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom3,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM3,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom3,
                     IsRequired = false,
                     IsComboBoxAttribute = true,
                     IsBooleanAttribute = false,
                     IsDateAttribute = false,
-                    CustomAttributeType = IWInterfaces.WCustomAttributType.CustomAttributType_CUST3,
-                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM3_DISPLAY
+                    CustomAttributeType = IWInterfaces.WCustomAttributType.WD_CUSTOM3,
+                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom3Description
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM4,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom4,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM4,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom4,
                     IsRequired = false,
                     IsComboBoxAttribute = true,
                     IsBooleanAttribute = false,
                     IsDateAttribute = false,
-                    CustomAttributeType = IWInterfaces.WCustomAttributType.CustomAttributType_CUST4,
-                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM4_DISPLAY
+                    CustomAttributeType = IWInterfaces.WCustomAttributType.WD_CUSTOM4,
+                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom4Description
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM5,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom5,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM5,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom5,
                     IsRequired = false,
                     IsComboBoxAttribute = true,
                     IsBooleanAttribute = false,
                     IsDateAttribute = false,
-                    CustomAttributeType = IWInterfaces.WCustomAttributType.CustomAttributType_CUST5,
-                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM5_DISPLAY
+                    CustomAttributeType = IWInterfaces.WCustomAttributType.WD_CUSTOM5,
+                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom5Description
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM6,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom6,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM6,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom6,
                     IsRequired = false,
                     IsComboBoxAttribute = true,
                     IsBooleanAttribute = false,
                     IsDateAttribute = false,
-                    CustomAttributeType = IWInterfaces.WCustomAttributType.CustomAttributType_CUST6,
-                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM6_DISPLAY
+                    CustomAttributeType = IWInterfaces.WCustomAttributType.WD_CUSTOM6,
+                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom6Description
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM7,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom7,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM7,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom7,
                     IsRequired = false,
                     IsComboBoxAttribute = true,
                     IsBooleanAttribute = false,
                     IsDateAttribute = false,
-                    CustomAttributeType = IWInterfaces.WCustomAttributType.CustomAttributType_CUST7,
-                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM7_DISPLAY
+                    CustomAttributeType = IWInterfaces.WCustomAttributType.WD_CUSTOM7,
+                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom7Description
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM8,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom8,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM8,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom8,
                     IsRequired = false,
                     IsComboBoxAttribute = true,
                     IsBooleanAttribute = false,
                     IsDateAttribute = false,
-                    CustomAttributeType = IWInterfaces.WCustomAttributType.CustomAttributType_CUST8,
-                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM8_DISPLAY
+                    CustomAttributeType = IWInterfaces.WCustomAttributType.WD_CUSTOM8,
+                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom8Description
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM9,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom9,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM9,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom9,
                     IsRequired = false,
                     IsComboBoxAttribute = true,
                     IsBooleanAttribute = false,
                     IsDateAttribute = false,
-                    CustomAttributeType = IWInterfaces.WCustomAttributType.CustomAttributType_CUST9,
-                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM9_DISPLAY
+                    CustomAttributeType = IWInterfaces.WCustomAttributType.WD_CUSTOM9,
+                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom9Description
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM10,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom10,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM10,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom10,
                     IsRequired = false,
                     IsComboBoxAttribute = true,
                     IsBooleanAttribute = false,
                     IsDateAttribute = false,
-                    CustomAttributeType = IWInterfaces.WCustomAttributType.CustomAttributType_CUST10,
-                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM10_DISPLAY
+                    CustomAttributeType = IWInterfaces.WCustomAttributType.WD_CUSTOM10,
+                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom10Description
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM11,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom11,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM11,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom11,
                     IsRequired = false,
                     IsComboBoxAttribute = true,
                     IsBooleanAttribute = false,
                     IsDateAttribute = false,
-                    CustomAttributeType = IWInterfaces.WCustomAttributType.CustomAttributType_CUST11,
-                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM11_DISPLAY
+                    CustomAttributeType = IWInterfaces.WCustomAttributType.WD_CUSTOM11,
+                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom11Description
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM12,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom12,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM12,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom12,
                     IsRequired = false,
                     IsComboBoxAttribute = true,
                     IsBooleanAttribute = false,
                     IsDateAttribute = false,
-                    CustomAttributeType = IWInterfaces.WCustomAttributType.CustomAttributType_CUST12,
-                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM12_DISPLAY
+                    CustomAttributeType = IWInterfaces.WCustomAttributType.WD_CUSTOM12,
+                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom12Description
                 });
             // CUSTOM13 to CUSTOM20 are plain text fields with no lookup type and no description
             // attribute.
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM13,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom13,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM13,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom13,
                     IsRequired = false,
                     IsComboBoxAttribute = false,
                     IsBooleanAttribute = false,
                     IsDateAttribute = false,
                     CustomAttributeType = null
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM14,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom14,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM14,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom14,
                     IsRequired = false,
                     IsComboBoxAttribute = false,
                     IsBooleanAttribute = false,
                     IsDateAttribute = false,
                     CustomAttributeType = null
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM15,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom15,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM15,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom15,
                     IsRequired = false,
                     IsComboBoxAttribute = false,
                     IsBooleanAttribute = false,
                     IsDateAttribute = false,
                     CustomAttributeType = null
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM16,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom16,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM16,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom16,
                     IsRequired = false,
                     IsComboBoxAttribute = false,
                     IsBooleanAttribute = false,
                     IsDateAttribute = false,
                     CustomAttributeType = null
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM17,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom17,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM17,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom17,
                     IsRequired = false,
                     IsComboBoxAttribute = false,
                     IsBooleanAttribute = false,
                     IsDateAttribute = false,
                     CustomAttributeType = null
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM18,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom18,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM18,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom18,
                     IsRequired = false,
                     IsComboBoxAttribute = false,
                     IsBooleanAttribute = false,
                     IsDateAttribute = false,
                     CustomAttributeType = null
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM19,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom19,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM19,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom19,
                     IsRequired = false,
                     IsComboBoxAttribute = false,
                     IsBooleanAttribute = false,
                     IsDateAttribute = false,
                     CustomAttributeType = null
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM20,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom20,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM20,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom20,
                     IsRequired = false,
                     IsComboBoxAttribute = false,
                     IsBooleanAttribute = false,
@@ -397,40 +397,40 @@ namespace weldaVo.iwFilePicker.BottomBar.ViewModels
                     CustomAttributeType = null
                 });
             // CUSTOM21 to CUSTOM24 are edited as dates.
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM21,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom21,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM21,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom21,
                     IsRequired = false,
                     IsComboBoxAttribute = false,
                     IsBooleanAttribute = false,
                     IsDateAttribute = true,
                     CustomAttributeType = null
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM22,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom22,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM22,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom22,
                     IsRequired = false,
                     IsComboBoxAttribute = false,
                     IsBooleanAttribute = false,
                     IsDateAttribute = true,
                     CustomAttributeType = null
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM23,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom23,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM23,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom23,
                     IsRequired = false,
                     IsComboBoxAttribute = false,
                     IsBooleanAttribute = false,
                     IsDateAttribute = true,
                     CustomAttributeType = null
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM24,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom24,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM24,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom24,
                     IsRequired = false,
                     IsComboBoxAttribute = false,
                     IsBooleanAttribute = false,
@@ -438,67 +438,67 @@ namespace weldaVo.iwFilePicker.BottomBar.ViewModels
                     CustomAttributeType = null
                 });
             // CUSTOM25 to CUSTOM28 are edited as booleans.
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM25,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom25,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM25,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom25,
                     IsRequired = false,
                     IsComboBoxAttribute = false,
                     IsBooleanAttribute = true,
                     IsDateAttribute = false,
                     CustomAttributeType = null
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM26,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom26,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM26,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom26,
                     IsRequired = false,
                     IsComboBoxAttribute = false,
                     IsBooleanAttribute = true,
                     IsDateAttribute = false,
                     CustomAttributeType = null
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM27,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom27,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM27,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom27,
                     IsRequired = false,
                     IsComboBoxAttribute = false,
                     IsBooleanAttribute = true,
                     IsDateAttribute = false,
                     CustomAttributeType = null
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM28,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom28,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM28,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom28,
                     IsRequired = false,
                     IsComboBoxAttribute = false,
                     IsBooleanAttribute = true,
                     IsDateAttribute = false,
                     CustomAttributeType = null
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM29,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom29,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM29,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom29,
                     IsRequired = false,
                     IsComboBoxAttribute = true,
                     IsBooleanAttribute = false,
                     IsDateAttribute = false,
-                    CustomAttributeType = IWInterfaces.WCustomAttributType.CustomAttributType_CUST29,
-                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM29_DISPLAY
+                    CustomAttributeType = IWInterfaces.WCustomAttributType.WD_CUSTOM29,
+                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom29Description
                 });
-            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM30,
+            _supportedAttributes.Add(IWInterfaces.WSProfileAttributeID.imProfileCustom30,
                 new BottomBarAttributeModel
                 {
-                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM30,
+                    ProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom30,
                     IsRequired = false,
                     IsComboBoxAttribute = true,
                     IsBooleanAttribute = false,
                     IsDateAttribute = false,
-                    CustomAttributeType = IWInterfaces.WCustomAttributType.CustomAttributType_CUST30,
-                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.WSProfileAttributeID_CUSTOM30_DISPLAY
+                    CustomAttributeType = IWInterfaces.WCustomAttributType.WD_CUSTOM30,
+                    DescriptionProfileAttributeId = IWInterfaces.WSProfileAttributeID.imProfileCustom30Description
                 });
         }
 

@@ -618,7 +618,7 @@ namespace weldaVo.iwFilePicker.DataGrid.ViewModels
         /// </summary>
         private List<string> GetRegistryGridColumns(string gridConfigurationId)
         {
-            if (FilePickerDataServiceBase.DataGridToWSType(gridConfigurationId) == WSTypes.WS_UNKNOWN)
+            if (FilePickerDataServiceBase.DataGridToWSType(gridConfigurationId) == WSTypes.WST_UNKNOWN)
                 return new List<string>();
             // get the columns data from registry
             List<string> registryColumns = FilePickerDataServiceBase.ReadViewByTypeStr(FilePickerDataServiceBase.DataGridToWSType(gridConfigurationId));
@@ -748,7 +748,7 @@ namespace weldaVo.iwFilePicker.DataGrid.ViewModels
             {
                 WSTypes WSType = FilePickerDataServiceBase.DataGridToWSType(gridConfigurationId);
                 IweldaVoDataGridColumnBase iweldaVoDataGridColumnBase = dataGridColumn as IweldaVoDataGridColumnBase;
-                if (iweldaVoDataGridColumnBase == null || String.IsNullOrEmpty(gridConfigurationId) || WSType == WSTypes.WS_UNKNOWN)
+                if (iweldaVoDataGridColumnBase == null || String.IsNullOrEmpty(gridConfigurationId) || WSType == WSTypes.WST_UNKNOWN)
                 {
                     return;
                 }

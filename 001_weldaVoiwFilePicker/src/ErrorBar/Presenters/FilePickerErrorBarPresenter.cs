@@ -26,7 +26,7 @@ namespace weldaVo.iwFilePicker.ErrorBar.Presenters
 
                 // Offline forms always show the offline notice, whatever value is passed, and
                 // never offer the button.
-                if (FormType == IWEnumFormType.iwotOfflineFilePicker || FormType == IWEnumFormType.iwotOfflineFolderBrowser)
+                if (FormType == IWEnumFormType.FormType_Open_Offline || FormType == IWEnumFormType.FormType_Save_Offline)
                 {
                     _errorBarViewModel.ErrorText = _errorBarViewModel.OffLineText;
                     ErrorButtonVisibility = Visibility.Collapsed;

@@ -554,7 +554,7 @@ namespace weldaVo.iwFilePicker.ToolBar.ViewModels
 			});
 
 			// Update Search Box Water Mark Text
-			if (_formType == IWEnumFormType.libOpenIDMDocFolderPickerOffline || _formType == IWEnumFormType.libOpenIDMDocFolderSaveAsOffline)
+			if (_formType == IWEnumFormType.FormType_Open_Offline || _formType == IWEnumFormType.FormType_Save_Offline)
 			{
 				// Readonly fields may be reassigned only inside a constructor, so the offline hint
 				// texts must be swapped in here rather than later.
@@ -604,7 +604,7 @@ namespace weldaVo.iwFilePicker.ToolBar.ViewModels
 			SearchByTypeData.Clear();
 			if (openFormCallerType == OpenFormCallerType.OpenFormFromWorkSession)
 			{
-				if (_formType == IWEnumFormType.libOpenIDMDocFolderPicker)
+				if (_formType == IWEnumFormType.FormType_Open)
 				{
 					// Outlook gets Documents, Emails and the combined type only in the online
 					// document picker; other form types get no document entries here.
@@ -613,14 +613,14 @@ namespace weldaVo.iwFilePicker.ToolBar.ViewModels
 					SearchByTypeData.Add(new FilePickerToolBarSearchByTypeModel() { Value = SearchType.Docs_And_Emails, DisplayText = LocalizableResources.NATIVE_FILE_PICKER_DOCS_EMAILS_LABEL, ImageSourceUrl = "../images/DocAndEmails.png" });
 				}
 			}
-			else if (_formType != IWEnumFormType.libOpenIDMFolderPicker && _formType != IWEnumFormType.libOpenIDMFolderPickerOffline && _formType != IWEnumFormType.libOpenIDMDocFolderSaveAsOffline)
+			else if (_formType != IWEnumFormType.FormType_Browse && _formType != IWEnumFormType.libOpenIDMFolderPickerOffline && _formType != IWEnumFormType.FormType_Save_Offline)
 			{
 				SearchByTypeData.Add(new FilePickerToolBarSearchByTypeModel() { Value = SearchType.Documents, DisplayText = LocalizableResources.NATIVE_FILE_PICKER_DOCUMENTS_LABEL, ImageSourceUrl = "../images/DocumentTextPage.png" });
 			}
 
 			// Offline forms offer Workspaces but never Folders or Clients; every online form lists
 			// Folders and Workspaces, and Clients only when the custom tab is enabled.
-			if (_formType == IWEnumFormType.libOpenIDMDocFolderPickerOffline || _formType == IWEnumFormType.libOpenIDMDocFolderSaveAsOffline)
+			if (_formType == IWEnumFormType.FormType_Open_Offline || _formType == IWEnumFormType.FormType_Save_Offline)
 			{
 				SearchByTypeData.Add(new FilePickerToolBarSearchByTypeModel() { Value = SearchType.Workspaces, DisplayText = LocalizableResources.NATIVE_FILE_PICKER_WORKSPACES_LABEL, ImageSourceUrl = "../images/Matter.png" });
 			}
@@ -858,7 +858,7 @@ namespace weldaVo.iwFilePicker.ToolBar.ViewModels
 			// every other form type to Workspaces.
 			if (IsInOutLook)
 			{
-				if (_formType == IWEnumFormType.libOpenIDMDocFolderPicker)
+				if (_formType == IWEnumFormType.FormType_Open)
 				{
 					SelectedSeachByTypeItem = new FilePickerToolBarSearchByTypeModel() { Value = SearchType.Documents, DisplayText = LocalizableResources.NATIVE_FILE_PICKER_DOCUMENTS_LABEL, ImageSourceUrl = "../images/DocumentTextPage.png" };
 					return SearchType.Documents;
@@ -869,7 +869,7 @@ namespace weldaVo.iwFilePicker.ToolBar.ViewModels
 			}
 			else
 			{
-				if (_formType != IWEnumFormType.libOpenIDMFolderPicker)
+				if (_formType != IWEnumFormType.FormType_Browse)
 				{
 					SelectedSeachByTypeItem = new FilePickerToolBarSearchByTypeModel() { Value = SearchType.Documents, DisplayText = LocalizableResources.NATIVE_FILE_PICKER_DOCUMENTS_LABEL, ImageSourceUrl = "../images/DocumentTextPage.png" };
 					return SearchType.Documents;
@@ -897,13 +897,13 @@ namespace weldaVo.iwFilePicker.ToolBar.ViewModels
 				// Emails and Docs_And_Emails get their own hint only in the online document
 				// picker; any other form type falls through to the all-items text.
 				case SearchType.Emails:
-					if (_formType == IWEnumFormType.libOpenIDMDocFolderPicker)
+					if (_formType == IWEnumFormType.FormType_Open)
 					{
 						return GenerateSearchTextBoxEmailsWaterMarkText(serverInstince, location);
 					}
 					break;
 				case SearchType.Docs_And_Emails:
-					if (_formType == IWEnumFormType.libOpenIDMDocFolderPicker)
+					if (_formType == IWEnumFormType.FormType_Open)
 					{
 						return GenerateSearchTextBoxDocsEmailsWaterMarkText(serverInstince, location);
 					}
@@ -1165,9 +1165,9 @@ namespace weldaVo.iwFilePicker.ToolBar.ViewModels
 				// Strips the literal English words "My " and "Recent " from the server captions,
 				// so a caption like "My Workspaces" is shown as "Workspaces"; localized captions
 				// without these words pass through unchanged.
-				return ServerInstance.Captions.GetLabelByID(IWEnumCaptionID.LBL_MYWORKSPACES, LocalizableResources.NATIVE_FILE_PICKER_WORKSPACES_LABEL).Replace("My ", "");
+				return ServerInstance.Captions.GetLabelByID(IWEnumCaptionID.lblMatters, LocalizableResources.NATIVE_FILE_PICKER_WORKSPACES_LABEL).Replace("My ", "");
 			}
-			return ServerInstance.Captions.GetLabelByID(IWEnumCaptionID.LBL_CLIENT, LocalizableResources.NATIVE_FILE_PICKER_CLIENTS_LABEL).Replace("Recent ", "");
+			return ServerInstance.Captions.GetLabelByID(IWEnumCaptionID.lblClients, LocalizableResources.NATIVE_FILE_PICKER_CLIENTS_LABEL).Replace("Recent ", "");
 
 		}
 
@@ -1175,7 +1175,7 @@ namespace weldaVo.iwFilePicker.ToolBar.ViewModels
 		{
 			if (!isCustomTabEnabled || serverInstance == null || serverInstance.Captions == null)
 				return string.Empty;
-			return serverInstance.Captions.GetLabelByID(IWEnumCaptionID.LBL_CLIENT, LocalizableResources.NATIVE_FILE_PICKER_CLIENTS_LABEL);
+			return serverInstance.Captions.GetLabelByID(IWEnumCaptionID.lblClients, LocalizableResources.NATIVE_FILE_PICKER_CLIENTS_LABEL);
 		}
 
 		private bool _isInOutLook = false;

@@ -1009,7 +1009,7 @@ namespace weldaVo.Work.Integration.Objects
                     return false;
                 }
 
-                if (wsOpenType == IWEnumAttemptFileOperation.IW_OPEN_READONLY)
+                if (wsOpenType == IWEnumAttemptFileOperation.IW_ATTEMPT_READONLY)
                 {
                     readOnly = true;
                 }
@@ -1019,7 +1019,7 @@ namespace weldaVo.Work.Integration.Objects
                 object loadOption = XlCorruptLoad.xlNormalLoad;
                 object openReadWrite = Type.Missing;
 
-                if (wsOpenType == IWEnumAttemptFileOperation.IW_OPEN_PROTECTEDVIEW)
+                if (wsOpenType == IWEnumAttemptFileOperation.IW_ATTEMPT_FILE_OPEN_PROTECTEDMODE)
                 {
                     pvWindows = NativeApplication.ProtectedViewWindows;
 

@@ -1,0 +1,9 @@
+namespace weldaVo.iwObjects
+{
+    /// <summary>The kinds of the agent's service intervals.</summary>
+    public enum WAgentServiceIntervalType
+    {
+        Response,
+        Delay
+    }
+}

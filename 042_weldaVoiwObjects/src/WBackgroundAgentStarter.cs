@@ -1,0 +1,7 @@
+namespace weldaVo.iwObjects
+{
+    /// <summary>Starts and stops the background agent process.</summary>
+    public static class WBackgroundAgentStarter
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace weldaVo.iwObjects
+{
+    /// <summary>One caption of a profile attribute or picker node.</summary>
+    public class WCaptionInfo
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace weldaVo.iwObjects
+{
+    /// <summary>Downloads the server's e-mail templates.</summary>
+    public class WEmailTemplateDownload
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace weldaVo.iwObjects
+{
+    /// <summary>The server events the add-ins react to.</summary>
+    public class WEvents
+    {
+    }
+}

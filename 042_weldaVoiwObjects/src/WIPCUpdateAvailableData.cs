@@ -1,0 +1,7 @@
+namespace weldaVo.iwObjects
+{
+    /// <summary>The update information the agent reads from the update service (update channels and products).</summary>
+    public class WIPCUpdateAvailableData
+    {
+    }
+}

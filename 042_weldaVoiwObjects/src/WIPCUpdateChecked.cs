@@ -1,0 +1,8 @@
+namespace weldaVo.iwObjects
+{
+    /// <summary>The message telling the update service that an update check ended.</summary>
+    public class WIPCUpdateChecked
+    {
+        public WIPCUpdateCheckedData Data { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace weldaVo.iwObjects
+{
+    /// <summary>Conversions of server values.</summary>
+    public static class WSConvert
+    {
+    }
+}
