@@ -6,5 +6,6 @@ namespace weldaVo.IWInterfaces
     public interface IWDocumentInteropContext
     {
         DateTime ContextExpiry { get; }
+        bool OpenThisVersion { get; }
     }
 }

@@ -7,5 +7,7 @@ namespace weldaVo.IWInterfaces
         bool Add(string server, IWEmailProfile[] profiles);
         void Remove(string server, IWEmailProfile[] profiles);
         void UpdateRetryCount(string server, IWEmailProfile[] profiles);
+        IWEmailProfile[] Select(string server, string database, int count);
+        void Remove(int retryCount);
     }
 }

@@ -9,5 +9,6 @@ namespace weldaVo.IWInterfaces
         bool Add(string server, string database, DateTime createDateFrom, DateTime createDateTo);
         void Remove(int sid);
         bool Update(int sid, DateTime from, DateTime to);
+        Tuple<int, DateTime, DateTime> Select(string server, string database);
     }
 }

@@ -6,6 +6,13 @@ namespace weldaVo.IWInterfaces
     public interface IWRestDocumentAgent
     {
         string ResponseAsJson { get; }
+        IWDocument CheckinDocument(IWDocument document, string filePath, string comment, bool keepCheckedOut);
+        bool CheckoutDocument(IWDocument document, IWCheckoutInfo checkoutInfo);
+        IWDocument CreateNewVersion(IWDocument document, string filePath, string comment, bool keepCheckedOut);
+        bool DownloadDocument(IWDocument document, string filePath);
+        bool UnlockDocument(IWDocument document);
+        bool UpdateDocumentCheckoutPath(IWDocument document, string checkoutPath);
+        bool UpdateDocumentHistory(IWDocument document, IWDocumentHistory[] history);
         IWDocument[] GetCheckedOutDocuments(Dictionary<string, string[]> filters);
         IWDocument GetDocument(IWObject document);
         IWCheckoutInfo GetDocumentCheckoutInfo(IWObject document);

@@ -5,6 +5,8 @@ namespace weldaVo.IWInterfaces
     {
         IWUser GetLoginUser();
         IWUser[] GetMyMattersUsers(string database, string userId);
+        IWUser GetUser(string userId);
+        IWUser GetUser(string userId, string database);
         IWUser[] LookupUsers(IWRestQuery query);
     }
 }

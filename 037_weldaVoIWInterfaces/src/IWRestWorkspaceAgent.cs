@@ -6,7 +6,7 @@ namespace weldaVo.IWInterfaces
     public interface IWRestWorkspaceAgent
     {
         string ResponseAsJson { get; }
-        IWObject[] GetCategoryChildren(string database, string categoryId, string userId, IWRestQuery query);
+        IWObject[] GetCategoryChildren(string database, string userId, string categoryId, IWRestQuery query);
         IWObject[] GetFolderChildren(string database, string folderId, Dictionary<string, object> filters, int limit, out bool overflow, List<string> profileFields, List<string> types);
         IWObject[] GetMyFavorites(string database, Dictionary<string, string[]> filters);
         IWObject[] GetMyFavoritesCategoryChildren(string database, string categoryId);

@@ -29,5 +29,11 @@ namespace weldaVo.IWInterfaces
         int GetFilingFolders(string strDatabase, string userid, out IWObjects filingflds, ref string strjson);
         int GetWorkspace(IWObject idObj, out IWWorkspace wks, ref string strjson);
         int SearchUserBySmtpAddress(string database, string userSmtpAddress, out List<IWUser> users, ref string strjson);
+        int LockDocument(IWObject doc, ref IWCheckoutInfo wDocCheckoutInfo, ref string strjson);
+        int DeleteDocumentLock(IWObject docObj, ref IWDocument updatedDoc, ref string strjson);
+        int GetDocumentFile(IWObject wDoc, string path, IWDocumentHistoryType hisoryType = IWDocumentHistoryType.DocumentActivity_Export);
+        int UpdateDocumentHistory(IWDocument doc, IWDocumentHistory docHist, ref string strjson);
+        int UpdateDocumentWithProfile(IWDocument docprofile, string uploadFilePath, string updateIdealFilePath, IWEnumFileLockOption lockOption, out IWDocument updatedDoc, ref string strjson);
+        int UploadAsNewVersion(IWObject docObj, IWDocument docprofile, string uploadFilePath, string newVerIdealPath, IWEnumFileLockOption lockOption, string auditComments, out IWDocument newVer, ref string strjson);
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using weldaVo.IWInterfaces;
+using weldaVo.Work.RestServices.WRestResponseContracts;
 
 namespace weldaVo.iwObjects
 {
@@ -44,6 +45,13 @@ namespace weldaVo.iwObjects
             {
                 UpdatePropertyByProfile(localDoc);
             }
+        }
+
+        /// <summary>A document from the profile a posted link carries, on the server with this name.</summary>
+        public WDocument(DocProfile profile, string serverName)
+            : this(Newtonsoft.Json.JsonConvert.SerializeObject(profile), null)
+        {
+            ServerName = serverName;
         }
 
         public static bool IsWellFormedIdString(string id, WDocumentIdKind kind)

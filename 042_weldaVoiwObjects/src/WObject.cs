@@ -22,6 +22,13 @@ namespace weldaVo.iwObjects
             Database = database;
         }
 
+        /// <summary>An object of the server with this name (a link's target).</summary>
+        public WObject(string database, string id, string serverName)
+            : this(database, id)
+        {
+            ServerName = serverName;
+        }
+
         /// <summary>The object an id names, with the library the id starts with.</summary>
         public static WObject FromID(string id) => new WObject(WIDManager.DatabaseOf(id), id);
 

@@ -1,7 +1,7 @@
 namespace weldaVo.iwObjects
 {
     /// <summary>The client's settings read from the options files (Office, file picker, …).</summary>
-    public static class WOptionsSettings
+    public static partial class WOptionsSettings
     {
     }
 }

@@ -21,6 +21,9 @@ namespace weldaVo.iwObjects
 
         public static WServerMgr Instance => _instance.Value;
 
+        /// <summary>The same manager, for the callers that look servers up by name or library.</summary>
+        public static WServerMgr InstanceEx => Instance;
+
         public IWWeldaVoServers AllServers
         {
             get
@@ -57,6 +60,44 @@ namespace weldaVo.iwObjects
                 return null;
             }
             return string.IsNullOrEmpty(wObject.ServerName) ? PreferredServer : AllServers.ItemByID(wObject.ServerName);
+        }
+
+        /// <summary>The server with this display name or host name (compared without case); null when none.</summary>
+        public IWWeldaVoServer GetServerByServerName(string serverName)
+        {
+            return string.IsNullOrEmpty(serverName) ? null : AllServers.ItemByID(serverName);
+        }
+
+        /// <summary>
+        /// The servers (of those given, else of all) that have the library; ambiguous when more
+        /// than one has it. A server's libraries are known once it is signed in.
+        /// </summary>
+        public IWWeldaVoServers GetServerByDatabase(string database, out bool isAmbiguous, IWWeldaVoServers servers = null)
+        {
+            var found = new WWeldaVoServers();
+            foreach (IWWeldaVoServer server in servers ?? AllServers)
+            {
+                if (!string.IsNullOrEmpty(database) && server.DatabaseExists(database))
+                {
+                    found.Add(server);
+                }
+            }
+            isAmbiguous = found.Count > 1;
+            return found;
+        }
+
+        /// <summary>
+        /// The server that has the library: the only one, else among several the one named (or,
+        /// failing that, the first); null when no server has it.
+        /// </summary>
+        public IWWeldaVoServer GetBestMatchedServer(string database, string serverName, out bool isAmbiguous)
+        {
+            IWWeldaVoServers found = GetServerByDatabase(database, out isAmbiguous);
+            if (found.Count == 0)
+            {
+                return null;
+            }
+            return GetServerByServerName(serverName) is IWWeldaVoServer named && named.DatabaseExists(database) ? named : found.Item(0);
         }
 
         private static WWeldaVoServers ReadServers()

@@ -21,6 +21,7 @@ namespace weldaVo.iwObjects
         private readonly object _lock = new object();
         private IiClientV2 _restService;
         private IWOptionKeys _sysConfigurations;
+        private IWRestAgency _restAgency;
 
         public WWeldaVoServer(string displayName, string url)
         {
@@ -145,7 +146,7 @@ namespace weldaVo.iwObjects
         /// <summary>File type mappings, downloaded with the server's configuration (not read here).</summary>
         public IWAppTypes TypesMapping => null;
 
-        /// <summary>The REST agents of the picker and commands (not part of this library).</summary>
-        public IWRestAgency RestAgency => null;
+        /// <summary>The REST agents of the picker and commands.</summary>
+        public IWRestAgency RestAgency => _restAgency ?? (_restAgency = new WRestAgency(this));
     }
 }

@@ -14,6 +14,8 @@ namespace weldaVo.iwObjects
 
         public static void Show(Exception ex, string source, string details, bool showDetails) => Show(ex?.Message, ex, source, details, showDetails);
 
+        public static void Show(Exception ex, string source) => Show(ex?.Message, ex, source, null, false);
+
         public static void Show(string message, Exception ex) => Show(message, ex, null, null, false);
 
         public static void Show(string message, Exception ex, string source) => Show(message, ex, source, null, false);

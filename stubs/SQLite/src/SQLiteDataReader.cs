@@ -30,6 +30,21 @@ namespace System.Data.SQLite
             return m_oReader.GetInt32(ordinal);
         }
 
+        public long GetInt64(int ordinal)
+        {
+            return m_oReader.GetInt64(ordinal);
+        }
+
+        public string GetString(int ordinal)
+        {
+            return m_oReader.GetString(ordinal);
+        }
+
+        public bool IsDBNull(int ordinal)
+        {
+            return m_oReader.IsDBNull(ordinal);
+        }
+
         public DateTime GetDateTime(int ordinal)
         {
             DateTime value = m_oReader.GetDateTime(ordinal);

@@ -3,7 +3,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
-using Com.weldaVo.iwObjects;
+using weldaVo.iwObjects;
 using weldaVo.Utilities;
 
 namespace Com.weldaVo.iwCommandUtilities

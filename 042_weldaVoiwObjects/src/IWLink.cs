@@ -1,0 +1,33 @@
+using System.Text;
+
+namespace weldaVo.iwObjects
+{
+    /// <summary>
+    /// An iwl link to a document version, "iwl:dms=server&amp;lib=library&amp;num=n&amp;ver=v", with the
+    /// command to run on it (verb), a suffix and a parameter appended when given. Values are
+    /// taken as they are: callers escape what needs escaping.
+    /// </summary>
+    public class IWLink
+    {
+        private readonly StringBuilder _link;
+
+        public IWLink(string serverName, string library, long number, long version)
+        {
+            _link = new StringBuilder(string.Format("iwl:dms={0}&lib={1}&num={2}&ver={3}", serverName, library, number, version));
+        }
+
+        public IWLink AppendCommand(string command) => Append("verb", command);
+
+        public IWLink AppendSuffix(string suffix) => Append("suffix", suffix);
+
+        public IWLink AppendParam(string param) => Append("param", param);
+
+        public override string ToString() => _link.ToString();
+
+        private IWLink Append(string key, string value)
+        {
+            _link.Append('&').Append(key).Append('=').Append(value);
+            return this;
+        }
+    }
+}

@@ -1,0 +1,120 @@
+using System;
+using System.IO;
+using System.IO.Pipes;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json;
+using weldaVo.Utilities;
+
+namespace weldaVo.iwObjects
+{
+    /// <summary>
+    /// Receives the messages sent to a named pipe (see <see cref="WIPCClient{T}"/>): one message
+    /// per connection, the message's assembly-qualified type name on the first line and its JSON
+    /// on the second; the server answers "1" once the message is handed to
+    /// <see cref="ReceivedMessage"/>. Only types derived from <see cref="WIPCMessageBase"/> are read.
+    /// </summary>
+    public class WIPCServer
+    {
+        private readonly object _lock = new object();
+        private Thread _thread;
+        private volatile bool _stopping;
+
+        public WIPCServer(string pipeName)
+        {
+            PipeName = pipeName;
+        }
+
+        public string PipeName { get; }
+
+        public event Action<WIPCMessageBase> ReceivedMessage;
+
+        public void Start()
+        {
+            lock (_lock)
+            {
+                if (_thread != null)
+                {
+                    return;
+                }
+                _stopping = false;
+                _thread = new Thread(Listen) { IsBackground = true, Name = PipeName };
+                _thread.Start();
+            }
+        }
+
+        /// <summary>Stops listening; a connection of its own wakes the waiting listener.</summary>
+        public void Stop()
+        {
+            Thread thread;
+            lock (_lock)
+            {
+                thread = _thread;
+                _thread = null;
+                _stopping = true;
+            }
+            if (thread == null)
+            {
+                return;
+            }
+            try
+            {
+                using (var wake = new NamedPipeClientStream(".", PipeName, PipeDirection.InOut))
+                {
+                    wake.Connect(500);
+                }
+            }
+            catch (Exception ex) when (ex is TimeoutException || ex is IOException)
+            {
+            }
+            thread.Join(2000);
+        }
+
+        private void Listen()
+        {
+            while (!_stopping)
+            {
+                try
+                {
+                    using (var pipe = new NamedPipeServerStream(PipeName, PipeDirection.InOut, 1))
+                    {
+                        pipe.WaitForConnection();
+                        if (_stopping)
+                        {
+                            return;
+                        }
+                        var reader = new StreamReader(pipe, Encoding.UTF8, false, 1024, true);
+                        WIPCMessageBase message = Read(reader.ReadLine(), reader.ReadLine());
+                        if (message != null)
+                        {
+                            ReceivedMessage?.Invoke(message);
+                        }
+                        var writer = new StreamWriter(pipe, new UTF8Encoding(false), 16, true);
+                        writer.WriteLine(message != null ? "1" : "0");
+                        writer.Flush();
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Log.Warn($"pipe '{PipeName}': {ex.Message}");
+                    if (!_stopping)
+                    {
+                        Thread.Sleep(200);
+                    }
+                }
+            }
+        }
+
+        /// <summary>The message of the type named; null for an unknown type or one that is no message.</summary>
+        internal static WIPCMessageBase Read(string typeName, string json)
+        {
+            Type type = string.IsNullOrEmpty(typeName) ? null : Type.GetType(typeName, false);
+            if (type == null || !typeof(WIPCMessageBase).IsAssignableFrom(type) || string.IsNullOrEmpty(json))
+            {
+                Log.Error($"ignored message of type '{typeName}'");
+                return null;
+            }
+            return (WIPCMessageBase)JsonConvert.DeserializeObject(json, type);
+        }
+    }
+}
