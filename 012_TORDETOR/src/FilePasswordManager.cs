@@ -2,6 +2,7 @@ using System;
 using System.IO;
 
 using weldaVo.Utilities;
+using TORVARO.Common;
 
 namespace TORDETOR
 {

@@ -4,8 +4,6 @@ using System.Globalization;
 
 using weldaVo.Utilities;
 using weldaVo.iwObjects;
-using weldaVo.iManEMM;
-using weldaVo.iManEMMCommonObjects;
 
 namespace TORDETOR
 {

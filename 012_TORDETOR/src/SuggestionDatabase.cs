@@ -46,7 +46,7 @@ namespace TORDETOR
                     {
                         // Migration runs before the path and passwords are read, so they refer to
                         // the migrated database.
-                        MigrationHelper.MigrateDatabaseIfNeeded(DatabaseType.Local, useSharedCondition:true);
+                        MigrationHelper.MigrateDatabaseIfNeeded(DatabaseType.Suggestion, useSharedCondition:true);
                         IPasswordManager oCredentialPasswordManager = CredentialPasswordManager.CreateInstance(this);
                         IPasswordManager oFilePasswordManager = FilePasswordManager.CreateInstance(this);
 
@@ -158,7 +158,7 @@ namespace TORDETOR
             }
         }
 
-        public override DatabaseType DbType { get; } = DatabaseType.Local;
+        public override DatabaseType DbType { get; } = DatabaseType.Suggestion;
 
         /// <summary>
         /// gets the DB query agent

@@ -28,7 +28,7 @@ namespace TORDETOR
                 {
                     // Migration runs before the path is checked, so a moved database is found at
                     // DBFilePath.
-                    MigrationHelper.MigrateDatabaseIfNeeded(DatabaseType.WCSDB, true);
+                    MigrationHelper.MigrateDatabaseIfNeeded(DatabaseType.WCS, true);
 
                     IPasswordManager credMgr = CredentialPasswordManager.CreateInstance(this);
                     IPasswordManager fileMgr = FilePasswordManager.CreateInstance(this);
@@ -189,7 +189,7 @@ namespace TORDETOR
         }
 
         protected override string DBFileName { get; } = WCS_DB_NAME;
-        public override DatabaseType DbType { get; } = DatabaseType.WCSDB;
+        public override DatabaseType DbType { get; } = DatabaseType.WCS;
         #endregion
     }
 

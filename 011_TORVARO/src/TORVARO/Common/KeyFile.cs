@@ -10,11 +10,20 @@ namespace TORVARO.Common
     {
         public static string DecryptAllText(DatabaseType dbType, bool useLowerCaseUserName)
         {
+            return DecryptAllText(GetFilePath(dbType), useLowerCaseUserName);
+        }
+
+        /// <summary>
+        /// The password kept in the key file at that path (a database's key file named after its
+        /// file); empty when missing, unreadable or invalid.
+        /// </summary>
+        public static string DecryptAllText(string KeyFilePath, bool useLowerCaseUserName = true)
+        {
             string credential_password = string.Empty;
 
             try
             {
-                credential_password = DeserializeKeyFile(dbType, useLowerCaseUserName);
+                credential_password = DeserializeKeyFile(KeyFilePath, useLowerCaseUserName);
 
                 if (!string.IsNullOrEmpty(credential_password))
                 {
@@ -49,11 +58,9 @@ namespace TORVARO.Common
             return DatabaseFile.GetFilePath(dbType)?.Replace(".sdf", ".key");
         }
 
-        private static string DeserializeKeyFile(DatabaseType dbType, bool useLowerCaseUserName)
+        private static string DeserializeKeyFile(string KeyFilePath, bool useLowerCaseUserName)
         {
             string key_password = string.Empty;
-
-            string KeyFilePath = GetFilePath(dbType);
 
             if (VelveMexFile.Exists(KeyFilePath))
             {
@@ -85,11 +92,14 @@ namespace TORVARO.Common
         //Writes db password in the key file
         public static void WriteEncrypted(string strDBPassword, DatabaseType dbType)
         {
+            WriteEncrypted(strDBPassword, GetFilePath(dbType));
+        }
+
+        //Writes db password in the key file at that path
+        public static void WriteEncrypted(string strDBPassword, string keyFilePath)
+        {
             try
             {
-
-                string keyFilePath = GetFilePath(dbType);
-      
 
                 if (VelveMexFile.Exists(keyFilePath))
                 {
