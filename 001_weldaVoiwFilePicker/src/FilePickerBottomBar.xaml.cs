@@ -16,7 +16,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Media;
-using WsTools;
 using File = System.IO.File;
 
 namespace weldaVo.iwFilePicker

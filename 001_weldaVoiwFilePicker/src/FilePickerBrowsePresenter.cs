@@ -56,7 +56,7 @@ namespace weldaVo.iwFilePicker
         }
 
         public IWEnumObjectSelectionType SelectableWObjectType 
-        {  get { return AllowedSelectionTypes.ConverFromWsTypes();} set { AllowedSelectionTypes = value.ConvertToWsTypes(); }
+        {  get { return FilePickerDataServiceBase.ConverFromWsTypes(AllowedSelectionTypes);} set { AllowedSelectionTypes = FilePickerDataServiceBase.ConvertToWsTypes(value); }
         }
 
         public ArrayList BrowseTypeFilters { get; set; }

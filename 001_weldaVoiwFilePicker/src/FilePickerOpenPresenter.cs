@@ -45,7 +45,7 @@ namespace weldaVo.iwFilePicker
             Caption = LocalizableResources.OP_OPEN;
             var action = new WAction(Caption);
             var actions = new WActions {action};
-            SetActions(actions);
+            SetActions(actions, false);
             // The single Open action is both the only action offered and the selected one.
             SetAction(action);
         }
@@ -118,7 +118,7 @@ namespace weldaVo.iwFilePicker
         /// "Item Opened" event. A false result is tracked as cancelled, while a null result is
         /// neither tracked nor remembered.
         /// </summary>
-        public override bool? ShowDialog(IntPtr parent)
+        public override bool? ShowDialog(nint parent)
         {
             var result = base.ShowDialog(parent);
             if (result == false)

@@ -41,7 +41,7 @@ using weldaVo.iwFilePicker.Analytics;
 using ImageConverter = weldaVo.iwFilePicker.Common.ImageConverter;
 namespace weldaVo.iwFilePicker
 {
-    public class FilePickerPresenter : IFilePickerPresenter, IFiwFilePicker, IDisposable, IFilePickerAnalytic
+    public class FilePickerPresenter : IFilePickerPresenter, Work.Tools.IFiwFilePicker, IDisposable, IFilePickerAnalytic
     {
         #region Constructor
 
@@ -1240,7 +1240,7 @@ namespace weldaVo.iwFilePicker
                 return null;
             try
             {
-                return WObject.FromID(BrowseStartingLocation, ActiveServer.Display_name);
+                return iwObjects.WObject.FromID(BrowseStartingLocation, ActiveServer.Display_name);
             }
             catch
             {

@@ -21,7 +21,7 @@ namespace weldaVo.iwFilePicker
     /// Save-side presenter that keeps the document profile, save name and type filters on the
     /// bottom bar presenter and returns the new profile as JSON.
     /// </summary>
-    public class FilePickerSavePresenter : FilePickerPresenter, IFilePickerSavePresenter
+    public class FilePickerSavePresenter : FilePickerPresenter, IFilePickerSavePresenter, IFiwFilePickerSave
     {
         /// <summary>
         /// Factory hook; a loaded plugin takes precedence, and this presenter is built only when
@@ -181,13 +181,13 @@ namespace weldaVo.iwFilePicker
         /// <summary>
         /// Null when the current object is not a folder or there is no current item.
         /// </summary>
-        public WObject SaveLocation => new WObject(WebFormJson.GetFolderAsJson(ToolbarPresenter.Current?.WObject as IWFolder));
+        public WPickerData.WObject SaveLocation => new WPickerData.WObject(WebFormJson.GetFolderAsJson(ToolbarPresenter.Current?.WObject as IWFolder));
 
         /// <summary>
         /// Builds the profile again on each read, which also rewrites name, type and location on
         /// Document.
         /// </summary>
-        public WObject NewDocument => new WObject(ReturnedProfile);
+        public WPickerData.WObject NewDocument => new WPickerData.WObject(ReturnedProfile);
 
         public WObjectPermissions NewDocumentPermissions { get; }
 
@@ -209,7 +209,7 @@ namespace weldaVo.iwFilePicker
         {
             get
             {
-                var result = new WObjects();
+                var result = new iwObjects.WObjects();
                 // Empty list unless a folder is current; shortcuts are replaced by their target.
                 if (!(ToolbarPresenter.Current?.WObject is IWFolder folder)) return result;
                 if (FilePickerDataServiceBase.IsShortcut(folder))
@@ -266,7 +266,7 @@ namespace weldaVo.iwFilePicker
                 // Offline virtual documents start in the workspace named by their parent ID.
                 if (Document?.IsOfflineVirtual ?? false)
                 {
-                    WObject parentWObject = new WObject(Document.Database, Document.Parent_ID);
+                    var parentWObject = new iwObjects.WObject(Document.Database, Document.Parent_ID);
                     IWWorkspace workspace = ActiveServer.RestAgency.WorkspaceAgent.GetWorkspaceProperties(parentWObject);
                     IFilePickerContainer parent = workspace is null ? defaultContainer : new CFilePickerWorkspace(ActiveServer, workspace);
                     return SetWSaveTypeFilters(parent);

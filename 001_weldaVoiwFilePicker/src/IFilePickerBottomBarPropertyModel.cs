@@ -12,7 +12,7 @@ namespace weldaVo.iwFilePicker
     {
         WSProfileAttributeID ProfileAttributeId { get; set; }
 
-        object WObject { get; set; }
+        IWObject WObject { get; set; }
 
         Control PropertyControl { get; set; }
 

@@ -11,6 +11,8 @@ namespace weldaVo.iwFilePicker
 
         event CancelEventHandler Closing;
 
+        event System.EventHandler<Common.LookupEventArgs> LookUp;
+
         // Methods
         bool? ShowDialog(object owner);
         /// <summary>

@@ -406,7 +406,7 @@ namespace Com.weldaVo.iwCommandUtilities
                     {
                         // An empty id removes the stored tab; registry errors, including a missing
                         // value, are logged and not thrown to the caller.
-                        defaultkey.DeleteValue("DefaultRibbonTab");
+                        defaultkey.DeleteValue("DefaultRibbonTab", true);
                         return;
                     }
                     defaultkey.SetValue("DefaultRibbonTab", ribbonId);

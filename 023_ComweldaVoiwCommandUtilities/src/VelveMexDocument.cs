@@ -601,7 +601,7 @@ namespace Com.weldaVo.iwCommandUtilities
             // empty set.
             permissions.Clear();
 
-            IWDocumentSecurity security = Server.RestAgency.DocumentAgent.GetDocumentSecurity(_wdoc);
+            IWSecurity security = Server.RestAgency.DocumentAgent.GetDocumentSecurity(_wdoc);
             if ((security == null) || (!security.ACLs.Any()))
             {
                 Log.Error("failed to get document security, id: " + _wdoc.ID);

@@ -506,12 +506,12 @@ namespace Com.weldaVo.iwCommandUtilities
                         stream.Stat(out ComTypes.STATSTG stats, 1);
 
                         // Only the low 32 bits of the stream size are used. Example: a size of 20
-                        // gives lowPart 20 and a 21-byte buffer, which is decoded as UTF-16.
+                        // gives lowPart 20 and a 20-byte buffer, which is decoded as UTF-16.
                         long results = stats.cbSize;
                         long highPart = (results >> 32) << 32;
                         int lowPart = (int)(results - highPart);
                         IntPtr finalResults = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(int)));
-                        int size = lowPart + 1;
+                        int size = lowPart;
                         byte[] contents = new byte[size];
                         stream.Read(contents, contents.Length, finalResults);
                         link = System.Text.Encoding.Unicode.GetString(contents);

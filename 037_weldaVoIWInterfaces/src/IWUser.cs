@@ -5,7 +5,7 @@ namespace weldaVo.IWInterfaces
     {
         bool allow_logon { get; }
         string email { get; }
-        string full_name { get; }
+        string full_name { get; set; }
         string id { get; }
         bool is_external { get; }
         string preferred_database { get; set; }

@@ -1,3 +1,4 @@
+using System;
 using weldaVo.IWInterfaces;
 
 namespace weldaVo.iwObjects
@@ -19,5 +20,8 @@ namespace weldaVo.iwObjects
         public string GetLabelByID(IWEnumCaptionID id, string defaultCaption) => defaultCaption;
 
         public string GetLabelByID(string id, string defaultCaption) => defaultCaption;
+
+        /// <summary>The caption id named like the attribute, if there is one.</summary>
+        public IWEnumCaptionID? GetCaptionId(WSProfileAttributeID id) => Enum.TryParse(id.ToString(), out IWEnumCaptionID captionId) ? captionId : (IWEnumCaptionID?)null;
     }
 }

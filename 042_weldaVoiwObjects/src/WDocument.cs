@@ -81,6 +81,10 @@ namespace weldaVo.iwObjects
 
         public string Custom2 { get => Profile.Text("custom2"); set => Profile["custom2"] = value; }
 
+        public string Custom13 { get => Profile.Text("custom13"); set => Profile["custom13"] = value; }
+
+        public string Custom14 { get => Profile.Text("custom14"); set => Profile["custom14"] = value; }
+
         public string DefaultSecurity { get => Profile.Text("default_security"); set => Profile["default_security"] = value; }
 
         public IWACLs documentSecurity { get; set; }

@@ -1,7 +1,7 @@
 namespace weldaVo.iwObjects
 {
     /// <summary>Process-wide factories and feature checkpoints of the client.</summary>
-    public static class WGlobals
+    public static partial class WGlobals
     {
     }
 }

@@ -3,5 +3,6 @@ namespace weldaVo.iwObjects
     /// <summary>The update information the agent reads from the update service (update channels and products).</summary>
     public class WIPCUpdateAvailableData
     {
+        public WIPCUpdateChannels UpdateChannels { get; set; }
     }
 }

@@ -32,6 +32,9 @@ namespace weldaVo.iwObjects
         /// <summary>The object an id names, with the library the id starts with.</summary>
         public static WObject FromID(string id) => new WObject(WIDManager.DatabaseOf(id), id);
 
+        /// <summary>The object an id names on the given server.</summary>
+        public static WObject FromID(string id, string serverName) => new WObject(WIDManager.DatabaseOf(id), id) { ServerName = serverName };
+
         public static bool IsWellFormedIdString(string id, WObjectIdKind kind)
         {
             return id != null && kind == WObjectIdKind.DocumentVersion && Regex.IsMatch(id, @"^[^!\s]+![0-9]+\.[0-9]+$");

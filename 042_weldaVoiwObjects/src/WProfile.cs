@@ -23,7 +23,7 @@ namespace weldaVo.iwObjects
             { "emailbcc", "bcc" }, { "emailcc", "cc" }, { "emailfrom", "from" }, { "emailto", "to" }, { "emailreceiveddate", "receiveddate" }, { "emailsendtime", "sentdate" }
         };
 
-        private static readonly string[] Prefixes = { "imProfile", "WS_ATTR_", "eWSProfAttr" };
+        private static readonly string[] Prefixes = { "imProfile", "WS_ATTR_", "eWSProfAttr", "kAttrID" };
 
         private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
         private readonly HashSet<string> _changed = new HashSet<string>();

@@ -1,6 +1,5 @@
 using weldaVo.iwFilePicker.AddRemoveColumn;
 using weldaVo.iwFilePicker.Common;
-using weldaVo.iwFilePicker.Common.SupportClass;
 using weldaVo.iwFilePicker.DataGrid;
 using weldaVo.iwFilePicker.DataGrid.Models;
 using weldaVo.iwFilePicker.DataService;

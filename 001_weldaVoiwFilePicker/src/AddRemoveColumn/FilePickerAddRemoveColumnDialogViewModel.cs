@@ -266,7 +266,7 @@ namespace weldaVo.iwFilePicker.AddRemoveColumn
         get
         {
           var captionInfo = new weldaVo.iwObjects.WCaptionInfos();
-          var segmentGridColumn = new weldaVo.iwFilePicker.DataGrid.Models.SegmentGridColumnModel(
+          var segmentGridColumn = new weldaVo.iwFilePicker.Common.SegmentGridColumnModel(
             new FilePickerDataGridColumnModel() { ColumnId = ColumnId.ToString() }, GridConfigurationId);
 
           //In Server Selection screen, server name and database name doesn't have caption id, it will return null

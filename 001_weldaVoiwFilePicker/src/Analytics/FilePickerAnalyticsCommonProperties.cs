@@ -1,5 +1,3 @@
-using weldaVo.iwFilePicker.PickerControlWorklist;
-using weldaVo.iwFilePicker.PickerControlMain;
 using weldaVo.iwFilePicker.SearchPanel;
 using weldaVo.iwFilePicker.FilterMenu;
 using weldaVo.IWInterfaces;

@@ -114,7 +114,7 @@ namespace weldaVo.iwFilePicker.Common
 
         static bool IsDocumentSearch(SearchType searchType)
         {
-            if (searchType == SearchType.Search || 
+            if (searchType == SearchType.Documents || 
                 searchType == SearchType.Emails ||
                 searchType == SearchType.Docs_And_Emails) 
                 return true;

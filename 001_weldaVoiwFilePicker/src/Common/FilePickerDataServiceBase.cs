@@ -14,7 +14,6 @@ using weldaVo.iwFilePicker.DataService;
 using weldaVo.iwFilePicker.FilterMenu;
 using weldaVo.iwFilePicker.SearchPanel;
 using weldaVo.iwFilePicker.WObjectWrappers;
-using weldaVo.velveMexSite.Auditing;
 using weldaVo.iwObjects;
 using weldaVo.IWInterfaces;
 using weldaVo.Utilities;
@@ -1068,17 +1067,17 @@ namespace weldaVo.iwFilePicker.Common
                 binding.StringFormat = "N0";
 
                 //if Workspace/Document number or version number then show the number with two decimals
-                if (attrId == $"{eiManWorkAreaID}" || 
-                    attrId == $"{eiManDocNum}" ||
-                    attrId == $"{eiManVerNum}" ||
-                    attrId == $"{eiSubtabOrder}")
+                if (attrId == $"{imProfileWorkspaceID}" || 
+                    attrId == $"{imProfileDocNum}" ||
+                    attrId == $"{imProfileVersion}" ||
+                    attrId == "eiSubtabOrder")
                 {
                     //Ex: 8.00
                     binding.StringFormat = "N2";
                 }
 
                 //if document size is the attribute then show the size in semantic
-                if (attrId != $"{eiManFileSize}" ||
+                if (attrId != $"{imProfileSize}" ||
                     !(binding is Binding))
                     return;
 

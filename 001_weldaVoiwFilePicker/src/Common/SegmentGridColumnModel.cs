@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using weldaVo.iwFilePicker.AddRemoveColumn;
 using weldaVo.iwFilePicker.DataGrid.Models;
+using weldaVo.iwFilePicker.DataGrid;
 
 namespace weldaVo.iwFilePicker.Common
 {

@@ -32,13 +32,13 @@ namespace weldaVo.iwFilePicker.DataGrid
             WObject = _oDoc;
         }
 
-        public bool CheckedOut { get { return _oDoc.IsCheckedOut; } }
+        public bool CheckedOut { get { return _oDoc.IsCheckedOut; } set { _oDoc.IsCheckedOut = value; } }
         /// <summary>
         /// VersionNumber is narrowed to int.
         /// </summary>
-        public int Version { get { return (int)_oDoc.VersionNumber; } }
-        public long FileSize { get { return _oDoc.Size; } }
-        public long DocumentNumber { get { return _oDoc.DocNum; } }
+        public int Version { get { return (int)_oDoc.VersionNumber; } set { _oDoc.VersionNumber = value; } }
+        public long FileSize { get { return _oDoc.Size; } set { _oDoc.Size = value; } }
+        public long DocumentNumber { get { return _oDoc.DocNum; } set { _oDoc.DocNum = value; } }
 
         public override string Name { get { return _oDoc.Description; } }
         public override string ImageKey
@@ -57,8 +57,8 @@ namespace weldaVo.iwFilePicker.DataGrid
         public override DateTime? CreatedDate { get { return _oDoc.CreateDate == DateTime.MinValue.ToUniversalTime() ? (DateTime?)null : _oDoc.CreateDate; } }
         public override DateTime ModifiedDate { get { return _oDoc.FileModifyDate; } }
 
-        public bool IsDeclared { get { return _oDoc.Is_Declared; } }
-        public bool IsArchived { get { return _oDoc.Is_Archived; } }
+        public bool IsDeclared { get { return _oDoc.Is_Declared; } set { _oDoc.Is_Declared = value; } }
+        public bool IsArchived { get { return _oDoc.Is_Archived; } set { _oDoc.Is_Archived = value; } }
         public bool IsExternal
         {
             get
@@ -68,6 +68,7 @@ namespace weldaVo.iwFilePicker.DataGrid
                 // and throws if it is any other type.
                 return attributeValue != null && (bool)attributeValue;
             }
+            set { _oDoc.SetAttributeByID(WSProfileAttributeID.imProfileIsExternal, value); }
         }
 
         public string WorkspaceId { get { return _oDoc.workspace_id; } }

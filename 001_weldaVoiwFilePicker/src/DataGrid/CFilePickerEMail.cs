@@ -25,10 +25,10 @@ namespace weldaVo.iwFilePicker.DataGrid
 
         #region Document
 
-        public bool CheckedOut { get { return _oEMail.IsCheckedOut; } }
-        public int Version { get { return (int)_oEMail.VersionNumber; } }
-        public long FileSize { get { return _oEMail.Size; } }
-        public long DocumentNumber { get { return _oEMail.DocNum; } }
+        public bool CheckedOut { get { return _oEMail.IsCheckedOut; } set { _oEMail.IsCheckedOut = value; } }
+        public int Version { get { return (int)_oEMail.VersionNumber; } set { _oEMail.VersionNumber = value; } }
+        public long FileSize { get { return _oEMail.Size; } set { _oEMail.Size = value; } }
+        public long DocumentNumber { get { return _oEMail.DocNum; } set { _oEMail.DocNum = value; } }
 
         /// <summary>
         /// The subject falls back to Description only when it is null. An empty subject is returned
@@ -46,13 +46,13 @@ namespace weldaVo.iwFilePicker.DataGrid
         public override DateTime? CreatedDate { get { return _oEMail.CreateDate; } }
         public override DateTime ModifiedDate { get { return _oEMail.EditDate; } }
 
-        public DateTime ReceivedDate { get { return _oEMail.ReceiveDate; } }
-        public DateTime SentDate { get { return _oEMail.SentDate; } }
+        public DateTime ReceivedDate { get { return _oEMail.ReceiveDate; } set { } }
+        public DateTime SentDate { get { return _oEMail.SentDate; } set { } }
 
-        public string From { get { return _oEMail.From; } }
-        public string To { get { return _oEMail.To; } }
-        public string CC { get { return _oEMail.CC; } }
-        public string BCC { get { return _oEMail.BCC; } }
+        public string From { get { return _oEMail.From; } set { } }
+        public string To { get { return _oEMail.To; } set { } }
+        public string CC { get { return _oEMail.CC; } set { } }
+        public string BCC { get { return _oEMail.BCC; } set { } }
         /// <summary>
         /// A missing workspace gives empty strings rather than null.
         /// </summary>
@@ -64,9 +64,9 @@ namespace weldaVo.iwFilePicker.DataGrid
         /// <summary>
         /// E-mail items are never reported as declared, archived or external.
         /// </summary>
-        public bool IsDeclared { get { return false; } }
-        public bool IsArchived { get { return false; } }
-        public bool IsExternal { get { return false; } }
+        public bool IsDeclared { get { return false; } set { } }
+        public bool IsArchived { get { return false; } set { } }
+        public bool IsExternal { get { return false; } set { } }
         /// <summary>
         /// "EML" in any letter case maps to the EML icon, and every other value, including null,
         /// maps to the MSG icon. CFilePickerDocument also uses this mapping for e-mail-typed
@@ -84,7 +84,7 @@ namespace weldaVo.iwFilePicker.DataGrid
 
         #region Email
 
-        public string Subject { get { return _oEMail.Subject; } }
+        public string Subject { get { return _oEMail.Subject; } set { } }
 
 
         #endregion

@@ -5,19 +5,13 @@ using System.Linq;
 using System.Windows;
 
 using weldaVo.Common.Properties;
-using weldaVo.IWControls.DataGridControl;
 using weldaVo.IWInterfaces;
 using weldaVo.iwFilePicker.FilterMenu;
 using weldaVo.iwFilePicker.WObjectWrappers;
 using weldaVo.iwFilePicker.Common;
-using weldaVo.iwForms.iwImaging;
 using weldaVo.iwObjects;
-using weldaVo.iWProcessing;
-using weldaVo.iWProcessing.BulkProcessor.IWBulkProcessor;
 using weldaVo.Utilities;
-using WPFPreviewHandlerHost.Utils;
 
-using CustomControls;
 using System.Windows.Input;
 using System.Web;
 namespace weldaVo.iwFilePicker.DataGrid

@@ -1,5 +1,4 @@
 using System;
-using weldaVo.IWControls.DataGridControl;
 using weldaVo.IWInterfaces;
 using weldaVo.iwObjects;
 

@@ -2,7 +2,6 @@ using weldaVo.IWInterfaces;
 using weldaVo.iwFilePicker.Common;
 using weldaVo.iwFilePicker.DataService;
 using weldaVo.iwFilePicker.FilterMenu;
-using weldaVo.iwFilePicker.Interface;
 using weldaVo.iwFilePicker.SearchPanel;
 using System;
 using System.Collections.Generic;
@@ -46,6 +45,7 @@ namespace weldaVo.iwFilePicker.DataGrid
         /// it removes columns from nh and returns that same set.
         /// </summary>
         private HashSet<string> GetSupportedColumns(SearchItem searchItem) {
+            var nh = FilterableColumns;
             if (searchItem != null && searchItem.SearchType == SearchType.Emails) {
                 nh.Remove("type");
                 // Email results carry no file type, so the FileType default filter goes too; if
@@ -77,7 +77,7 @@ namespace weldaVo.iwFilePicker.DataGrid
                 // Only keys with a non-empty value from the parsed search text become query
                 // filters; "x:" with nothing after it adds no filter.
                 Dictionary<string, object> Profile_filter = nameValueCollection.AllKeys.Where(key => !string.IsNullOrEmpty(nameValueCollection[key])).ToDictionary(key=>key,key=>(object)nameValueCollection[key]);
-                if (SearchItem.SearchType == SearchType.Docs)
+                if (SearchItem.SearchType == SearchType.Documents)
                     Profile_filter.Add("exclude_emails", true);
                 if (SearchItem.SearchType == SearchType.Emails)
                     Profile_filter.Add("email_only", true);

@@ -1,7 +1,6 @@
 using weldaVo.IWInterfaces;
 using weldaVo.iwFilePicker.Common;
 using weldaVo.iwFilePicker.DataService;
-using weldaVo.iwFilePicker.Interface;
 using weldaVo.iwFilePicker.SearchPanel;
 using weldaVo.iwFilePicker.WObjectWrappers;
 using weldaVo.iwObjects;

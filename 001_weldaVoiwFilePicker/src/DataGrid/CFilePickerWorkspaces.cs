@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using weldaVo.IWInterfaces;
-using weldaVo.iwFilePicker.Interface;
 using weldaVo.iwObjects;
 using weldaVo.iwFilePicker.SearchPanel;
 using weldaVo.iwFilePicker.Common;

@@ -6,6 +6,7 @@ using System.IO;
 using System.Xml;
 using System.Xml.XPath;
 using weldaVo.Utilities;
+using weldaVo.iwFilePicker.Common;
 
 #endregion
 

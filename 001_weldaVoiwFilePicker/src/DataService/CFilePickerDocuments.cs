@@ -7,7 +7,6 @@ using weldaVo.IWInterfaces;
 using weldaVo.iwFilePicker.Common;
 using weldaVo.iwFilePicker.DataGrid;
 using weldaVo.iwFilePicker.SearchPanel;
-using weldaVo.iwCommandUtilities;
 
 namespace weldaVo.iwFilePicker.DataService
 {

@@ -26,7 +26,7 @@ namespace weldaVo.iwFilePicker.DataService
         /// The empty search item with no workspace types makes the base class list recent folders
         /// rather than run a search.
         /// </summary>
-        public CFilePickerRecentFolders(IWWeldaVoServer serverInstance, int nFolderType, bool bRecent, string parentId = null) : 
+        public CFilePickerRecentFolders(IWWeldaVoServer serverInstance, int nFolderType, bool bRecent = true, string parentId = null) : 
             base(new FolderConstructorParameters() { WeldaVoServer = serverInstance, FolderType = nFolderType, Recent = bRecent, ParentId = parentId , SearchItem = new SearchItem(SearchType.None, string.Empty){ContainerWSTypes = 0}})
         {
             IsAQuickLink = true;

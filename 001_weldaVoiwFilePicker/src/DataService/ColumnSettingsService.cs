@@ -243,7 +243,7 @@ namespace weldaVo.iwFilePicker.DataService
             return containerColumn;
         }
 
-        private static string GetContainerType(IFilePickerContainer oContainer)
+        internal static string GetContainerType(IFilePickerContainer oContainer)
         {
             if (oContainer is null)
             {

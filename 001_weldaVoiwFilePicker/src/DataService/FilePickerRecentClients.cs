@@ -1,6 +1,7 @@
 using weldaVo.iwFilePicker.DataGrid;
 using weldaVo.iwFilePicker.DataService.ConstructorParameters;
 using weldaVo.IWInterfaces;
+using weldaVo.iwFilePicker.Common;
 using System.Collections.Generic;
 
 namespace weldaVo.iwFilePicker.DataService

@@ -62,7 +62,7 @@ namespace weldaVo.iwFilePicker.FilterMenu
             if (!(cbox.DataContext is FilterMenuItemViewModel viewModel))
                 return;
 
-            FilterMenuItemViewModel rootFilterViewModel = viewModel.GetRootViewModel();
+            FilterMenuItemViewModel rootFilterViewModel = FilterFunctions.GetRootViewModel(viewModel);
             // Text whose format does not fit the root filter's data type is wiped instead of being
             // sent to the server search.
             if (FilterFunctions.ValidFilterDataType(rootFilterViewModel.FilterDataType, cbox.Text))

@@ -1,6 +1,5 @@
 using System;
 using weldaVo.IWInterfaces;
-using weldaVo.IWObjects.Folders;
 
 namespace weldaVo.iwFilePicker.FilterMenu
 {

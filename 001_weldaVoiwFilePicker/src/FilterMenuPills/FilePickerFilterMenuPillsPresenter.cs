@@ -314,7 +314,7 @@ namespace weldaVo.iwFilePicker.FilterMenuPills
             Filters = GetPillsFilters(rootFilterViewModel.Filters),
             AutomationId = rootFilterViewModel.AutomationId,
             AutomationHelptext = rootFilterViewModel.AutomationHelpText,
-            FilterContainerType = selectedFilter.Count == 1 ? selectedFilter[0].FilterContainerType : FilterContainerType.Normal
+            FilterContainerType = selectedFilter.Count == 1 ? selectedFilter[0].FilterContainerType : FilterContainerType.None
           };
           tempCollection.Add(pillsVM);
         }

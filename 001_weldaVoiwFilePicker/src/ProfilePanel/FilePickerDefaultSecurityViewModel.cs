@@ -1,5 +1,4 @@
 using weldaVo.iwFilePicker.Common;
-using weldaVo.iwFilePicker.Filter;
 
 namespace weldaVo.iwFilePicker.ProfilePanel
 {

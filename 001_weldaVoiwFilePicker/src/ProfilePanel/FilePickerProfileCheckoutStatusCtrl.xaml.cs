@@ -1,9 +1,6 @@
-using weldaVo.WPFControls;
-using iwObjects;
 using System.Windows.Controls;
 using System;
 using System.Windows.Automation;
-using Res = weldaVo.iwFilePicker.Resource.ResourcesExternal;
 namespace weldaVo.iwFilePicker.ProfilePanel
 {
     public partial class FilePickerProfileCheckoutStatusCtrl : UserControl, IFilePickerCtrl

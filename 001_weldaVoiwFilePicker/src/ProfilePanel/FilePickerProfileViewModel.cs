@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Collections;
 using System.Collections.ObjectModel;
 using weldaVo.iwFilePicker.Common;
-using weldaVo.iwFilePicker.Filter;
 using weldaVo.IWInterfaces;
 
 namespace weldaVo.iwFilePicker.ProfilePanel

@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
-using weldaVo.iwFilePicker.ViewModel_s;
-using weldaVo.WPF.Controls;
 using Action = System.Action;
 
 namespace weldaVo.iwFilePicker.ProfilePanel

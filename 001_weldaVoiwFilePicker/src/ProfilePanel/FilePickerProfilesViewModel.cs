@@ -1,7 +1,5 @@
 using weldaVo.IWInterfaces;
-using weldaVo.iwFilePicker.Filter;
 using weldaVo.iwFilePicker.Common;
-using weldaVo.iwFilePicker.Section;
 
 namespace weldaVo.iwFilePicker.ProfilePanel
 {

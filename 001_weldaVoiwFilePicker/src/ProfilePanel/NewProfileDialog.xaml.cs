@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using weldaVo.Common.Resources;
 using weldaVo.iwFilePicker.Common;
 using weldaVo.iwFilePicker.ErrorBar;
 using weldaVo.iwFilePicker.SecurityPanel;

@@ -1,6 +1,5 @@
 using weldaVo.IWInterfaces;
 using weldaVo.iwFilePicker.Common;
-using weldaVo.iwFilePicker.Filter;
 
 namespace weldaVo.iwFilePicker.ProfilePanel
 {

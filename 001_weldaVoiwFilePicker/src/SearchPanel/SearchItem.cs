@@ -7,7 +7,6 @@ using weldaVo.iwFilePicker.ToolBar.Models;
 using weldaVo.iwFilePicker.TabBar;
 using weldaVo.iwFilePicker.ToolBar;
 using weldaVo.iwFilePicker.Common;
-using weldaVo.iwFilePicker.Utilities;
 
 namespace weldaVo.iwFilePicker.SearchPanel
 {
@@ -128,7 +127,7 @@ namespace weldaVo.iwFilePicker.SearchPanel
         #endregion
 
         #region Class Constructor
-        public SearchItem(SearchType searchType, string searchText)
+        public SearchItem(SearchType searchType, string searchText = "")
         {
             // The keyword table must be built before SearchText is read, because its getter
             // matches prefixes against it.

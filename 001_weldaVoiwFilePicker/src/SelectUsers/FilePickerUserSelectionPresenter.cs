@@ -8,8 +8,8 @@ using System.Windows.Data;
 using weldaVo.Common.Properties;
 using weldaVo.IWInterfaces;
 using weldaVo.iwFilePicker.Common;
-using weldaVo.Work.RestServices;
-using IWLib.Controls;
+using weldaVo.iwFilePicker.DataService;
+using weldaVo.iwObjects;
 
 namespace weldaVo.iwFilePicker.SelectUsers
 {

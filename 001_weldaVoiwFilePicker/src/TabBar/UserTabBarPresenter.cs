@@ -9,8 +9,8 @@ using System.Collections.Generic;
 using weldaVo.iwFilePicker.SelectUsers;
 using System.Windows.Input;
 using System.Linq;
-using weldaVo.Work.RestServices;
 using weldaVo.Utilities;
+using weldaVo.iwObjects;
 
 namespace weldaVo.iwFilePicker.TabBar
 {

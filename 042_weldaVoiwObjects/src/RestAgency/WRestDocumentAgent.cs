@@ -92,7 +92,7 @@ namespace weldaVo.iwObjects
         public bool UnlockDocument(IWDocument document)
         {
             string json = null;
-            IWDocument updated = null;
+            IWDocument updated = document;
             int result = Server.RestService.DeleteDocumentLock(document, ref updated, ref json);
             Record(result, json, result == 0);
             return result == 0;

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using weldaVo.iwFilePicker.Spinner;
 using lordeTo.Buttons;
-using lordeTo.FilterControls;
 using lordeTo.TextBox;
 
 namespace weldaVo.iwFilePicker.AdvancedSearch.Controls

@@ -31,7 +31,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Models
         public WSProfileAttributeID ProfileAttributeId { get; set; }
         
         //Object reference, used when saving files with attribute
-        public object WObject { get; set; } = null;
+        public IWObject WObject { get; set; } = null;
 
         //Control Properties
         public Control PropertyControl { get; set; } = null;

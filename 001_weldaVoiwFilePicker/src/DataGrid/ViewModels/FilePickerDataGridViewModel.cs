@@ -4,8 +4,6 @@ using weldaVo.iwFilePicker.DataGrid.Models;
 using weldaVo.iwFilePicker.SearchPanel;
 using weldaVo.iwFilePicker.TabBar;
 using weldaVo.iwFilePicker.ToolBar.ViewModels;
-using weldaVo.iwFilePicker.WindowMessage;
-using weldaVo.iwFilePicker.WindowMessage.ViewModels;
 using weldaVo.IWInterfaces;
 using weldaVo.iwObjects;
 using System;
@@ -20,9 +18,7 @@ using System.Reflection;
 using System.Collections.ObjectModel;
 
 using weldaVo.iwFilePicker.DataGrid.Models;
-using weldaVo.iwFilePicker.DataGrid.Common;
 using weldaVo.iwFilePicker.Common;
-using weldaVo.iwFilePicker.DataGridColumn.Models;
 using weldaVo.iwFilePicker.TabBar;
 using weldaVo.iwFilePicker.ToolBar.ViewModels;
 using System.Windows.Data;

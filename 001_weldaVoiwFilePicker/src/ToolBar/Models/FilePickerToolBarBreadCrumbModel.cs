@@ -32,8 +32,6 @@ namespace weldaVo.iwFilePicker.ToolBar.Models
                 {
                     case IFilePickerItem filePickerItem:
                         return filePickerItem.IsShortCut ? filePickerItem.NonShortCutName : filePickerItem.Name;
-                    case IFilePickerContainer filePickerContainer:
-                        return filePickerContainer.Name;
                     default:
                         return _breadCrumbText;
                 }

@@ -76,6 +76,8 @@ namespace Microsoft.Office.Interop.Excel
 		void Close(object SaveChanges = null, object Filename = null, object RouteWorkbook = null);
 		void PrintOutEx(object From = null, object To = null, object Copies = null, object Preview = null, object ActivePrinter = null,
 			object PrintToFile = null, object Collate = null, object PrToFileName = null, object IgnorePrintAreas = null);
+		void ExportAsFixedFormat(XlFixedFormatType Type, object Filename = null, object Quality = null, object IncludeDocProperties = null, object IgnorePrintAreas = null,
+			object From = null, object To = null, object OpenAfterPublish = null, object FixedFormatExtClassPtr = null);
 		void Save();
 		void SaveAs(object Filename = null, object FileFormat = null, object Password = null, object WriteResPassword = null,
 			object ReadOnlyRecommended = null, object CreateBackup = null, XlSaveAsAccessMode AccessMode = XlSaveAsAccessMode.xlNoChange,
@@ -105,6 +107,7 @@ namespace Microsoft.Office.Interop.Excel
 	}
 
 	public enum XlCorruptLoad { xlNormalLoad }
+	public enum XlFixedFormatType { xlTypePDF, xlTypeXPS }
 	public enum XlFileFormat { xlCSV = 6, xlWorkbookDefault = 51, xlOpenXMLWorkbookMacroEnabled = 52, xlExcel8 = 56 }
 	public enum XlProtectedViewCloseReason { xlProtectedViewCloseNormal, xlProtectedViewCloseEdit }
 	public enum XlSaveAsAccessMode { xlNoChange = 1 }

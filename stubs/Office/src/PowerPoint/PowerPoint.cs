@@ -62,7 +62,7 @@ namespace Microsoft.Office.Interop.PowerPoint
 	public interface _Presentation
 	{
 		Application Application { get; }
-		bool Coauthoring { get; }
+		Coauthoring Coauthoring { get; }
 		string FullName { get; }
 		bool InMergeMode { get; }
 		string Name { get; }
@@ -76,9 +76,20 @@ namespace Microsoft.Office.Interop.PowerPoint
 		void EndReview();
 		void Merge(string Path);
 		void Save();
+		void SaveAs(string FileName, PpSaveAsFileType FileFormat = PpSaveAsFileType.ppSaveAsDefault, MsoTriState EmbedTrueTypeFonts = MsoTriState.msoTriStateMixed);
+		void ExportAsFixedFormat(string Path, PpFixedFormatType FixedFormatType, PpFixedFormatIntent Intent = PpFixedFormatIntent.ppFixedFormatIntentScreen,
+			MsoTriState FrameSlides = MsoTriState.msoFalse, PpPrintHandoutOrder HandoutOrder = PpPrintHandoutOrder.ppPrintHandoutVerticalFirst,
+			PpPrintOutputType OutputType = PpPrintOutputType.ppPrintOutputSlides, MsoTriState PrintHiddenSlides = MsoTriState.msoFalse, PrintRange PrintRange = null,
+			PpPrintRangeType RangeType = PpPrintRangeType.ppPrintAll, string SlideShowName = "", bool IncludeDocProperties = false, bool KeepIRM = true,
+			bool DocStructureTags = true, bool BitmapMissingFonts = true, bool UseISO19005_1 = false, object ExternalExporter = null);
 	}
 
 	public interface Presentation : _Presentation { }
+
+	public interface Coauthoring
+	{
+		int CoauthorCount { get; }
+	}
 
 	public interface Presentations : IEnumerable
 	{
@@ -170,11 +181,12 @@ namespace Microsoft.Office.Interop.PowerPoint
 		Presentation Edit(object ModifyPassword = null);
 	}
 
+	public enum PpFixedFormatIntent { ppFixedFormatIntentScreen = 1, ppFixedFormatIntentPrint }
 	public enum PpFixedFormatType { ppFixedFormatTypeXPS = 1, ppFixedFormatTypePDF }
 	public enum PpPrintHandoutOrder { ppPrintHandoutVerticalFirst = 1, ppPrintHandoutHorizontalFirst }
 	public enum PpPrintOutputType { ppPrintOutputSlides = 1, ppPrintOutputTwoSlideHandouts, ppPrintOutputThreeSlideHandouts, ppPrintOutputSixSlideHandouts, ppPrintOutputNotesPages, ppPrintOutputOutline, ppPrintOutputBuildSlides, ppPrintOutputFourSlideHandouts, ppPrintOutputNineSlideHandouts, ppPrintOutputOneSlideHandouts }
 	public enum PpPrintRangeType { ppPrintAll = 1, ppPrintSelection, ppPrintCurrent, ppPrintSlideRange, ppPrintNamedSlideShow }
 	public enum PpProtectedViewCloseReason { ppProtectedViewCloseNormal, ppProtectedViewCloseEdit }
-	public enum PpSaveAsFileType { ppSaveAsPresentation = 1 }
+	public enum PpSaveAsFileType { ppSaveAsPresentation = 1, ppSaveAsDefault = 11, ppSaveAsOpenXMLPresentation = 24, ppSaveAsPDF = 32, ppSaveAsXPS = 33 }
 	public enum PpSelectionType { ppSelectionNone, ppSelectionSlides }
 }

@@ -35,7 +35,14 @@ namespace Microsoft.Office.Interop.MSProject
 		Projects Projects { get; }
 		string Version { get; }
 		bool Visible { get; set; }
+		void DocumentExport(string FileName, PjDocExportType FileType = PjDocExportType.pjPDF, bool IncludeDocumentProperties = false, bool IncludeDocumentMarkup = false,
+			bool ArchiveFormat = false, object FromDate = null, object ToDate = null);
+		void FileClose(bool save = false);
+		void FileSave();
+		void FileSaveAs(string Name);
 	}
+
+	public enum PjDocExportType { pjPDF, pjXPS }
 
 	public interface Application : _MSProject, _EProjectApp2_Event { }
 

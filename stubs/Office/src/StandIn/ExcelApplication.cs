@@ -338,6 +338,20 @@ namespace OfficeStandIn
 			_app.Save(this, FullName, FileFormat, false);
 		}
 
+		/// <summary>Writes the cells (pages From..To) as PDF or XPS.</summary>
+		public void ExportAsFixedFormat(XlFixedFormatType Type, object Filename = null, object Quality = null, object IncludeDocProperties = null, object IgnorePrintAreas = null,
+			object From = null, object To = null, object OpenAfterPublish = null, object FixedFormatExtClassPtr = null)
+		{
+			List<List<string>> pages = FixedFormat.Paginate(TextLines);
+			int from = Arg(From, 1), to = Arg(To, pages.Count);
+			pages = pages.Skip(from - 1).Take(to - from + 1).ToList();
+			string path = System.IO.Path.GetFullPath(Arg(Filename, System.IO.Path.ChangeExtension(FullName, Type == XlFixedFormatType.xlTypePDF ? ".pdf" : ".xps")));
+			if (Type == XlFixedFormatType.xlTypeXPS)
+				FixedFormat.WriteXps(path, pages, null);
+			else
+				FixedFormat.WritePdf(path, pages, null);
+		}
+
 		public void SaveAs(object Filename = null, object FileFormat = null, object Password = null, object WriteResPassword = null,
 			object ReadOnlyRecommended = null, object CreateBackup = null, XlSaveAsAccessMode AccessMode = XlSaveAsAccessMode.xlNoChange,
 			object ConflictResolution = null, object AddToMru = null, object TextCodepage = null, object TextVisualLayout = null, object Local = null)

@@ -102,13 +102,13 @@ namespace OfficeStandIn
 			return pres;
 		}
 
-		internal void Save(PowerPointPresentation pres)
+		internal void Save(PowerPointPresentation pres, string path = null)
 		{
 			bool cancel = false;
 			PresentationBeforeSave?.Invoke(pres, ref cancel);
 			if (cancel)
 				return;
-			pres.Write();
+			pres.WriteTo(path ?? pres.FullName);
 			PresentationSave?.Invoke(pres);
 		}
 
@@ -260,7 +260,8 @@ namespace OfficeStandIn
 		internal List<XElement> SlideXml => Root.Elements("slide").ToList();
 
 		public Microsoft.Office.Interop.PowerPoint.Application Application => _app;
-		public bool Coauthoring => false;
+		/// <summary>Only this user edits a stand-in presentation.</summary>
+		public Coauthoring Coauthoring => new Authors();
 		public bool InMergeMode { get; private set; }
 		public PrintOptions PrintOptions => _printOptions;
 		public DocumentWindows Windows => new WindowList(new List<PowerPointWindow> { Window });
@@ -273,11 +274,6 @@ namespace OfficeStandIn
 			set => Saved = value != MsoTriState.msoFalse;
 		}
 
-		internal void Write()
-		{
-			WriteTo(FullName);
-		}
-
 		public void Save()
 		{
 			_app.Save(this);
@@ -286,6 +282,39 @@ namespace OfficeStandIn
 		public void Close()
 		{
 			_app.Close(this);
+		}
+
+		/// <summary>Saves under another name (PDF and XPS are exports that leave the presentation as it is).</summary>
+		public void SaveAs(string FileName, PpSaveAsFileType FileFormat = PpSaveAsFileType.ppSaveAsDefault, MsoTriState EmbedTrueTypeFonts = MsoTriState.msoTriStateMixed)
+		{
+			string path = System.IO.Path.GetFullPath(FileName);
+			if (FileFormat == PpSaveAsFileType.ppSaveAsPDF || FileFormat == PpSaveAsFileType.ppSaveAsXPS)
+				ExportAsFixedFormat(path, FileFormat == PpSaveAsFileType.ppSaveAsPDF ? PpFixedFormatType.ppFixedFormatTypePDF : PpFixedFormatType.ppFixedFormatTypeXPS);
+			else
+				_app.Save(this, path);
+		}
+
+		/// <summary>
+		/// Writes one page per slide of the range (all, the current or selected slides, a slide
+		/// range), or the outline (slide texts) paginated.
+		/// </summary>
+		public void ExportAsFixedFormat(string Path, PpFixedFormatType FixedFormatType, PpFixedFormatIntent Intent = PpFixedFormatIntent.ppFixedFormatIntentScreen,
+			MsoTriState FrameSlides = MsoTriState.msoFalse, PpPrintHandoutOrder HandoutOrder = PpPrintHandoutOrder.ppPrintHandoutVerticalFirst,
+			PpPrintOutputType OutputType = PpPrintOutputType.ppPrintOutputSlides, MsoTriState PrintHiddenSlides = MsoTriState.msoFalse, PrintRange PrintRange = null,
+			PpPrintRangeType RangeType = PpPrintRangeType.ppPrintAll, string SlideShowName = "", bool IncludeDocProperties = false, bool KeepIRM = true,
+			bool DocStructureTags = true, bool BitmapMissingFonts = true, bool UseISO19005_1 = false, object ExternalExporter = null)
+		{
+			List<int> slides = Enumerable.Range(1, SlideXml.Count).ToList();
+			if (RangeType == PpPrintRangeType.ppPrintSlideRange && PrintRange != null)
+				slides = slides.Where(i => i >= PrintRange.Start && i <= PrintRange.End).ToList();
+			else if (RangeType == PpPrintRangeType.ppPrintSelection || RangeType == PpPrintRangeType.ppPrintCurrent)
+				slides = Window.SlideRange.Cast<Slide>().Select(s => s.SlideIndex).DefaultIfEmpty(1).Take(RangeType == PpPrintRangeType.ppPrintCurrent ? 1 : int.MaxValue).ToList();
+			List<string> texts = slides.Select(i => TextLines[i - 1] ?? "").ToList();
+			List<List<string>> pages = OutputType == PpPrintOutputType.ppPrintOutputOutline ? FixedFormat.Paginate(texts) : texts.Select(t => new List<string> { t }).ToList();
+			if (FixedFormatType == PpFixedFormatType.ppFixedFormatTypeXPS)
+				FixedFormat.WriteXps(Path, pages, null);
+			else
+				FixedFormat.WritePdf(Path, pages, null);
 		}
 
 		/// <summary>Adds the slides of another presentation that this one lacks, and enters review (merge) mode.</summary>
@@ -301,6 +330,11 @@ namespace OfficeStandIn
 		public void EndReview()
 		{
 			InMergeMode = false;
+		}
+
+		private class Authors : Coauthoring
+		{
+			public int CoauthorCount => 1;
 		}
 
 		internal class SlideList : Slides, SlideRange

@@ -47,6 +47,17 @@ namespace OfficeStandIn
 			Save(_active.FullName, false);
 		}
 
+		/// <summary>Writes the active project's text as PDF or XPS.</summary>
+		public void DocumentExport(string FileName, PjDocExportType FileType = PjDocExportType.pjPDF, bool IncludeDocumentProperties = false, bool IncludeDocumentMarkup = false,
+			bool ArchiveFormat = false, object FromDate = null, object ToDate = null)
+		{
+			List<List<string>> pages = FixedFormat.Paginate(_active.TextLines);
+			if (FileType == PjDocExportType.pjXPS)
+				FixedFormat.WriteXps(FileName, pages, null);
+			else
+				FixedFormat.WritePdf(FileName, pages, null);
+		}
+
 		public void FileSaveAs(string Name)
 		{
 			Save(System.IO.Path.GetFullPath(Name), true);

@@ -151,6 +151,20 @@ namespace OfficeStandIn
 		public short ReadOnly => (short)(IsReadOnly ? -1 : 0);
 		public void Close() => _app.Close(this);
 		public void Save() => _app.Save(this, FullName);
+
+		/// <summary>Writes the drawing's text (pages FromPage..ToPage, or all) as PDF or XPS.</summary>
+		public void ExportAsFixedFormat(VisFixedFormatTypes FixedFormat, string OutputFileName, VisDocExIntent Intent, VisPrintOutRange PrintRange, int FromPage = 1, int ToPage = -1,
+			bool ColorAsBlack = false, bool IncludeBackground = true, bool IncludeDocumentProperties = true, bool IncludeStructureTags = true, bool UseISO19005_1 = false,
+			object FixedFormatExtClass = null)
+		{
+			List<List<string>> pages = OfficeStandIn.FixedFormat.Paginate(TextLines);
+			if (PrintRange == VisPrintOutRange.visPrintFromTo)
+				pages = pages.Skip(FromPage - 1).Take((ToPage < 0 ? pages.Count : ToPage) - FromPage + 1).ToList();
+			if (FixedFormat == VisFixedFormatTypes.visFixedFormatXPS)
+				OfficeStandIn.FixedFormat.WriteXps(OutputFileName, pages, null);
+			else
+				OfficeStandIn.FixedFormat.WritePdf(OutputFileName, pages, null);
+		}
 		public void SaveAs(string FileName) => _app.Save(this, System.IO.Path.GetFullPath(FileName));
 	}
 

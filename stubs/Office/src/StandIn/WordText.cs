@@ -383,6 +383,9 @@ namespace OfficeStandIn
 			}
 		}
 
+		/// <summary>The item linked inside the source: the stand-in links whole files, so there is none.</summary>
+		public string Label => "";
+
 		public object Object => null;
 	}
 
@@ -398,6 +401,7 @@ namespace OfficeStandIn
 		private readonly FieldRun _field;
 		private readonly bool _code;
 		public int Caret = -1;
+		private int _endTrim;
 
 		public WordRange(WordStory story, WordPara first, WordPara last)
 		{
@@ -442,7 +446,11 @@ namespace OfficeStandIn
 
 		public string Text
 		{
-			get => _field != null ? (_code ? _field.CodeText : _field.Text) : string.Concat(Paras.Select(p => p.Text + "\r"));
+			get
+			{
+				string text = _field != null ? (_code ? _field.CodeText : _field.Text) : string.Concat(Paras.Select(p => p.Text + "\r"));
+				return text.Substring(0, text.Length - Math.Min(_endTrim, text.Length));
+			}
 			set
 			{
 				if (_field != null && _code)
@@ -466,6 +474,15 @@ namespace OfficeStandIn
 		public int ComputeStatistics(WdStatistic Statistic)
 		{
 			return WordDocument.Statistics(Paras.Select(p => p.Text), Statistic);
+		}
+
+		/// <summary>Moves the end back by characters (a negative count) or forward again; the number moved.</summary>
+		public int MoveEnd(in object Unit = null, in object Count = null)
+		{
+			int before = _endTrim;
+			_endTrim = Math.Max(0, _endTrim - HostDocument.Arg(Count, 1));
+			_endTrim = Math.Min(_endTrim, Text.Length + _endTrim);
+			return before - _endTrim;
 		}
 
 		public void InsertParagraphAfter()
@@ -522,6 +539,13 @@ namespace OfficeStandIn
 			FieldRun field = FieldRun.Create(range.Target, HostDocument.Arg(Type, WdFieldType.wdFieldEmpty), HostDocument.Arg(Text, ""), HostDocument.Arg(PreserveFormatting, false));
 			range.Target.Insert(range.Caret, field);
 			return field;
+		}
+
+		/// <summary>Updates every field; 0 as none failed.</summary>
+		public int Update()
+		{
+			Items.ForEach(f => f.Update());
+			return 0;
 		}
 	}
 
@@ -639,6 +663,7 @@ namespace OfficeStandIn
 		}
 		public Fields Fields => new FieldList((WordRange)Range);
 		public InlineShapes InlineShapes => new ShapeList((WordRange)Range);
+		public Sections Sections => new SectionCollection(new List<WordSection> { Para.Story.Section ?? _doc.SectionList[0] });
 		public WdSelectionType Type => _start == _end ? WdSelectionType.wdSelectionIP : WdSelectionType.wdSelectionNormal;
 
 		public string Text

@@ -53,6 +53,9 @@ namespace Microsoft.Office.Interop.Visio
 		short ReadOnly { get; }
 		bool Saved { get; set; }
 		void Close();
+		void ExportAsFixedFormat(VisFixedFormatTypes FixedFormat, string OutputFileName, VisDocExIntent Intent, VisPrintOutRange PrintRange, int FromPage = 1, int ToPage = -1,
+			bool ColorAsBlack = false, bool IncludeBackground = true, bool IncludeDocumentProperties = true, bool IncludeStructureTags = true, bool UseISO19005_1 = false,
+			object FixedFormatExtClass = null);
 		void Save();
 		void SaveAs(string FileName);
 	}
@@ -83,4 +86,7 @@ namespace Microsoft.Office.Interop.Visio
 	[System.Flags]
 	public enum VisWindowStates { visWSVisible = 1, visWSDockedLeft = 4, visWSDockedRight = 16 }
 	public enum VisWinTypes { visAnchorBarAddon = 10 }
+	public enum VisFixedFormatTypes { visFixedFormatPDF = 1, visFixedFormatXPS }
+	public enum VisDocExIntent { visDocExIntentScreen, visDocExIntentPrint }
+	public enum VisPrintOutRange { visPrintAll, visPrintFromTo, visPrintCurrentPage }
 }

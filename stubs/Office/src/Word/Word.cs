@@ -179,6 +179,7 @@ namespace Microsoft.Office.Interop.Word
 		Fields Fields { get; }
 		InlineShapes InlineShapes { get; }
 		Range Range { get; }
+		Sections Sections { get; }
 		int Start { get; }
 		string Text { get; set; }
 		WdSelectionType Type { get; }
@@ -203,6 +204,7 @@ namespace Microsoft.Office.Interop.Word
 		Range NextStoryRange { get; }
 		int ComputeStatistics(WdStatistic Statistic);
 		void InsertParagraphAfter();
+		int MoveEnd(in object Unit = null, in object Count = null);
 		void Select();
 	}
 
@@ -290,6 +292,7 @@ namespace Microsoft.Office.Interop.Word
 	{
 		int Count { get; }
 		Field Add(Range Range, in object Type = null, in object Text = null, in object PreserveFormatting = null);
+		int Update();
 	}
 
 	public interface Field
@@ -347,6 +350,7 @@ namespace Microsoft.Office.Interop.Word
 	public interface OLEFormat
 	{
 		bool DisplayAsIcon { get; set; }
+		string Label { get; }
 		object Object { get; }
 	}
 
@@ -423,7 +427,7 @@ namespace Microsoft.Office.Interop.Word
 	public enum WdBuiltInProperty { wdPropertyTimeLastSaved = 12 }
 	public enum WdCompareDestination { wdCompareDestinationOriginal, wdCompareDestinationRevised, wdCompareDestinationNew }
 	public enum WdCompatibilityMode { wdWord2003 = 11, wdWord2007 = 12, wdWord2010 = 14, wdWord2013 = 15 }
-	public enum WdExportCreateBookmarks { wdExportCreateNoBookmarks }
+	public enum WdExportCreateBookmarks { wdExportCreateNoBookmarks, wdExportCreateHeadingBookmarks, wdExportCreateWordBookmarks }
 	public enum WdExportFormat { wdExportFormatPDF = 17, wdExportFormatXPS = 18 }
 	public enum WdExportItem { wdExportDocumentContent }
 	public enum WdExportOptimizeFor { wdExportOptimizeForPrint, wdExportOptimizeForOnScreen }

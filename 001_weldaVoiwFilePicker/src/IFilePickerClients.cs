@@ -1,0 +1,7 @@
+namespace weldaVo.iwFilePicker
+{
+    /// <summary>A list of clients.</summary>
+    public interface IFilePickerClients : IFilePickerContainer
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace weldaVo.iwFilePicker
+{
+    /// <summary>A list of documents.</summary>
+    public interface IFilePickerDocuments : IFilePickerContainer
+    {
+    }
+}

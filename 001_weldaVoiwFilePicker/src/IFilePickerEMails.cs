@@ -1,0 +1,7 @@
+namespace weldaVo.iwFilePicker
+{
+    /// <summary>A list of emails.</summary>
+    public interface IFilePickerEMails : IFilePickerContainer
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace weldaVo.iwFilePicker
+{
+    /// <summary>A list of folders.</summary>
+    public interface IFilePickerFolders : IFilePickerContainer
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace weldaVo.iwFilePicker
+{
+    /// <summary>The user's favorites.</summary>
+    public interface IFilePickerMyFavorites : IFilePickerContainer
+    {
+    }
+}

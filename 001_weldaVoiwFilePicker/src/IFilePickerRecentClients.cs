@@ -1,0 +1,7 @@
+namespace weldaVo.iwFilePicker
+{
+    /// <summary>The recently used clients.</summary>
+    public interface IFilePickerRecentClients : IFilePickerContainer
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace weldaVo.iwFilePicker
+{
+    /// <summary>The recently used emails.</summary>
+    public interface IFilePickerRecentEMails : IFilePickerContainer
+    {
+    }
+}
