@@ -112,7 +112,7 @@ namespace weldaVo.iwlBackground
             ManagedCommand = Verb;
         }
 
-        LinkTarget = ELinkTargetType.WLT_OBJECT;
+        LinkTarget = ELinkTargetType.Document;
 
         if (null != objects && 0 < objects.Count)
         {

@@ -3,6 +3,7 @@ using weldaVo.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using weldaVo.Work.Link;
 
 namespace weldaVo.iwlBackground
 {

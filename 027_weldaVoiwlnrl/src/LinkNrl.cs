@@ -265,7 +265,7 @@ namespace weldaVo.iwlnrl
 					db = result.TargetDatabase;
 					folderId = result.TargetNumber.ToString();
 				}
-				LinkTarget = ELinkTargetType.Container;
+				LinkTarget = ELinkTargetType.Folder;
 				LinkTargetObjects.AddItem(new WObject(db, $"{db}!{folderId}"));
 				CustomProperties.Add("param", $"{nameof(session)}:{session}");
 				ManagedCommand = FOLDER_OPEN_COMMAND;

@@ -13,7 +13,7 @@ namespace weldaVo.Utilities
         [ThreadStatic]
         private static Stack<object> _checkpoints;
 
-        public static void ComRelease(object comObject)
+        public static void ComRelease(this object comObject)
         {
             if (comObject != null && Marshal.IsComObject(comObject))
             {

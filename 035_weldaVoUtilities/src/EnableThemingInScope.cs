@@ -16,7 +16,7 @@ namespace weldaVo.Utilities
         private IntPtr _cookie;
         private IntPtr _context = new IntPtr(-1);
 
-        public EnableThemingInScope(bool enable)
+        public EnableThemingInScope(bool enable = true)
         {
             if (!enable || Environment.OSVersion.Platform != PlatformID.Win32NT)
             {

@@ -9,8 +9,8 @@ namespace weldaVo.Utilities
     /// <summary>Extension methods on framework types used across the client.</summary>
     public static class UtilityExtensions
     {
-        /// <summary>The text as gzip-compressed UTF-8, e.g. to keep many links cached in little memory.</summary>
-        public static byte[] Compress(this string text)
+        /// <summary>The text as gzip-compressed UTF-8 in base64, e.g. to keep many links cached in little memory.</summary>
+        public static string Compress(this string text)
         {
             using (var output = new MemoryStream())
             {
@@ -19,7 +19,7 @@ namespace weldaVo.Utilities
                     byte[] bytes = Encoding.UTF8.GetBytes(text ?? string.Empty);
                     gzip.Write(bytes, 0, bytes.Length);
                 }
-                return output.ToArray();
+                return Convert.ToBase64String(output.ToArray());
             }
         }
 

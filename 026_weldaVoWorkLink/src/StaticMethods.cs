@@ -2,10 +2,10 @@ using System;
 using weldaVo.IWInterfaces;
 using weldaVo.iwObjects;
 
-namespace weldaVo.iwlBackground
+namespace weldaVo.Work.Link
 {
    [System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
-   internal sealed class StaticMethods
+   public sealed class StaticMethods
    {
        public delegate TResult Func_T1_refT2<in T1, T2, out TResult>(T1 arg1, ref T2 arg2);
 

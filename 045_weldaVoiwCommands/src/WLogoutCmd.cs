@@ -1,0 +1,23 @@
+using Com.weldaVo.iwCommandUtilities;
+using weldaVo.IWInterfaces;
+using weldaVo.iwObjects;
+
+namespace weldaVo.iwCommands
+{
+    /// <summary>Ends the sessions this process holds: every signed-in server is signed out.</summary>
+    public class WLogoutCmd : WBaseCommand
+    {
+        public override int Execute()
+        {
+            foreach (IWWeldaVoServer server in WServerMgr.Instance.AllServers)
+            {
+                if (server.Connected)
+                {
+                    server.Logout();
+                }
+            }
+            CommandExecuteStatus = IWCommandExecuteStatus.Completed;
+            return (int)EIWCmdErrorCodes.iwCmdErrOK;
+        }
+    }
+}
