@@ -14,7 +14,7 @@ namespace weldaVo.iwCommands
     /// </summary>
     public class WAddinReenableCmd : WBaseCommand
     {
-        public override int Execute()
+        protected override int ExecuteCommand()
         {
             string keyPath = (ContextItems?.ObjectByName("weldaVo.Command.CustomProperties") as IWContextItems)?.ObjectByName("param") as string;
             using (RegistryKey key = string.IsNullOrEmpty(keyPath) ? null : Registry.CurrentUser.OpenSubKey(keyPath, true))

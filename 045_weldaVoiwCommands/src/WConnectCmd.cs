@@ -12,7 +12,7 @@ namespace weldaVo.iwCommands
     /// </summary>
     public class WConnectCmd : WBaseCommand
     {
-        public override int Execute()
+        protected override int ExecuteCommand()
         {
             bool connected = false;
             foreach (IWWeldaVoServer server in WServerMgr.Instance.AllServers)

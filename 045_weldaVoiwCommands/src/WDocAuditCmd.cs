@@ -16,7 +16,7 @@ namespace weldaVo.iwCommands
     /// </summary>
     public class WDocAuditCmd : WBaseCommand
     {
-        public override int Execute()
+        protected override int ExecuteCommand()
         {
             try
             {

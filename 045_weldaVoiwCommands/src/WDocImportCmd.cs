@@ -20,7 +20,7 @@ namespace weldaVo.iwCommands
     /// </summary>
     public class WDocImportCmd : WBaseCommand
     {
-        public override int Execute()
+        protected override int ExecuteCommand()
         {
             ContextItems.RemoveByName("ImportedDocument");
             ContextItems.RemoveByName("LastReturnCode");

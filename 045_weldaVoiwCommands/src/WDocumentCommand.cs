@@ -24,7 +24,7 @@ namespace weldaVo.iwCommands
     {
         private readonly Dictionary<IWDocument, IWWeldaVoServer> _servers = new Dictionary<IWDocument, IWWeldaVoServer>();
 
-        public override int Execute()
+        protected override int ExecuteCommand()
         {
             try
             {

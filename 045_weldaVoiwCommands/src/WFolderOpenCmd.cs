@@ -13,7 +13,7 @@ namespace weldaVo.iwCommands
     /// </summary>
     public class WFolderOpenCmd : WDocumentCommand
     {
-        public override int Execute()
+        protected override int ExecuteCommand()
         {
             try
             {

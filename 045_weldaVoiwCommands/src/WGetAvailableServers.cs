@@ -9,7 +9,7 @@ namespace weldaVo.iwCommands
     /// <summary>Lists the servers of the settings, as the extended data: [{"name", "url", "connected"}].</summary>
     public class WGetAvailableServers : WBaseCommand
     {
-        public override int Execute()
+        protected override int ExecuteCommand()
         {
             var servers = WServerMgr.Instance.AllServers.Cast<IWWeldaVoServer>()
                 .Select(s => new { name = s.Display_name, url = s.Url, connected = s.Connected });

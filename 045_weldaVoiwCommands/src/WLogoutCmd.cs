@@ -7,7 +7,7 @@ namespace weldaVo.iwCommands
     /// <summary>Ends the sessions this process holds: every signed-in server is signed out.</summary>
     public class WLogoutCmd : WBaseCommand
     {
-        public override int Execute()
+        protected override int ExecuteCommand()
         {
             foreach (IWWeldaVoServer server in WServerMgr.Instance.AllServers)
             {

@@ -14,7 +14,7 @@ namespace weldaVo.iwCommands
     /// </summary>
     public class WNewVersionCmd : WBaseCommand
     {
-        public override int Execute()
+        protected override int ExecuteCommand()
         {
             try
             {

@@ -12,7 +12,7 @@ namespace weldaVo.iwCommands
     /// </summary>
     public class WRemoveSmartDocumentTagCmd : WBaseCommand
     {
-        public override int Execute()
+        protected override int ExecuteCommand()
         {
             OnExecuteFailed(new NotSupportedException("smart document tags are removed by the Office add-in"));
             return (int)EIWCmdErrorCodes.iwCmdErrFailed;

@@ -18,7 +18,7 @@ namespace weldaVo.iwCommands
     {
         private const string METHOD_PROFILE_SEARCH = "profile.search";
 
-        public override int Execute()
+        protected override int ExecuteCommand()
         {
             try
             {

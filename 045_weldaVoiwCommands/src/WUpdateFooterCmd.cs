@@ -13,7 +13,7 @@ namespace weldaVo.iwCommands
     /// </summary>
     public class WUpdateFooterCmd : WBaseCommand
     {
-        public override int Execute()
+        protected override int ExecuteCommand()
         {
             try
             {

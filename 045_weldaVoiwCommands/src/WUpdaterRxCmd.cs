@@ -16,7 +16,7 @@ namespace weldaVo.iwCommands
     {
         private const string UPDATE_SERVICE_PIPE = "weldaVo Work autoupdate service pipe";
 
-        public override int Execute()
+        protected override int ExecuteCommand()
         {
             string param = (ContextItems?.ObjectByName("weldaVo.Command.CustomProperties") as IWContextItems)?.ObjectByName("param") as string;
             var values = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
