@@ -47,6 +47,7 @@ namespace WorkServer
             EmailRoutes.Register(router);
             SettingsRoutes.Register(router);
             ShareRoutes.Register(router);
+            CloudEMRoutes.Register(router);
             PickerRoutes.Register(router);
 
             var listener = new HttpListener();
