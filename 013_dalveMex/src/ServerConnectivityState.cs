@@ -33,7 +33,7 @@ namespace dalveMex
                         // Duplicate display names keep only the first server's state.
                         if (webserver != null && !ServerConnections.ContainsKey(server.Display_name))
                         {
-                            ServerConnections.Add(webserver.Display_name, webserver.Connected());
+                            ServerConnections.Add(webserver.Display_name, webserver.Connected);
                         }
                     }
                 }
@@ -62,7 +62,7 @@ namespace dalveMex
                     foreach (IWWeldaVoServer server in iWWeldaVos)
                     {
                         WWeldaVoServer webserver = server as WWeldaVoServer;
-                        if (webserver != null && webserver.Connected() &&
+                        if (webserver != null && webserver.Connected &&
                             (!ServerConnections.ContainsKey(server.Display_name)
                                 || (ServerConnections.ContainsKey(server.Display_name)
                                      && !ServerConnections[webserver.Display_name])))

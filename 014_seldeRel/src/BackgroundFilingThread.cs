@@ -2383,7 +2383,7 @@ namespace seldeRel
 
                 if (!SingleMessageFromInspector && !m_bWCS && !m_bHideProgressDialog)
                 {
-                    ShowProgressDialog(weldaVo.Common.Properties.LocalizableResources.FilingProgressTitle, FilingProgress_Images.msgFiling_0, weldaVo.Common.Properties.LocalizableResources.txtFilingProgressInfo, nCount);
+                    ShowProgressDialog(weldaVo.Common.Properties.LocalizableResources.FilingProgressTitle, FilingProgress_Images.FilingProgressCollecting, weldaVo.Common.Properties.LocalizableResources.txtFilingProgressInfo, nCount);
                 }
 
                 var info = m_listLocationInfo;
@@ -2532,7 +2532,7 @@ namespace seldeRel
                         if (!SingleMessageFromInspector && !m_bHideProgressDialog)
                         {
                             ShowProgressDialog(weldaVo.Common.Properties.LocalizableResources.FilingProgressTitle,
-                                FilingProgress_Images.trackerJobsProcessing, weldaVo.Common.Properties.LocalizableResources.txtTrackerJobsProgressInfo, trackerJobs.Count);
+                                FilingProgress_Images.FilingProgressCreatingTasks, weldaVo.Common.Properties.LocalizableResources.txtTrackerJobsProgressInfo, trackerJobs.Count);
                         }
 
                         var strTrackerURL = TrackerUrls.GetApiUrl(m_oClient.ServerUrl);
@@ -2713,7 +2713,7 @@ namespace seldeRel
                 {
                     Log.Debug("Dispatcher Invoke call");
                     m_oProgressDialog.Caption = weldaVo.Common.Properties.LocalizableResources.txtFilingCompleted;
-                    m_oProgressDialog.SetImage(FilingProgress_Images.msgFiling_Completed);
+                    m_oProgressDialog.SetImage(FilingProgress_Images.FilingProgressComplete_White);
                     m_oProgressDialog.CloseForm();
                     m_oProgressDialog.DisposeForm();
                     m_oProgressDialog = null;

@@ -55,7 +55,7 @@ namespace seldeRel
                 {
                     if (oMessage != null)
                     {
-                        oMessage.GetCustomProp("EmailDescription", PropertySetId.MAPI, MAPIExDataType.String, ref oDescription);
+                        oMessage.GetCustomProp("EmailDescription", PropertySetId.MAPI, MAPIExDataType.PT_TSTRING, ref oDescription);
                         if (oDescription != null)
                         {
                             // The property holds Base64 of UTF-16 text; bad data is swallowed and

@@ -152,7 +152,7 @@ namespace seldeRel
 						{
 							// A failure to read the legacy property is logged and treated as
 							// absent, so filing continues with the next fallback.
-							oMsg.GetCustomProp("FilingFolderID", Interop.MIVONOR.PropertySetId.SetEMPty,Interop.MIVONOR.MAPIExDataType.mexString, ref objLegacyMoniker );
+							oMsg.GetCustomProp("FilingFolderID", Interop.MIVONOR.PropertySetId.AppFiling,Interop.MIVONOR.MAPIExDataType.PT_TSTRING, ref objLegacyMoniker );
 						}
 						catch(System.Exception e)
 						{

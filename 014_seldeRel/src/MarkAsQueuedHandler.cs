@@ -82,7 +82,7 @@ namespace seldeRel
 
             try
             {
-                using (ProgressDialog dlg = ProgressDialog.GetInstance().Show(parentWnd, LocalizableResources.txtFilingProgressQueuing, FilingProgress_Images.Queued))
+                using (ProgressDialog dlg = ProgressDialog.GetInstance().Show(parentWnd, LocalizableResources.txtFilingProgressQueuing, FilingProgress_Images.FilingProgressFiling))
                 {
                     using (MapiMessageRetriever retriever = MapiMessageRetriever.GetInstance(oMXSession))
                     {

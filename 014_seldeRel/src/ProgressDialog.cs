@@ -99,7 +99,7 @@ namespace seldeRel
             {
                 // Completion caption and cabinet icon are set just before the form closes.
                 m_oProgressDialog.Caption = weldaVo.Common.Properties.LocalizableResources.txtFilingCompleted;
-                m_oProgressDialog.SetFormImage((int)dalveMex.FilingProgress_Images.IW_Cabinet);
+                m_oProgressDialog.SetFormImage((int)dalveMex.FilingProgress_Images.FilingProgressComplete_Grey);
                 m_oProgressDialog.CloseForm();
                 m_oProgressDialog.DisposeForm();
                 // Clearing the field lets a later Show on this wrapper build a new dialog.

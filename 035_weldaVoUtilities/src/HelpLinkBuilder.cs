@@ -16,5 +16,13 @@ namespace weldaVo.Utilities
             string baseUrl = RegistryHandler.GetStringValue(ClientKey, "HelpUrl", DefaultHelpUrl).TrimEnd('/');
             return string.Format("{0}/native-file-picker?lang={1}", baseUrl, Uri.EscapeDataString(Locale.GetUserDefaultUILanguageName()));
         }
+    
+
+        /// <summary>The release notes of a version of the desktop client.</summary>
+        public static string GetReleaseNotesLink(string version)
+        {
+            string baseUrl = RegistryHandler.GetStringValue(ClientKey, "HelpUrl", DefaultHelpUrl).TrimEnd('/');
+            return string.Format("{0}/release-notes?version={1}&lang={2}", baseUrl, Uri.EscapeDataString(version ?? string.Empty), Uri.EscapeDataString(Locale.GetUserDefaultUILanguageName()));
+        }
     }
 }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 
 namespace weldaVo.Utilities
@@ -28,7 +30,53 @@ namespace weldaVo.Utilities
         /// <summary>Null for a null process.</summary>
         public static Func<Process, IfVelveMexProcess> CreateInstance { get; set; } = process => process == null ? null : new VelveMexProcess(process);
         public static Func<IfVelveMexProcess> GetCurrentProcess { get; set; } = () => CreateInstance(Process.GetCurrentProcess());
-        public static Func<string, IfVelveMexProcess[]> GetProcessesByName { get; set; } = name => Process.GetProcessesByName(name).Select(CreateInstance).ToArray();
+        public static Func<string, IfVelveMexProcess[]> GetProcessesByName { get; set; } = name =>
+            Process.GetProcessesByName(name).Concat(MonoHosted(name)).GroupBy(p => p.Id).Select(g => CreateInstance(g.First())).ToArray();
+
+        /// <summary>
+        /// Under Mono another process running name.exe is named after the runtime ("mono"): it is
+        /// found by its command line in /proc.
+        /// </summary>
+        private static IEnumerable<Process> MonoHosted(string name)
+        {
+            if (Environment.OSVersion.Platform != PlatformID.Unix || !Directory.Exists("/proc"))
+            {
+                yield break;
+            }
+            foreach (string dir in Directory.GetDirectories("/proc"))
+            {
+                int id;
+                string[] args;
+                if (!int.TryParse(Path.GetFileName(dir), out id))
+                {
+                    continue;
+                }
+                try
+                {
+                    args = File.ReadAllText(Path.Combine(dir, "cmdline")).Split('\0');
+                }
+                catch (Exception)
+                {
+                    continue;
+                }
+                if (args.Length > 1 && Path.GetFileName(args[0]).StartsWith("mono", StringComparison.Ordinal)
+                    && args.Skip(1).Any(a => a.EndsWith(".exe", StringComparison.OrdinalIgnoreCase) && string.Equals(Path.GetFileNameWithoutExtension(a), name, StringComparison.OrdinalIgnoreCase)))
+                {
+                    Process process = null;
+                    try
+                    {
+                        process = Process.GetProcessById(id);
+                    }
+                    catch (ArgumentException)
+                    {
+                    }
+                    if (process != null)
+                    {
+                        yield return process;
+                    }
+                }
+            }
+        }
 
         /// <summary>Starts a file, link or program through the shell (a link opens its registered program).</summary>
         public static Func<string, IfVelveMexProcess> Start { get; set; } = fileName => StartWithStartInfo(new ProcessStartInfo(fileName) { UseShellExecute = true });

@@ -107,8 +107,31 @@ namespace weldaVo.iwObjects
             }
         }
 
+        /// <summary>
+        /// The program a process runs: its image path on Windows; on Linux, where the handle is the
+        /// process id, its command line (a Mono program shows as "mono …/name.exe").
+        /// </summary>
+        public static bool QueryFullProcessImageName(IntPtr hProcess, int dwFlags, StringBuilder lpExeName, ref int lpdwSize)
+        {
+            if (IsWindows)
+            {
+                return NativeQueryFullProcessImageName(hProcess, dwFlags, lpExeName, ref lpdwSize);
+            }
+            try
+            {
+                string commandLine = File.ReadAllText("/proc/" + hProcess.ToInt64() + "/cmdline").Replace('\0', ' ').Trim();
+                lpExeName.Clear().Append(commandLine.Length > lpdwSize ? commandLine.Substring(0, lpdwSize) : commandLine);
+                lpdwSize = lpExeName.Length;
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
         [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Unicode, EntryPoint = "QueryFullProcessImageNameW")]
-        public static extern bool QueryFullProcessImageName(IntPtr hProcess, int dwFlags, StringBuilder lpExeName, ref int lpdwSize);
+        private static extern bool NativeQueryFullProcessImageName(IntPtr hProcess, int dwFlags, StringBuilder lpExeName, ref int lpdwSize);
 
         [DllImport("kernel32.dll", SetLastError = true, EntryPoint = "ProcessIdToSessionId")]
         private static extern bool NativeProcessIdToSessionId(uint dwProcessId, out uint pSessionId);

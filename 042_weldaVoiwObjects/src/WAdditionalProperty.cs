@@ -10,6 +10,6 @@ namespace weldaVo.iwObjects
             Value = value;
         }
 
-        public string Value { get; }
+        public string Value { get; set; }
     }
 }

@@ -4,6 +4,7 @@ namespace weldaVo.iwObjects
     public enum WAgentServiceIntervalType
     {
         Response,
-        Delay
+        Delay,
+        SyncCheckin
     }
 }

@@ -29,5 +29,8 @@ namespace weldaVo.iwObjects
         public long sid { get; set; }
         /// <summary>The mail store's entry id.</summary>
         public string store_entryid { get; set; }
+
+        /// <summary>A copy of the folder; it shares the profile and other_properties with this one.</summary>
+        public WFilingFolder Copy() => (WFilingFolder)MemberwiseClone();
     }
 }

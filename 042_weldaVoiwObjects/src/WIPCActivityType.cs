@@ -14,6 +14,9 @@ namespace weldaVo.iwObjects
         UPDATEDOWNLOADED,
         INSTALLINGUPDATE,
         UPDATEINSTALLED,
-        UNATTENDEDUPDATEINSTALLED
+        UNATTENDEDUPDATEINSTALLED,
+        AddinEnable,
+        ConfigDownload,
+        SyncCheckin
     }
 }

@@ -14,7 +14,7 @@ namespace weldaVo.iwObjects
     /// on the second; the server answers "1" once the message is handed to
     /// <see cref="ReceivedMessage"/>. Only types derived from <see cref="WIPCMessageBase"/> are read.
     /// </summary>
-    public class WIPCServer
+    public class WIPCServer : IDisposable
     {
         private readonly object _lock = new object();
         private Thread _thread;
@@ -29,22 +29,24 @@ namespace weldaVo.iwObjects
 
         public event Action<WIPCMessageBase> ReceivedMessage;
 
-        public void Start()
+        /// <summary>True once the server listens (also when it already did).</summary>
+        public bool Start()
         {
             lock (_lock)
             {
                 if (_thread != null)
                 {
-                    return;
+                    return true;
                 }
                 _stopping = false;
                 _thread = new Thread(Listen) { IsBackground = true, Name = PipeName };
                 _thread.Start();
+                return true;
             }
         }
 
-        /// <summary>Stops listening; a connection of its own wakes the waiting listener.</summary>
-        public void Stop()
+        /// <summary>Stops listening; a connection of its own wakes the waiting listener. True once stopped.</summary>
+        public bool Stop()
         {
             Thread thread;
             lock (_lock)
@@ -55,7 +57,7 @@ namespace weldaVo.iwObjects
             }
             if (thread == null)
             {
-                return;
+                return true;
             }
             try
             {
@@ -68,8 +70,15 @@ namespace weldaVo.iwObjects
             {
             }
             thread.Join(2000);
+            return true;
         }
 
+        public void Dispose() => Stop();
+
+        /// <summary>
+        /// One pipe serves the connections one after the other (disconnected after each answer),
+        /// so a sender that comes while another is answered waits instead of being dropped.
+        /// </summary>
         private void Listen()
         {
             while (!_stopping)
@@ -78,20 +87,31 @@ namespace weldaVo.iwObjects
                 {
                     using (var pipe = new NamedPipeServerStream(PipeName, PipeDirection.InOut, 1))
                     {
-                        pipe.WaitForConnection();
-                        if (_stopping)
+                        while (!_stopping)
                         {
-                            return;
+                            pipe.WaitForConnection();
+                            if (_stopping)
+                            {
+                                return;
+                            }
+                            var reader = new StreamReader(pipe, Encoding.UTF8, false, 1024, true);
+                            WIPCMessageBase message = Read(reader.ReadLine(), reader.ReadLine());
+                            if (message != null)
+                            {
+                                ReceivedMessage?.Invoke(message);
+                            }
+                            var writer = new StreamWriter(pipe, new UTF8Encoding(false), 16, true);
+                            writer.WriteLine(message != null ? "1" : "0");
+                            writer.Flush();
+                            try
+                            {
+                                pipe.WaitForPipeDrain();
+                            }
+                            catch (PlatformNotSupportedException)
+                            {
+                            }
+                            pipe.Disconnect();
                         }
-                        var reader = new StreamReader(pipe, Encoding.UTF8, false, 1024, true);
-                        WIPCMessageBase message = Read(reader.ReadLine(), reader.ReadLine());
-                        if (message != null)
-                        {
-                            ReceivedMessage?.Invoke(message);
-                        }
-                        var writer = new StreamWriter(pipe, new UTF8Encoding(false), 16, true);
-                        writer.WriteLine(message != null ? "1" : "0");
-                        writer.Flush();
                     }
                 }
                 catch (Exception ex)

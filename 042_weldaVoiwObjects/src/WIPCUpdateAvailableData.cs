@@ -4,5 +4,8 @@ namespace weldaVo.iwObjects
     public class WIPCUpdateAvailableData
     {
         public WIPCUpdateChannels UpdateChannels { get; set; }
+
+        /// <summary>The address of the page telling what the offered build brings.</summary>
+        public string WhatIsNew { get; set; }
     }
 }

@@ -8,5 +8,19 @@ namespace weldaVo.iwObjects
         public string Database { get; set; }
 
         public string DocumentId { get; set; }
+
+        /// <summary>
+        /// The properties in a mail file's custom XML part,
+        /// &lt;WMailFileProperties Email=".." Database=".." DocumentId=".."/&gt;.
+        /// </summary>
+        public static WMailFileProperties FromXml(string xml)
+        {
+            System.Xml.Linq.XElement root = System.Xml.Linq.XElement.Parse(xml);
+            return new WMailFileProperties
+            {
+                Database = (string)root.Attribute("Database"),
+                DocumentId = (string)root.Attribute("DocumentId")
+            };
+        }
     }
 }

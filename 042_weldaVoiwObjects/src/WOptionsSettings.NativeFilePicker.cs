@@ -12,6 +12,9 @@ namespace weldaVo.iwObjects
             public static string ConfigFilePath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "weldaVo", "Work", "Configs", "imWorkOptions.xml");
 
             /// <summary>The options file to query, or null when there is none or it is not XML.</summary>
+            /// <summary>Whether the Office file dialogs are used instead of the client's picker ("NativeFilePicker" option, "Enabled").</summary>
+            public static bool TurnedOn => WOptionsManager.GetOptionValueAsBoolean(WServerMgr.Instance.Options, "NativeFilePicker", "Enabled", false);
+
             public static XPathNavigator GetXPathNavigator()
             {
                 try

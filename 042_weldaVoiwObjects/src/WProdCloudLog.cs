@@ -21,7 +21,14 @@ namespace weldaVo.iwObjects
 
         public static void Error(string message, Exception ex) => Log.Error(message, ex);
 
-        public static void PublishException(ExceptionType type, Exception ex, string message = null) => Log.PublishException(type, ex, message);
+        /// <summary>Logs the exception; true once it is recorded.</summary>
+        public static bool PublishException(ExceptionType type, Exception ex, string message = null)
+        {
+            Log.PublishException(type, ex, message);
+            return true;
+        }
+
+        public static bool PublishException(ExceptionType type, Exception ex, object message) => PublishException(type, ex, message?.ToString());
 
         /// <summary>Records a measure: a time in ms, or a set of named values.</summary>
         public static void TrackPerformance(PerformanceMetric metric, object value)

@@ -38,7 +38,20 @@ namespace weldaVo.iwObjects
         /// <summary>The server options, by group; empty until options are read for the servers.</summary>
         public IWOptions Options { get; } = new WOptions();
 
-        public IWWeldaVoServer PreferredServer => AllServers.Count > 0 ? AllServers.Item(0) : null;
+        private IWWeldaVoServer _preferredServer;
+
+        /// <summary>The server chosen with <see cref="SetPreferredServer"/>, else the first one.</summary>
+        public IWWeldaVoServer PreferredServer => _preferredServer ?? (AllServers.Count > 0 ? AllServers.Item(0) : null);
+
+        /// <summary>Makes the server (one of AllServers) the preferred one, for this session.</summary>
+        public void SetPreferredServer(IWWeldaVoServer server)
+        {
+            if (server != null && server != PreferredServer)
+            {
+                _preferredServer = server;
+                PreferredServerChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
 
         public event EventHandler PreferredServerChanged;
 
@@ -48,6 +61,7 @@ namespace weldaVo.iwObjects
             lock (_lock)
             {
                 _servers = null;
+                _preferredServer = null;
             }
             PreferredServerChanged?.Invoke(this, EventArgs.Empty);
         }
@@ -60,6 +74,21 @@ namespace weldaVo.iwObjects
                 return null;
             }
             return string.IsNullOrEmpty(wObject.ServerName) ? PreferredServer : AllServers.ItemByID(wObject.ServerName);
+        }
+
+        /// <summary>The server at this address (its Url or REST host, compared without case and trailing '/'); null when none.</summary>
+        public IWWeldaVoServer GetServerByUrl(string url)
+        {
+            string wanted = url?.TrimEnd('/');
+            foreach (IWWeldaVoServer server in AllServers)
+            {
+                if (string.Equals(server.Url?.TrimEnd('/'), wanted, StringComparison.OrdinalIgnoreCase)
+                    || string.Equals(server.RestHostUrl?.TrimEnd('/'), wanted, StringComparison.OrdinalIgnoreCase))
+                {
+                    return server;
+                }
+            }
+            return null;
         }
 
         /// <summary>The server with this display name or host name (compared without case); null when none.</summary>

@@ -54,8 +54,8 @@ namespace weldaVo.iwObjects
 
         public event EventHandler ServerStatusChanged;
 
-        /// <summary>Signs in through the REST client; 0 on success, 1 when cancelled, else -1.</summary>
-        public void AutoLogin(out int returnCode, out string errorMessage, bool silent)
+        /// <summary>Signs in through the REST client; 0 on success, 1 when cancelled, else -1 (returned and given out).</summary>
+        public int AutoLogin(out int returnCode, out string errorMessage, bool silent)
         {
             returnCode = RestService.AutoLogin(silent);
             errorMessage = returnCode == 0 ? string.Empty : RestService.LastError;
@@ -65,6 +65,7 @@ namespace weldaVo.iwObjects
                 LastReachableStatus = IWEnumLastReachableStatus.IW_REACH_SERVER_LAST_ONLINE;
             }
             ServerStatusChanged?.Invoke(this, EventArgs.Empty);
+            return returnCode;
         }
 
         public void Logout()
@@ -78,7 +79,18 @@ namespace weldaVo.iwObjects
 
         public IWEnumConnectionMode IsConnected => Connected ? IWEnumConnectionMode.eOnline : IWEnumConnectionMode.iwOffline;
 
-        public bool IsReachable => LastReachableStatus == IWEnumLastReachableStatus.IW_REACH_SERVER_LAST_ONLINE;
+        /// <summary>Whether the server answered; asked once when nothing is known yet.</summary>
+        public bool IsReachable
+        {
+            get
+            {
+                if (LastReachableStatus == IWEnumLastReachableStatus.NotSet)
+                {
+                    RecheckConnection();
+                }
+                return LastReachableStatus == IWEnumLastReachableStatus.IW_REACH_SERVER_LAST_ONLINE;
+            }
+        }
 
         public IWEnumLastReachableStatus LastReachableStatus { get; private set; } = IWEnumLastReachableStatus.NotSet;
 

@@ -20,7 +20,8 @@ namespace weldaVo.Work.Tools
             eFileUploadComplete,
             FileUploadBegin,
             FileUploadEnd,
-            DocumentProfileChanged
+            DocumentProfileChanged,
+            DMSProfileUpdate
         }
 
         /// <summary>The host of this process, or null.</summary>
@@ -32,6 +33,23 @@ namespace weldaVo.Work.Tools
         public virtual void OnNotify(SupportedNotifications notification, WNotificationArgs args)
         {
             Notified?.Invoke(notification, args);
+        }
+
+        /// <summary>Raised for every action of a host application (its SupportedActions value), which plug-ins may cancel.</summary>
+        public event Action<object, WNotificationArgs> Acted;
+
+        /// <summary>Tells the plug-ins what the host application does; they may set the args' Cancel.</summary>
+        public virtual void OnAction(object action, WNotificationArgs args)
+        {
+            Acted?.Invoke(action, args);
+        }
+
+        /// <summary>Raised when the host application shuts down.</summary>
+        public event EventHandler ShuttingDown;
+
+        public virtual void OnShutdown()
+        {
+            ShuttingDown?.Invoke(this, EventArgs.Empty);
         }
     }
 }

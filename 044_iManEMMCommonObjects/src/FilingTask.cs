@@ -20,5 +20,10 @@ namespace iManEMMCommonObjects
         public DateTime RequestTime { get; set; }
         public int RetryCount { get; set; }
         public string FilingDocumentID { get; set; }
+
+        /// <summary>The queue's TaskStatus: 0 pending, 1 completed.</summary>
+        public int TaskStatus { get; set; }
+
+        public bool IsDone() => TaskStatus == 1;
     }
 }

@@ -23,5 +23,8 @@ namespace iManEMMCommonObjects
 
         /// <summary>The document made on the server once the e-mail is filed.</summary>
         string FilingDocumentID { get; set; }
+
+        /// <summary>Whether the task is completed in the filing queue.</summary>
+        bool IsDone();
     }
 }

@@ -186,6 +186,21 @@ namespace Com.weldaVo.iwCommandUtilities
             return validOnly && ctx.ContextExpiry < DateTime.Now ? null : ctx;
         }
 
+        /// <summary>
+        /// Puts a request context in the record of the document's local copy: the command that
+        /// fetched the copy tells the add-in, until the expiry, that the copy is fresh and which
+        /// version to open.
+        /// </summary>
+        public static void WriteRequestProfileCtx(IWDocument wDoc, DateTime expiry, bool openThisVersion)
+        {
+            JObject record = ReadRecord(wDoc?.FilePath, RecordExtension);
+            if (record != null)
+            {
+                record[RequestContextField] = new JObject { ["expiry"] = expiry, ["open_this_version"] = openThisVersion };
+                WriteRecord(wDoc.FilePath + RecordExtension, record);
+            }
+        }
+
         /// <summary>Drops the request context from the record of the document's local copy.</summary>
         public static void RemoveRequestProfileCtx(IWDocument wDoc, IWDocumentInteropContext ctx)
         {
