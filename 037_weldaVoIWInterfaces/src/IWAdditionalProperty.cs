@@ -3,6 +3,6 @@ namespace weldaVo.IWInterfaces
     /// <summary>One additional property of an object.</summary>
     public interface IWAdditionalProperty
     {
-        string Value { get; }
+        string Value { get; set; }
     }
 }

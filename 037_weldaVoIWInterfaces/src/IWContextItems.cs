@@ -8,5 +8,7 @@ namespace weldaVo.IWInterfaces
         void Clear();
         object ObjectByName(string name);
         void RemoveByName(string name);
+        void Clear(string key);
+        void Append(IWContextItems items);
     }
 }

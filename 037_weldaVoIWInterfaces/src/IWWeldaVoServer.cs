@@ -27,7 +27,7 @@ namespace weldaVo.IWInterfaces
         IWAppTypes TypesMapping { get; }
         string Url { get; }
         event EventHandler ServerStatusChanged;
-        void AutoLogin(out int returnCode, out string errorMessage, bool silent);
+        int AutoLogin(out int returnCode, out string errorMessage, bool silent);
         bool DatabaseExists(string database);
         IWOptionKeys GetSysConfig();
         void Logout();

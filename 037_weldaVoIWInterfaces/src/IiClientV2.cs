@@ -25,6 +25,9 @@ namespace weldaVo.IWInterfaces
         void RefreshToken();
         int EmailFilingRequest(IWObjects requestList, string database, ref string strjson);
         int GetConfigFilesInfo(string appname, string database, out IWConfigFileInfos fileinfos, ref string strjson);
+        int GetSettingFilesInfo(string settingCategory, out IWConfigFileInfos fileinfos, ref string strjson);
+        int GetSettingFile(string settingFileUri, string filePath, ref string strjson);
+        int GetCaptionsByIDs(string database, out string strjson, string ids = null, int limit = 0);
         int GetDmsFolder(IWObject idObj, string sourceTag, out IWFolder fld, ref string strJson);
         int GetFilingFolders(string strDatabase, string userid, out IWObjects filingflds, ref string strjson);
         int GetWorkspace(IWObject idObj, out IWWorkspace wks, ref string strjson);
