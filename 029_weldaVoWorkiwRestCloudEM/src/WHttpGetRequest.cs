@@ -1,0 +1,9 @@
+namespace weldaVo.Work.iwRestCloudEM
+{
+    /// <summary>
+    /// GET request: WHttpWebRequest is the GET.
+    /// </summary>
+    public class WHttpGetRequest : WHttpWebRequest
+    {
+    }
+}
