@@ -13,7 +13,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
     // comboBoxPublishWhat_SelectedIndexChanged
     // comboBoxSlidesPerPage_SelectedIndexChanged
     [System.Runtime.InteropServices.ComVisible(false)]
-    class PPOptionsForm : LocalizablePPOptionsForm
+    class PPOptionsForm : LocalizablePPOptionsForm, IExportOptionsControl
     {
         private Presentation m_Doc2Convert;
         private ExportPowerPointParameters m_exportParameters;

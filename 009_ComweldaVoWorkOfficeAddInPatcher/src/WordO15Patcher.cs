@@ -1,8 +1,6 @@
 using Com.weldaVo.iwAddinObjects;
 using Com.weldaVo.IWAddinInterfaces;
-using Com.weldaVo.IWAddinObjects;
 using Com.weldaVo.iwCommandUtilities;
-using weldaVo.Common.Constants;
 using weldaVo.Common.Properties;
 using weldaVo.iwObjects;
 using weldaVo.IWInterfaces;
@@ -2271,6 +2269,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                 }
                 object oMissing = Type.Missing;
                 object oIsOpenForEdit = Convert.ChangeType(isOpenForEdit, typeof(object));
+                object oReadOnly = wsOpenType == IWEnumAttemptFileOperation.IW_ATTEMPT_READONLY;
                 object oNullFormatIsUsed = Convert.ChangeType(nullFormatIsUsed, typeof(object));
                 try
                 {
@@ -2295,7 +2294,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                 }
                 else
                 {
-                    Word.Document wordDocument = wdApp.Documents.Open(ref objFileName, ref oConfirmFlag, ref oIsOpenForEdit, ref oAddToRecentFiles,
+                    Word.Document wordDocument = wdApp.Documents.Open(ref objFileName, ref oConfirmFlag, ref oReadOnly, ref oAddToRecentFiles,
                         ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing, ref oMissing,
                         ref oMissing, ref oMissing, ref oNullFormatIsUsed, ref oMissing, ref oMissing, ref oMissing);
                     if (wordDocument == null)

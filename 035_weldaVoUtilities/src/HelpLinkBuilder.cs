@@ -16,7 +16,13 @@ namespace weldaVo.Utilities
             string baseUrl = RegistryHandler.GetStringValue(ClientKey, "HelpUrl", DefaultHelpUrl).TrimEnd('/');
             return string.Format("{0}/native-file-picker?lang={1}", baseUrl, Uri.EscapeDataString(Locale.GetUserDefaultUILanguageName()));
         }
-    
+
+        /// <summary>A topic (e.g. "Work_for_Office.html") of the online help.</summary>
+        public static string GetHelpTopicLink(string topic)
+        {
+            string baseUrl = RegistryHandler.GetStringValue(ClientKey, "HelpUrl", DefaultHelpUrl).TrimEnd('/');
+            return string.Format("{0}/{1}?lang={2}", baseUrl, Uri.EscapeDataString(topic ?? string.Empty), Uri.EscapeDataString(Locale.GetUserDefaultUILanguageName()));
+        }
 
         /// <summary>The release notes of a version of the desktop client.</summary>
         public static string GetReleaseNotesLink(string version)

@@ -13,5 +13,15 @@ namespace weldaVo.iwObjects
         public int Count => _items.Count;
 
         public IWOption ItemByName(string name) => _items.FirstOrDefault(o => string.Equals(o.Name, name, StringComparison.OrdinalIgnoreCase));
+
+        /// <summary>Adds the group of option values, replacing a group of the same name.</summary>
+        public void Add(WOption option)
+        {
+            Remove(option.Name);
+            _items.Add(option);
+        }
+
+        /// <summary>Removes the group of the name; false when there is none.</summary>
+        public bool Remove(string name) => _items.RemoveAll(o => string.Equals(o.Name, name, StringComparison.OrdinalIgnoreCase)) > 0;
     }
 }

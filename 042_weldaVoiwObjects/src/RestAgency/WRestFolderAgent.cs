@@ -17,6 +17,11 @@ namespace weldaVo.iwObjects
             string json = null;
             int result = Server.RestService.GetDmsFolder(new WObject(database, folderId), null, out IWFolder folder, ref json);
             Record(result, json, folder != null);
+            if (folder is WFolder known && string.IsNullOrEmpty(known.FullPath))
+            {
+                // FullPath is the names on its path, "Workspace\Folder".
+                known.FullPath = string.Join("\\", GetFolderPath(known)?.Select(f => f.Name) ?? Enumerable.Empty<string>());
+            }
             return Stamp(folder);
         }
 

@@ -268,7 +268,7 @@ namespace OfficeStandIn
 	/// <summary>An inline picture or OLE object, linked to its source file or embedded.</summary>
 	internal class ShapeRun : Run, InlineShape
 	{
-		public WordPara Para;
+		private WordPara _para;
 		public bool Picture;
 		public bool Linked;
 		public bool Icon;
@@ -293,6 +293,18 @@ namespace OfficeStandIn
 				ClassType = (string)xml.Attribute("class"),
 				IconLabel = (string)xml.Attribute("label")
 			};
+		}
+
+		/// <summary>The paragraph of the shape, which is also that of its link field.</summary>
+		public WordPara Para
+		{
+			get => _para;
+			set
+			{
+				_para = value;
+				if (_field != null)
+					_field.Para = value;
+			}
 		}
 
 		public override string Text => "/";

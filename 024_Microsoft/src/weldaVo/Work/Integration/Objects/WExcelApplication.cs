@@ -106,6 +106,11 @@ namespace weldaVo.Work.Integration.Objects
         }
 
         /// <summary>
+        /// The workbook of the active protected view, else the active workbook (null when none).
+        /// </summary>
+        public override IWOfficeDocument ActiveDocument => WExcelDocument.CreateComReleaseInstance(NativeApplication.ActiveProtectedViewWindow?.Workbook ?? NativeApplication.ActiveWorkbook, NativeApplication);
+
+        /// <summary>
         /// Check if excel support OLE
         /// </summary>
         /// <returns></returns>
