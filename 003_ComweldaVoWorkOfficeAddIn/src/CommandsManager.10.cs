@@ -162,7 +162,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
         /// <summary>
         /// The three-argument overload always raises the insert-footer notification.
         /// </summary>
-        public void UpdateExistingFieldsInFooter(string filePath, IWAddinFile addinFile, bool bClearDirtyFlag)
+        public void UpdateExistingFieldsInFooter(string filePath, IWAddinFile addinFile, bool bClearDirtyFlag = true)
         {
             UpdateExistingFieldsInFooter(filePath, addinFile, bClearDirtyFlag, true);
         }

@@ -288,7 +288,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				else
 				{
 					// represent a physical file
-					officeObject = (addinFile as IWAddinFileCache).CachedOfficeDocument ?? OfficeApplication.GetOfficeDocument(addinFile.FullName);
+					officeObject = (addinFile as IWAddinFileCache).CachedOfficeDocument ?? OfficeApplication.GetOfficeDocument(addinFile.FullName, false);
 					// The && binds tighter than ||, so ignoreLockedFile on its own lets a file
 					// through even if it is still open in Office or locked on disk.
 					if ((officeObject == null || OfficeApplication.IsFileOpened(addinFile.FullName) == false) && FileUtil.IsInUse(addinFile.FullName) == false || ignoreLockedFile)

@@ -741,6 +741,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                             _releaseTask.Dispose();
                         }
                         _wCachedFileManager.Dispose();
+                        ServerMgr.PreferredServerChanged -= Instance_PreferredServerChanged;
                         if (_monitorFileCloseTimer != null)
                         {
                             _monitorFileCloseTimer.Tick -= OnHandlingPendingFiles;

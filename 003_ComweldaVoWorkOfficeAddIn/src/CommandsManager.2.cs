@@ -8,7 +8,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;
-using Properties = weldaVo.Common.Properties;
+using weldaVo.Common.Properties;
 
 namespace Com.weldaVo.WorkOfficeAddIn
 {
@@ -26,9 +26,9 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 // Version "15.0" gets the upper-case tab caption. Every other version gets the
                 // normal one.
                 if (_APP_VERSION == "15.0")
-                    menuLabel = Properties.LocalizableResources._WELDAVO_UPPER;
+                    menuLabel = LocalizableResources._WELDAVO_UPPER;
                 else
-                    menuLabel = Properties.LocalizableResources._WELDAVO_NORMAL;
+                    menuLabel = LocalizableResources._WELDAVO_NORMAL;
 
                 return menuLabel;
             }
@@ -43,175 +43,175 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
             if (string.Compare(ribbonID, "weldaVo.GetWServers", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                menuLabel = Properties.LocalizableResources.LABEL_CONNECT;
+                menuLabel = LocalizableResources.LABEL_CONNECT;
             }
             else if (string.Compare(ribbonID, "weldaVo.ConnectWRServer", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                menuLabel = Properties.LocalizableResources.LABEL_CHOOSE_SERVER;
+                menuLabel = LocalizableResources.LABEL_CHOOSE_SERVER;
             }
             else if (string.Compare(ribbonID, "weldaVo.WorkOffline", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                menuLabel = Properties.LocalizableResources.IDS_WORK_OFFLINE;
+                menuLabel = LocalizableResources.IDS_WORK_OFFLINE;
             }
             else if (string.Compare(ribbonID, "weldaVo.WorkSiteSendLinkLabel", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                menuLabel = Properties.LocalizableResources.LABEL_SENDASLINK;
+                menuLabel = LocalizableResources.LABEL_SENDASLINK;
             }
 
             else if (ribbonID.StartsWith("weldaVo.WorkSiteFile", StringComparison.OrdinalIgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.CTL_INSERTWORKSITE_FILE;
+                menuLabel = LocalizableResources.CTL_INSERTWORKSITE_FILE;
             }
             else if (ribbonID.StartsWith("weldaVo.SendWorkSiteLink", StringComparison.OrdinalIgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.CTL_INSERTWORKSITELINK_CAPTION;
+                menuLabel = LocalizableResources.CTL_INSERTWORKSITELINK_CAPTION;
             }
 
             else if (ribbonID.StartsWith("weldaVo.EditProfile", StringComparison.OrdinalIgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.LABEL_PROPERTIES;
+                menuLabel = LocalizableResources.LABEL_PROPERTIES;
             }
             else if (ribbonID.StartsWith("weldaVo.SendWorkSiteCopy", StringComparison.OrdinalIgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.LABEL_COPY2;
+                menuLabel = LocalizableResources.LABEL_COPY2;
             }
             else if (string.Compare(ribbonID, "weldaVo.GroupWorkSiteHelp", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                menuLabel = Properties.LocalizableResources.LABEL_HELP;
+                menuLabel = LocalizableResources.LABEL_HELP;
             }
             else if (string.Compare(ribbonID, "weldaVo.GroupWorkSiteOptions", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                menuLabel = Properties.LocalizableResources.LABEL_GROUPOPTIONS;
+                menuLabel = LocalizableResources.LABEL_GROUPOPTIONS;
             }
             else if (string.Compare(ribbonID, "weldaVo.MenuWorkSiteOptions", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                menuLabel = Properties.LocalizableResources.LABEL_MENUOPTIONS;
+                menuLabel = LocalizableResources.LABEL_MENUOPTIONS;
             }
 
             else if (ribbonID.StartsWith("weldaVo.GroupWorkSiteReview2", StringComparison.OrdinalIgnoreCase)
                     || string.Compare(ribbonID, "weldaVo.WorkSiteCompare", StringComparison.OrdinalIgnoreCase) == 0 ||
                     ribbonID.StartsWith("weldaVo.WorkSiteCompareDocuments", StringComparison.OrdinalIgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.LABEL_COMPARE;
+                menuLabel = LocalizableResources.LABEL_COMPARE;
             }
             else if (ribbonID.StartsWith("weldaVo.WorkSiteCompareMergeDocuments", StringComparison.OrdinalIgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.LABEL_COMBINE;
+                menuLabel = LocalizableResources.LABEL_COMBINE;
             }
             else if (string.Compare(ribbonID, "weldaVo.GroupWorkSiteMailMerge2", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                menuLabel = Properties.LocalizableResources.LABEL_MAILINGS;
+                menuLabel = LocalizableResources.LABEL_MAILINGS;
             }
             else if (string.Compare(ribbonID, "weldaVo.GroupWorkSiteInsert2", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                menuLabel = Properties.LocalizableResources.LABEL_INSERT;
+                menuLabel = LocalizableResources.LABEL_INSERT;
             }
             else if (string.Compare(ribbonID, "weldaVo.GroupWorkSiteProperties", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                menuLabel = Properties.LocalizableResources.LABEL_PROPERTIES;
+                menuLabel = LocalizableResources.LABEL_PROPERTIES;
             }
             else if (string.Compare(ribbonID, "weldaVo.GroupConnectionMenu", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                menuLabel = Properties.LocalizableResources.LABEL_CONNECT;
+                menuLabel = LocalizableResources.LABEL_CONNECT;
             }
             else if (ribbonID.StartsWith("InsertWorkSiteLink", StringComparison.OrdinalIgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.LABEL_LINK2;
+                menuLabel = LocalizableResources.LABEL_LINK2;
             }
             else if (ribbonID.StartsWith("weldaVo.InsertWorkSiteHyperLink", StringComparison.OrdinalIgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.LABEL_HYPERLINK;
+                menuLabel = LocalizableResources.LABEL_HYPERLINK;
             }
             else if (ribbonID.StartsWith("weldaVo.WorkSitePicture", StringComparison.OrdinalIgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.LABEL_INSERT_PICTURE;
+                menuLabel = LocalizableResources.LABEL_INSERT_PICTURE;
             }
             else if (ribbonID.StartsWith("weldaVo.ReplaceWorkSiteLinks", StringComparison.OrdinalIgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.LABEL_REPLACELINKS;
+                menuLabel = LocalizableResources.LABEL_REPLACELINKS;
             }
             else if (ribbonID.StartsWith("weldaVo.EditWorkSiteLinks", StringComparison.OrdinalIgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.LABEL_EDITLINKS;
+                menuLabel = LocalizableResources.LABEL_EDITLINKS;
             }
             else if (ribbonID.StartsWith("weldaVo.ImportWorkSiteLinks", StringComparison.OrdinalIgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.LABEL_IMPORTLINKS;
+                menuLabel = LocalizableResources.LABEL_IMPORTLINKS;
             }
 
             else if (ribbonID.StartsWith("weldaVo.WorkSiteUpgradeDocument", StringComparison.OrdinalIgnoreCase) ||
                 ribbonID.StartsWith("weldaVo.FileConversion", StringComparison.OrdinalIgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.IDS_CONVERT_LABEL;
+                menuLabel = LocalizableResources.IDS_CONVERT_LABEL;
             }
             else if (string.Compare(ribbonID, "WorkSiteFileConvertGroup", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                menuLabel = Properties.LocalizableResources.IDS_CONVERT_GROUP_LABEL;
+                menuLabel = LocalizableResources.IDS_CONVERT_GROUP_LABEL;
             }
 
             else if (ribbonID.StartsWith("weldaVo.DocActivities", StringComparison.OrdinalIgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.LABEL_DOCACTIVITIES;
+                menuLabel = LocalizableResources.LABEL_DOCACTIVITIES;
             }
             else if (string.Compare(ribbonID, "weldaVo.ManageDocument.Group", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                menuLabel = Properties.LocalizableResources.LABEL_MANAGEDOC_GROUP;
+                menuLabel = LocalizableResources.LABEL_MANAGEDOC_GROUP;
             }
             else if (ribbonID.StartsWith("weldaVo.ManageDocument", StringComparison.OrdinalIgnoreCase)
                     && !ribbonID.StartsWith("weldaVo.ManageDocument.Label", StringComparison.OrdinalIgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.LABEL_MANAGEDOC;
+                menuLabel = LocalizableResources.LABEL_MANAGEDOC;
             }
             else if (ribbonID.StartsWith("weldaVo.ManageDocument.Label", StringComparison.OrdinalIgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.LABEL_MANAGEDOC_LABEL;
+                menuLabel = LocalizableResources.LABEL_MANAGEDOC_LABEL;
             }
             else if (ribbonID.StartsWith("weldaVo.Versions", StringComparison.OrdinalIgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.LABEL_VERSIONS;
+                menuLabel = LocalizableResources.LABEL_VERSIONS;
             }
             else if (string.Compare(ribbonID, "weldaVo.SyncOffline", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                menuLabel = Properties.LocalizableResources.LABEL_SYNC_OFFLINE;
+                menuLabel = LocalizableResources.LABEL_SYNC_OFFLINE;
             }
 
             else if (string.Compare(ribbonID, "weldaVo.GroupCoauthoring", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                menuLabel = Properties.LocalizableResources.LABEL_COAUTHORING;
+                menuLabel = LocalizableResources.LABEL_COAUTHORING;
             }
             else if (ribbonID.StartsWith("weldaVo.ClauseFinder", StringComparison.OrdinalIgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.LABEL_CLAUSE_FINDER;
+                menuLabel = LocalizableResources.LABEL_CLAUSE_FINDER;
             }
             else if (string.Compare(ribbonID, "weldaVo.GroupResearch", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                menuLabel = Properties.LocalizableResources.LABEL_RESEARCH;
+                menuLabel = LocalizableResources.LABEL_RESEARCH;
             }
             else if (string.Compare(ribbonID, "weldaVo.WorkSiteInsertField", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                menuLabel = Properties.LocalizableResources.LABEL_INSERTFIELD;
+                menuLabel = LocalizableResources.LABEL_INSERTFIELD;
             }
             else if (string.Compare(ribbonID, "weldaVo.GroupWorkSiteMailMerge", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                menuLabel = Properties.LocalizableResources.CAPTION_IDS_EDIT_MAIN_DOC;
+                menuLabel = LocalizableResources.CAPTION_IDS_EDIT_MAIN_DOC;
             }
 
             else if (string.Compare(ribbonID, "weldaVo.WorkSiteSelectDocument", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                menuLabel = Properties.LocalizableResources.IDS_BTN_SEL_FROM_IMAN;
+                menuLabel = LocalizableResources.IDS_BTN_SEL_FROM_IMAN;
             }
 
             else if (string.Compare(ribbonID, "weldaVo.EditLinksToFiles", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                menuLabel = Properties.LocalizableResources.LABEL_EDITLINKSTOFILES;
+                menuLabel = LocalizableResources.LABEL_EDITLINKSTOFILES;
             }
             else if (string.Compare(ribbonID, "weldaVo.EditLinksToFiles2", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                menuLabel = Properties.LocalizableResources.LABEL_EDITLINKSTOFILES;
+                menuLabel = LocalizableResources.LABEL_EDITLINKSTOFILES;
             }
             else if (ribbonID == "imTopButtons.BrowseDocuments")
             {
-                menuLabel = Properties.LocalizableResources.BROWSE_DOCUMENTS;
+                menuLabel = LocalizableResources.BROWSE_DOCUMENTS;
 
                 // Server captions are only used when a preferred server exists and no
                 // "weldaVo.UnitTest" context item is registered. Otherwise the localized resource
@@ -225,7 +225,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     {
                         // overwrite with server labels if any
                         menuLabel = caption.GetLabelByID(IWEnumCaptionID.lid_weldaVo_Document,
-                            Properties.LocalizableResources.BROWSE_DOCUMENTS);
+                            LocalizableResources.BROWSE_DOCUMENTS);
                     }
                 }
             }
@@ -233,7 +233,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 ribbonID == "imTopSaveButtons.BrowseFolders")
             {
 
-                menuLabel = Properties.LocalizableResources.BROWSE_FOLDERS;
+                menuLabel = LocalizableResources.BROWSE_FOLDERS;
             }
             else if (ribbonID == "imTopButtons.BrowseMatters" ||
                     ribbonID == "imTopSaveButtons.BrowseMatters")
@@ -243,16 +243,16 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 {
                     // If captions are null, or the server returns no label, menuLabel ends up null
                     // or empty. The check below restores the resource text.
-                    menuLabel = GetCaptions()?.GetLabelByID(IWEnumCaptionID.lid_weldaVo_Matter, Properties.LocalizableResources.BROWSE_MATTERS);
+                    menuLabel = GetCaptions()?.GetLabelByID(IWEnumCaptionID.lid_weldaVo_Matter, LocalizableResources.BROWSE_MATTERS);
                 }
 
                 if (string.IsNullOrEmpty(menuLabel))
-                    menuLabel = Properties.LocalizableResources.BROWSE_MATTERS;
+                    menuLabel = LocalizableResources.BROWSE_MATTERS;
             }
             else if (ribbonID == "imTopButtons.BrowseFavorites" ||
                     ribbonID == "imTopSaveButtons.BrowseFavorites")
             {
-                menuLabel = Properties.LocalizableResources.BROWSE_FAVORITES;
+                menuLabel = LocalizableResources.BROWSE_FAVORITES;
             }
 
             else if (("imGrpOpenInfo" == ribbonID) || ("imGrpSaveInfo" == ribbonID))
@@ -279,17 +279,17 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     case IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_LOCAL:
                         if ((ServerMgr.PreferredServer != null) && (ContextItems.ObjectByName("weldaVo.UnitTest") == null))
                         {
-                            menuLabel = GetCaptions()?.GetLabelByID(IWEnumCaptionID.lblDocuments, Properties.LocalizableResources.IDS_FILTER_RECENT_DOCS);
+                            menuLabel = GetCaptions()?.GetLabelByID(IWEnumCaptionID.lblDocuments, LocalizableResources.IDS_FILTER_RECENT_DOCS);
                         }
                         // The server caption wins when it is non-empty. Otherwise the localized
                         // default is used.
                         if (!string.IsNullOrEmpty(menuLabel))
                             break;
-                        menuLabel = Properties.LocalizableResources.IDS_FILTER_RECENT_DOCS;
+                        menuLabel = LocalizableResources.IDS_FILTER_RECENT_DOCS;
                         break;
 
                     case IWEnumBackStageViewFilter.ENUM_VF_DOCUMENT_FOLDER:
-                        menuLabel = Properties.LocalizableResources.IDS_FILTER_RECENT_FOLDERS;
+                        menuLabel = LocalizableResources.IDS_FILTER_RECENT_FOLDERS;
                         break;
 
                     case IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_ALL:
@@ -297,21 +297,21 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     case IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_LOCAL:
                         if ((ServerMgr.PreferredServer != null) && (ContextItems.ObjectByName("weldaVo.UnitTest") == null))
                         {
-                            menuLabel = GetCaptions()?.GetLabelByID(IWEnumCaptionID.lblWorkList, Properties.LocalizableResources.IDS_FILTER_RECENT_MATTERS);
+                            menuLabel = GetCaptions()?.GetLabelByID(IWEnumCaptionID.lblWorkList, LocalizableResources.IDS_FILTER_RECENT_MATTERS);
                         }
                         if (!string.IsNullOrEmpty(menuLabel))
                             break;
-                        menuLabel = Properties.LocalizableResources.IDS_FILTER_RECENT_MATTERS;
+                        menuLabel = LocalizableResources.IDS_FILTER_RECENT_MATTERS;
                         break;
 
                     case IWEnumBackStageViewFilter.ENUM_OPEN_VF_FAVORITES:
                         if ((ServerMgr.PreferredServer != null) && (ContextItems.ObjectByName("weldaVo.UnitTest") == null))
                         {
-                            menuLabel = GetCaptions()?.GetLabelByID(IWEnumCaptionID.lblFolders, Properties.LocalizableResources.IDS_FILTER_MYFAVORITES);
+                            menuLabel = GetCaptions()?.GetLabelByID(IWEnumCaptionID.lblFolders, LocalizableResources.IDS_FILTER_MYFAVORITES);
                         }
                         if (!string.IsNullOrEmpty(menuLabel))
                             break;
-                        menuLabel = Properties.LocalizableResources.IDS_FILTER_MYFAVORITES;
+                        menuLabel = LocalizableResources.IDS_FILTER_MYFAVORITES;
                         break;
                 }
             }
@@ -328,7 +328,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     case IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_ALL:
                     case IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_LIMITED:
                     case IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_LOCAL:
-                        menuLabel = Properties.LocalizableResources.IDS_SUB_FILTER_ALL_RECENT_DOCS;
+                        menuLabel = LocalizableResources.IDS_SUB_FILTER_ALL_RECENT_DOCS;
                         break;
 
                     case IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_ALL:
@@ -336,11 +336,11 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     case IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_LOCAL:
                         if ((ServerMgr.PreferredServer != null) && (ContextItems.ObjectByName("weldaVo.UnitTest") == null))
                         {
-                            menuLabel = GetCaptions()?.GetLabelByID(IWEnumCaptionID.lblWorkList, Properties.LocalizableResources.IDS_FILTER_RECENT_MATTERS);
+                            menuLabel = GetCaptions()?.GetLabelByID(IWEnumCaptionID.lblWorkList, LocalizableResources.IDS_FILTER_RECENT_MATTERS);
                         }
                         if (!string.IsNullOrEmpty(menuLabel))
                             break;
-                        menuLabel = Properties.LocalizableResources.IDS_FILTER_RECENT_MATTERS;
+                        menuLabel = LocalizableResources.IDS_FILTER_RECENT_MATTERS;
                         break;
                 }
             }
@@ -356,7 +356,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     case IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_ALL:
                     case IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_LIMITED:
                     case IWEnumBackStageViewFilter.ENUM_VF_RECENT_DOCUMENTS_LOCAL:
-                        menuLabel = Properties.LocalizableResources.IDS_SUB_FILTER_MYCHECKEDOUT;
+                        menuLabel = LocalizableResources.IDS_SUB_FILTER_MYCHECKEDOUT;
                         break;
 
                     case IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_ALL:
@@ -364,17 +364,17 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     case IWEnumBackStageViewFilter.ENUM_VF_RECENT_MATTERS_LOCAL:
                         if ((ServerMgr.PreferredServer != null) && (ContextItems.ObjectByName("weldaVo.UnitTest") == null))
                         {
-                            menuLabel = GetCaptions()?.GetLabelByID(IWEnumCaptionID.lblMatters, Properties.LocalizableResources.IDS_SUB_FILTER_MYMATTERS);
+                            menuLabel = GetCaptions()?.GetLabelByID(IWEnumCaptionID.lblMatters, LocalizableResources.IDS_SUB_FILTER_MYMATTERS);
                         }
                         if (!string.IsNullOrEmpty(menuLabel))
                             break;
-                        menuLabel = Properties.LocalizableResources.IDS_SUB_FILTER_MYMATTERS;
+                        menuLabel = LocalizableResources.IDS_SUB_FILTER_MYMATTERS;
                         break;
                 }
             }
             else if (("imGrpOpenInfo.FilterTypeOffline" == ribbonID) || ("imGrpSaveInfo.FilterTypeOffline" == ribbonID))
             {
-                menuLabel = Properties.LocalizableResources.LABEL_OFFLINE;
+                menuLabel = LocalizableResources.LABEL_OFFLINE;
             }
 
             // This is the fallback for every ID the chains above left empty. That includes
@@ -436,58 +436,58 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
             if (string.Compare(ribbonID, "weldaVo.TaskWorkSiteOpen", StringComparison.OrdinalIgnoreCase) == 0 || string.Compare(ribbonID, "weldaVo.TaskSaveAs", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                menuLabel = Properties.LocalizableResources.LABEL_GODRIVE;
+                menuLabel = LocalizableResources.LABEL_GODRIVE;
             }
             else if (string.Compare(ribbonID, "grpBoxWorkSiteSave.RecentMatters", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                menuLabel = Properties.LocalizableResources.LABEL_NEW_DOCUMENT;
+                menuLabel = LocalizableResources.LABEL_NEW_DOCUMENT;
             }
             else if (string.Compare(ribbonID, "weldaVo.OpenSave", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                menuLabel = Properties.LocalizableResources.LABEL_OPENSAVE;
+                menuLabel = LocalizableResources.LABEL_OPENSAVE;
             }
             else if (string.Compare(ribbonID, "weldaVo.WorkSiteOpen2", StringComparison.OrdinalIgnoreCase) == 0 ||
                 Regex.IsMatch(ribbonID, @"^weldaVo.WorkSiteSaveAs\d*$", RegexOptions.IgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.LABEL_BROWSE;
+                menuLabel = LocalizableResources.LABEL_BROWSE;
             }
             else if (ribbonID.StartsWith("weldaVo.BSWorkSiteOpen", StringComparison.OrdinalIgnoreCase))
             {
 	            // A null resource becomes an empty string, so callers see "no label" and fall
 	            // back.
-	            menuLabel = Properties.LocalizableResources.LABEL_IMAN_WORKSITESOPEN ?? "";
+	            menuLabel = LocalizableResources.LABEL_IMAN_WORKSITESOPEN ?? "";
             }
             else if (ribbonID.StartsWith("weldaVo.BSWorkSiteSaveAsVersion", StringComparison.OrdinalIgnoreCase))
             {
-	            menuLabel = Properties.LocalizableResources.LABEL_IMAN_WORKSITESAVEASVER ?? "";
+	            menuLabel = LocalizableResources.LABEL_IMAN_WORKSITESAVEASVER ?? "";
             }
             else if (ribbonID.StartsWith("weldaVo.BSWorkSiteSave", StringComparison.OrdinalIgnoreCase))
             {
-	            menuLabel = Properties.LocalizableResources.LABEL_IMAN_WORKSITESAVE ?? "";
+	            menuLabel = LocalizableResources.LABEL_IMAN_WORKSITESAVE ?? "";
             }
             else if (ribbonID.StartsWith("weldaVo.WorkSiteSaveAsVersion", StringComparison.OrdinalIgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.LABEL_WORKSITESAVEASVER;
+                menuLabel = LocalizableResources.LABEL_WORKSITESAVEASVER;
             }
             else if (ribbonID.StartsWith("weldaVo.WorkSiteSavenSync", StringComparison.OrdinalIgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.LABEL_SAVE_N_SYNC;
+                menuLabel = LocalizableResources.LABEL_SAVE_N_SYNC;
             }
             else if (ribbonID.StartsWith("weldaVo.WorkSiteSaveAsFixedFormatDoc", StringComparison.OrdinalIgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.IDS_SAVEAS_PDF_2010;
+                menuLabel = LocalizableResources.IDS_SAVEAS_PDF_2010;
             }
             else if (Regex.IsMatch(ribbonID, @"^weldaVo.WorkSiteSave\d*$", RegexOptions.IgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.LABEL_WORKSITESAVE2;
+                menuLabel = LocalizableResources.LABEL_WORKSITESAVE2;
             }
             else if (Regex.IsMatch(ribbonID, @"^weldaVo.WorkSiteOpen\d*$", RegexOptions.IgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.LABEL_WORKSITEOPEN2;
+                menuLabel = LocalizableResources.LABEL_WORKSITEOPEN2;
             }
             else if (ribbonID.StartsWith("weldaVo.CopyLink", StringComparison.OrdinalIgnoreCase))
             {
-                menuLabel = Properties.LocalizableResources.LABEL_COPY_LINK;
+                menuLabel = LocalizableResources.LABEL_COPY_LINK;
             }
             return menuLabel;
         }
@@ -515,7 +515,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             if (string.Compare(SysWorkFolder.DocumentRoot.TrimEnd('\\'), parent, StringComparison.CurrentCultureIgnoreCase) == 0)
             {
                 Log.Info("remove misplaced document from '" + fileToValidate + "'");
-                OfficeApplication.RemoveFromFileMRU(fileToValidate);
+                OfficeApplication.RemoveFromFileMRU(fileToValidate, false);
             }
         }
 
@@ -682,7 +682,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             // the result is written to the debug log.
             if (string.Compare(ribbonID, "WorkSiteFileConvertGroup", StringComparison.OrdinalIgnoreCase) == 0)
             {
-                ctrHelper = Properties.LocalizableResources.IDS_CONVERT_TEXT;
+                ctrHelper = LocalizableResources.IDS_CONVERT_TEXT;
             }
             Log.Debug("ribbonID : " + ribbonID + ", return : " + ctrHelper);
             return ctrHelper;
@@ -693,7 +693,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             // The server list has a fixed screentip. Every other control's screentip comes from
             // its command's properties.
             if (string.Compare(ribbonID, "weldaVo.GetWServers", StringComparison.OrdinalIgnoreCase) == 0)
-                return Properties.LocalizableResources.S_WCONNECT_SCREENTIP;
+                return LocalizableResources.S_WCONNECT_SCREENTIP;
 
             return GetCommandProperty(ribbonID, CommandProperties.Screentip);
         }

@@ -490,7 +490,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                             return false;
                         }
 
-                        IWOfficeDocument officeDocument = GetActiveCachedDocumentForView()?.WDocument;
+                        IWDocument officeDocument = GetActiveCachedDocumentForView()?.WDocument;
                         return officeDocument != null;
                     }
 
@@ -577,7 +577,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
         /// <param name="optionKey">Key of the Option</param>
         /// <param name="defaultValue">Default Value of the Option</param>
         /// <returns></returns>
-        public virtual bool IsOptionEnabled(string optionName, string optionKey, bool defaultValue)
+        public virtual bool IsOptionEnabled(string optionName, string optionKey, bool defaultValue = false)
         {
             return WOptionsManager.GetOptionValueAsBoolean(ServerMgr.Options, optionName, optionKey, defaultValue);
         }

@@ -257,7 +257,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                                     // Save As is abandoned when no patcher is registered for this
                                     // application or when the patcher refuses the save. Cancel
                                     // stays true, so Office does not save either.
-                                    if (false == OfficeApplicationIWPatcher.Get(Application, out patcher)
+                                    if (false == Patcher.OfficeApplicationIWPatcher.Get(Application, out patcher)
                                         || false == patcher.OfficeAppPatcher.IsSaveAllowed(Application, true))
                                     {
                                         weldaVo.Utilities.Log.TraceExit();
@@ -288,14 +288,14 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     // not sure why we get a 0x800706BA exception when calling invokeMSO($C4C.Id); - probably a race issue with the terminator
                     if (cEx.ErrorCode != unchecked((int)0x800706BA/*RPC_S_SERVER_UNAVAILABLE*/))
                     {
-                        WProdCloudLog.PublishException(WProdUsageLog_enumType.WeldaVoEventType_Error, cEx);
+                        WProdCloudLog.PublishException(ExceptionType.Error, cEx);
                         using (new weldaVo.Utilities.EnableThemingInScope(true))
                             iwErrorBox.Show(string.Format(LocalizableResources.ERROR_OFFICEACTION, id), cEx);
                     }
                 }
                 catch (Exception ex)
                 {
-                    WProdCloudLog.PublishException(WProdUsageLog_enumType.WeldaVoEventType_Error, ex);
+                    WProdCloudLog.PublishException(ExceptionType.Error, ex);
                     using (new weldaVo.Utilities.EnableThemingInScope(true))
                         iwErrorBox.Show(string.Format(LocalizableResources.ERROR_OFFICEACTION, id), ex);
                 }
@@ -510,7 +510,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     // shown.
                     if (cEx.ErrorCode != unchecked((int)0x800A01A8))
                     {
-                        WProdCloudLog.PublishException(WProdUsageLog_enumType.WeldaVoEventType_Error, cEx);
+                        WProdCloudLog.PublishException(ExceptionType.Error, cEx);
 
                         var errorMessage = string.Format(LocalizableResources.ERROR_WORKSITEACTION, ID);
                         using (new weldaVo.Utilities.EnableThemingInScope(true))
@@ -519,7 +519,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 }
                 catch(Exception ex)
                 {
-                    WProdCloudLog.PublishException(WProdUsageLog_enumType.WeldaVoEventType_Error, ex);
+                    WProdCloudLog.PublishException(ExceptionType.Error, ex);
 
                     var errorMessage = string.Format(LocalizableResources.ERROR_WORKSITEACTION, ID);
                     using (new weldaVo.Utilities.EnableThemingInScope(true))
@@ -588,7 +588,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(WProdUsageLog_enumType.WeldaVoEventType_Error, ex);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex);
 
                 var errorMsg = string.Format(LocalizableResources.ERROR_DOCOPEN, fileName);
                 using (new weldaVo.Utilities.EnableThemingInScope(true))
@@ -647,7 +647,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception ex)
             {
-                WProdCloudLog.PublishException(WProdUsageLog_enumType.WeldaVoEventType_Error, ex);
+                WProdCloudLog.PublishException(ExceptionType.Error, ex);
 
                 string excMsgBoxContent = string.Format(LocalizableResources.ERROR_FILEHANDLER, _filePrintHandler.Name);
                 using (new weldaVo.Utilities.EnableThemingInScope(true))

@@ -67,7 +67,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     bOkToProceed = true;
                 }
                 else if (BaseOfficeAppPatcher.GetDocumentCount(Application, true, true) > 0
-                    || filesHandler.AttemptFileOperation == IWEnumAttemptFileOperation.WAddinInsertDocumentInCurrentFolder)
+                    || filesHandler.AttemptFileOperation == IWEnumAttemptFileOperation.IW_ATTEMPT_FILE_INSERTFILE)
                 {
                     bOkToProceed = true;
                 }
@@ -222,7 +222,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     }
                     wsFilesHandler.ContextItems.Add("weldaVo.NoVersionPrompts", false);
                 }
-                else if (wsFilesHandler.AttemptFileOperation == IWEnumAttemptFileOperation.WAddinInsertDocumentInCurrentFolder)
+                else if (wsFilesHandler.AttemptFileOperation == IWEnumAttemptFileOperation.IW_ATTEMPT_FILE_INSERTFILE)
                 {
                     IWAddinFiles files = wsFilesHandler.SelectedFiles;
                     for (int i = 0; i < files.Count; i++)
@@ -260,7 +260,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     }
                 }
                 else if (wsFilesHandler.AttemptFileOperation == IWEnumAttemptFileOperation.WAddinInsertAsFigureAttemptOp ||
-                    wsFilesHandler.AttemptFileOperation == IWEnumAttemptFileOperation.WAddinInsertAsImageAttemptOp ||
+                    wsFilesHandler.AttemptFileOperation == IWEnumAttemptFileOperation.IW_ATTEMPT_FILE_INSERTPICTURE_ASNORMAL ||
                     wsFilesHandler.AttemptFileOperation == IWEnumAttemptFileOperation.WAddinInsertAsAppendixAttemptOp)
                 {
                     // note here that each file may have only one figure to insert, 

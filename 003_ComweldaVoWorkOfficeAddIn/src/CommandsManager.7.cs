@@ -470,7 +470,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
         /// are tried first, then a built-in map of exact IDs, and then a list of ID prefixes. It
         /// returns null when no component is found or the component lacks IWAddinBaseInterface3.
         /// </summary>
-        public virtual IWAddinBaseInterface3 GetCommandByID(string ribbonID, bool showUI)
+        public virtual IWAddinBaseInterface3 GetCommandByID(string ribbonID, bool showUI = true)
         {
             IWAddinBaseInterface3 wsBaseInterface = null;
             // A missing event list means no configuration has been loaded. Without it even the
@@ -765,7 +765,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
         /// Hands the file to work on to the command. Without an explicit file, one is taken from
         /// GetOrAddWAddinFile for the five file-aware interfaces. Any other component gets no file.
         /// </summary>
-        internal void SetActiveFile(IWAddinBaseInterface3 wsBaseInterface, IWAddinFile addinFile)
+        internal void SetActiveFile(IWAddinBaseInterface3 wsBaseInterface, IWAddinFile addinFile = null)
         {
             if (addinFile == null)
             {

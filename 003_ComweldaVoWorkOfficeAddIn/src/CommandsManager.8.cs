@@ -478,7 +478,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
 					// A hidden instance holding the same file is closed so the file can be
 					// reopened.
-					wOfficeDocument.Close();
+					wOfficeDocument.Close(true);
 				}
 			}
 
@@ -623,7 +623,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				{
 					this.UpdateFooterOnOpen(objDocumentBeingOpened);
 
-					if (objDocumentBeingOpened.FileType == EnumFileType.File)
+					if (objDocumentBeingOpened.FileType == EnumFileType.Online)
 					{
 						outFile = objDocumentBeingOpened;
 					}
@@ -852,7 +852,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				return false;
 			}
 
-			if (objDocumentBeingOpened.FileType != EnumFileType.File)
+			if (objDocumentBeingOpened.FileType != EnumFileType.Online)
 			{
 				Log.TraceExit($"{objDocumentBeingOpened.FullName} is in {objDocumentBeingOpened.FileType} mode. ");
 				return false;

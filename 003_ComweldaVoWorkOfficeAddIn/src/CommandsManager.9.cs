@@ -27,7 +27,7 @@ using weldaVo.Work.Tools;
 using weldaVo.AddInRes;
 using weldaVo.Work.Tools.WorkSpaces;
 using weldaVo.Work.Integration.Objects.OfficeTypes;
-using NgcFile = weldaVo.Work.Tools.NgcFile;
+using NgcFile = weldaVo.iwObjects.WNgcFile;
 
 namespace Com.weldaVo.WorkOfficeAddIn
 {

@@ -736,7 +736,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 						_cmdMgr.RemoveCachedFile(documentFullPath);
 						if (WOfficeApplication != null)
 						{
-							WOfficeApplication.RemoveFromFileMRU(virtualDoc.FilePath, bDeleteOnlineFiles: true);
+							WOfficeApplication.RemoveFromFileMRU(virtualDoc.FilePath, deleteLocal: true);
 						}
 						else
 						{
@@ -813,7 +813,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				if (wFile.WDocument != null)
 				{
 					bool keepLatestOnly = _cmdMgr.IsOptionEnabled("common", "iwOnlyKeepLatestVersionatLocal", defaultValue: true);
-					bool isPortable = WPortableManager.GetPortableDocumentType(wFile.WDocument) == WPortableManager.PortableDocumentType.Portable || WPortableManager.GetPortableDocumentType(wFile.WDocument) == WPortableManager.PortableDocumentType.WrongPortable;
+					bool isPortable = WPortableManager.GetPortableDocumentType(wFile.WDocument) == WPortableManager.PortableDocumentType.OfflineNewDocument || WPortableManager.GetPortableDocumentType(wFile.WDocument) == WPortableManager.PortableDocumentType.OfflineNewVersion;
 					bool isModified = !isPortable && WDocumentManager.IsWorkSiteFileModified(wFile.FullName, _cmdMgr.WOptions);
 					// The local copy is deleted only if it exists, no process has it locked and
 					// Office does not have it open. It must also be portable, or unmodified while
@@ -888,7 +888,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				if (WPortableManager.IsPortableDocument(virtualDoc))
 				{
 					_cmdMgr.UpdateWindowCaption(null, virtualDoc.FilePath, virtualDoc);
-					if (WPortableManager.GetPortableDocumentType(virtualDoc) == WPortableManager.PortableDocumentType.Portable)
+					if (WPortableManager.GetPortableDocumentType(virtualDoc) == WPortableManager.PortableDocumentType.OfflineNewDocument)
 					{
 						virtualDoc.SetAttributeByID(WSProfileAttributeID.imProfileCreateDate, File.GetCreationTimeUtc(virtualDoc.FilePath));
 						WDocProfileManager.WriteDocumentProfile(virtualDoc, virtualDoc.FilePath);
@@ -962,7 +962,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				IWOfficeDocument officeDoc = (wCurrentFile as IWAddinFileCache)?.CachedOfficeDocument ?? WOfficeDocumentFactory.CreateOfficeDocument(wCurrentFile.Object, _cmdMgr.Application);
 				if (officeDoc != null)
 				{
-					fullName = officeDoc.GetFullName();
+					fullName = officeDoc.GetFullName(true);
 					// When saving to a new path, the document is marked saved first, but only if
 					// the SetSaved registry value is 1.
 					if (string.Compare(virtualDoc.FilePath, wCurrentFile.FullName, StringComparison.OrdinalIgnoreCase) != 0 && SetSavedFlag())
@@ -1047,7 +1047,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					// When metadata was updated the document is saved again so the change is
 					// written. Otherwise, unless the update was cancelled, only the existing
 					// footer fields are refreshed.
-					if (updateState == UpdateState.Updated)
+					if (updateState == UpdateState.Completed)
 					{
 						SavingDocument(wCurrentFile, ref Cancel);
 					}
@@ -1059,7 +1059,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				}
 				if (!wasSaved && WOfficeApplication != null)
 				{
-					IWOfficeDocument officeDocument = WOfficeApplication.GetOfficeDocument(fullName, wSaved: false);
+					IWOfficeDocument officeDocument = WOfficeApplication.GetOfficeDocument(fullName, false);
 					if (officeDocument != null)
 					{
 						officeDocument.Saved = wasSaved;

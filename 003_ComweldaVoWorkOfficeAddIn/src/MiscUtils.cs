@@ -342,13 +342,13 @@ namespace Com.weldaVo.WorkOfficeAddIn
 						switch (openType)
 						{
 							case IWinterfaces.IWEnumAttemptFileOperation.Shell_File:
-								retValue = IWLink.FromIWL(wDocument.IWL).AppendVerb("WShellFileOpenCmd").Start() != null;
+								retValue = IWLink.FromIWL(wDocument.IWL).AppendCommand("WShellFileOpenCmd").Start() != null;
 								break;
 							case IWinterfaces.IWEnumAttemptFileOperation.Share_File:
-								retValue = IWLink.FromIWL(wDocument.IWL).AppendVerb("WFileOpenReadonlyCmd").Start() != null;
+								retValue = IWLink.FromIWL(wDocument.IWL).AppendCommand("WFileOpenReadonlyCmd").Start() != null;
 								break;
 							case IWinterfaces.IWEnumAttemptFileOperation.FileReadOnlyAttribute:
-								retValue = IWLink.FromIWL(wDocument.IWL).AppendVerb("WProtectedFileOpenCmd").Start() != null;
+								retValue = IWLink.FromIWL(wDocument.IWL).AppendCommand("WProtectedFileOpenCmd").Start() != null;
 								break;
 							default:
 								// Unsupported operations throw here but are caught below, so the

@@ -269,7 +269,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 {
                     IWDocument doc = _cmdMgr.GetOnlineDocument(addinFile.FullName);
                     //For weldaVoWork's DeleteAndOpen
-                    if (doc.IsLatest == EnumYesNoInherit.No && !string.IsNullOrEmpty(doc.Latest))
+                    if (doc.IsLatest == 0 && !string.IsNullOrEmpty(doc.Latest))
                     {
                         // The local copy of an outdated version that this user has not checked out
                         // is deleted, and the profile is not restored.

@@ -36,7 +36,7 @@ namespace WeldaVo.Server.Rest.Service
             this._supportedHistoryActivity = new ArrayList
             {
                 IWDocumentHistoryType.iwHistoryEdit, IWDocumentHistoryType.iwHistoryModify, IWDocumentHistoryType.iwHistoryNew,
-                IWDocumentHistoryType.iwHistoryView
+                IWDocumentHistoryType.iwHistoryView, IWDocumentHistoryType.eHistActivityPrint
             };
 
             // ServicePointManager.SecurityProtocol is process-wide, so every new instance resets
