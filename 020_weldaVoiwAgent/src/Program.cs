@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using weldaVo.Utilities;
 using weldaVo.iwCommands;
 using weldaVo.iwObjects;
-using weldaVo.iwCommandUtilities;
+using Com.weldaVo.iwCommandUtilities;
 using weldaVo.Common.LocalizableRes;
 
 namespace weldaVo.iwAgent

@@ -906,7 +906,7 @@ namespace weldaVo.iwAgent
                                   {
                                       MessageText = strMessageText,
                                       Buttons = WIPCPromptRequest.EResponse.Ok_Cancel,
-                                      IWLOnOK = IWLink.Dummy.AppendVerb("WAddinReenableCmd").AppendParam(Uri.EscapeDataString(keyPath ?? "")).ToString(),
+                                      IWLOnOK = IWLink.Dummy.AppendCommand("WAddinReenableCmd").AppendParam(Uri.EscapeDataString(keyPath ?? "")).ToString(),
                                   });
 
                 Log.Debug($"{(success ? "notified" : "failed to notify")} agent to prompt '{strMessageText}'");

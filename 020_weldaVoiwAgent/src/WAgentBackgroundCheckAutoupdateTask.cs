@@ -73,7 +73,7 @@ namespace weldaVo.iwAgent
 			{
 				// The update check runs in a separate command. This task only triggers it on each
 				// recurrence.
-				var cmd = IWLink.Dummy.AppendVerb("WUpdaterRxCmd").AppendParam("message:check_update_interval");
+				var cmd = IWLink.Dummy.AppendCommand("WUpdaterRxCmd").AppendParam("message:check_update_interval");
 				cmd.Start();
 			}
 		}

@@ -26,7 +26,7 @@ namespace weldaVo.iwAgent
 			string errMsg = null;
 
 			// get the config file list on server
-			if (_restService.GetConfigFilesInfo("", "", out IWConfigFileInfos configFileInfos, ref errMsg) == 0 &&
+			if (_restService.GetSettingFilesInfo("", out IWConfigFileInfos configFileInfos, ref errMsg) == 0 &&
 			    configFileInfos != null && configFileInfos.Count > 0)
 			{
 				// download email template

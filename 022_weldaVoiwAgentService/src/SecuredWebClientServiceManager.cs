@@ -9,6 +9,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using weldaVo.Utilities;
+using weldaVo.iwObjects;
 using Mono.Net;
 using HttpListenerContext = Mono.Net.HttpListenerContext;
 
@@ -20,10 +21,24 @@ namespace weldaVo.iwAgentService
 
         private const int PROCESS_QUERY_LIMITED_INFORMATION = 0x1000;
         [DllImport("kernel32.dll", EntryPoint = "OpenProcess", SetLastError = true)]
-        static extern IntPtr OpenProcess(int dwDesiredAccess, bool bInheritHandle, int dwProcessId);
+        static extern IntPtr NativeOpenProcess(int dwDesiredAccess, bool bInheritHandle, int dwProcessId);
 
         [DllImport("kernel32.dll", EntryPoint = "CloseHandle", SetLastError = true)]
-        static extern bool CloseHandle(IntPtr hObject);
+        static extern bool NativeCloseHandle(IntPtr hObject);
+
+        private static bool IsWindows => Environment.OSVersion.Platform == PlatformID.Win32NT;
+
+        /// <summary>Without kernel32 (Linux) a process's handle is its id, while /proc has it.</summary>
+        static IntPtr OpenProcess(int dwDesiredAccess, bool bInheritHandle, int dwProcessId)
+        {
+            return IsWindows ? NativeOpenProcess(dwDesiredAccess, bInheritHandle, dwProcessId)
+                : Directory.Exists("/proc/" + dwProcessId) ? new IntPtr(dwProcessId) : IntPtr.Zero;
+        }
+
+        static bool CloseHandle(IntPtr hObject)
+        {
+            return !IsWindows || NativeCloseHandle(hObject);
+        }
 
         
         private static int MIN_LISTENING_PORT = 17872; // inclusive

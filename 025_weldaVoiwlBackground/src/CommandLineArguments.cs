@@ -6,7 +6,7 @@ namespace weldaVo.iwlBackground
    /// <summary>
    /// retrieval of command line argument
    /// </summary>
-   class CommandLineArguments
+   public class CommandLineArguments
    {
         public CommandLineArguments()
         {

@@ -7,6 +7,18 @@ namespace weldaVo.iwlBackground
     public class WServiceEventArgs : EventArgs
     {
         public string Message { get; set; }
+
+        /// <summary>
+        /// Names the notification a message belongs to, so that later messages of the same
+        /// activity (an end after a begin) find it in the agent's panel.
+        /// </summary>
+        public string MessageId { get; set; }
+
+        /// <summary>The id of the notification of an activity: one per activity type.</summary>
+        public static string IdFromMessage(WIPCActivity activity)
+        {
+            return activity?.ActivityType.ToString();
+        }
     }
     public class WServiceRequestEventArgs : WServiceEventArgs
     {

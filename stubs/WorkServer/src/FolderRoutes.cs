@@ -20,7 +20,7 @@ namespace WorkServer
         {
             const string L = Router.Library;
             const string C = Router.Customer;
-            router.Add("GET", L + "folders/{id}", call => call.Data(call.Store.ContainerView(Viewed(call, call.Store.Container(call.Library, call["id"])))));
+            router.Add("GET", L + "folders/{id}", call => call.Data(WithRights(call, call.Store.Container(call.Library, call["id"]))));
             router.Add("GET", L + "folders/{id}/children", Children);
             router.Add("GET", L + "folders/{id}/path", call =>
                 call.Data(new JArray(call.Store.PathOf(call.Store.Container(call.Library, call["id"])).Select(call.Store.ContainerView))));
@@ -39,6 +39,22 @@ namespace WorkServer
             router.Add("GET", C + "recent-workspaces", call => Recent(call, "workspace"));
             router.Add("GET", L + "my-favorites/children", call => UserList(call, "favorites", call.UserId));
             router.Add("GET", L + "users/{user}/my-matters/children", call => UserList(call, "matters", call["user"]));
+        }
+
+        /// <summary>
+        /// The folder's view with the caller's rights on it (effective_security): full_access for its
+        /// owner, else the user trustee's access level, else after its default security (public:
+        /// read_write, view: read, private: no_access).
+        /// </summary>
+        private static JObject WithRights(Call call, JObject container)
+        {
+            JObject view = call.Store.ContainerView(Viewed(call, container));
+            var trustee = ((container["_user_trustees"] ?? container["user_trustees"]) as JArray)?.Children<JObject>()
+                .FirstOrDefault(t => string.Equals((string)t["id"], call.UserId, StringComparison.OrdinalIgnoreCase));
+            string security = (string)container["default_security"] ?? "public";
+            view["effective_security"] = string.Equals((string)container["owner"], call.UserId, StringComparison.OrdinalIgnoreCase) ? "full_access"
+                : (string)(trustee?["access_level"] ?? trustee?["access"]) ?? (security == "public" ? "read_write" : security == "view" ? "read" : "no_access");
+            return view;
         }
 
         private static JObject Viewed(Call call, JObject container)

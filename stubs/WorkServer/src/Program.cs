@@ -49,6 +49,7 @@ namespace WorkServer
             ShareRoutes.Register(router);
             CloudEMRoutes.Register(router);
             PickerRoutes.Register(router);
+            UpdateRoutes.Register(router, dataFolder);
 
             var listener = new HttpListener();
             listener.Prefixes.Add(baseUrl);
