@@ -15,7 +15,7 @@ namespace TORDETOR
         public static class FilingTasks
         {
             private const string SELECT_TASKS = @"SELECT t.SID, t.RequestID, e.EMail, e.SearchKey, e.Description, r.StoreEntryID,
-                r.FolderEntryID, r.FilingOptions, l.Moniker, l.DBName, r.RequestTime, t.RetryCount, t.FilingDocumentID
+                r.FolderEntryID, r.FilingOptions, l.Moniker, l.DBName, r.RequestTime, t.RetryCount, t.FilingDocumentID, t.TaskStatus
                 FROM FILING_TASKS t JOIN FILING_REQUEST r ON r.SID = t.RequestID
                 JOIN FILING_EMAILS e ON e.SID = t.EMailID JOIN FILING_LOCATIONS l ON l.SID = t.LocationID ";
 
@@ -187,7 +187,8 @@ namespace TORDETOR
                         Database = ToText(row["DBName"]),
                         RequestTime = ToDate(row["RequestTime"]),
                         RetryCount = ToInt(row["RetryCount"]),
-                        FilingDocumentID = ToText(row["FilingDocumentID"])
+                        FilingDocumentID = ToText(row["FilingDocumentID"]),
+                        TaskStatus = ToInt(row["TaskStatus"])
                     });
                 }
                 return tasks;

@@ -201,7 +201,7 @@ namespace iwWCS
 
                         if (Scheduler.Instance.m_foldInbox == null)
                         {
-                            Scheduler.Instance.m_foldInbox = Scheduler.Instance.m_MXDefaultStore.GetDefaultFolder(MAPIExDefaultFolders.mapiExInbox);
+                            Scheduler.Instance.m_foldInbox = Scheduler.Instance.m_MXDefaultStore.GetDefaultFolder(MAPIExDefaultFolders.Inbox);
                         }
 
                         if (Scheduler.Instance.m_foldInbox == null)

@@ -11,7 +11,7 @@ using MAPIExAddressEntry = Interop.MIVONOR.MAPIExAddressEntry;
 using MAPIExDefaultFolders = Interop.MIVONOR.MAPIExDefaultFolders;
 using weldaVo.iwObjects;
 using dalveMex;
-using weldaVo.Work.RestServices;
+using weldaVo.Work.iwRestCloudEM;
 using seldeRel;
 
 namespace iwWCS
@@ -110,7 +110,7 @@ namespace iwWCS
                                             // is when the earliest create date lies after the
                                             // lower bound.
                                             if (last.CreateDate > after &&
-                                                !catchup.Add(server.Display_name, database, after.Value, last.CreateDate))
+                                                !catchup.Add(server.Display_name, database, after.Value, last.CreateDate.Value))
                                             {
                                                 bAllSuccess = false;
                                             }
@@ -190,7 +190,7 @@ namespace iwWCS
                     }
                     if (scheduler.m_MXDefaultStore != null && scheduler.m_foldInbox == null)
                     {
-                        scheduler.m_foldInbox = scheduler.m_MXDefaultStore.GetDefaultFolder(MAPIExDefaultFolders.MAPIExDefFolderInbox);
+                        scheduler.m_foldInbox = scheduler.m_MXDefaultStore.GetDefaultFolder(MAPIExDefaultFolders.Inbox);
                     }
                     if (scheduler.m_foldInbox != null && scheduler.m_MsgFolderRoot == null)
                     {
@@ -495,7 +495,7 @@ namespace iwWCS
                 // does not.
                 match = candidate.Subject == message.Subject &&
                               candidate.From?.Length > 0 &&
-                              string.Compare(candidate.From[0].Address, message.SenderSMTPAddress, StringComparison.InvariantCultureIgnoreCase) == 0 &&
+                              string.Compare(candidate.From[0], message.SenderSMTPAddress, StringComparison.InvariantCultureIgnoreCase) == 0 &&
                               ((IWDocument)candidate).HasAttachment == message.HasAttachments &&
                               (Math.Abs(candidate.SentDate.Subtract(message.ClientSubmitTime).Ticks) <= interval);
             }
@@ -586,7 +586,7 @@ namespace iwWCS
                                         // The upper bound shrinks to the earliest create date in
                                         // this batch, so the next run asks for the older part of
                                         // the range.
-                                        catchup.Update(id, after, last.CreateDate);
+                                        catchup.Update(id, after, last.CreateDate.Value);
                                     }
                                     else
                                     {
@@ -662,7 +662,7 @@ namespace iwWCS
                     // server, not the time of this sync.
                     EMMItemFiledInfo.DocumentId = candidate.ID;
                     EMMItemFiledInfo.FilingFolder = sFilingPath;
-                    EMMItemFiledInfo.FilingDate = candidate.CreateDate;
+                    EMMItemFiledInfo.FilingDate = candidate.CreateDate.Value;
                     EMMItemFiledInfo.FilingStatusCode = 2;
 
                     bool result = MarkAsFiledHandler.MarkMessageAsFiled(message, EMMItemFiledInfo, sFilingLocationId);

@@ -4,7 +4,7 @@ using System.Runtime.Serialization;
 using weldaVo.iwObjects;
 using weldaVo.IWInterfaces;
 using weldaVo.Utilities;
-using weldaVo.Work.RestServices;
+using weldaVo.Work.iwRestCloudEM;
 using Interop.MIVONOR;
 using Microsoft.Win32;
 
@@ -71,8 +71,8 @@ namespace iwWCS
             {
                 if (x.From?.Length > 0)
                 {
-                    input.Add($"{x.Subject},{x.From[0].Address}");
-                    Log.Debug(string.Format("ID = {0}, \"{1}\", {2}, {3}, {4}", x.ID, x.Subject, x.From[0].Address, x.SentDate, x.HasAttachment));
+                    input.Add($"{x.Subject},{x.From[0]}");
+                    Log.Debug(string.Format("ID = {0}, \"{1}\", {2}, {3}, {4}", x.ID, x.Subject, x.From[0], x.SentDate, x.HasAttachment));
                 }
             });
 

@@ -1271,10 +1271,10 @@ namespace iwWCS
                     if (!bSucceeded)
                     {
                         // A failed delete is handled according to the request's status. A filed
-                        // request is flagged for deletion. A not-filed request only has its retry
-                        // count bumped, which keeps it in the store so it is retried until
-                        // RetryCount is exceeded.
-                        if ((int)RequestStatus.ToBeMarkedAsNotFiled != oMarkingRequest.Status)
+                        // request is flagged for deletion. A request already flagged for deletion
+                        // only has its retry count bumped, which keeps it in the store so it is
+                        // retried until RetryCount is exceeded.
+                        if ((int)RequestStatus.ToBeDeleted != oMarkingRequest.Status)
                         {
                             List<long> lstMessageIds = new List<long> { oMarkingRequest.RequestId };
                             m_oWCSDB.MarkItemsToDelete(lstMessageIds);
@@ -1344,7 +1344,7 @@ namespace iwWCS
                                 bSucceeded = ProcessDeleteRequest(mxMessage, oMarkingRequest);
                             }
                             break;
-                        case (int)RequestStatus.ToBeMarkedAsNotFiled:
+                        case (int)RequestStatus.ToBeDeleted:
                             bSucceeded = ProcessDeleteRequest(mxMessage, oMarkingRequest);
                             break;
                     }
@@ -1929,7 +1929,7 @@ namespace iwWCS
                     mxMessage.ClearRetryFilingMappedFolderProperty();
                     mxMessage.SaveChanges();
                     bSucceeded = true;
-                    WProdCloudLog.Info("Marked as Error", checkRegistrySettings: true);
+                    WProdCloudLog.Info("Marked as Error", true);
                 }
             }
             catch (Exception exc)
