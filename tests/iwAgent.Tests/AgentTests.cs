@@ -5,6 +5,7 @@ using System.Linq;
 using Com.weldaVo.iwCommandUtilities;
 using Microsoft.Win32;
 using weldaVo.iwObjects;
+using weldaVo.TestSupport;
 using weldaVo.Utilities;
 using Xunit;
 
@@ -76,7 +77,7 @@ namespace weldaVo.iwAgent.Tests
         private static T WaitFor<T>(Func<T> value) where T : class
         {
             T result = null;
-            AgentStandIn.WaitUntil(() => (result = value()) != null);
+            Wait.Until(() => (result = value()) != null);
             return result;
         }
 
@@ -85,7 +86,7 @@ namespace weldaVo.iwAgent.Tests
         {
             Assert.Equal(true, _view.Options[EDisplayedOption.ShowAllNotifications]);
             Assert.Equal(false, _view.Options[EDisplayedOption.ShowNoNotifications]);
-            Assert.True(AgentStandIn.WaitUntil(() => _s.Started.Contains(CheckLink)));
+            Assert.True(Wait.Until(() => _s.Started.Contains(CheckLink)));
             Assert.Contains(_s.Started, s => s.EndsWith("iwAgentBackground.exe"));
             Assert.Contains(_s.Started, s => s.EndsWith("iwlBackground.exe"));
             Assert.True(WAgentCommunicator.ActivityBegin(WIPCActivityType.Open, "Opening"));
@@ -134,7 +135,7 @@ namespace weldaVo.iwAgent.Tests
                 Assert.NotNull(WaitFor(() => _view.Shown<FakeResultView>().SingleOrDefault()));
                 Assert.False(_view.IsViewVisible);
                 WAgentCommunicator.ActivityError(WIPCActivityType.Open, "Open failed", null);
-                Assert.True(AgentStandIn.WaitUntil(() => _view.IsViewVisible));
+                Assert.True(Wait.Until(() => _view.IsViewVisible));
 
                 _view.Choose(EDisplayedOption.ShowNoNotifications);
                 _view.HideView();
@@ -175,12 +176,12 @@ namespace weldaVo.iwAgent.Tests
 
             _view.CheckUpdates();
             Assert.Contains(_view.Blocks, b => (b & EAgentVisibleBlocks.UpdateInProgress) != 0);
-            Assert.True(AgentStandIn.WaitUntil(() => _view.LastBlocks == EAgentVisibleBlocks.UpdateAvailable), string.Join(",", _view.Blocks));
+            Assert.True(Wait.Until(() => _view.LastBlocks == EAgentVisibleBlocks.UpdateAvailable), string.Join(",", _view.Blocks));
             Assert.Equal("stable", _view.Channels.SelectedChannelID);
             Assert.True(_view.Channels.SelectedChannel.IsUpdateAvailable);
 
             _view.InstallUpdate();
-            Assert.True(AgentStandIn.WaitUntil(() => (_view.LastBlocks & EAgentVisibleBlocks.WdwUpdateSucceeded) != 0));
+            Assert.True(Wait.Until(() => (_view.LastBlocks & EAgentVisibleBlocks.WdwUpdateSucceeded) != 0));
             Assert.Equal("10.2.0", Registry.LocalMachine.OpenSubKey(UninstallKey).GetValue("DisplayVersion"));
             Assert.False(_view.Channels.SelectedChannel.IsUpdateAvailable);
             Assert.Contains(_s.Url + "updates/whatsnew.html", _s.Started);
@@ -196,9 +197,9 @@ namespace weldaVo.iwAgent.Tests
             try
             {
                 _view.CheckUpdates();
-                Assert.True(AgentStandIn.WaitUntil(() => _view.LastBlocks == EAgentVisibleBlocks.UpdateAvailable));
+                Assert.True(Wait.Until(() => _view.LastBlocks == EAgentVisibleBlocks.UpdateAvailable));
                 _view.InstallUpdate();
-                Assert.True(AgentStandIn.WaitUntil(() => (_view.LastBlocks & EAgentVisibleBlocks.UpdateDownloadFailed) != 0));
+                Assert.True(Wait.Until(() => (_view.LastBlocks & EAgentVisibleBlocks.UpdateDownloadFailed) != 0));
                 Assert.Contains("404", _view.DownloadFailure);
             }
             finally
@@ -208,11 +209,11 @@ namespace weldaVo.iwAgent.Tests
 
             Installed("10.2.0");
             _view.CheckUpdates();
-            Assert.True(AgentStandIn.WaitUntil(() => (_view.LastBlocks & EAgentVisibleBlocks.UpToDate) != 0));
+            Assert.True(Wait.Until(() => (_view.LastBlocks & EAgentVisibleBlocks.UpToDate) != 0));
 
             RegistryHandler.SetStringValue(WOptionsSettings.AutoUpdate.Key, "UpdateUrl", "http://127.0.0.1:9/updates/");
             _view.CheckUpdates();
-            Assert.True(AgentStandIn.WaitUntil(() => (_view.LastBlocks & EAgentVisibleBlocks.CheckUpdatesFailed) != 0));
+            Assert.True(Wait.Until(() => (_view.LastBlocks & EAgentVisibleBlocks.CheckUpdatesFailed) != 0));
         }
 
         [Fact]
@@ -235,7 +236,7 @@ namespace weldaVo.iwAgent.Tests
                 Assert.Contains(item, list.Disabled);
 
                 list.Discard(item);
-                Assert.True(AgentStandIn.WaitUntil(() => _view.Removed.Contains(list)));
+                Assert.True(Wait.Until(() => _view.Removed.Contains(list)));
 
                 WAgentCommunicator.SendNonIntegratedRequest(new WIPCNonIntegratedRequest { FilePath = path, OpenProcName = "gedit", RequestActivity = WIPCActivityType.SaveSyncRequest });
                 Assert.Contains("iwl:dms=127.0.0.1&lib=DB1&num=5&ver=1&verb=WFileSaveCmd", _s.Started);

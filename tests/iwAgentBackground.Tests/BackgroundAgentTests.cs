@@ -9,6 +9,7 @@ using weldaVo.IWInterfaces;
 using weldaVo.iwAgentService;
 using weldaVo.iwlBackground;
 using weldaVo.iwObjects;
+using weldaVo.TestSupport;
 using weldaVo.Utilities;
 using Xunit;
 
@@ -112,16 +113,16 @@ namespace weldaVo.iwAgent.Tests
                 Start(() => new WServiceManager[] { new WAddinEnableServiceManager() });
 
                 Assert.Equal(3, LoadBehavior());
-                Assert.True(AgentStandIn.WaitUntil(() => window.Activities.Length > 0));
+                Assert.True(Wait.Until(() => window.Activities.Length > 0));
                 WIPCActivity told = window.Activities[0];
                 Assert.Equal(WIPCActivityType.AddinEnable, told.ActivityType);
                 Assert.Equal(WIPCActivity.EState.End, told.State);
                 Assert.Contains("weldaVo Work Addin for Word", told.Message);
-                Assert.True(AgentStandIn.WaitUntil(() => Registry.CurrentUser.OpenSubKey(WordDisabledItems).GetValueNames().SequenceEqual(new[] { "7C01" })));
+                Assert.True(Wait.Until(() => Registry.CurrentUser.OpenSubKey(WordDisabledItems).GetValueNames().SequenceEqual(new[] { "7C01" })));
 
                 SetLoadBehavior(2);
-                Assert.True(AgentStandIn.WaitUntil(() => 3.Equals(LoadBehavior())));
-                Assert.True(AgentStandIn.WaitUntil(() => window.Activities.Length == 2));
+                Assert.True(Wait.Until(() => 3.Equals(LoadBehavior())));
+                Assert.True(Wait.Until(() => window.Activities.Length == 2));
             }
         }
 
@@ -134,7 +135,7 @@ namespace weldaVo.iwAgent.Tests
             Assert.True(WIPCClient<WIPCDownloadRequest>.Send(DownloadPipe, new WIPCDownloadRequest { HostUrl = _s.Url, SenderProcId = 1, DownloadNow = true }));
 
             string server = Path.Combine(configs, WServerMgr.Instance.GetServerByUrl(_s.Url).Display_name);
-            Assert.True(AgentStandIn.WaitUntil(() => File.Exists(Path.Combine(server, "typesmapping.json"))));
+            Assert.True(Wait.Until(() => File.Exists(Path.Combine(server, "typesmapping.json"))));
             Assert.Equal("<officeIntegration />", File.ReadAllText(Path.Combine(configs, "OfficeIntegration", "officeintegration.xml")));
             Assert.Equal("<p>filed</p>", File.ReadAllText(Path.Combine(server, "EmailTemplates", "reply.htm")));
             Assert.Contains("session_timeout_minutes", File.ReadAllText(Path.Combine(server, "sysconfig.json")));
@@ -160,7 +161,7 @@ namespace weldaVo.iwAgent.Tests
                 Assert.True(WIPCClient<WIPCDownloadRequest>.Send(DownloadPipe, new WIPCDownloadRequest { HostUrl = _s.Url, SenderProcId = 1, DownloadNow = true }));
 
                 string server = WServerMgr.Instance.GetServerByUrl(_s.Url).Display_name;
-                Assert.True(AgentStandIn.WaitUntil(() => File.Exists(Path.Combine(configs, server, "typesmapping.json")), 30000));
+                Assert.True(Wait.Until(() => File.Exists(Path.Combine(configs, server, "typesmapping.json")), 30000));
                 Assert.False(Directory.Exists(Path.Combine(configs, WServerMgr.Instance.GetServerByUrl("http://127.0.0.1:9/").Display_name)));
             }
             finally
@@ -180,7 +181,7 @@ namespace weldaVo.iwAgent.Tests
             Start(() => new WServiceManager[0], updateCheck: true);
 
             const string check = "iwl:dms=dummy&lib=dummy&num=1&ver=1&verb=WUpdaterRxCmd&param=message:check_update_interval";
-            Assert.True(AgentStandIn.WaitUntil(() => _s.Started.Count(s => s == check) >= 2, 5000));
+            Assert.True(Wait.Until(() => _s.Started.Count(s => s == check) >= 2, 5000));
             Assert.Contains(_s.Started, s => s.EndsWith("iwlBackground.exe"));
         }
 

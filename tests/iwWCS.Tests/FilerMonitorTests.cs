@@ -8,6 +8,7 @@ using Newtonsoft.Json.Linq;
 using iManEMMCommonObjects;
 using Interop.MIVONOR;
 using seldeRel;
+using weldaVo.TestSupport;
 using Xunit;
 
 namespace iwWCS.Tests
@@ -73,7 +74,7 @@ namespace iwWCS.Tests
                 _stand.WaitForRun("MappedFolders");
                 _stand.MapFolder(_stand.MailFolder("Retried", "Retried one"));
                 Scheduler.Instance.AddItemToFilerQueue(FILER_TYPE.MAPPED_FOLDER);
-                skipped = WcsStandIn.Until(() => MappedFolder.Instance.IsAnyStoreNeedsToReProcess(false), 20) && _stand.FilingStatus("Retried one") == null;
+                skipped = Wait.Until(() => MappedFolder.Instance.IsAnyStoreNeedsToReProcess(false), 20000) && _stand.FilingStatus("Retried one") == null;
                 _stand.ClearMailboxLock();
                 Scheduler.Instance.AddItemToFilerQueue(FILER_TYPE.REPROCESS_MAPPEDFOLDER);
             }, () => Filed("Retried one")));
@@ -184,7 +185,7 @@ namespace iwWCS.Tests
             Environment.SetEnvironmentVariable("WELDAVO_MAILBOX", Path.Combine(_stand.Mailbox, "..", "seed.json", "mailbox"));
             try
             {
-                _stand.Run(monitor => WcsStandIn.Until(() => !(available = FilerMonitor.IsOutlookAvailable), 5), () => false, 5);
+                _stand.Run(monitor => Wait.Until(() => !(available = FilerMonitor.IsOutlookAvailable), 5000), () => false, 5);
             }
             finally
             {

@@ -1,54 +1,67 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
-using Com.weldaVo.iwSingleton;
 using dalveMex;
 using Interop.MIVONOR;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
-using weldaVo.IWInterfaces;
-using weldaVo.iwObjects;
+using weldaVo.TestSupport;
 
 namespace iwWCS.Tests
 {
     /// <summary>
     /// What the filing service works on: a mailbox (WELDAVO_MAILBOX), the work and settings folders
     /// (XDG_DATA_HOME, XDG_CONFIG_HOME, with imEMM.config) and the credential store in a temp
-    /// folder; the document-server stand-in started in this process behind a ThrottlingProxy; HKCU
-    /// pointing the server manager and the sign-in at it (the user's own sign-in comes back at the
-    /// end, the WCS keys are cleared). The config reader, plug-in host and notification window are
+    /// folder; the document-server stand-in (tests/Shared) registered behind a ThrottlingProxy
+    /// (the WCS keys are cleared before and after). The config reader, plug-in host and notification window are
     /// made as Main makes them; Run then runs a FilerMonitor as Main does.
     /// </summary>
-    public sealed class WcsStandIn : IDisposable
+    public sealed class WcsStandIn : WorkServerStandIn
     {
-        public const string ServerName = "WcsTests";
+        public new const string ServerName = "WcsTests";
         private const string WcsKey = @"SOFTWARE\weldaVo\Work\10.0\WCS";
-        private readonly string _root = Path.Combine(Path.GetTempPath(), "iwWCS-" + Guid.NewGuid().ToString("N"));
-        private readonly string[] _userSignIn;
         private readonly NotifyWindow _window = new NotifyWindow();
-        private readonly string _serverUrl;
         private string _token;
 
-        public WcsStandIn()
+        public WcsStandIn() : base(ServerName, MailboxSyncSeed(), Folders(Path.Combine(Path.GetTempPath(), "iwWCS-" + Guid.NewGuid().ToString("N"))))
         {
-            Environment.SetEnvironmentVariable("WELDAVO_MAILBOX", Mailbox);
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_root, "data"));
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_root, "config"));
-            Environment.SetEnvironmentVariable("CREDENTIAL_STORE", Path.Combine(_root, "credentials"));
-            Registry.CurrentUser.DeleteSubKeyTree(WcsKey, false);
+            int proxyPort = FreePort();
+            Proxy = new ThrottlingProxy(proxyPort, Url);
+            Register($"http://localhost:{proxyPort}/");
 
-            string repo = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(repo, "stubs", "WorkServer", "seed.json")))
-            {
-                repo = Path.GetDirectoryName(repo);
-            }
-            JObject seed = JObject.Parse(File.ReadAllText(Path.Combine(repo, "stubs", "WorkServer", "seed.json")));
+            Directory.CreateDirectory(Path.Combine(Mailbox, "Mailbox"));
+            File.WriteAllText(Path.Combine(Mailbox, "Mailbox", "store.json"),
+                "{\"DisplayName\":\"Mailbox\",\"IsDefault\":true,\"OwnerName\":\"Alice Example\",\"OwnerSmtpAddress\":\"alice@example.test\"}");
+            MAPIExSession session = Logon();
+            StoreId = session.DefaultStore.EntryId;
+
+            string configs = Path.Combine(Root, "config", "weldaVo", "Work", "Configs");
+            Directory.CreateDirectory(configs);
+            File.WriteAllText(Path.Combine(configs, "imEMM.config"), "{ \"wcs_config\": { \"EnableMappedFolder\": \"true\", \"ProcessMappedFoldersOnStartup\": \"true\","
+                + " \"EnableInboxFiler\": \"true\", \"InboxFilerInterval\": \"2\", \"EnableMailboxSync\": \"true\", \"EnableReconciliation\": 1, \"BuildSearchKeyIndex\": 1 } }");
+            ConfigFileReader.Startup();
+            WCSPluginLoader.LoadPlugIns();
+            Task.Run(() => _window.CreateNotificationWindow()).Wait();
+        }
+
+        /// <summary>Points the mailbox, the work and settings folders and the credential store into the root; clears the WCS keys.</summary>
+        private static string Folders(string root)
+        {
+            Environment.SetEnvironmentVariable("WELDAVO_MAILBOX", Path.Combine(root, "mailbox"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(root, "data"));
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
+            Environment.SetEnvironmentVariable("CREDENTIAL_STORE", Path.Combine(root, "credentials"));
+            Registry.CurrentUser.DeleteSubKeyTree(WcsKey, false);
+            return root;
+        }
+
+        /// <summary>The seed with the e-mail domain, mailbox sync on for ALICE and an e-mail filed to her by someone else.</summary>
+        private static JObject MailboxSyncSeed()
+        {
+            JObject seed = Seed();
             seed["config"]["im.email.domain"] = "files.example.test";
             seed["user_settings"] = new JObject { ["ALICE"] = new JObject { ["mailbox_sync"] = true } };
             // Filed by someone else an hour ago, to ALICE: mailbox sync marks her copy.
@@ -58,54 +71,10 @@ namespace iwWCS.Tests
                 ["author"] = "CAROL", ["operator"] = "CAROL", ["msg_id"] = "<syncedreply@example.test>", ["from"] = "carol@example.test",
                 ["to"] = "alice@example.test", ["sent_date"] = DateTime.UtcNow.AddHours(-1), ["content"] = "Synced reply."
             });
-            Directory.CreateDirectory(_root);
-            File.WriteAllText(Path.Combine(_root, "seed.json"), seed.ToString());
-            int port = FreePort();
-            _serverUrl = $"http://127.0.0.1:{port}/";
-            var args = new[] { "--port", port.ToString(), "--data", Path.Combine(_root, "server"), "--seed", Path.Combine(_root, "seed.json") };
-            new Thread(() => WorkServer.Program.Main(args)) { IsBackground = true }.Start();
-            int proxyPort = FreePort();
-            Proxy = new ThrottlingProxy(proxyPort, _serverUrl);
-
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(WServerMgr.ServersKey + "\\" + ServerName))
-            {
-                key.SetValue("Url", $"http://localhost:{proxyPort}/");
-            }
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(WAppToken.SignInKey))
-            {
-                _userSignIn = new[] { key.GetValue("User") as string, key.GetValue("Password") as string };
-                key.SetValue("User", "ALICE");
-                key.SetValue("Password", "alice-pw");
-            }
-            WServerMgr.Instance.Clear();
-            for (int i = 0; _token == null; i++)
-            {
-                try
-                {
-                    Api("GET", "work/api/v2/customers/1/libraries", null);
-                }
-                catch (WebException) when (i < 100)
-                {
-                    Thread.Sleep(100);
-                }
-            }
-
-            Directory.CreateDirectory(Path.Combine(Mailbox, "Mailbox"));
-            File.WriteAllText(Path.Combine(Mailbox, "Mailbox", "store.json"),
-                "{\"DisplayName\":\"Mailbox\",\"IsDefault\":true,\"OwnerName\":\"Alice Example\",\"OwnerSmtpAddress\":\"alice@example.test\"}");
-            MAPIExSession session = Logon();
-            StoreId = session.DefaultStore.EntryId;
-
-            string configs = Path.Combine(_root, "config", "weldaVo", "Work", "Configs");
-            Directory.CreateDirectory(configs);
-            File.WriteAllText(Path.Combine(configs, "imEMM.config"), "{ \"wcs_config\": { \"EnableMappedFolder\": \"true\", \"ProcessMappedFoldersOnStartup\": \"true\","
-                + " \"EnableInboxFiler\": \"true\", \"InboxFilerInterval\": \"2\", \"EnableMailboxSync\": \"true\", \"EnableReconciliation\": 1, \"BuildSearchKeyIndex\": 1 } }");
-            ConfigFileReader.Startup();
-            WCSPluginLoader.LoadPlugIns();
-            Task.Run(() => _window.CreateNotificationWindow()).Wait();
+            return seed;
         }
 
-        public string Mailbox => Path.Combine(_root, "mailbox");
+        public string Mailbox => Path.Combine(Root, "mailbox");
 
         public string StoreId { get; }
 
@@ -113,12 +82,10 @@ namespace iwWCS.Tests
 
         public const string SyncedDocument = "DB1!40.1";
 
-        public IWWeldaVoServer Server => WServerMgr.Instance.GetServerByServerName(ServerName);
-
         /// <summary>The filing service's database of marking requests.</summary>
-        public string WcsDatabase => Path.Combine(_root, "data", "weldaVo", "Work", "WCS", "imanWCSDB.DB");
+        public string WcsDatabase => Path.Combine(Root, "data", "weldaVo", "Work", "WCS", "imanWCSDB.DB");
 
-        public string SearchKeyMap => Path.Combine(_root, "data", "weldaVo", "Work", "WCS", "SearchKeyMap", "SearchKeyMap.json");
+        public string SearchKeyMap => Path.Combine(Root, "data", "weldaVo", "Work", "WCS", "SearchKeyMap", "SearchKeyMap.json");
 
         /// <summary>The folder the mapped folders file to (DB1!2 of the seed).</summary>
         public const string WorkFolder = "2";
@@ -224,19 +191,7 @@ namespace iwWCS.Tests
         /// <summary>Waits (at most seconds) until the job has a new completion time.</summary>
         public bool WaitForRun(string job, int seconds = 30)
         {
-            return Until(() => Registry.CurrentUser.OpenSubKey(WcsKey + "\\ServiceTimes")?.GetValue(job) != null, seconds);
-        }
-
-        public static bool Until(Func<bool> done, int seconds)
-        {
-            for (var until = DateTime.Now.AddSeconds(seconds); !done(); Thread.Sleep(200))
-            {
-                if (DateTime.Now > until)
-                {
-                    return false;
-                }
-            }
-            return true;
+            return Wait.Until(() => Registry.CurrentUser.OpenSubKey(WcsKey + "\\ServiceTimes")?.GetValue(job) != null, seconds * 1000);
         }
 
         /// <summary>
@@ -291,9 +246,9 @@ namespace iwWCS.Tests
             var monitor = new FilerMonitor();
             Task running = Task.Run(() => monitor.Monitor());
             // The jobs need the mail client's logon, which the monitor takes first.
-            Until(() => Scheduler.Instance.GetOutlookLogonStatus(), 5);
+            Wait.Until(() => Scheduler.Instance.GetOutlookLogonStatus(), 5000);
             during?.Invoke(monitor);
-            bool held = Until(() => done() || running.IsCompleted, seconds) && done();
+            bool held = Wait.Until(() => done() || running.IsCompleted, seconds * 1000) && done();
             Post(NotifyWindow.WM_OUTLOOK_LOGOFF, IntPtr.Zero);
             running.Wait(TimeSpan.FromSeconds(60));
             monitor.Cleanup();
@@ -308,27 +263,8 @@ namespace iwWCS.Tests
 
         public JObject Api(string method, string path, JObject body)
         {
-            if (_token == null)
-            {
-                var login = (HttpWebRequest)WebRequest.Create(_serverUrl + "work/api/v2/session/login");
-                Send(login, "POST", new JObject { ["user_id"] = "ALICE", ["password"] = "alice-pw" });
-                using (var response = login.GetResponse())
-                {
-                    _token = response.Headers["X-Auth-Token"];
-                }
-            }
-            var request = (HttpWebRequest)WebRequest.Create(_serverUrl + path);
-            request.Headers["X-Auth-Token"] = _token;
-            Send(request, method, body);
-            using (var response = request.GetResponse())
-            using (var reader = new StreamReader(response.GetResponseStream()))
-            {
-                return JObject.Parse(reader.ReadToEnd());
-            }
-        }
-
-        private static void Send(HttpWebRequest request, string method, JObject body)
-        {
+            var request = (HttpWebRequest)WebRequest.Create(Url + path);
+            request.Headers["X-Auth-Token"] = _token ?? (_token = Login());
             request.Method = method;
             if (body != null)
             {
@@ -336,42 +272,20 @@ namespace iwWCS.Tests
                 byte[] bytes = Encoding.UTF8.GetBytes(body.ToString());
                 using (var stream = request.GetRequestStream()) stream.Write(bytes, 0, bytes.Length);
             }
+            using (var response = request.GetResponse())
+            using (var reader = new StreamReader(response.GetResponseStream()))
+            {
+                return JObject.Parse(reader.ReadToEnd());
+            }
         }
 
-        private static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
-        public void Dispose()
+        public override void Dispose()
         {
             _window.DestroyNotificationWindow();
             _notices.ForEach(Marshal.FreeHGlobal);
             ConfigFileReader.Shutdown();
             Registry.CurrentUser.DeleteSubKeyTree(WcsKey, false);
-            Registry.CurrentUser.DeleteSubKeyTree(WServerMgr.ServersKey + "\\" + ServerName, false);
-            Registry.CurrentUser.DeleteSubKeyTree(WAppToken.SignInKey, false);
-            if (_userSignIn[0] != null)
-            {
-                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(WAppToken.SignInKey))
-                {
-                    key.SetValue("User", _userSignIn[0]);
-                    key.SetValue("Password", _userSignIn[1] ?? string.Empty);
-                }
-            }
-            WServerMgr.Instance.Clear();
-            try
-            {
-                Directory.Delete(_root, true);
-            }
-            catch (IOException)
-            {
-                // The server may still hold a file open; the temp folder is left.
-            }
+            base.Dispose();
         }
     }
 }

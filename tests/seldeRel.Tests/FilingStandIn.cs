@@ -2,79 +2,38 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
-using Com.weldaVo.iwSingleton;
 using Interop.MIVONOR;
-using Microsoft.Win32;
 using weldaVo.IWInterfaces;
-using weldaVo.iwObjects;
+using weldaVo.TestSupport;
 
 namespace seldeRel.Tests
 {
     /// <summary>
     /// What the filing engine works on: a mailbox seeded from .eml files (WELDAVO_MAILBOX), the
     /// work and settings folders (XDG_DATA_HOME, XDG_CONFIG_HOME) and the credential store, all
-    /// in a temp folder, and the document-server stand-in started once in this process. HKCU
-    /// points the server manager and the sign-in at it and gets the user's own values back at
-    /// the end.
+    /// in a temp folder, and the document-server stand-in (tests/Shared) with its server object
+    /// signed in.
     /// </summary>
-    public sealed class FilingStandIn : IDisposable
+    public sealed class FilingStandIn : WorkServerStandIn
     {
-        public const string ServerName = "FilingTests";
-        private readonly string _root = Path.Combine(Path.GetTempPath(), "seldeRel-" + Guid.NewGuid().ToString("N"));
-        private readonly string[] _userSignIn;
+        public new const string ServerName = "FilingTests";
 
-        public FilingStandIn()
+        public FilingStandIn() : base(ServerName, null, Folders(Path.Combine(Path.GetTempPath(), "seldeRel-" + Guid.NewGuid().ToString("N"))))
         {
-            Environment.SetEnvironmentVariable("WELDAVO_MAILBOX", Path.Combine(_root, "mailbox"));
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_root, "data"));
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_root, "config"));
-            Environment.SetEnvironmentVariable("CREDENTIAL_STORE", Path.Combine(_root, "credentials"));
-
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Url = $"http://127.0.0.1:{port}/";
-            string repo = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(repo, "stubs", "WorkServer", "seed.json")))
-            {
-                repo = Path.GetDirectoryName(repo);
-            }
-            var args = new[] { "--port", port.ToString(), "--data", Path.Combine(_root, "server"), "--seed", Path.Combine(repo, "stubs", "WorkServer", "seed.json") };
-            new Thread(() => WorkServer.Program.Main(args)) { IsBackground = true }.Start();
-
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(WServerMgr.ServersKey + "\\" + ServerName))
-            {
-                key.SetValue("Url", Url);
-            }
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(WAppToken.SignInKey))
-            {
-                _userSignIn = new[] { key.GetValue("User") as string, key.GetValue("Password") as string };
-                key.SetValue("User", "ALICE");
-                key.SetValue("Password", "alice-pw");
-            }
-            WServerMgr.Instance.Clear();
-            Server = WServerMgr.Instance.GetServerByServerName(ServerName);
-            for (int i = 0; i < 100 && Server.LastReachableStatus != IWEnumLastReachableStatus.IW_REACH_SERVER_LAST_ONLINE; i++)
-            {
-                Thread.Sleep(100);
-                Server.RecheckConnection();
-            }
-            Server.AutoLogin(out int _, out string error, true);
-            if (!Server.Connected)
-            {
-                throw new InvalidOperationException("sign-in at the stand-in failed: " + error);
-            }
+            SignInServer();
         }
 
-        public string Url { get; }
+        /// <summary>Points the mailbox, the work and settings folders and the credential store into the root.</summary>
+        private static string Folders(string root)
+        {
+            Environment.SetEnvironmentVariable("WELDAVO_MAILBOX", Path.Combine(root, "mailbox"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(root, "data"));
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
+            Environment.SetEnvironmentVariable("CREDENTIAL_STORE", Path.Combine(root, "credentials"));
+            return root;
+        }
 
-        public IWWeldaVoServer Server { get; }
-
-        public string Inbox => Path.Combine(_root, "mailbox", "Mailbox", MailboxFolder("Inbox"));
+        public string Inbox => Path.Combine(Root, "mailbox", "Mailbox", MailboxFolder("Inbox"));
 
         private static string MailboxFolder(string name) => Path.Combine("IPM_SUBTREE", name);
 
@@ -112,29 +71,6 @@ namespace seldeRel.Tests
         {
             var filters = new Dictionary<string, object> { ["container_id"] = folderId, ["include_tree"] = "false", ["email_only"] = "true" };
             return Server.RestAgency.DocumentAgent.SearchDocuments("DB1", filters, 0, out bool _, null);
-        }
-
-        public void Dispose()
-        {
-            Registry.CurrentUser.DeleteSubKeyTree(WServerMgr.ServersKey + "\\" + ServerName, false);
-            Registry.CurrentUser.DeleteSubKeyTree(WAppToken.SignInKey, false);
-            if (_userSignIn[0] != null)
-            {
-                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(WAppToken.SignInKey))
-                {
-                    key.SetValue("User", _userSignIn[0]);
-                    key.SetValue("Password", _userSignIn[1] ?? string.Empty);
-                }
-            }
-            WServerMgr.Instance.Clear();
-            try
-            {
-                Directory.Delete(_root, true);
-            }
-            catch (IOException)
-            {
-                // The server may still hold a file open; the temp folder is left.
-            }
         }
     }
 }

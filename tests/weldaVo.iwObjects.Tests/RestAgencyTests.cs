@@ -2,14 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
-using Com.weldaVo.iwSingleton;
-using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using weldaVo.IWInterfaces;
 using weldaVo.iwObjects;
+using weldaVo.TestSupport;
 using Xunit;
 
 namespace weldaVo.iwObjects.Tests
@@ -157,11 +153,7 @@ namespace weldaVo.iwObjects.Tests
         [Fact]
         public void WithoutAServerCallsFailAndAnswerEmpty()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var offline = new WWeldaVoServer("offline", $"http://127.0.0.1:{port}/");
+            var offline = new WWeldaVoServer("offline", $"http://127.0.0.1:{StandInServer.FreePort()}/");
             offline.AutoLogin(out int code, out _, true);
             Assert.NotEqual(0, code);
 
@@ -173,29 +165,19 @@ namespace weldaVo.iwObjects.Tests
     }
 
     /// <summary>
-    /// The document-server stand-in, started once in this process on a free port with a temp data
-    /// folder and the seed plus a second user, a group, a trustee list, saved settings and a form;
-    /// the settings (HKCU) point the server manager and the sign-in at it, and are put back after.
+    /// The document-server stand-in (tests/Shared) with the seed plus a second user, a group, a
+    /// trustee list, saved settings and a form, and its server object signed in as ALICE.
     /// </summary>
-    public sealed class AgencyStandIn : IDisposable
+    public sealed class AgencyStandIn : WorkServerStandIn
     {
-        public const string ServerName = "RestAgencyTests";
-        private readonly string _data = Path.Combine(Path.GetTempPath(), "workserver-" + Guid.NewGuid().ToString("N"));
-        private readonly string[] _userSignIn;
-
-        public AgencyStandIn()
+        public AgencyStandIn() : base("RestAgencyTests", EditedSeed())
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Url = $"http://127.0.0.1:{port}/";
-            string root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "stubs", "WorkServer", "seed.json")))
-            {
-                root = Path.GetDirectoryName(root);
-            }
-            JObject seed = JObject.Parse(File.ReadAllText(Path.Combine(root, "stubs", "WorkServer", "seed.json")));
+            SignInServer();
+        }
+
+        private static JObject EditedSeed()
+        {
+            JObject seed = Seed();
             ((JArray)seed["users"]).Add(JObject.Parse("{'id':'BOB','password':'bob-pw','full_name':'Bob Example','preferred_database':'DB1'}"));
             ((JArray)seed["documents"]).Add(JObject.Parse("{'id':'DB1!2.1','parent_id':'DB1!2','name':'Budget','extension':'txt','class':'MEMO','author':'BOB','default_security':'private',"
                 + "'user_trustees':[{'id':'BOB','access':'full_access'}],'group_trustees':[{'id':'LAWYERS','access':'read'}],'content':'numbers'}"));
@@ -203,85 +185,7 @@ namespace weldaVo.iwObjects.Tests
             seed["matters"]["BOB"] = new JArray("DB1!1");
             seed["user_settings"] = JObject.Parse("{'ALICE':{'grid_columns':{'document':['name','author','edit_date']},'mailbox_sync':true}}");
             seed["forms"] = JObject.Parse("{'visible_fields':{'edit_document':['name','author','class']}}");
-            Directory.CreateDirectory(_data);
-            string seedFile = Path.Combine(_data, "test-seed.json");
-            File.WriteAllText(seedFile, seed.ToString());
-            var args = new[] { "--port", port.ToString(), "--data", Path.Combine(_data, "state"), "--seed", seedFile };
-            new Thread(() => WorkServer.Program.Main(args)) { IsBackground = true }.Start();
-
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(WServerMgr.ServersKey + "\\" + ServerName))
-            {
-                key.SetValue("Url", Url);
-            }
-            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(WAppToken.SignInKey))
-            {
-                _userSignIn = new[] { key?.GetValue("User") as string, key?.GetValue("Password") as string };
-            }
-            SetSignIn("ALICE", "alice-pw");
-            for (int i = 0; i < 100 && !Answers(); i++)
-            {
-                Thread.Sleep(100);
-            }
-            WServerMgr.Instance.Clear();
-            Server = WServerMgr.Instance.AllServers.ItemByID(ServerName);
-            Server.AutoLogin(out int code, out string error, true);
-            if (code != 0)
-            {
-                throw new InvalidOperationException("sign-in failed: " + error);
-            }
-        }
-
-        public string Url { get; }
-
-        public IWWeldaVoServer Server { get; }
-
-        private bool Answers()
-        {
-            try
-            {
-                WebRequest.Create(Url).GetResponse().Close();
-                return true;
-            }
-            catch (WebException e)
-            {
-                return e.Response != null;
-            }
-        }
-
-        private static void SetSignIn(string user, string password)
-        {
-            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(WAppToken.SignInKey))
-            {
-                key.SetValue("User", user);
-                key.SetValue("Password", password);
-            }
-        }
-
-        public void Admin(string what)
-        {
-            using (var web = new WebClient())
-            {
-                web.UploadString(Url + "admin/" + what, string.Empty);
-            }
-        }
-
-        public void Dispose()
-        {
-            Registry.CurrentUser.DeleteSubKeyTree(WServerMgr.ServersKey + "\\" + ServerName, false);
-            Registry.CurrentUser.DeleteSubKeyTree(WAppToken.SignInKey, false);
-            if (_userSignIn[0] != null)
-            {
-                SetSignIn(_userSignIn[0], _userSignIn[1]);
-            }
-            WServerMgr.Instance.Clear();
-            try
-            {
-                Directory.Delete(_data, true);
-            }
-            catch (IOException)
-            {
-                // The server may still hold a file open; the temp folder is left.
-            }
+            return seed;
         }
     }
 }
