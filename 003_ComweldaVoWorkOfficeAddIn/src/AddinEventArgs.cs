@@ -32,6 +32,17 @@ namespace Com.weldaVo.WorkOfficeAddIn
         public string CommandID { get; }
     }
 
+    /// <summary>Asks a host's ribbon to read its controls, its backstage view or both again.</summary>
+    public class OfficeUIEventArgs : EventArgs
+    {
+        public OfficeUIEventArgs(EnumUIUpdateType updateUIType)
+        {
+            UpdateUIType = updateUIType;
+        }
+
+        public EnumUIUpdateType UpdateUIType { get; }
+    }
+
     /// <summary>Raised when the ribbon's controls should be read again.</summary>
     public delegate void OnUpdateCommandUIHandler(object sender, EventArgs e);
 

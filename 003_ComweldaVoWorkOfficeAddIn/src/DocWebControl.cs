@@ -33,20 +33,23 @@ namespace Com.weldaVo.WorkOfficeAddIn
         /// <summary>The document the pane shows.</summary>
         public string DocumentFullName { get; set; }
 
+        /// <summary>The clauses found in the document, which the page may offer to replace.</summary>
+        public string DocumentClause { get; set; }
+
         /// <summary>The page's route on the server, with the document's id.</summary>
         public string RoutePath { get; private set; }
 
         /// <summary>The address of the page shown; empty when an HTML page was given instead.</summary>
         public string Url { get; private set; }
 
-        /// <summary>Raised when a page was given to the pane.</summary>
-        public event EventHandler DocumentLoaded;
+        /// <summary>Raised when a page was given to the pane, with the control.</summary>
+        public event Action<object> OnDocumentLoaded;
 
         public void NavigateToString(string htmlToShow)
         {
             Url = string.Empty;
             _html = htmlToShow;
-            OnDocumentLoaded();
+            RaiseDocumentLoaded();
         }
 
         public void InitDocumentUrl(string urlBasePath, string routeUrlPath, object token)
@@ -56,7 +59,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             // The page is asked for with the session's token; it is not part of what is shown.
             _html = $"<html><body><iframe src=\"{Url}\"></iframe></body></html>";
             Log.Debug($"task pane page {Url}");
-            OnDocumentLoaded();
+            RaiseDocumentLoaded();
         }
 
         public void InitDocumentUrl(string urlBasePath, string routeUrlPath, object token, string documentFullName)
@@ -71,9 +74,9 @@ namespace Com.weldaVo.WorkOfficeAddIn
             return _html ?? string.Empty;
         }
 
-        protected virtual void OnDocumentLoaded()
+        protected virtual void RaiseDocumentLoaded()
         {
-            DocumentLoaded?.Invoke(this, EventArgs.Empty);
+            OnDocumentLoaded?.Invoke(this);
         }
     }
 }

@@ -1,4 +1,4 @@
-// Namespaces that 003's files import but from which they read nothing; declared so the using
+// Namespaces that 003's and the hosts' (004-008, which link this file) files import but from which they read nothing; declared so the using
 // directives resolve without referencing libraries that hold them.
 namespace weldaVo.HostAddIn.WorkOfficeAddin.Patcher
 {
@@ -61,5 +61,29 @@ namespace IWWork.WeldaVo.Core.Common
 }
 
 namespace Com.weldaVo.Common
+{
+}
+
+namespace weldaVo.iwto
+{
+}
+
+namespace weldaVo.iwExtensibility
+{
+}
+
+namespace Com.weldaVo.iwExtensibility
+{
+}
+
+namespace Com.weldaVo.MVAddinInterfaces
+{
+}
+
+namespace weldaVo.IWFacades
+{
+}
+
+namespace weldaVo.Work.Integration.Patchers
 {
 }

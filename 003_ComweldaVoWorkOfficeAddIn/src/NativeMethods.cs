@@ -6,7 +6,9 @@ namespace Com.weldaVo.WorkOfficeAddIn
 {
     /// <summary>
     /// The Windows calls of the add-in core: window hooks and lookup (through the settable
-    /// delegates of StaticMethods) and the shell's file-type icons.
+    /// delegates of StaticMethods) and the shell's file-type icons; the hosts (004-008) compile
+    /// this file too, for the foreground window, window text and messages, and the Visio panes'
+    /// parent windows.
     /// </summary>
     internal static class NativeMethods
     {
@@ -45,6 +47,24 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
         [DllImport("user32.dll")]
         public static extern bool DestroyIcon(IntPtr hIcon);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr GetForegroundWindow();
+
+        [DllImport("user32.dll")]
+        public static extern bool SetForegroundWindow(IntPtr hWnd);
+
+        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+        public static extern int GetWindowTextLength(IntPtr hWnd);
+
+        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+        public static extern IntPtr SendMessage(IntPtr hWnd, uint Msg, IntPtr wParam, IntPtr lParam);
+
+        [DllImport("user32.dll")]
+        public static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);
+
+        [DllImport("user32.dll")]
+        public static extern IntPtr SetParent(IntPtr hWndChild, int hWndNewParent);
 
         [DllImport("shell32.dll", CharSet = CharSet.Unicode)]
         public static extern IntPtr SHGetFileInfo(string pszPath, int dwFileAttributes, out SHFILEINFO psfi, uint cbfileInfo, SHGFI uFlags);

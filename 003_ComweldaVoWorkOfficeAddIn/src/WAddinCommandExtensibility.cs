@@ -89,6 +89,18 @@ namespace Com.weldaVo.WorkOfficeAddIn
             status = Fire("DocumentBeforeSaveAsOptions", new WAddinExtensionEventArgs { Subject = document, Options = options, ContextItems = contextItems, Status = status }).Status;
         }
 
+        /// <summary>Before a document prints; an extension may cancel, else it continues.</summary>
+        public void Fire_DocumentBeforePrint(object document, IWOptions options, IWContextItems contextItems, out IWEnumCallbackStatusType status)
+        {
+            status = Fire("DocumentBeforePrint", new WAddinExtensionEventArgs { Subject = document, Options = options, ContextItems = contextItems, Status = IWEnumCallbackStatusType.Continue }).Status;
+        }
+
+        /// <summary>Before a document closes; an extension may cancel, else it continues.</summary>
+        public void Fire_DocumentBeforeClose(object document, IWOptions options, IWContextItems contextItems, out IWEnumCallbackStatusType status)
+        {
+            status = Fire("DocumentBeforeClose", new WAddinExtensionEventArgs { Subject = document, Options = options, ContextItems = contextItems, Status = IWEnumCallbackStatusType.Continue }).Status;
+        }
+
         public void Fire_MergeDocuments(object document, string fileName, int fileOperation, ref bool cancel)
         {
             cancel = Fire("MergeDocuments", new WAddinExtensionEventArgs { Subject = document, FileName = fileName, FileOperation = fileOperation, Cancel = cancel }).Cancel;

@@ -7,6 +7,9 @@ using Com.weldaVo.IWAddinInterfaces;
 using Com.weldaVo.iwCommandUtilities;
 using Microsoft.Office.Core;
 using Microsoft.Office.Tools;
+using System.Windows.Forms;
+using weldaVo.Common.Properties;
+using weldaVo.IWInterfaces;
 using weldaVo.iwObjects;
 using weldaVo.Utilities;
 
@@ -34,6 +37,12 @@ namespace Com.weldaVo.WorkOfficeAddIn
         protected CustomTaskPaneURLRetriever _customTaskPaneURLRetriever;
         protected WUpdatesInfoMgr _wsUpdatesInfoMgr;
         protected bool disposed;
+
+        /// <summary>The document panes the host made, by document (or button) key.</summary>
+        protected Dictionary<string, CustomTaskPane> _createdTaskPanes;
+
+        /// <summary>The title of the panes that show a server page for a document.</summary>
+        protected static string DocPaneTitle => LocalizableResources._WELDAVO_NORMAL;
 
         private readonly HashSet<string> _panesBeingAdded = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
@@ -109,8 +118,48 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
         public abstract void HideCustomTaskPane(string ribbonID);
 
-        /// <summary>Adds the update bar; false when it could not be shown.</summary>
-        public abstract bool AddUpdatesInfoCustomTaskPane();
+        /// <summary>Adds the update bar; false when it could not be shown (a host without task panes).</summary>
+        public virtual bool AddUpdatesInfoCustomTaskPane()
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// A document pane that shows a server page (profile, versions, timeline…), docked on the
+        /// right at a quarter of the screen; the host gives it the page and shows it.
+        /// </summary>
+        protected CustomTaskPane CreateDocWebCustomTaskPane(CustomTaskPaneCollection taskPanes, string docURL, IWWeldaVoServer server, string ribbonID)
+        {
+            Log.Debug($"document pane for {ribbonID}: {docURL}");
+            var control = new DocWebControl(_wsCmdMgr)
+            {
+                LoginUserId = server?.LoginUserID,
+                CustomerId = server?.CustomerID,
+                RibbonID = ribbonID
+            };
+            CustomTaskPane pane = taskPanes.Add(control, DocPaneTitle);
+            pane.DockPosition = MsoCTPDockPosition.msoCTPDockPositionRight;
+            pane.DockPositionRestrict = MsoCTPDockPositionRestrict.msoCTPDockPositionRestrictNoHorizontal;
+            pane.Width = SystemInformation.WorkingArea.Width / 4;
+            return pane;
+        }
+
+        /// <summary>
+        /// A document pane that the commands manager fills for the button (links to files, the
+        /// banner), in the protected view window when the document is shown in one.
+        /// </summary>
+        protected CustomTaskPane CreateDocUserTaskPane(CustomTaskPaneCollection taskPanes, string ribbonID, IWOfficeDocument officeDoc, object protectedViewWindow)
+        {
+            if (!DocUserCustomTaskPane.IsPaneAvailableForButton(ribbonID))
+            {
+                return null;
+            }
+            var control = (UserControl)DocUserControl.CreateInstance(officeDoc?.FullName, ribbonID, _wsWrpCmdMgr);
+            string title = DocUserCustomTaskPane.GetPaneTitle(ribbonID);
+            CustomTaskPane pane = protectedViewWindow != null ? taskPanes.Add(control, title, protectedViewWindow) : taskPanes.Add(control, title);
+            DocUserCustomTaskPane.SetPaneLayout(ribbonID, pane);
+            return pane;
+        }
 
         /// <summary>Whether the button shows a pane of its own for each document (web or user-control pane).</summary>
         protected bool IsDocumentCustomTaskPane(string ribbonID)
@@ -183,13 +232,21 @@ namespace Com.weldaVo.WorkOfficeAddIn
         #region Offline documents
 
         /// <summary>Whether the host shows a window, so that offline documents may be offered at start-up.</summary>
-        protected abstract bool CanSyncOfflineOnStartup();
+        protected virtual bool CanSyncOfflineOnStartup()
+        {
+            return false;
+        }
 
-        /// <summary>Shows the pane of the offline documents that still need uploading.</summary>
-        protected abstract void ShowOfflinePaneOnStartup();
+        /// <summary>Shows the pane of the offline documents that still need uploading, as its button does.</summary>
+        protected virtual void ShowOfflinePaneOnStartup()
+        {
+            OnWorkSiteActionMiddle("weldaVo.SyncOffline");
+        }
 
         /// <summary>Adds the files the host has open: they are not offered for upload while open.</summary>
-        protected abstract void GetOfflineScanExcludedFiles(List<string> excludedFiles);
+        protected virtual void GetOfflineScanExcludedFiles(List<string> excludedFiles)
+        {
+        }
 
         /// <summary>
         /// At start-up, shows the offline pane when local copies are checked out, never uploaded
@@ -225,6 +282,19 @@ namespace Com.weldaVo.WorkOfficeAddIn
             _wsCmdMgr?.OnShutdown();
             _wsUpdatesInfoMgr?.Dispose();
             _wsUpdatesInfoMgr = null;
+        }
+
+        /// <summary>Closes the document panes the host made and lets the automation object go.</summary>
+        protected void BaseDispose()
+        {
+            if (_createdTaskPanes != null)
+            {
+                foreach (CustomTaskPane pane in _createdTaskPanes.Values.ToList())
+                {
+                    pane?.Dispose();
+                }
+            }
+            _wsWrpCmdMgr = null;
         }
     }
 }

@@ -11,6 +11,12 @@ namespace Com.weldaVo.WorkOfficeAddIn
             Handle = handle;
         }
 
+        /// <summary>A window by the handle Office gives as a number (Excel's Hwnd).</summary>
+        public Win32Window(int handle)
+            : this(new IntPtr(handle))
+        {
+        }
+
         public IntPtr Handle { get; }
     }
 }

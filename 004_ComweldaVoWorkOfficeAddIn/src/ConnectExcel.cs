@@ -79,7 +79,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			weldaVo.Utilities.ComUtil.ComRelease(Wn);
 
 			// invalidate controls to update UI based on context
-			OnUpdateUI?.Invoke(this, new OfficeUIEventArgs(EnumUIUpdateType.EnumComplete));
+			OnUpdateUI?.Invoke(this, new OfficeUIEventArgs(EnumUIUpdateType.All));
 
 			EndHandlingWorkbook(Wb, handlingEntered);
 		}
@@ -1262,7 +1262,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			}
 
 			// update user interface based on the information
-			OnUpdateUI?.Invoke(this, new OfficeUIEventArgs(wDoc != null ? EnumUIUpdateType.EnumComplete : EnumUIUpdateType.EnumPartial));
+			OnUpdateUI?.Invoke(this, new OfficeUIEventArgs(wDoc != null ? EnumUIUpdateType.All : EnumUIUpdateType.RibbonNoBackstage));
 
 			// unlock automatic calls back into handling events
 			EndHandlingWorkbook(Wb, locked);
@@ -2096,7 +2096,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			if (addinFile?.WDocument != null && addinFile.WDocument.Is_Declared && !Wb.ReadOnly)
 			{
 				_wsCmdMgr.SaveToweldaVo(addinFile, null, weldaVo.IWInterfaces.IWEnumSaveDisposition.iwSaveAsNewVersion,
-					appXl.Visible, string.Empty, out isRecordDeclared, out Cancel);
+					appXl.Visible, string.Empty, ref isRecordDeclared, ref Cancel);
 				(addinFile as IWAddinFileCache)?.DisposeCachedOfficeDocument();
 				weldaVo.Utilities.Log.TraceExit($@"File {fileFullName} has been declared as a record. Save as new version cancelled flag = {Cancel}");
 				return;
@@ -2117,7 +2117,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					weldaVo.Utilities.Log.Debug($@"Save {addinFile?.FullName} as a new document to WorkSite");
 
 					_wsCmdMgr.SaveToweldaVo(addinFile, null, weldaVo.IWInterfaces.IWEnumSaveDisposition.WS_SaveDisposition_NewDoc,
-						appXl.Visible, string.Empty, out isRecordDeclared, out Cancel);
+						appXl.Visible, string.Empty, ref isRecordDeclared, ref Cancel);
 
 					break;
 				case -1: // the file could not be saved
@@ -2702,7 +2702,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
 			if (_xlThisAddin.Application.Visible)
 			{
-				OnUpdateUI?.Invoke(this, new OfficeUIEventArgs(EnumUIUpdateType.EnumPartial));
+				OnUpdateUI?.Invoke(this, new OfficeUIEventArgs(EnumUIUpdateType.RibbonNoBackstage));
 			}
 
 			// There is no FileSaveAs event in excel, use Workbook_AfterSave to rasie the FileSaveAs event.

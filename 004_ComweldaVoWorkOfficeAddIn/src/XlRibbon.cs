@@ -19,6 +19,7 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using AddinInterfaces = Com.weldaVo.IWAddinInterfaces;
+using Application = Microsoft.Office.Interop.Excel.Application;
 using UtilityRes = weldaVo.Common.Properties.LocalizableResources;
 using WorkExcelDocument = weldaVo.IWInterfaces.IWExcelDocument;
 using WorkIntegratedApp = weldaVo.IWInterfaces.IWOfficeApplication;
@@ -31,7 +32,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
     /// </summary>
     [ComVisible(true)]
     [Guid("DE4F3FBF-26E1-461C-B84A-7E4CEF63052D")]
-    public class XlRibbon : WRibbonBase, IRibbonExtensibility, IDisposable, global::weldaVo.Work.Tools.IExcelRibbon
+    public partial class XlRibbon : WRibbonBase, IRibbonExtensibility, IDisposable, global::weldaVo.Work.Tools.IExcelRibbon
     {
         #region Public Methods
 
@@ -609,7 +610,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             object files = null;
             // The file operation and file out-values are discarded; only CancelDefault is passed
             // back to Office.
-            _wsCmdMgr.OnMSOfficeAction(ribbonControl.Id, xlApp.Visible, ref attemptFileOp, ref newfiles, ref files, ref CancelDefault);
+            _wsCmdMgr.OnMSOfficeAction(ribbonControl.Id, xlApp.Visible, ref attemptFileOp, out newfiles, out files, ref CancelDefault);
         }
 
         /// <summary>
@@ -663,7 +664,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             Application xlApp = _xlThisAddin.Application;
             AddinInterfaces.IWAddinFiles newfiles = null;
             object files = null;
-            _wsCmdMgr.OnCommandAction(ribbonControlId, xlApp.Visible, ref attemptFileOp, ref newfiles, ref files);
+            _wsCmdMgr.OnCommandAction(ribbonControlId, xlApp.Visible, ref attemptFileOp, out newfiles, out files);
         }
 
         [HandleProcessCorruptedStateExceptions]
@@ -1033,7 +1034,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 Application xlApp = _xlThisAddin.Application;
                 AddinInterfaces.IWAddinFiles newfiles = null;
                 object files = null;
-                _wsCmdMgr.OnWBSControlAction(ribbonControl.Id, xlApp.Visible, ref attemptFileOp, ref newfiles, ref files);
+                _wsCmdMgr.OnWBSControlAction(ribbonControl.Id, xlApp.Visible, ref attemptFileOp, out newfiles, out files);
             }
             catch (Exception ex)
             {
@@ -1719,7 +1720,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
             switch (e.UpdateUIType)
             {
-                case EnumUIUpdateType.AppActivated:
+                case EnumUIUpdateType.RibbonNoBackstage:
                     // The opening flag is reset here so the default ribbon tab is set only once
                     // per workbook open.
                     if (_connectHost.IsWorkbookOpening)
@@ -1729,7 +1730,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     }
                     _wsCmdMgr.InvalidateweldaVoRibbonControls();
                     break;
-                case EnumUIUpdateType.WBSViewHidden:
+                case EnumUIUpdateType.BackstageOnly:
                     _wsCmdMgr.WBSInvalidateView(false);
                     break;
                 default:

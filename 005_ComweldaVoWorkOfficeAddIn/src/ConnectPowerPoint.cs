@@ -131,7 +131,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             // The ribbon is refreshed after the lock is released, so UI handlers do not run inside
             // event handling.
-            OnUpdateUI?.Invoke(this, new OfficeUIEventArgs(EnumUIUpdateType.Toggle));
+            OnUpdateUI?.Invoke(this, new OfficeUIEventArgs(EnumUIUpdateType.RibbonNoBackstage));
             Log.TraceExit();
         }
 
@@ -727,9 +727,10 @@ namespace Com.weldaVo.WorkOfficeAddIn
             {
                 IWAddinFile newFile = _wsCmdMgr.GetOrAddWAddinFile(null, wAddinDetectFile.TargetFile2Close);
                 IWCommandExecuteStatus status0 = IWCommandExecuteStatus.None;
+                bool outCancel = false;
                 // Only a close that succeeded and was not cancelled notifies subscribers and
                 // queues the target.
-                if (_wsCmdMgr.HandleFileClose(newFile.Object, wAddinDetectFile.TargetFile2Close, out bool outCancel, out status0, false, false)
+                if (_wsCmdMgr.HandleFileClose(newFile.Object, wAddinDetectFile.TargetFile2Close, ref outCancel, ref status0, false, false)
                     && !outCancel)
                 {
                     OnOfficeFileClose?.Invoke(this, new OfficeDocumentCallbackEventArgs(newFile.Object, newFile.FullName));
@@ -1619,7 +1620,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 {
                     // BringSelection is used when the last presentation had a profile, Toggle
                     // otherwise.
-                    OnUpdateUI?.Invoke(this, new OfficeUIEventArgs(wDoc != null ? EnumUIUpdateType.BringSelection : EnumUIUpdateType.Toggle));
+                    OnUpdateUI?.Invoke(this, new OfficeUIEventArgs(wDoc != null ? EnumUIUpdateType.All : EnumUIUpdateType.RibbonNoBackstage));
                 }
                 // New presentations have no file, so no close notification goes to subscribers.
                 if (IsNewPresentation(Pres))
@@ -2000,7 +2001,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 }
                 OnOfficeFileClose?.Invoke(this, new OfficeDocumentCallbackEventArgs(pres, fullName));
                 IWCommandExecuteStatus status0 = IWCommandExecuteStatus.None;
-                _wsCmdMgr.HandleFileClose(pres, fullName, out Cancel, out status0, false, false);
+                _wsCmdMgr.HandleFileClose(pres, fullName, ref Cancel, ref status0, false, false);
 
                 // Queued so PostProtectedTimer_Tick can handle OLE links once the file is open
                 // outside protected view.
@@ -2349,8 +2350,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
                             || _wsCmdMgr.GetWDocumentByPath(fileFullName) != null)
                         {
                             Log.Debug("Word::SaveDirtyDocuments - Handle Auto versioning");
-                            bool isAutoVersioningSuccess = _wsCmdMgr.HandleFileClose(Pres, fileFullName, out Cancel,
-                                out status0, false, false);
+                            bool isAutoVersioningSuccess = _wsCmdMgr.HandleFileClose(Pres, fileFullName, ref Cancel,
+                                ref status0, false, false);
 
                             Log.Debug($"Excel::SaveDirtyPresentations:  - is AutoVersioning Succeeded: {isAutoVersioningSuccess}");
 
@@ -2370,7 +2371,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                         if (isAutoVer)
                         {
                             bool isAutoVersioningSuccess =
-                                _wsCmdMgr.HandleFileClose(Pres, Pres.FullName, out Cancel, out status0, false, false);
+                                _wsCmdMgr.HandleFileClose(Pres, Pres.FullName, ref Cancel, ref status0, false, false);
 
                             if (!isAutoVersioningSuccess || status0 == IWCommandExecuteStatus.Cancelled)
                             {
@@ -2437,7 +2438,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
                     //The document does not to be saved.
                     bSavedDoc = true;
-                    bool isAutoVersioningSuccess = _wsCmdMgr.HandleFileClose(Pres, fileFullName, out Cancel, out status0, false, false);
+                    bool isAutoVersioningSuccess = _wsCmdMgr.HandleFileClose(Pres, fileFullName, ref Cancel, ref status0, false, false);
 
                     if (!isAutoVersioningSuccess || status0 == IWCommandExecuteStatus.Cancelled)
                     {
@@ -2551,7 +2552,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             if (wAddinFile?.WDocument != null && wAddinFile.WDocument.Is_Declared && Pres.ReadOnly == Microsoft.Office.Core.MsoTriState.msoFalse)
             {
                 // Save as new version
-                _wsCmdMgr.SaveToweldaVo(wAddinFile, null, IWEnumSaveDisposition.iwSaveAsNewVersion, IsAppVisible(), string.Empty, out openSourceLocation, out Cancel);
+                _wsCmdMgr.SaveToweldaVo(wAddinFile, null, IWEnumSaveDisposition.iwSaveAsNewVersion, IsAppVisible(), string.Empty, ref openSourceLocation, ref Cancel);
                 Log.TraceExit(string.Format("File {0} has been declared as a record. Save as new version cancelled flag = {1}", fullname, Cancel));
                 return;
             }
@@ -2567,7 +2568,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             {
                 /*Save as a new document*/
                 Log.Debug(string.Format("Save {0} as a new document to WorkSite", wAddinFile?.FullName));
-                _wsCmdMgr.SaveToweldaVo(wAddinFile, null, IWEnumSaveDisposition.WS_SaveDisposition_NewDoc, IsAppVisible(), string.Empty, out openSourceLocation, out Cancel);
+                _wsCmdMgr.SaveToweldaVo(wAddinFile, null, IWEnumSaveDisposition.WS_SaveDisposition_NewDoc, IsAppVisible(), string.Empty, ref openSourceLocation, ref Cancel);
             }
             else if (intValue == -1)//File is locked by other process, restore the saved state to msofaluse and then retrun
             {
@@ -2750,7 +2751,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             _updateUITimer.Stop();
             if (IsAppVisible())
             {
-                OnUpdateUI?.Invoke(this, new OfficeUIEventArgs(EnumUIUpdateType.Toggle));
+                OnUpdateUI?.Invoke(this, new OfficeUIEventArgs(EnumUIUpdateType.RibbonNoBackstage));
             }
         }
 
@@ -2905,7 +2906,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                         {
                             IWCommandExecuteStatus status0 = IWCommandExecuteStatus.None;
                             bool handled = false;
-                            if (_wsCmdMgr.HandleFileClose(null, name, out handled, out status0, false, false)
+                            if (_wsCmdMgr.HandleFileClose(null, name, ref handled, ref status0, false, false)
                                 && status0 != IWCommandExecuteStatus.Cancelled)
                             {
                                 OnOfficeFileUpdated?.Invoke(this, new OfficeDocumentCallbackEventArgs(null, name));

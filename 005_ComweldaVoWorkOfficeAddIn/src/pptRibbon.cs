@@ -695,7 +695,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             object targetToSave = null;
             // The visibility flag tells the manager whether this is an interactive session.
             _wsCmdMgr.OnMSOfficeAction(ribbonControl.Id, _pptThisAddIn.Application.Visible == MsoTriState.msoTrue,
-                ref AttemptedFileOperation, ref iWAddinFiles, ref targetToSave, ref CancelDefault);
+                ref AttemptedFileOperation, out iWAddinFiles, out targetToSave, ref CancelDefault);
         }
 
         /// <summary>
@@ -754,7 +754,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             IWAddinFiles iWAddinFiles = null;
             object targetToSave = null;
             _wsCmdMgr.OnCommandAction(ribbonControlId, _pptThisAddIn.Application.Visible == MsoTriState.msoTrue,
-                 ref AttemptedFileOperation, ref iWAddinFiles, ref targetToSave);
+                 ref AttemptedFileOperation, out iWAddinFiles, out targetToSave);
         }
 
         /// <summary>
@@ -1207,7 +1207,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             try
             {
                 _wsCmdMgr.OnWBSControlAction(ribbonControl.Id, _pptThisAddIn.Application.Visible == MsoTriState.msoTrue,
-                ref AttemptedFileOperation, ref iWAddinFiles, ref targetToSave);
+                ref AttemptedFileOperation, out iWAddinFiles, out targetToSave);
             }
             catch (Exception e)
             {
@@ -1896,9 +1896,9 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     // An invalidate request refreshes the controls, and an invalidate-only request
                     // redraws the view without a prior check. Any other type checks the view first
                     // and then refreshes the controls.
-                    if (e.UpdateUIType == EnumUIUpdateType.WB_INVALIDATE)
+                    if (e.UpdateUIType == EnumUIUpdateType.RibbonNoBackstage)
                         _wsCmdMgr.InvalidateweldaVoRibbonControls();
-                    else if (e.UpdateUIType == EnumUIUpdateType.WB_INVALIDATE_ONLY)
+                    else if (e.UpdateUIType == EnumUIUpdateType.BackstageOnly)
                     {
                         _wsCmdMgr.WBSInvalidateView(false);
                     }

@@ -46,7 +46,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			}
 			bool locked = this._wsCmdMgr.EnterOfficeEventHandling() > 0;
 			this.SetLastActiveFile(activatedWindow.Application.ActiveProject);
-			UMIPWProjectRibbon umipwprojectRibbon = this._pjThisAddIn.Ribbon;
+			pRibbon umipwprojectRibbon = this._pjThisAddIn.Ribbon;
 			if (umipwprojectRibbon != null)
 			{
 				umipwprojectRibbon.UpdateCustomTaskPane(activatedWindow.Application.ActiveProject);
@@ -87,11 +87,11 @@ namespace Com.weldaVo.WorkOfficeAddIn
 						// Only projects whose active window is visible are handled at startup, and
 						// each one raises the open event.
 						IWAddinFile orAddWAddinFile = this._wsCmdMgr.GetOrAddWAddinFile(project, project.FullName);
-						IWCommandExecuteStatus executeStatus;
+						IWCommandExecuteStatus executeStatus = IWCommandExecuteStatus.None;
 						IWAddinFile newFile;
 						IWAddinDetectConflictWithDrive detectConflict;
 						bool activeFileClosed;
-						this._wsCmdMgr.HandleOpenedFile(orAddWAddinFile, out executeStatus, IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT, out newFile, out detectConflict, out activeFileClosed);
+						this._wsCmdMgr.HandleOpenedFile(orAddWAddinFile, ref executeStatus, IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT, out newFile, out detectConflict, out activeFileClosed);
 						this.RaiseOfficeFileOpenEvent(newFile);
 					}
 				}
@@ -150,9 +150,9 @@ namespace Com.weldaVo.WorkOfficeAddIn
 		private void HandleOpenedSmartDocumentOnStartup(IWAddinFile addinFile)
 		{
 			Log.TraceEnter(0);
-			IWCommandExecuteStatus executeStatus;
+			IWCommandExecuteStatus executeStatus = IWCommandExecuteStatus.None;
 			IWAddinFile iwaddinFile;
-			this._wsCmdMgr.HandleOpenedSmartDocument(addinFile, out executeStatus, out iwaddinFile);
+			this._wsCmdMgr.HandleOpenedSmartDocument(addinFile, ref executeStatus, out iwaddinFile);
 			// The original is closed only when the smart document was replaced and a replacement
 			// file came back.
 			if (executeStatus == IWCommandExecuteStatus.FileClosed && iwaddinFile != null)
@@ -320,10 +320,10 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				// not save again.
 				if (wdocument.Is_Declared && !pj.ReadOnly && !pj.Saved)
 				{
-					bool saved;
-					bool saveCanceled;
+					bool saved = false;
+					bool saveCanceled = false;
 					this._preSavedFileName = pj.FullName;
-					this._wsCmdMgr.SaveToweldaVo(iwaddinFile, null, IWEnumSaveDisposition.iwSaveAsNewVersion, this._pjThisAddIn.Application.Visible, string.Empty, out saved, out saveCanceled);
+					this._wsCmdMgr.SaveToweldaVo(iwaddinFile, null, IWEnumSaveDisposition.iwSaveAsNewVersion, this._pjThisAddIn.Application.Visible, string.Empty, ref saved, ref saveCanceled);
 					this._preSavedFileName = string.Empty;
 					if (saveCanceled)
 					{
@@ -845,10 +845,10 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			}
 			if (orAddWAddinFile.WDocument != null && orAddWAddinFile.WDocument.Is_Declared && !pj.ReadOnly && this._preSavedFileName != pj.FullName)
 			{
-				bool saved;
-				bool saveCanceled;
+				bool saved = false;
+				bool saveCanceled = false;
 				this._preSavedFileName = pj.FullName;
-				this._wsCmdMgr.SaveToweldaVo(orAddWAddinFile, null, IWEnumSaveDisposition.iwSaveAsNewVersion, this._pjThisAddIn.Application.Visible, string.Empty, out saved, out saveCanceled);
+				this._wsCmdMgr.SaveToweldaVo(orAddWAddinFile, null, IWEnumSaveDisposition.iwSaveAsNewVersion, this._pjThisAddIn.Application.Visible, string.Empty, ref saved, ref saveCanceled);
 				this._preSavedFileName = string.Empty;
 				if (saveCanceled)
 				{
@@ -983,11 +983,11 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				return;
 			}
 			string fullName = project.FullName;
-			IWCommandExecuteStatus executeStatus;
+			IWCommandExecuteStatus executeStatus = IWCommandExecuteStatus.None;
 			IWAddinFile iwaddinFile;
 			IWAddinDetectConflictWithDrive detectConflict;
 			Project newProject;
-			this._wsCmdMgr.HandleOpenedFile(wAddinFile, out executeStatus, project.ReadOnly ? IWEnumAttemptFileOperation.IW_ATTEMPT_READONLY : IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT, out iwaddinFile, out detectConflict, out activeFileClosed);
+			this._wsCmdMgr.HandleOpenedFile(wAddinFile, ref executeStatus, project.ReadOnly ? IWEnumAttemptFileOperation.IW_ATTEMPT_READONLY : IWEnumAttemptFileOperation.IW_ATTEMPT_EDIT, out iwaddinFile, out detectConflict, out activeFileClosed);
 			// When the open replaced the file with a copy at a different path, the original is
 			// closed. Close listeners hear about it, and the misplaced path is taken out of the
 			// recent-file list.
@@ -999,9 +999,9 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				if (string.Compare(fullName, documentFullName, true) != 0)
 				{
 					this._wsCmdMgr.RemoveCachedFile(wAddinFile);
-					IWCommandExecuteStatus closeStatus;
-					bool cancel;
-					if (this._wsCmdMgr.HandleFileClose(project, fullName, documentFullName, out cancel, out closeStatus, false, false) && closeStatus != IWCommandExecuteStatus.Cancelled)
+					IWCommandExecuteStatus closeStatus = IWCommandExecuteStatus.None;
+					bool cancel = false;
+					if (this._wsCmdMgr.HandleFileClose(project, fullName, documentFullName, ref cancel, ref closeStatus, false, false) && closeStatus != IWCommandExecuteStatus.Cancelled)
 					{
 						OnOfficeFileCloseHandler onOfficeFileClose = this.OnOfficeFileClose;
 						if (onOfficeFileClose != null)
@@ -1099,9 +1099,9 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				if (BaseOfficeAppPatcher.GetOfficeObjectByFileName(this._pjThisAddIn.Application, fileName) == null)
 				{
 					Log.Debug(string.Format("Update UpdatePostSaveFile : {0}", fileName), 0);
-					IWCommandExecuteStatus executeStatus;
-					bool cancel;
-					if (this._wsCmdMgr.HandleFileClose(pj, fileName, out cancel, out executeStatus, false, false) && executeStatus != IWCommandExecuteStatus.Cancelled)
+					IWCommandExecuteStatus executeStatus = IWCommandExecuteStatus.None;
+					bool cancel = false;
+					if (this._wsCmdMgr.HandleFileClose(pj, fileName, ref cancel, ref executeStatus, false, false) && executeStatus != IWCommandExecuteStatus.Cancelled)
 					{
 						OnOfficeFileUpdatedHandler onOfficeFileUpdated = this.OnOfficeFileUpdated;
 						if (onOfficeFileUpdated != null)
@@ -1183,14 +1183,14 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				OnUpdateUIHandler onUpdateUI = this.OnUpdateUI;
 				if (onUpdateUI != null)
 				{
-					onUpdateUI(this, new OfficeUIEventArgs(EnumUIUpdateType.Refresh));
+					onUpdateUI(this, new OfficeUIEventArgs(EnumUIUpdateType.RibbonNoBackstage));
 				}
 			}
 			// A project queued by a Save As gets its task pane updated once, and then the queue is
 			// cleared.
 			if (this._newpj != null)
 			{
-				UMIPWProjectRibbon umipwprojectRibbon = this._pjThisAddIn.Ribbon;
+				pRibbon umipwprojectRibbon = this._pjThisAddIn.Ribbon;
 				if (umipwprojectRibbon != null)
 				{
 					umipwprojectRibbon.UpdateCustomTaskPane(this._newpj);
@@ -1226,8 +1226,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			// set Cancel.
 			if (((pj.Path != "") ? this._wsCmdMgr.GetWDocumentByPath(fullName) : null) != null)
 			{
-				IWCommandExecuteStatus executeStatus;
-				this._wsCmdMgr.HandleFileClose(pj, fullName, out Cancel, out executeStatus, false, false);
+				IWCommandExecuteStatus executeStatus = IWCommandExecuteStatus.None;
+				this._wsCmdMgr.HandleFileClose(pj, fullName, ref Cancel, ref executeStatus, false, false);
 			}
 			return true;
 		}

@@ -579,7 +579,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             object newDocObject = null;
             // The operation, files and document object passed by reference are not used after the
             // call; only CancelDefault goes back to Office.
-            _wsCmdMgr.OnMSOfficeAction(ribbonControl.Id, _pjThisAddIn.Application.Visible, ref operation, ref newOfficeFiles, ref newDocObject, ref CancelDefault);
+            _wsCmdMgr.OnMSOfficeAction(ribbonControl.Id, _pjThisAddIn.Application.Visible, ref operation, out newOfficeFiles, out newDocObject, ref CancelDefault);
         }
 
         /// <summary>
@@ -631,7 +631,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             IWEnumAttemptFileOperation operation = default;
             IWAddinInterfaces.IWAddinFiles newOfficeFiles = default;
             object newDocObject = null;
-            _wsCmdMgr.OnCommandAction(ribbonControlId, _pjThisAddIn.Application.Visible, ref operation, ref newOfficeFiles, ref newDocObject);
+            _wsCmdMgr.OnCommandAction(ribbonControlId, _pjThisAddIn.Application.Visible, ref operation, out newOfficeFiles, out newDocObject);
         }
 
         /// <summary>
@@ -958,7 +958,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 IWEnumAttemptFileOperation operation = default;
                 IWAddinInterfaces.IWAddinFiles newOfficeFiles = default;
                 object newDocObject = null;
-                _wsCmdMgr.OnWBSControlAction(ribbonControl.Id, _pjThisAddIn.Application.Visible, ref operation, ref newOfficeFiles, ref newDocObject);
+                _wsCmdMgr.OnWBSControlAction(ribbonControl.Id, _pjThisAddIn.Application.Visible, ref operation, out newOfficeFiles, out newDocObject);
             }
             catch (Exception e)
             {
@@ -1103,7 +1103,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             {
                 // When the WBS view changed, the whole ribbon is invalidated only if more than one
                 // document is open; otherwise just the add-in's own controls are invalidated.
-                if (_wsCmdMgr.Check4UpdateWBSView(notifyIfNoUpdate: false))
+                if (_wsCmdMgr.Check4UpdateWBSView(false))
                 {
                     // show all ribbon buttons
                     if (BaseOfficeAppPatcher.GetDocumentCount(_pjThisAddIn.Application, true, false) > 1)
@@ -1236,7 +1236,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     // which will alway cause stop code
                     // use wait method for 2s
 
-                    if (server != null && _wsCmdMgr.IsServerReachable(server, wait4ConnectionSwitch: true, wait4VersionMatch: true) && (server.IsConnected != IWEnumConnectionMode.iwOffline))
+                    if (server != null && _wsCmdMgr.IsServerReachable(server, true, true) && (server.IsConnected != IWEnumConnectionMode.iwOffline))
                     {
                         var current = customTaskPane.Control as DocWebControl;
                         if (current != null)
@@ -1378,7 +1378,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                                 // unreachable URL or unsupported server will cause a browser warning popup window
                                 // which will alway cause stop code
                                 // use wait method for 2s
-                                if (server == null || !_wsCmdMgr.IsServerReachable(server, wait4ConnectionSwitch: true, wait4VersionMatch: true))
+                                if (server == null || !_wsCmdMgr.IsServerReachable(server, true, true))
                                 {
                                     // An unreachable or unknown server stops the whole pass; later
                                     // panes are left as they are rather than reset, because
@@ -1458,7 +1458,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
                 // The offline pane is refreshed only when the file's server is reachable; an
                 // existing pane that the command manager reports as empty is removed.
-                if (_wsCmdMgr.IsServerReachable(server, wait4ConnectionSwitch: true, wait4VersionMatch: true))
+                if (_wsCmdMgr.IsServerReachable(server, true, true))
                 {
                     // only update the sync offline task pane
                     var pane = AppCustomTaskPane.GetPane("weldaVo.SyncOffline", _pjThisAddIn.CustomTaskPanes);
@@ -1506,11 +1506,11 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 // is hidden.
                 if ((_ribbon != null) && _pjThisAddIn.Application.Visible)
                 {
-                    if (e.UpdateUIType == EnumUIUpdateType.UPDATE_BACKSTAGE_BUTTONS)
+                    if (e.UpdateUIType == EnumUIUpdateType.RibbonNoBackstage)
                     {
                         _wsCmdMgr.InvalidateweldaVoRibbonControls();
                     }
-                    else if (e.UpdateUIType == EnumUIUpdateType.UPDATE_WBS_VIEW)
+                    else if (e.UpdateUIType == EnumUIUpdateType.BackstageOnly)
                     {
                         _wsCmdMgr.WBSInvalidateView(false);
                     }

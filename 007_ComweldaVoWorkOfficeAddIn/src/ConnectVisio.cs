@@ -513,7 +513,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				        _wsCmdMgr.SaveToweldaVo(addinFile,
 				            null,
 				            IWEnumSaveDisposition.iwSaveAsNewVersion,
-				            _visThisAddin.VisApplication.Visible, string.Empty, out bClose, out bRetry);
+				            _visThisAddin.VisApplication.Visible, string.Empty, ref bClose, ref bRetry);
 				    } while (bRetry);
 
                     Log.TraceExit("Handle BeforeSave event : name: " + doc.FullName + " is declared.");
@@ -726,10 +726,10 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				OnOfficeFileClose?.Invoke(this, new OfficeDocumentCallbackEventArgs(doc, doc.FullName));
 			}
 
-            // Files with a DMS profile request no UI update. All other files request a full
-            // update.
+            // Files with a DMS profile update the ribbon's controls only. All other files
+            // request a full update.
             OnUpdateUI?.Invoke(this, new OfficeUIEventArgs(wAddinFile?.WDocument != null
-                ? EnumUIUpdateType.None
+                ? EnumUIUpdateType.RibbonNoBackstage
                 : EnumUIUpdateType.All));
 
             if (locked)
@@ -891,7 +891,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			IWAddinFile addinFile = _wsCmdMgr.GetOrAddWAddinFile(doc, doc.FullName);
 
 			IWAddinFile replacedFile;
-			_wsCmdMgr.HandleOpenedSmartDocument(addinFile, out status, out replacedFile);
+			_wsCmdMgr.HandleOpenedSmartDocument(addinFile, ref status, out replacedFile);
 			// The drawing is closed only when the user renamed the runaway copy and a replacement
 			// exists.
 			if (status == IWCommandExecuteStatus.FileClosed &&
@@ -976,7 +976,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					IWCommandExecuteStatus tmp = IWCommandExecuteStatus.None;
 					bool cancel = false;
 
-					if (_wsCmdMgr.HandleFileClose(doc, docOldFullName, replacedDoc.FullName, ref cancel, out tmp, false, false))
+					if (_wsCmdMgr.HandleFileClose(doc, docOldFullName, replacedDoc.FullName, ref cancel, ref tmp, false, false))
 					{
 						// Bug 39382 - Visio close does not properly notify us.
 						// So we will always fire the event
@@ -1009,7 +1009,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				var addinFile = _wsCmdMgr.GetOrAddWAddinFile(doc, doc.FullName);
 
                 IWAddinFile replacedAddinFile;
-                _wsCmdMgr.HandleOpenedSmartDocument(addinFile, out status, out replacedAddinFile);
+                _wsCmdMgr.HandleOpenedSmartDocument(addinFile, ref status, out replacedAddinFile);
 				if (status == IWCommandExecuteStatus.FileClosed &&
 					replacedAddinFile != null)
 				{
@@ -1231,8 +1231,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
 							  _wsCmdMgr.GetWDocumentByPath(lastFilePath);
             if (wdoc != null)
             {
-                IWCommandExecuteStatus closeStatus;
-                _wsCmdMgr.HandleFileClose(Doc, lastFilePath, out Cancel, out closeStatus, false, false);
+                IWCommandExecuteStatus closeStatus = IWCommandExecuteStatus.None;
+                _wsCmdMgr.HandleFileClose(Doc, lastFilePath, ref Cancel, ref closeStatus, false, false);
             }
 			// Only the new-and-unchanged case above sets both flags to true. In every other case
 			// they stay false, and Cancel is set only by HandleFileClose for a file that has a DMS
@@ -1257,9 +1257,9 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				//bug15917- to close the file which was saved as local
 				if (BaseOfficeAppPatcher.GetOfficeObjectByFileName(_visThisAddin.VisApplication, strFile) == null)
 				{
-					IWCommandExecuteStatus tmp;
-					bool cancel;
-					_wsCmdMgr.HandleFileClose(null, strFile, out cancel, out tmp, false, false);
+					IWCommandExecuteStatus tmp = IWCommandExecuteStatus.None;
+					bool cancel = false;
+					_wsCmdMgr.HandleFileClose(null, strFile, ref cancel, ref tmp, false, false);
 					_aPostSaveDocument.Remove(strFile);
 					j--;
 					i--;

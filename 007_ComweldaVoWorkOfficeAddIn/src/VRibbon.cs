@@ -26,7 +26,7 @@ using Com.weldaVo.iwCommandUtilities;
 namespace Com.weldaVo.WorkOfficeAddIn
 {
     [ComVisible(true), Guid("470B5664-890F-4FAA-9487-48B1248DEA34")]
-    public class VRibbon : WRibbonBase, IRibbonExtensibility, IDisposable, IVisioRibbon
+    public partial class VRibbon : WRibbonBase, IRibbonExtensibility, IDisposable, IVisioRibbon
     {
         public VRibbon() : base()
         {
@@ -597,7 +597,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 // Theming is enabled only for the span of the error dialog.
                 using (EnableThemingInScope enableThemingInScope = new EnableThemingInScope(true))
                 {
-                    weldaVo.iwObjects.iwErrorBox.Show(mess, ex);
+                    global::weldaVo.iwObjects.iwErrorBox.Show(mess, ex);
                 }
             }
             finally
@@ -745,7 +745,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             try
             {
                 fileOperation = IWEnumAttemptFileOperation.IW_ATTEMPT_OPERATION_NONE;
-                _wsCmdMgr.OnWBSControlAction(ribbonControl.Id, _visThisAddIn.VisApplication.Visible, out fileOperation, out fileCollection, out iMNodes);
+                _wsCmdMgr.OnWBSControlAction(ribbonControl.Id, _visThisAddIn.VisApplication.Visible, ref fileOperation, out fileCollection, out iMNodes);
             }
             catch (Exception ex)
             {
@@ -935,7 +935,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 string mess = string.Format(LocalizableResources.ERROR_ADD_TASKPANE, doc?.FullName);
                 using (EnableThemingInScope enableThemingInScope = new EnableThemingInScope(true))
                 {
-                    weldaVo.iwObjects.iwErrorBox.Show(mess, ex);
+                    global::weldaVo.iwObjects.iwErrorBox.Show(mess, ex);
                 }
             }
             finally
@@ -1091,7 +1091,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     int returnenabled = -1;
                     // The commands manager fills the shared control before it is reparented; the
                     // returned flag is not used here.
-                    _wsCmdMgr.OnAddCustomTaskPane(ribbonID, _appControl, out returnenabled);
+                    _wsCmdMgr.OnAddCustomTaskPane(ribbonID, _appControl, ref returnenabled);
 
                     // Same child-window style change as the document pane, applied before
                     // SetParent so the shared control embeds inside the offline pane window.
@@ -1108,7 +1108,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 string mess = string.Format(LocalizableResources.ERROR_ADD_TASKPANE, "");
                 using (EnableThemingInScope enableThemingInScope = new EnableThemingInScope(true))
                 {
-                    weldaVo.iwObjects.iwErrorBox.Show(mess, ex);
+                    global::weldaVo.iwObjects.iwErrorBox.Show(mess, ex);
                 }
             }
             finally
@@ -1240,7 +1240,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     // The manager decides whether the offline pane should be hidden after a
                     // reachable file opens.
                     bool needHidePane = false;
-                    _wsCmdMgr.OnUpdateCustomTaskPane("weldaVo.SyncOffline", _appControl, out needHidePane);
+                    _wsCmdMgr.OnUpdateCustomTaskPane("weldaVo.SyncOffline", _appControl, ref needHidePane);
 
                     if (needHidePane)
                     {
@@ -1263,11 +1263,11 @@ namespace Com.weldaVo.WorkOfficeAddIn
             {
                 // Only full updates invalidate controls alone; WBS updates refresh the backstage
                 // view, and any other type checks the view before invalidating.
-                if (e.UpdateUIType == EnumUIUpdateType.WSM_UIUPDATE_FULL)
+                if (e.UpdateUIType == EnumUIUpdateType.RibbonNoBackstage)
                 {
                     _wsCmdMgr.InvalidateweldaVoRibbonControls();
                 }
-                else if (e.UpdateUIType == EnumUIUpdateType.WSM_UIUPDATE_WBS)
+                else if (e.UpdateUIType == EnumUIUpdateType.BackstageOnly)
                 {
                     _wsCmdMgr.WBSInvalidateView(false);
                 }

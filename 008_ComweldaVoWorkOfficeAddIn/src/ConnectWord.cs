@@ -600,7 +600,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             {
                 IWCommandExecuteStatus status1 = 0;
                 bool dummyCancel = false;
-                if (_wsCmdMgr.HandleFileClose(doc, docFullName, newAddinFile.FullName, out dummyCancel, out status1)
+                if (_wsCmdMgr.HandleFileClose(doc, docFullName, newAddinFile.FullName, ref dummyCancel, ref status1)
                     && dummyCancel == false)
                 {
                     activeFileClosed = true;
@@ -793,7 +793,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     // being incorrectly updated
                     if (_wsCmdMgr.IsServerConnect(null) == true)
                     {
-                        OnUpdateUI?.Invoke(this, new OfficeUIEventArgs(EnumUIUpdateType.Ribbon));
+                        OnUpdateUI?.Invoke(this, new OfficeUIEventArgs(EnumUIUpdateType.RibbonNoBackstage));
                         _bUpdateMenu = false;
                     }
                 }
@@ -1057,7 +1057,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
             IWEnumCallbackStatusType callbackStatus = IWEnumCallbackStatusType.Continue;
             _wsCmdMgr.GetAddinCommandExtensibility().Fire_DocumentBeforePrint(wAddinFile.Object, _wsCmdMgr.WOptions,
-                _wsCmdMgr.ContextItems, ref callbackStatus);
+                _wsCmdMgr.ContextItems, out callbackStatus);
 
             // A cancel from an extension stops the print before any audit is written.
             if (callbackStatus == IWEnumCallbackStatusType.Cancel)
@@ -1176,7 +1176,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
                 Log.Debug("Fire DocumentBeforeClose events");
                 IWEnumCallbackStatusType callbackStatus = IWEnumCallbackStatusType.Continue;
-                _wsCmdMgr.GetAddinCommandExtensibility().Fire_DocumentBeforeClose(Doc, _wsCmdMgr.WOptions, _wsCmdMgr.ContextItems, ref callbackStatus);
+                _wsCmdMgr.GetAddinCommandExtensibility().Fire_DocumentBeforeClose(Doc, _wsCmdMgr.WOptions, _wsCmdMgr.ContextItems, out callbackStatus);
                 Log.Debug(string.Format("WeldaVo IWEnumCallbackStatusType's status :{0}", callbackStatus));
 
                 if (callbackStatus == IWEnumCallbackStatusType.Cancel)
@@ -1287,7 +1287,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     _wdThisAddin.Application.NormalTemplate.Saved = bSaved;
                 }
 
-                OnUpdateUI?.Invoke(this, new OfficeUIEventArgs(wDoc != null ? EnumUIUpdateType.All : EnumUIUpdateType.Ribbon));
+                OnUpdateUI?.Invoke(this, new OfficeUIEventArgs(wDoc != null ? EnumUIUpdateType.All : EnumUIUpdateType.RibbonNoBackstage));
             }
             finally
             {
@@ -1435,7 +1435,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 }
 
                 IWCommandExecuteStatus status = 0;
-                _wsCmdMgr.HandleFileClose(doc, fullName, ref Cancel, out status);
+                _wsCmdMgr.HandleFileClose(doc, fullName, ref Cancel, ref status);
 
                 // After close handling, online documents are also queued to be treated as opened
                 // once editing starts.
@@ -1543,7 +1543,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 {
                     IWCommandExecuteStatus closeStatus = 0;
                     bool dummyCancel = false;
-                    _wsCmdMgr.HandleFileClose(doc, docFullName, newDoc.FullName, out dummyCancel, out closeStatus);
+                    _wsCmdMgr.HandleFileClose(doc, docFullName, newDoc.FullName, ref dummyCancel, ref closeStatus);
 
                     OnOfficeFileClose?.Invoke(this, new OfficeDocumentCallbackEventArgs(doc, docFullName));
 
@@ -2110,7 +2110,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                             Log.Debug("Handle file close");
 
                             IWbSavedDoc = _wsCmdMgr.HandleFileClose(Doc,
-                                         docFullName, ref Cancel, out dummyCommandExecutionStatus);
+                                         docFullName, ref Cancel, ref dummyCommandExecutionStatus);
 
                             Log.Debug(string.Format("Is AutoVersioning Succeeded: {0}", IWbSavedDoc));
 
@@ -2123,7 +2123,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                         else
                         {
                             IWbSavedDoc = _wsCmdMgr.HandleFileClose(Doc,
-                                Doc.FullName, ref Cancel, out dummyCommandExecutionStatus);
+                                Doc.FullName, ref Cancel, ref dummyCommandExecutionStatus);
                             Log.Debug(string.Format("Is AutoVersioning Succeeded: {0}", IWbSavedDoc));
 
                             if (IWbSavedDoc == true
@@ -2136,7 +2136,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                         if (bCoautheredNoCheckoutDocument)
                         {
                             IWbSavedDoc = _wsCmdMgr.HandleFileClose(Doc,
-                                Doc.FullName, ref Cancel, out dummyCommandExecutionStatus);
+                                Doc.FullName, ref Cancel, ref dummyCommandExecutionStatus);
 
                             // 09192902: FileNotManaged also means done at co-authored no
                             // checkout doc process successfully
@@ -2194,7 +2194,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 bSavedDoc = true;
 
                 IWbSavedDoc = _wsCmdMgr.HandleFileClose(Doc,
-                    docFullName, ref Cancel, out dummyCommandExecutionStatus);
+                    docFullName, ref Cancel, ref dummyCommandExecutionStatus);
                 Log.Debug(string.Format("Is AutoVersioning Succeeded: {0}", IWbSavedDoc));
                 if (IWbSavedDoc == true && dummyCommandExecutionStatus != IWCommandExecuteStatus.Cancelled)
                 {
@@ -2282,7 +2282,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                         null,
                         IWEnumSaveDisposition.iwSaveAsNewVersion,
                         _wdThisAddin.Application.Visible, string.Empty,
-                        out saveAsSucceeded, out Cancel);
+                        ref saveAsSucceeded, ref Cancel);
                     Log.TraceExit(string.Format("File {0} has been declared as a record. Save as new version cancelled flag = {1}", Document.FullName, Cancel));
 
                     return fileSaved;
@@ -2303,7 +2303,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                         null,
                         IWEnumSaveDisposition.WS_SaveDisposition_NewDoc,
                         _wdThisAddin.Application.Visible, string.Empty,
-                        out saveAsSucceeded, out Cancel);
+                        ref saveAsSucceeded, ref Cancel);
                 }
                 else if (fileSaved == -1)
                 {
@@ -2851,7 +2851,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                             // A null Word document with only the file name means HandleFileClose
                             // works from the saved path; it handles the file only once Word no
                             // longer reports it as open.
-                            if (_wsCmdMgr.HandleFileClose(dummyDoc, fileFullName, ref IWbClosed, out status) && status !=  IWCommandExecuteStatus.Cancelled)
+                            if (_wsCmdMgr.HandleFileClose(dummyDoc, fileFullName, ref IWbClosed, ref status) && status !=  IWCommandExecuteStatus.Cancelled)
                             {
                                 OnOfficeFileUpdated?.Invoke(this, new OfficeDocumentCallbackEventArgs(dummyDoc, fileFullName));
 
@@ -3022,7 +3022,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
             if (_wdThisAddin.Application.Visible)
             {
-                OnUpdateUI?.Invoke(this, new OfficeUIEventArgs(EnumUIUpdateType.Ribbon));
+                OnUpdateUI?.Invoke(this, new OfficeUIEventArgs(EnumUIUpdateType.RibbonNoBackstage));
             }
         }
 

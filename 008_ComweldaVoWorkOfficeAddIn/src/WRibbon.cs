@@ -36,7 +36,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 	/// </summary>
 	[ComVisible(true)]
 	[Guid("271BFF9A-24E8-4094-8E98-B175FB4E09BA")]
-	public class WRibbon : WRibbonBase, IRibbonExtensibility, IDisposable, IWordRibbon
+	public partial class WRibbon : WRibbonBase, IRibbonExtensibility, IDisposable, IWordRibbon
 	{
 		public WRibbon()
 		{
@@ -534,7 +534,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
 
 			bool visible = _wdThisAddIn.Application.Visible;
-			_wsCmdMgr.OnMSOfficeAction(ribbonControl.Id, visible, ref opAttempted, ref newAddinFiles, ref extendedData, ref CancelDefault);
+			_wsCmdMgr.OnMSOfficeAction(ribbonControl.Id, visible, ref opAttempted, out newAddinFiles, out extendedData, ref CancelDefault);
 		}
 
 		public void OnWorkSiteAction(IRibbonControl ribbonControl)
@@ -583,7 +583,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			IWAddinFiles newAddinFiles = null;
 			object extendedData = null;
 			bool visible = _wdThisAddIn.Application.Visible;
-			_wsCmdMgr.OnCommandAction(ribbonControlId, visible, ref opAttempted, ref newAddinFiles, ref extendedData);
+			_wsCmdMgr.OnCommandAction(ribbonControlId, visible, ref opAttempted, out newAddinFiles, out extendedData);
 		}
 
 		public void OnCompareAction(IRibbonControl ribbonControl)
@@ -775,7 +775,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				IWAddinFiles newAddinFiles = null;
 				object extendedData = null;
 				_wsCmdMgr.OnWBSControlAction(ribbonControl.Id, _wdThisAddIn.Application.Visible,
-					ref opAttempted, ref newAddinFiles, ref extendedData);
+					ref opAttempted, out newAddinFiles, out extendedData);
 			}
 			catch (Exception e)
 			{
@@ -1048,7 +1048,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				// LeaveOfficeEventHandling is only called in finally when this Enter call returned
 				// a positive count, so the enter and leave calls stay paired.
 				isOfficeEventHandlingEntered = _wsCmdMgr.EnterOfficeEventHandling() > 0;
-				if (_wsCmdMgr.OfficeApplication.GetFileCount() == 0)
+				if (_wsCmdMgr.OfficeApplication.GetFileCount(true) == 0)
 				{
 					using (new EnableThemingInScope(true))
 					{
@@ -1185,7 +1185,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			try
 			{
 				isOfficeEventHandlingEntered = _wsCmdMgr.EnterOfficeEventHandling() > 0;
-				if (_wsCmdMgr.OfficeApplication.GetFileCount() == 0)
+				if (_wsCmdMgr.OfficeApplication.GetFileCount(true) == 0)
 				{
 					using (new EnableThemingInScope(true))
 					{
@@ -1588,7 +1588,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			activePvw = null;
 
 			// 0 means no opened document so that no officeDoc is generated
-			if (_wsCmdMgr.OfficeApplication.GetFileCount() == 0)
+			if (_wsCmdMgr.OfficeApplication.GetFileCount(true) == 0)
 			{
 				return officeDoc;
 			}
@@ -1660,12 +1660,12 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				{
 					// A save changes only context-dependent state, so only the add-in's controls
 					// are invalidated.
-					if (e.UpdateUIType == EnumUIUpdateType.eUpdateSave)
+					if (e.UpdateUIType == EnumUIUpdateType.RibbonNoBackstage)
 					{
 						// Update context sensitive commands only
 						_wsCmdMgr.InvalidateweldaVoRibbonControls();
 					}
-					else if (e.UpdateUIType == EnumUIUpdateType.eUpdateCloseTab)
+					else if (e.UpdateUIType == EnumUIUpdateType.BackstageOnly)
 					{
 						// On Close active window (tab), it's best to ignore Check4UpdateWBSView result and perform WBSInvalidateView anyways,
 						// b/c window close notification arrives before active window actually changes for upated close behavior

@@ -11,5 +11,6 @@ namespace weldaVo.IWInterfaces
         event EventHandler PreferredServerChanged;
         void Clear();
         IWWeldaVoServer GetServer(IWObject wObject);
+        IWWeldaVoServers GetServerByDatabase(string database, out bool isAmbiguous, IWWeldaVoServers servers = null);
     }
 }

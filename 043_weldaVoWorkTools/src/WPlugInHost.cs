@@ -44,6 +44,14 @@ namespace weldaVo.Work.Tools
             Acted?.Invoke(action, args);
         }
 
+        /// <summary>Raised when the host application has started, with the application.</summary>
+        public event Action<object> StartedUp;
+
+        public virtual void OnStartup(object application)
+        {
+            StartedUp?.Invoke(application);
+        }
+
         /// <summary>Raised when the host application shuts down.</summary>
         public event EventHandler ShuttingDown;
 

@@ -173,6 +173,7 @@ namespace OfficeStandIn
 	{
 		private static int _handles = 0x40000;
 		private readonly List<VisioWindow> _children = new List<VisioWindow>();
+		private VisioWindow _parent;
 
 		internal VisioWindow(Document doc, string caption)
 		{
@@ -197,10 +198,18 @@ namespace OfficeStandIn
 		{
 			var window = new VisioWindow(Document, HostDocument.Arg(Caption, ""))
 			{
+				_parent = this,
 				Visible = (HostDocument.Arg(nFlags, VisWindowStates.visWSVisible) & VisWindowStates.visWSVisible) != 0
 			};
 			_children.Add(window);
 			return window;
+		}
+
+		/// <summary>Closes the window: an anchor window leaves the window it was added to.</summary>
+		public void Close()
+		{
+			_parent?._children.Remove(this);
+			Visible = false;
 		}
 	}
 }

@@ -48,6 +48,14 @@ namespace OfficeStandIn
 		public CommandBars CommandBars { get; }
 		public Options Options { get; } = new WordOptions();
 		public Microsoft.Office.Interop.Word.Template NormalTemplate => _normal;
+		public object CustomizationContext { get; set; }
+		public KeyBindings KeyBindings => new KeyBindingList(this);
+
+		/// <summary>The key code of a key with its modifiers (their sum, as Word makes it).</summary>
+		public int BuildKeyCode(WdKey Arg1, object Arg2 = null, object Arg3 = null, object Arg4 = null)
+		{
+			return new[] { Arg1, Arg2, Arg3, Arg4 }.Where(k => k != null).Sum(k => (int)k);
+		}
 		public Templates Templates => new TemplateList(_normal);
 		public Documents Documents => new DocumentList(this);
 		public ProtectedViewWindows ProtectedViewWindows => new ProtectedViewList(this);
@@ -352,6 +360,37 @@ namespace OfficeStandIn
 		private class Template : Microsoft.Office.Interop.Word.Template
 		{
 			public bool Saved { get; set; } = true;
+		}
+
+		private readonly List<Binding> _bindings = new List<Binding>();
+
+		private class Binding : KeyBinding
+		{
+			public string Command { get; set; }
+			public int KeyCode { get; set; }
+		}
+
+		/// <summary>The key bindings; adding one changes the customization context's template.</summary>
+		private class KeyBindingList : KeyBindings
+		{
+			private readonly WordApplication _app;
+
+			public KeyBindingList(WordApplication app)
+			{
+				_app = app;
+			}
+
+			public int Count => _app._bindings.Count;
+			public IEnumerator GetEnumerator() => _app._bindings.ToList().GetEnumerator();
+
+			public KeyBinding Add(WdKeyCategory KeyCategory, string Command, int KeyCode, object KeyCode2 = null, object CommandParameter = null)
+			{
+				var binding = new Binding { Command = Command, KeyCode = KeyCode };
+				_app._bindings.Add(binding);
+				if (_app.CustomizationContext is Microsoft.Office.Interop.Word.Template template)
+					template.Saved = false;
+				return binding;
+			}
 		}
 
 		private class TemplateList : Templates

@@ -40,6 +40,19 @@ namespace Microsoft.Office.Tools
 			return ribbon;
 		}
 
+		/// <summary>
+		/// Loads the add-in as Office does when it shows the ribbon first: the ribbon, which the
+		/// host reads (GetCustomUI, onLoad) in ribbonLoaded, then Startup, then the automation object.
+		/// </summary>
+		public IRibbonExtensibility Load(Action<IRibbonExtensibility> ribbonLoaded, out object automationObject)
+		{
+			IRibbonExtensibility ribbon = CreateRibbonExtensibilityObject();
+			ribbonLoaded(ribbon);
+			Startup?.Invoke(this, EventArgs.Empty);
+			automationObject = RequestComAddInAutomationService();
+			return ribbon;
+		}
+
 		public void Unload()
 		{
 			Shutdown?.Invoke(this, EventArgs.Empty);

@@ -21,7 +21,8 @@ namespace Microsoft.Office.Tools.Common
 
 		public int Count => _panes.Count;
 		public CustomTaskPane this[int Index] => _panes[Index];
-		public IEnumerator GetEnumerator() => _panes.ToList().GetEnumerator();
+		public IEnumerator<CustomTaskPane> GetEnumerator() => _panes.Cast<CustomTaskPane>().ToList().GetEnumerator();
+		IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
 		public CustomTaskPane Add(UserControl control, string title)
 		{

@@ -1,6 +1,6 @@
 // Stand-in for the VSTO add-in runtime (Microsoft.Office.Tools): custom task panes and their collection.
 using System;
-using System.Collections;
+using System.Collections.Generic;
 using System.Windows.Forms;
 using Microsoft.Office.Core;
 
@@ -19,7 +19,7 @@ namespace Microsoft.Office.Tools
 		event EventHandler VisibleChanged;
 	}
 
-	public interface CustomTaskPaneCollection : IEnumerable, IDisposable
+	public interface CustomTaskPaneCollection : IEnumerable<CustomTaskPane>, IDisposable
 	{
 		int Count { get; }
 		CustomTaskPane this[int Index] { get; }

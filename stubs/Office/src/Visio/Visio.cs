@@ -69,10 +69,12 @@ namespace Microsoft.Office.Interop.Visio
 
 	public interface Window
 	{
+		string Caption { get; }
 		Document Document { get; }
 		bool Visible { get; set; }
 		int WindowHandle32 { get; }
 		Windows Windows { get; }
+		void Close();
 	}
 
 	public interface Windows : IEnumerable

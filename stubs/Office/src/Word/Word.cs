@@ -14,6 +14,8 @@ namespace Microsoft.Office.Interop.Word
 		CommandBars CommandBars { get; }
 		Documents Documents { get; }
 		Template NormalTemplate { get; }
+		object CustomizationContext { get; set; }
+		KeyBindings KeyBindings { get; }
 		Options Options { get; }
 		ProtectedViewWindows ProtectedViewWindows { get; }
 		RecentFiles RecentFiles { get; }
@@ -23,6 +25,7 @@ namespace Microsoft.Office.Interop.Word
 		bool Visible { get; set; }
 		string Name { get; }
 		string Version { get; }
+		int BuildKeyCode(WdKey Arg1, object Arg2 = null, object Arg3 = null, object Arg4 = null);
 		Document CompareDocuments(Document OriginalDocument, Document RevisedDocument, WdCompareDestination Destination = WdCompareDestination.wdCompareDestinationNew,
 			WdGranularity Granularity = WdGranularity.wdGranularityWordLevel, bool CompareFormatting = true, bool CompareCaseChanges = true, bool CompareWhitespace = true,
 			bool CompareTables = true, bool CompareHeaders = true, bool CompareFootnotes = true, bool CompareTextboxes = true, bool CompareFields = true,
@@ -370,6 +373,18 @@ namespace Microsoft.Office.Interop.Word
 		bool Saved { get; set; }
 	}
 
+	public interface KeyBinding
+	{
+		string Command { get; }
+		int KeyCode { get; }
+	}
+
+	public interface KeyBindings : IEnumerable
+	{
+		int Count { get; }
+		KeyBinding Add(WdKeyCategory KeyCategory, string Command, int KeyCode, object KeyCode2 = null, object CommandParameter = null);
+	}
+
 	public interface Templates : IEnumerable
 	{
 		int Count { get; }
@@ -444,6 +459,8 @@ namespace Microsoft.Office.Interop.Word
 	public enum WdParagraphAlignment { wdAlignParagraphLeft, wdAlignParagraphCenter, wdAlignParagraphRight, wdAlignParagraphJustify, wdAlignParagraphDistribute, wdAlignParagraphJustifyMed, wdAlignParagraphJustifyHi = 7, wdAlignParagraphJustifyLow, wdAlignParagraphThaiJustify }
 	public enum WdPrintOutRange { wdPrintAllDocument, wdPrintSelection, wdPrintCurrentPage, wdPrintRangeOfPages = 4 }
 	public enum WdProtectionType { wdNoProtection = -1 }
+	public enum WdKey { wdKeyO = 79, wdKeyS = 83, wdKeyControl = 512 }
+	public enum WdKeyCategory { wdKeyCategoryCommand = 1 }
 	public enum WdSaveFormat { wdFormatDocument, wdFormatTemplate, wdFormatText, wdFormatDOSText = 4, wdFormatDOSTextLineBreaks, wdFormatRTF, wdFormatUnicodeText, wdFormatWebArchive = 9, wdFormatFilteredHTML, wdFormatXMLDocument = 12, wdFormatXMLTemplate = 14, wdFormatPDF = 17, wdFormatXPS }
 	public enum WdSeekView { wdSeekMainDocument, wdSeekPrimaryHeader, wdSeekFirstPageHeader, wdSeekEvenPagesHeader, wdSeekPrimaryFooter, wdSeekFirstPageFooter, wdSeekEvenPagesFooter, wdSeekCurrentPageFooter = 10 }
 	public enum WdSelectionType { wdNoSelection, wdSelectionIP, wdSelectionNormal }
