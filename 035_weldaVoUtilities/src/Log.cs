@@ -21,7 +21,7 @@ namespace weldaVo.Utilities
         public static bool IsDebugEnabled => IsEnabled(LogLevel.DEBUG);
 
         public static void Debug(string message) => Write(LogLevel.DEBUG, message);
-        public static void Debug(string message, LogLevel level) => Write(level, message);
+        public static void Debug(string message, LogLevel level) => Write(level == 0 ? LogLevel.DEBUG : level, message);
         public static void Debug(string message, Exception ex, LogLevel level = 0) => Write(level == 0 ? LogLevel.DEBUG : level, message + Environment.NewLine + ex);
         public static void Info(string message) => Write(LogLevel.INFO, message);
         public static void Info(string message, Exception ex) => Write(LogLevel.INFO, message + Environment.NewLine + ex);
