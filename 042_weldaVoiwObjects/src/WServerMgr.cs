@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Microsoft.Win32;
 using weldaVo.IWInterfaces;
 using weldaVo.Utilities;
@@ -35,8 +36,20 @@ namespace weldaVo.iwObjects
             }
         }
 
-        /// <summary>The server options, by group; empty until options are read for the servers.</summary>
-        public IWOptions Options { get; } = new WOptions();
+        private readonly WOptions _options = new WOptions();
+
+        /// <summary>
+        /// The server options, by group: those of the Office integration files the agent downloads
+        /// (Configs\OfficeIntegration, read again when they change) and those a caller adds.
+        /// </summary>
+        public IWOptions Options
+        {
+            get
+            {
+                _options.Load(Path.Combine(WConfigFileDownload.ConfigFolder, WOfficeIntegrationConfigDownload.FolderName));
+                return _options;
+            }
+        }
 
         private IWWeldaVoServer _preferredServer;
 

@@ -45,7 +45,7 @@ namespace weldaVo.iwAgent.Tests
         {
             JObject seed = Seed();
             var files = (JArray)seed["setting_files"];
-            files.Add(JObject.FromObject(new { category = "office", filename = "officeintegration", extension = "xml", type = "OfficeConfig", content = "<officeIntegration />" }));
+            files.Add(JObject.FromObject(new { category = "office", filename = "officeintegration", extension = "xml", type = "OfficeConfig", content = "<options><option name=\"workagent\"><key name=\"UpdateCountdownInDays\">7</key></option></options>" }));
             files.Add(JObject.FromObject(new { category = "email", filename = "reply", extension = "htm", type = "EmailTemplate", content = "<p>filed</p>" }));
             return seed;
         }

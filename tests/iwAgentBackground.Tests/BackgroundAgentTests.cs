@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Threading;
 using Microsoft.Win32;
 using weldaVo.IWInterfaces;
 using weldaVo.iwAgentService;
@@ -136,7 +137,7 @@ namespace weldaVo.iwAgent.Tests
 
             string server = Path.Combine(configs, WServerMgr.Instance.GetServerByUrl(_s.Url).Display_name);
             Assert.True(Wait.Until(() => File.Exists(Path.Combine(server, "typesmapping.json"))));
-            Assert.Equal("<officeIntegration />", File.ReadAllText(Path.Combine(configs, "OfficeIntegration", "officeintegration.xml")));
+            Assert.Equal("7", WOptionsManager.GetOptionValue(WServerMgr.Instance.Options, "workagent", "UpdateCountdownInDays", null));
             Assert.Equal("<p>filed</p>", File.ReadAllText(Path.Combine(server, "EmailTemplates", "reply.htm")));
             Assert.Contains("session_timeout_minutes", File.ReadAllText(Path.Combine(server, "sysconfig.json")));
             Assert.True(File.Exists(Path.Combine(server, "captions.json")));
@@ -178,11 +179,20 @@ namespace weldaVo.iwAgent.Tests
             {
                 key.SetValue("AutoUpdateCheckInterval", 1, RegistryValueKind.DWord);
             }
+            string options = Path.Combine(ClearConfigs(), "OfficeIntegration");
             Start(() => new WServiceManager[0], updateCheck: true);
 
             const string check = "iwl:dms=dummy&lib=dummy&num=1&ver=1&verb=WUpdaterRxCmd&param=message:check_update_interval";
             Assert.True(Wait.Until(() => _s.Started.Count(s => s == check) >= 2, 5000));
             Assert.Contains(_s.Started, s => s.EndsWith("iwlBackground.exe"));
+
+            // The server's option HideAgentAutoUpdateMenu, once downloaded, stops the checks.
+            Directory.CreateDirectory(options);
+            File.WriteAllText(Path.Combine(options, "officeintegration.xml"), "<options><option name=\"workagent\"><key name=\"HideAgentAutoUpdateMenu\">Y</key></option></options>");
+            Thread.Sleep(1500);
+            int checks = _s.Started.Count(s => s == check);
+            Thread.Sleep(2500);
+            Assert.Equal(checks, _s.Started.Count(s => s == check));
         }
 
         [Fact]
