@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using weldaVo.IWInterfaces;
 using weldaVo.Utilities;
+using weldaVo.Work.Tools.WPickerData;
 
 namespace weldaVo.iwObjects
 {
@@ -22,6 +23,7 @@ namespace weldaVo.iwObjects
         private IiClientV2 _restService;
         private IWOptionKeys _sysConfigurations;
         private IWRestAgency _restAgency;
+        private WAppTypes _typesMapping;
 
         public WWeldaVoServer(string displayName, string url)
         {
@@ -155,8 +157,19 @@ namespace weldaVo.iwObjects
         /// <summary>Field captions, downloaded with the server's configuration (not read here).</summary>
         public IWCaptionInfos Captions => null;
 
-        /// <summary>File type mappings, downloaded with the server's configuration (not read here).</summary>
-        public IWAppTypes TypesMapping => null;
+        /// <summary>The document types of the preferred library, which the save picker offers; asked of the server until it answers.</summary>
+        public IWAppTypes TypesMapping
+        {
+            get
+            {
+                if (_typesMapping == null)
+                {
+                    IWAppType[] types = RestAgency.MiscAgent.GetDocumentTypes(null, null);
+                    _typesMapping = types == null ? null : new WAppTypes(types);
+                }
+                return _typesMapping ?? new WAppTypes(null);
+            }
+        }
 
         /// <summary>The REST agents of the picker and commands.</summary>
         public IWRestAgency RestAgency => _restAgency ?? (_restAgency = new WRestAgency(this));
