@@ -18,16 +18,30 @@ namespace weldaVo.Work.FileUpload.Tests
         {
             var ready = new ManualResetEventSlim();
             Control control = null;
+            Exception failure = null;
             var thread = new Thread(() =>
             {
-                control = new Control();
-                IntPtr handle = control.Handle;
+                try
+                {
+                    control = new Control();
+                    IntPtr handle = control.Handle;
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
                 ready.Set();
-                Application.Run();
+                if (failure == null)
+                {
+                    Application.Run();
+                }
             }) { IsBackground = true };
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
-            ready.Wait();
+            if (!ready.Wait(TimeSpan.FromMinutes(1)) || failure != null)
+            {
+                throw new InvalidOperationException("the UI thread did not start (no display?)", failure);
+            }
             host = control;
         }
 
