@@ -37,6 +37,8 @@ namespace weldaVo.iwAgent.Tests
                 key.SetValue("SyncCheckinInterval", 300, RegistryValueKind.DWord);
             }
             RegistryHandler.SetStringValue(WOptionsSettings.AutoUpdate.Key, "UpdateUrl", _s.Url + "updates/");
+            // Each test starts as a new agent: no update information in memory or in its file.
+            WAgentOptions.Instance.UpdateChannels = null;
             File.Delete(WBeamerWhatIsNew.UpdateInfoFile);
             RequestViewManager.CreateView = () => new FakeRequestView();
             ResultViewManager.CreateView = () => new FakeResultView();
