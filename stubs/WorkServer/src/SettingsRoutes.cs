@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 namespace WorkServer
 {
     /// <summary>
-    /// Libraries, the customer's configuration values, configuration and setting files (listed
+    /// Libraries, the customer's configuration values (with where the share service is), configuration and setting files (listed
     /// with absolute download uris), form field lists, captions and the custom lookup tables
     /// (custom1…custom30, with parent entries for custom2 and custom30).
     /// </summary>
@@ -22,7 +22,13 @@ namespace WorkServer
                 view["alias"] = l["id"];
                 return view;
             })));
-            router.Add("GET", C + "system/config", call => call.Data(call.Store.Object("config")));
+            router.Add("GET", C + "system/config", call =>
+            {
+                // The share service's address (im.share.url) is this stand-in's own unless the seed names another.
+                var config = (JObject)call.Store.Object("config").DeepClone();
+                config["im.share.url"] = config["im.share.url"] ?? call.Url(ShareRoutes.Api);
+                call.Data(config);
+            });
             router.Add("GET", L + "config/{app}/files", call => FileList(call, "config_files", "app", call["app"], call.LibraryUrl(call.Library) + "config/"));
             router.Add("GET", L + "config/{app}/{file}", call => FileContent(call, "config_files", "app", call["app"]));
             string settingsUrl = C.Replace("{customer}", router.Store.CustomerId) + "settings/";
