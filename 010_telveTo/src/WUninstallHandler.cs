@@ -477,9 +477,8 @@ namespace telveTo
 
             var cleanupCmdParams = bUninstal ? $"/x \"{WUninstallManager.ProductName}\"" : $" /s /k \"{WUninstallManager.ProductName}\"";
 
-            // In uninstall mode CurrentAppInfo is read here, so a null product throws and the
-            // caller's catch returns -1.
-            var locationParam = bUninstal ? $"/loc \"{CurrentAppInfo.InstallLocation}\"" : "";
+            // With no product left there is no install location to pass.
+            var locationParam = bUninstal && CurrentAppInfo != null ? $"/loc \"{CurrentAppInfo.InstallLocation}\"" : "";
             WLogger.Info($"Cleanup: \"{execName}\" {cleanupCmdParams} /l \"{WLogger.LogFile}\" {bUninstallCmd} {locationParam}");
 
             using (Process cleanProcess = new Process())

@@ -122,6 +122,17 @@ namespace telveTo.Tests
 		}
 
 		[Fact]
+		public async System.Threading.Tasks.Task WithNoProductLeftTheUninstallGoesStraightToCleanup()
+		{
+			var old = Seed("Handler Test", "1.0", Folder("Work10/b1"));
+
+			Assert.Equal(0, await WUninstallHandler.CreateInstance(this).StartUninstallAsync(this));
+
+			Assert.False(Has(old) || Directory.Exists(Folder("Work10/b1")));
+			Assert.Equal(EStatus.cleanSucceeded, _statuses[_statuses.Count - 1]);
+		}
+
+		[Fact]
 		public async System.Threading.Tasks.Task StandaloneCleanupKeepsTheLatestBuild()
 		{
 			var old = Seed("Handler Test", "1.0", Folder("Work10/b1"));
