@@ -344,11 +344,7 @@ namespace telveTo
                         waitForExit = WaitForExitAsync(myProcess, IssOutputFile, report, progress);
                         processTask = Task.WhenAll(waitForExit, outputCloseEvent.Task, errorCloseEvent.Task);
 
-                        // Success here needs the process, its children and both redirected streams
-                        // to finish within 20 minutes, and a wait result of 0. A nonzero wait
-                        // result takes the else branch just like a timeout, and is reported with
-                        // the timeout text.
-                        if (await Task.WhenAny(processTask, Task.Delay(TimeSpan.FromMinutes(20))) == processTask && waitForExit.Result == 0)
+                        if (await Task.WhenAny(processTask, Task.Delay(TimeSpan.FromMinutes(20))) == processTask)
                         {
                             WLogger.Info($"Uninstall EndTime: {myProcess.ExitTime}");
                             Status = EStatus.completed;
@@ -560,8 +556,8 @@ namespace telveTo
                         waitForExit = WaitForExitAsync(cleanProcess, "", report, progress);
                         processTask = Task.WhenAll(waitForExit, outputCloseEvent.Task, errorCloseEvent.Task);
 
-                        // Same rule as the uninstall wait: process, children and both streams
-                        // within 20 minutes, and a wait result of 0.
+                        // Process, children and both streams within 20 minutes, and a wait
+                        // result of 0.
                         if (await Task.WhenAny(processTask, Task.Delay(TimeSpan.FromMinutes(20))) == processTask && waitForExit.Result == 0)
                         {
                             WLogger.Info($"Clean EndTime: {cleanProcess.ExitTime}");

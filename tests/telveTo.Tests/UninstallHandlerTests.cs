@@ -114,9 +114,12 @@ namespace telveTo.Tests
 
 			File.WriteAllText(Folder("InstallShield Installation Information/current/uninstall.iss"), "[InstallShield Silent]");
 			var handler = WUninstallHandler.CreateInstance(this);
-			Assert.Equal(-1, await handler.StartUninstallAsync(this));
+			string failure = null;
+			handler.UninstallFailed += (s, e) => failure = e.Message;
+			Assert.NotEqual(0, await handler.StartUninstallAsync(this));
 
 			Assert.Equal(EStatus.failed, handler.Status);
+			Assert.Contains("ResultCode -3: Required data not found in the response file.", failure);
 			Assert.True(Has(_product) && Has(old) && Directory.Exists(Folder("Work10/b1")));
 			Assert.DoesNotContain(EStatus.cleanStarted, _statuses);
 		}
