@@ -246,6 +246,10 @@ namespace weldaVo.iwlnrl
 				{
 					db = result.TargetDatabase;
 					docId = result.TargetNumber.ToString();
+					if (!string.IsNullOrEmpty(result.TargetServer))
+					{
+						Server = result.TargetServer;
+					}
 					if (!result.Resolved)
 					{
 						PartiallyParsed = true;

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using Com.weldaVo.iwCommandUtilities;
+using Newtonsoft.Json.Linq;
 using weldaVo.iwCommands.Tests;
+using weldaVo.TestSupport;
 using Xunit;
 
 namespace weldaVo.iwlnrl.Tests
@@ -88,6 +90,25 @@ namespace weldaVo.iwlnrl.Tests
             Assert.Equal(_s.Library + "!1.1", WDocumentManager.GetWObjectFromPath(Assert.Single(_s.TakeStarted())).ID);
 
             Assert.Equal(-1, WProgram.Execute(new[] { "/F", Nrl("unfound", "ARCHIVE", "7,1") }));
+        }
+
+        [Fact]
+        public void ATranslationNamingAServerOpensTheDocumentThere()
+        {
+            JObject seed = JObject.Parse(File.ReadAllText(StandInServer.SeedFile).Replace("DB1", _s.Library));
+            ((JArray)seed["documents"]).Clear();
+            using (new WorkServerStandIn("A" + _s.ServerName, seed))
+            {
+                string config = Path.Combine(_folder, "nrl_translation.xml");
+                File.WriteAllText(config, $@"<databases><database name=""OLDLIB""><conversion start=""1"" end=""9"">
+  <database name=""{_s.Library}"" dms=""{_s.ServerName}"" /></conversion></database></databases>");
+                NrlTranslator.CreateInstance = () => new Translator(config);
+                string nrl = Path.Combine(_folder, "moved.nrl");
+                File.WriteAllText(nrl, "oldserver\r\n!nrtdms:0:!session:oldserver:!database:OLDLIB:!document:1,1:\r\n");
+
+                Assert.Equal(0, WProgram.Execute(new[] { "/F", nrl }));
+                Assert.Equal(_s.Library + "!1.1", WDocumentManager.GetWObjectFromPath(Assert.Single(_s.TakeStarted())).ID);
+            }
         }
 
         [Fact]
