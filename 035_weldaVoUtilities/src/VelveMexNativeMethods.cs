@@ -45,7 +45,7 @@ namespace weldaVo.Utilities
             }
             catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException)
             {
-                List<KeyValuePair<string, List<KeyValuePair<string, string>>>> ini = ReadIni(filePath, out _);
+                List<KeyValuePair<string, List<KeyValuePair<string, string>>>> ini = ReadIni(filePath);
                 string text;
                 if (section == null)
                 {
@@ -81,31 +81,34 @@ namespace weldaVo.Utilities
             {
                 try
                 {
-                    List<KeyValuePair<string, List<KeyValuePair<string, string>>>> ini = ReadIni(filePath, out Encoding encoding);
-                    int index = ini.FindIndex(s => Same(s.Key, section));
+                    // The file is edited line by line, so lines outside the changed key (those
+                    // before the first section, comments) stay as they are, as on Windows.
+                    List<string> lines = ReadLines(filePath, out Encoding encoding);
+                    int start = lines.FindIndex(l => SectionOf(l) is string name && Same(name, section));
+                    int end = start < 0 ? lines.Count : lines.FindIndex(start + 1, l => SectionOf(l) != null);
+                    end = end < 0 ? lines.Count : end;
+                    int at = start < 0 ? -1 : lines.FindIndex(start + 1, end - start - 1, l => Same(KeyOf(l), key));
                     if (key == null)
                     {
-                        if (index >= 0) ini.RemoveAt(index);
+                        if (start >= 0) lines.RemoveRange(start, end - start);
                     }
-                    else
+                    else if (at >= 0)
                     {
-                        if (index < 0)
+                        if (value == null) lines.RemoveAt(at);
+                        else lines[at] = key + "=" + value;
+                    }
+                    else if (value != null)
+                    {
+                        if (start < 0)
                         {
-                            ini.Add(new KeyValuePair<string, List<KeyValuePair<string, string>>>(section, new List<KeyValuePair<string, string>>()));
-                            index = ini.Count - 1;
+                            lines.Add("[" + section + "]");
+                            start = lines.Count - 1;
+                            end = lines.Count;
                         }
-                        List<KeyValuePair<string, string>> entries = ini[index].Value;
-                        int at = entries.FindIndex(e => Same(e.Key, key));
-                        if (at >= 0) entries.RemoveAt(at);
-                        if (value != null) entries.Insert(at >= 0 ? at : entries.Count, new KeyValuePair<string, string>(key, value));
+                        while (end > start + 1 && lines[end - 1].Trim().Length == 0) end--;
+                        lines.Insert(end, key + "=" + value);
                     }
-                    var text = new StringBuilder();
-                    foreach (var s in ini)
-                    {
-                        text.Append('[').Append(s.Key).Append(']').Append("\r\n");
-                        foreach (var e in s.Value) text.Append(e.Key).Append('=').Append(e.Value).Append("\r\n");
-                    }
-                    File.WriteAllText(filePath, text.ToString(), encoding);
+                    File.WriteAllText(filePath, string.Concat(lines.Select(l => l + "\r\n")), encoding);
                     return 1;
                 }
                 catch (Exception writeEx) when (writeEx is IOException || writeEx is UnauthorizedAccessException)
@@ -117,40 +120,63 @@ namespace weldaVo.Utilities
 
         private static bool Same(string a, string b) => string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
 
-        /// <summary>The sections in file order; UTF-16 when the file starts with its byte order mark.</summary>
-        private static List<KeyValuePair<string, List<KeyValuePair<string, string>>>> ReadIni(string filePath, out Encoding encoding)
+        /// <summary>The sections in file order.</summary>
+        private static List<KeyValuePair<string, List<KeyValuePair<string, string>>>> ReadIni(string filePath)
         {
             var ini = new List<KeyValuePair<string, List<KeyValuePair<string, string>>>>();
+            List<KeyValuePair<string, string>> current = null;
+            foreach (string line in ReadLines(filePath, out _))
+            {
+                if (SectionOf(line) != null)
+                {
+                    current = new List<KeyValuePair<string, string>>();
+                    ini.Add(new KeyValuePair<string, List<KeyValuePair<string, string>>>(SectionOf(line), current));
+                }
+                else if (current != null && KeyOf(line) != null)
+                {
+                    current.Add(new KeyValuePair<string, string>(KeyOf(line), line.Substring(line.IndexOf('=') + 1).Trim()));
+                }
+            }
+            return ini;
+        }
+
+        /// <summary>The lines of the file (none when it is missing); UTF-16 when it starts with its byte order mark.</summary>
+        private static List<string> ReadLines(string filePath, out Encoding encoding)
+        {
+            var lines = new List<string>();
             encoding = new UTF8Encoding(false);
             if (!File.Exists(filePath))
             {
-                return ini;
+                return lines;
             }
             byte[] bytes = File.ReadAllBytes(filePath);
             if (bytes.Length >= 2 && bytes[0] == 0xFF && bytes[1] == 0xFE)
             {
                 encoding = Encoding.Unicode;
             }
-            List<KeyValuePair<string, string>> current = null;
             using (var reader = new StreamReader(new MemoryStream(bytes), encoding, true))
             {
                 string line;
                 while ((line = reader.ReadLine()) != null)
                 {
-                    line = line.Trim();
-                    if (line.StartsWith("[") && line.EndsWith("]"))
-                    {
-                        current = new List<KeyValuePair<string, string>>();
-                        ini.Add(new KeyValuePair<string, List<KeyValuePair<string, string>>>(line.Substring(1, line.Length - 2).Trim(), current));
-                    }
-                    else if (current != null && line.IndexOf('=') > 0 && !line.StartsWith(";"))
-                    {
-                        int eq = line.IndexOf('=');
-                        current.Add(new KeyValuePair<string, string>(line.Substring(0, eq).Trim(), line.Substring(eq + 1).Trim()));
-                    }
+                    lines.Add(line);
                 }
             }
-            return ini;
+            return lines;
+        }
+
+        /// <summary>The section a "[name]" line opens, else null.</summary>
+        private static string SectionOf(string line)
+        {
+            line = line.Trim();
+            return line.StartsWith("[") && line.EndsWith("]") ? line.Substring(1, line.Length - 2).Trim() : null;
+        }
+
+        /// <summary>The key of a "key=value" line, else null (comments too).</summary>
+        private static string KeyOf(string line)
+        {
+            line = line.Trim();
+            return line.IndexOf('=') > 0 && !line.StartsWith(";") ? line.Substring(0, line.IndexOf('=')).Trim() : null;
         }
 
         [DllImport("user32.dll", EntryPoint = "SetForegroundWindow")]

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Com.weldaVo.iwCommandUtilities;
+using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using weldaVo.iwCommands.Tests;
 using weldaVo.TestSupport;
@@ -108,6 +109,26 @@ namespace weldaVo.iwlnrl.Tests
 
                 Assert.Equal(0, WProgram.Execute(new[] { "/F", nrl }));
                 Assert.Equal(_s.Library + "!1.1", WDocumentManager.GetWObjectFromPath(Assert.Single(_s.TakeStarted())).ID);
+            }
+        }
+
+        [Fact]
+        public void InConservativeModeTheNrlFileHandedToNrlExeKeepsServerAndMoniker()
+        {
+            using (RegistryKey key = Registry.ClassesRoot.CreateSubKey(".nrl")) { key.SetValue(null, "LegacyNrl"); }
+            using (RegistryKey key = Registry.ClassesRoot.CreateSubKey(@"LegacyNrl\shell\open\command")) { key.SetValue(null, "\"/opt/legacy/nrl.exe\" \"%1\""); }
+            try
+            {
+                WProgram.Execute(new[] { "/L", $"iwl:dms={_s.Host}&lib={_s.Library}&num=1&ver=1&latest=Y" });
+
+                string nrl = Assert.Single(_s.Started).Arguments.Split('"')[1];
+                Assert.Equal(new[] { _s.Host, $"!nrtdms:0:!session:{_s.Host}:!database:{_s.Library}:!document:1,1:", "[Version]", "Latest=Y" }, File.ReadAllLines(nrl));
+                File.Delete(nrl);
+            }
+            finally
+            {
+                Registry.ClassesRoot.DeleteSubKeyTree(".nrl", false);
+                Registry.ClassesRoot.DeleteSubKeyTree("LegacyNrl", false);
             }
         }
 
