@@ -11,7 +11,8 @@ namespace Com.weldaVo.iwAddinExtension
     /// <summary>
     /// A closed document goes back to the server ("OnCloseDocument"): changes of the local copy
     /// are checked in as the document's next version (Completed), which moves the copy to that
-    /// version's name; a copy without changes only has its check-out released (NotChanged).
+    /// version's name; a copy without changes, or whose changes a save under way uploads, only
+    /// has its check-out released (NotChanged).
     /// </summary>
     public class WAddinCloseFileMgr : WAddinCommand, IWAddinCloseFile
     {
@@ -40,7 +41,11 @@ namespace Com.weldaVo.iwAddinExtension
             }
 
             bool mine = document.IsCheckedOut && string.Equals(document.in_use_by, server.LoginUserID, StringComparison.OrdinalIgnoreCase);
-            if (!WDocumentManager.IsWorkSiteFileModified(document, Options, false))
+            // A save of this document under way (its next version in the context items) uploads
+            // the copy's changes itself: the copy is only released.
+            bool saving = ContextItems?.ObjectByName(WAddinSaveFileMgr.VirtualDocumentItem) is IWDocument next && next.DocNum == document.DocNum
+                && string.Equals(next.Database, document.Database, StringComparison.OrdinalIgnoreCase);
+            if (saving || !WDocumentManager.IsWorkSiteFileModified(document, Options, false))
             {
                 if (mine)
                 {

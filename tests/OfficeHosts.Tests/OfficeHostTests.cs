@@ -85,6 +85,25 @@ namespace OfficeHosts.Tests
             }
         }
 
+        [Fact]
+        public void CtrlSThenSaveAsNewVersionMakesOneVersionWhichTheLocalCopyHolds()
+        {
+            using (var dialogs = new DialogCloser())
+            using (var run = new OfficeHostRun("word") { ChosenDocument = _server.NewDocument("Minutes", "First draft") })
+            {
+                run.Load();
+                run.Press("weldaVo.WorkSiteOpen");
+                run.Type("Second draft");
+                run.Save();
+                run.Press("weldaVo.WorkSiteSaveAsVersion");
+
+                Assert.Equal(2, Versions(run.ChosenDocument).Length);
+                IWDocument local = WDocProfileManager.GetWDocumentFromPath(run.ActiveDocumentName);
+                Assert.EndsWith($"({local.DocNum}.{local.VersionNumber}).txt", run.ActiveDocumentName);
+                Assert.Empty(dialogs.Captions);
+            }
+        }
+
         [Theory]
         [InlineData("word")]
         [InlineData("excel")]
