@@ -142,7 +142,8 @@ namespace Com.weldaVo.iwAddinExtension
                 {
                     return null;
                 }
-                target = WDocProfileManager.CreateEnhancedDocumentObjectFromJSON(picker.NewDocument?.Json, server.Url, null, null);
+                // The picker writes the profile under output_data (001's WebFormJson).
+                target = WDocProfileManager.CreateEnhancedDocumentObjectFromJSON(JObject.Parse(picker.NewDocument.Json)["output_data"]?.ToString(), server.Url, null, null);
                 folderID = (string)JObject.Parse(picker.SaveLocation.Json)["id"];
             }
             if (string.IsNullOrEmpty(folderID))

@@ -14,6 +14,7 @@ using Microsoft.Office.Tools.Common;
 using Microsoft.Office.Tools.Ribbon;
 using OfficeStandIn;
 using weldaVo.IWInterfaces;
+using weldaVo.iwFilePicker;
 using weldaVo.iwObjects;
 using weldaVo.Utilities;
 using weldaVo.Work.Tools;
@@ -250,7 +251,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Tests
         }
     }
 
-    /// <summary>The file picker as the user works it: it records that it was shown and gives back the documents, profile and folder set on it, or nothing when cancelled.</summary>
+    /// <summary>The file picker as the user works it: it records that it was shown and gives back the documents, the name and type typed and the folder set on it (in the JSON the picker writes), or nothing when cancelled.</summary>
     public sealed class FakePicker : IFiwFilePickerOpen, IFiwFilePickerSave
     {
         public int Shown { get; private set; }
@@ -259,7 +260,9 @@ namespace Com.weldaVo.WorkOfficeAddIn.Tests
 
         public List<IWDocument> Documents { get; } = new List<IWDocument>();
 
-        public string NewProfile { get; set; } = "{\"name\":\"Memo\",\"class\":\"DOC\"}";
+        public string Name { get; set; } = "Memo";
+
+        public string Type { get; set; } = "ANSI";
 
         public string FolderId { get; set; } = "DB1!2";
 
@@ -283,8 +286,11 @@ namespace Com.weldaVo.WorkOfficeAddIn.Tests
 
         public global::weldaVo.Work.Tools.WPickerData.WAction SelectedAction => null;
 
-        public PickerObject NewDocument => new PickerObject(NewProfile);
+        private IWFolder Folder => WServerMgr.Instance.PreferredServer.RestAgency.FolderAgent.GetFolder("DB1", FolderId);
 
-        public PickerObject SaveLocation => new PickerObject("{\"id\":\"" + FolderId + "\",\"database\":\"DB1\"}");
+        public PickerObject NewDocument => new PickerObject(WebFormJson.GetFileSaveFormReturnedJson(Folder,
+            new WDocument { ID = "new", Description = Name, Type = Type, Class = "DOC", Database = "DB1" }));
+
+        public PickerObject SaveLocation => new PickerObject(WebFormJson.GetFolderAsJson(Folder));
     }
 }

@@ -44,12 +44,14 @@ namespace Com.weldaVo.WorkOfficeAddIn.Tests
             using (var host = new AddinHost())
             {
                 Document doc = OpenLocal(host, "Minutes of the meeting");
+                host.Picker.Name = "Minutes";
                 host.Automation.WeldaVoSave();
 
                 Assert.Equal(1, host.Picker.Shown);
                 IWDocument saved = WDocProfileManager.GetWDocumentFromPath(doc.FullName);
                 Assert.False(saved.IsVirtual);
-                Assert.Equal("Memo", Documents.GetDocument(saved).Description);
+                Assert.Equal("Minutes", Documents.GetDocument(saved).Description);
+                Assert.Equal("ANSI", Documents.GetDocument(saved).Type);
                 Assert.Contains("Minutes of the meeting", ServerText(saved));
             }
         }
