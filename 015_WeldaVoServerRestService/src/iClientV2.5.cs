@@ -551,7 +551,9 @@ namespace WeldaVo.Server.Rest.Service
                 httpRequest.Headers.Add("OP-ID: " + this.m_strOpId);
                 //! build a JSON string with all file properties and values
                 docprofile.CreateDate = DateTime.MinValue; // this will cause the create date to be omitted
-                profileJson = CreateJsonFromDocObject(docprofile, IWEnumSaveDisposition.eDSSaveAsWhereSaved, lockOption, false, auditComments);
+                // A profile with a reserved number (its VirtualID) goes up as that number's new
+                // draft, the disposition that sends the number.
+                profileJson = CreateJsonFromDocObject(docprofile, string.IsNullOrEmpty(docprofile.VirtualID) ? IWEnumSaveDisposition.eDSSaveAsWhereSaved : IWEnumSaveDisposition.WS_SaveDisposition_NewDraft, lockOption, false, auditComments);
 
                 string boundary = "----------e782bfb09c444ec0af47af8ceac32fb0";
                 httpRequest.ContentType = "multipart/form-data; boundary=" + boundary;

@@ -50,6 +50,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Tests
                 Assert.Equal(1, host.Picker.Shown);
                 IWDocument saved = WDocProfileManager.GetWDocumentFromPath(doc.FullName);
                 Assert.False(saved.IsVirtual);
+                Assert.EndsWith($"({saved.DocNum}.1).txt", doc.FullName);
                 Assert.Equal("Minutes", Documents.GetDocument(saved).Description);
                 Assert.Equal("ANSI", Documents.GetDocument(saved).Type);
                 Assert.Contains("Minutes of the meeting", ServerText(saved));
