@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using Com.weldaVo.iwAddinExtension;
 using Com.weldaVo.iwCommandUtilities;
 using Com.weldaVo.IWAddinInterfaces;
@@ -223,6 +224,11 @@ namespace Com.weldaVo.WorkOfficeAddIn.Tests
                 host.Automation.Properties();
                 Assert.True(host.Automation.IsTaskPaneVisible(EOfficeTaskPane.eTaskPaneProperty));
                 Assert.Contains("documents/DB1!1.1/profile", host.Automation.GetWeldaVoPaneHTML());
+                using (var web = new WebClient())
+                {
+                    web.Headers.Add("X-Auth-Token", _server.Stand.Server.Token.ToString());
+                    Assert.Contains("<h1>Welcome</h1>", web.DownloadString(((DocWebControl)host.GetCustomTaskPane("weldaVo.EditProfile").Control).Url));
+                }
 
                 host.Automation.HideTaskPane(EOfficeTaskPane.eTaskPaneProperty);
                 Assert.False(host.Automation.IsTaskPaneVisible(EOfficeTaskPane.eTaskPaneProperty));

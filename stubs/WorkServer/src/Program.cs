@@ -49,6 +49,7 @@ namespace WorkServer
             ShareRoutes.Register(router);
             CloudEMRoutes.Register(router);
             PickerRoutes.Register(router);
+            WebRoutes.Register(router);
             UpdateRoutes.Register(router, dataFolder);
 
             var listener = new HttpListener();
