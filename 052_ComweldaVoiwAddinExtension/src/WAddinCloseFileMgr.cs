@@ -41,10 +41,10 @@ namespace Com.weldaVo.iwAddinExtension
             }
 
             bool mine = document.IsCheckedOut && string.Equals(document.in_use_by, server.LoginUserID, StringComparison.OrdinalIgnoreCase);
-            // A save of this document under way (its next version in the context items) uploads
-            // the copy's changes itself: the copy is only released.
+            // A save of this document under way (its next version in the context items, saved to
+            // another path) uploads the copy's changes itself: the copy is only released.
             bool saving = ContextItems?.ObjectByName(WAddinSaveFileMgr.VirtualDocumentItem) is IWDocument next && next.DocNum == document.DocNum
-                && string.Equals(next.Database, document.Database, StringComparison.OrdinalIgnoreCase);
+                && string.Equals(next.Database, document.Database, StringComparison.OrdinalIgnoreCase) && !string.Equals(next.FilePath, path, StringComparison.OrdinalIgnoreCase);
             if (saving || !WDocumentManager.IsWorkSiteFileModified(document, Options, false))
             {
                 if (mine)
