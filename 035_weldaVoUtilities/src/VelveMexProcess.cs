@@ -20,7 +20,7 @@ namespace weldaVo.Utilities
         }
 
         public int Id => _process.Id;
-        public int SessionId => _process.SessionId;
+        public int SessionId => IsUnix ? (TryGetLinuxSessionId(_process.Id, out uint session) ? (int)session : 0) : _process.SessionId;
         public string ProcessName => _process.ProcessName;
         public DateTime StartTime => _process.StartTime;
         public void Kill() => _process.Kill();
@@ -33,13 +33,40 @@ namespace weldaVo.Utilities
         public static Func<string, IfVelveMexProcess[]> GetProcessesByName { get; set; } = name =>
             Process.GetProcessesByName(name).Concat(MonoHosted(name)).GroupBy(p => p.Id).Select(g => CreateInstance(g.First())).ToArray();
 
+        private static bool IsUnix => Environment.OSVersion.Platform == PlatformID.Unix;
+
+        /// <summary>
+        /// The session of a process under Linux, where Mono gives every process session 0: its login
+        /// session (/proc/&lt;pid&gt;/sessionid). A process outside any login session (unset,
+        /// 4294967295, as in a container) counts in its user's: the unset value less the user id, so
+        /// another user's process is never in this session. False when the process is gone.
+        /// </summary>
+        public static bool TryGetLinuxSessionId(int processId, out uint sessionId)
+        {
+            sessionId = 0;
+            try
+            {
+                sessionId = uint.Parse(File.ReadAllText("/proc/" + processId + "/sessionid").Trim());
+                if (sessionId == uint.MaxValue)
+                {
+                    // "Uid:" real, effective, saved and file-system user ids: the effective one owns the process.
+                    sessionId -= uint.Parse(File.ReadAllLines("/proc/" + processId + "/status").First(l => l.StartsWith("Uid:")).Split('\t')[2]);
+                }
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
         /// <summary>
         /// Under Mono another process running name.exe is named after the runtime ("mono"): it is
         /// found by its command line in /proc.
         /// </summary>
         private static IEnumerable<Process> MonoHosted(string name)
         {
-            if (Environment.OSVersion.Platform != PlatformID.Unix || !Directory.Exists("/proc"))
+            if (!IsUnix || !Directory.Exists("/proc"))
             {
                 yield break;
             }

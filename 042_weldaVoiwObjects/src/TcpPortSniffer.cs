@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
+using weldaVo.Utilities;
 
 namespace weldaVo.iwObjects
 {
@@ -87,8 +88,8 @@ namespace weldaVo.iwObjects
         }
 
         /// <summary>
-        /// The session of a process: its Windows session, or on Linux its login session
-        /// (/proc/&lt;pid&gt;/sessionid).
+        /// The session of a process: its Windows session, or on Linux as
+        /// <see cref="VelveMexProcess.TryGetLinuxSessionId"/> tells it.
         /// </summary>
         public static bool ProcessIdToSessionId(uint dwProcessId, out uint pSessionId)
         {
@@ -96,15 +97,7 @@ namespace weldaVo.iwObjects
             {
                 return NativeProcessIdToSessionId(dwProcessId, out pSessionId);
             }
-            pSessionId = 0;
-            try
-            {
-                return uint.TryParse(File.ReadAllText("/proc/" + dwProcessId + "/sessionid").Trim(), out pSessionId);
-            }
-            catch (Exception)
-            {
-                return false;
-            }
+            return VelveMexProcess.TryGetLinuxSessionId((int)dwProcessId, out pSessionId);
         }
 
         /// <summary>

@@ -254,7 +254,10 @@ namespace weldaVo.iwAgent.Tests
         {
             Func<string, IfVelveMexProcess[]> byName = VelveMexProcess.GetProcessesByName;
             var running = new RunningProcess();
-            VelveMexProcess.GetProcessesByName = name => name == WBackgroundAgentStarter.ProcessName ? new IfVelveMexProcess[] { running } : new IfVelveMexProcess[0];
+            // Another user's link service runs (a process of user nobody): not this session's.
+            var other = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("setpriv", "--reuid=65534 --regid=65534 --clear-groups sleep 60") { UseShellExecute = false });
+            VelveMexProcess.GetProcessesByName = name => name == WBackgroundAgentStarter.ProcessName ? new IfVelveMexProcess[] { running }
+                : name == WBackgroundIwlStarter.ProcessName ? new[] { VelveMexProcess.CreateInstance(other) } : new IfVelveMexProcess[0];
             try
             {
                 _s.TakeStarted();
@@ -268,6 +271,7 @@ namespace weldaVo.iwAgent.Tests
             finally
             {
                 VelveMexProcess.GetProcessesByName = byName;
+                other.Kill();
             }
         }
 
