@@ -48,7 +48,7 @@ namespace weldaVo.iwAgent
 			catch
 			{ }
 
-			if (_mutex.WaitOne(TimeSpan.Zero, true))
+			if (_mutex.WaitOne(TimeSpan.Zero, true) && !VelveMexProcess.RunsAlready())
 			{
 				Application.EnableVisualStyles();
 				Application.SetCompatibleTextRenderingDefault(false);

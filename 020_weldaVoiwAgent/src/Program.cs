@@ -61,7 +61,7 @@ namespace weldaVo.iwAgent
 
 			// A zero timeout means a second agent in the same session gives up at once instead of
 			// waiting for the first to exit.
-			if (_mutex.WaitOne(TimeSpan.Zero, true))
+			if (_mutex.WaitOne(TimeSpan.Zero, true) && !VelveMexProcess.RunsAlready())
 			{
 				Application.EnableVisualStyles();
 				Application.SetCompatibleTextRenderingDefault(false);

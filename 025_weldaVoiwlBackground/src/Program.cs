@@ -55,7 +55,7 @@ namespace weldaVo.iwlBackground
                 // privilege related exceptions do not affect the main functionality flow
             }
 
-            if (_mutex.WaitOne(TimeSpan.Zero, true))
+            if (_mutex.WaitOne(TimeSpan.Zero, true) && !VelveMexProcess.RunsAlready())
             {
                 Application.EnableVisualStyles();
                 Application.SetCompatibleTextRenderingDefault(false);

@@ -30,7 +30,7 @@ namespace iwWCS
             // The mutex was requested as initially owned, but a zero-timeout wait still succeeds
             // or fails on its own, so only the first process on this session gets past here. A
             // later copy returns without touching config or plug-ins.
-            if (!_mutex.WaitOne(TimeSpan.Zero, true))
+            if (!_mutex.WaitOne(TimeSpan.Zero, true) || VelveMexProcess.RunsAlready())
             {
                 Log.Info("only one instance of iwwcs allowed at a time");
                 return;

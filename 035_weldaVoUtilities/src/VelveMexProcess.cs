@@ -61,6 +61,18 @@ namespace weldaVo.Utilities
         }
 
         /// <summary>
+        /// True when this program already runs in this session in a process started before this one.
+        /// A program keeping to one instance per session asks this beside its named mutex, which
+        /// under Mono holds within one process only.
+        /// </summary>
+        public static bool RunsAlready()
+        {
+            IfVelveMexProcess current = GetCurrentProcess();
+            return GetProcessesByName(current.ProcessName).Any(p => p.Id != current.Id && p.SessionId == current.SessionId
+                && (p.StartTime < current.StartTime || p.StartTime == current.StartTime && p.Id < current.Id));
+        }
+
+        /// <summary>
         /// Under Mono another process running name.exe is named after the runtime ("mono"): it is
         /// found by its command line in /proc.
         /// </summary>
