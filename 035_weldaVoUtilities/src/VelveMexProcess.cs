@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -118,8 +119,26 @@ namespace weldaVo.Utilities
         }
 
         /// <summary>Starts a file, link or program through the shell (a link opens its registered program).</summary>
-        public static Func<string, IfVelveMexProcess> Start { get; set; } = fileName => StartWithStartInfo(new ProcessStartInfo(fileName) { UseShellExecute = true });
+        public static Func<string, IfVelveMexProcess> Start { get; set; } = fileName => StartThroughShell(new ProcessStartInfo(fileName) { UseShellExecute = true });
         public static Func<string, string, IfVelveMexProcess> StartWithArguments { get; set; } = (fileName, arguments) => CreateInstance(Process.Start(fileName, arguments));
         public static Func<ProcessStartInfo, IfVelveMexProcess> StartWithStartInfo { get; set; } = startInfo => CreateInstance(Process.Start(startInfo));
+
+        /// <summary>
+        /// Starts the shell start's file or link with the program the system has for it (or for its
+        /// verb, e.g. "print"). Where the runtime's shell start finds no program (Mono, which has
+        /// none for a link), the desktop's opener (xdg-open, or lp to print) is run with it.
+        /// </summary>
+        public static IfVelveMexProcess StartThroughShell(ProcessStartInfo startInfo)
+        {
+            try
+            {
+                return StartWithStartInfo(startInfo);
+            }
+            catch (Win32Exception ex) when (IsUnix)
+            {
+                Log.Debug($"shell start of {startInfo.FileName}: {ex.Message}");
+                return StartWithStartInfo(new ProcessStartInfo(startInfo.Verb == "print" ? "lp" : "xdg-open", "\"" + startInfo.FileName + "\"") { UseShellExecute = false });
+            }
+        }
     }
 }

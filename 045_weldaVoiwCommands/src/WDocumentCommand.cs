@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -174,8 +173,7 @@ namespace weldaVo.iwCommands
 
         /// <summary>
         /// Starts the file with the program the system has for it (or for the verb, e.g. "print"),
-        /// as the shell does. Where the runtime's shell start finds no program (Mono), the desktop's
-        /// opener (xdg-open, or lp to print) is run with the file.
+        /// as the shell does (<see cref="VelveMexProcess.StartThroughShell"/>).
         /// </summary>
         protected static IfVelveMexProcess StartFile(string path, string verb = null)
         {
@@ -184,15 +182,7 @@ namespace weldaVo.iwCommands
             {
                 startInfo.Verb = verb;
             }
-            try
-            {
-                return VelveMexProcess.StartWithStartInfo(startInfo);
-            }
-            catch (Win32Exception ex) when (Environment.OSVersion.Platform == PlatformID.Unix)
-            {
-                Log.Debug($"shell start of {path}: {ex.Message}");
-                return VelveMexProcess.StartWithStartInfo(new ProcessStartInfo(verb == "print" ? "lp" : "xdg-open", "\"" + path + "\"") { UseShellExecute = false });
-            }
+            return VelveMexProcess.StartThroughShell(startInfo);
         }
 
         protected void SetExtendedData(object data)

@@ -191,6 +191,30 @@ namespace weldaVo.iwAgent.Tests
         }
 
         [Fact]
+        public void CheckForUpdatesHandsItsLinkToTheDesktopsLinkProgram()
+        {
+            // The desktop's opener on the path stands for the program registered for iwl links: it writes the link down.
+            string bin = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "opener")).FullName;
+            string opened = Path.Combine(bin, "opened");
+            File.Delete(opened);
+            File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > '" + opened + "'\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+            _s.StartForReal = true;
+            try
+            {
+                _view.CheckUpdates();
+                Assert.True(Wait.Until(() => File.Exists(opened) && File.ReadAllText(opened).Trim() == CheckLink));
+            }
+            finally
+            {
+                _s.StartForReal = false;
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
+        }
+
+        [Fact]
         public void FailedDownloadFailedCheckAndUpToDateAreShown()
         {
             Installed("10.1.0");

@@ -37,8 +37,17 @@ namespace weldaVo.iwAgent.Tests
                 }
             }.ToString());
             File.WriteAllText(Path.Combine(Updates, "wdw-setup.exe"), "installer");
-            VelveMexProcess.Start = name => Record(name);
-            VelveMexProcess.StartWithStartInfo = info => Record(info.FileName);
+            StartForReal = false;
+        }
+
+        /// <summary>Whether what the agent opens or starts is started for real instead of recorded.</summary>
+        public bool StartForReal
+        {
+            set
+            {
+                VelveMexProcess.Start = value ? _start : Record;
+                VelveMexProcess.StartWithStartInfo = value ? _startInfo : info => Record(info.FileName);
+            }
         }
 
         private static JObject SettingFiles()
@@ -84,8 +93,7 @@ namespace weldaVo.iwAgent.Tests
 
         public override void Dispose()
         {
-            VelveMexProcess.Start = _start;
-            VelveMexProcess.StartWithStartInfo = _startInfo;
+            StartForReal = true;
             base.Dispose();
         }
     }
