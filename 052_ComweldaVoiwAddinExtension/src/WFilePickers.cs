@@ -7,8 +7,8 @@ using weldaVo.Work.Tools;
 namespace Com.weldaVo.iwAddinExtension
 {
     /// <summary>
-    /// Makes the file picker dialogs (001) the commands show: open, save (new profile) and browse
-    /// for a location, on a server. Settable, so that another picker can stand in for them.
+    /// Makes the file picker dialogs (001) the commands show: open and save (new profile), on a
+    /// server. Settable, so that another picker can stand in for them.
     /// </summary>
     public static class WFilePickers
     {
@@ -17,8 +17,5 @@ namespace Com.weldaVo.iwAddinExtension
 
         public static Func<IWWeldaVoServer, IFiwFilePickerSave> CreateSave { get; set; } =
             server => FilePickerSavePresenter.CreateInstance(FilePickerWindow.CreateInstance(), server, WServerMgr.Instance.AllServers, IWEnumFormType.FormType_Save);
-
-        public static Func<IWWeldaVoServer, IFiwFilePickerBrowse> CreateBrowse { get; set; } =
-            server => FilePickerBrowsePresenter.CreateInstance(FilePickerWindow.CreateInstance(), server, WServerMgr.Instance.AllServers);
     }
 }
