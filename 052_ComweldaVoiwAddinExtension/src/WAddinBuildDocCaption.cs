@@ -6,7 +6,8 @@ namespace Com.weldaVo.iwAddinExtension
     /// <summary>
     /// The window caption of a file ("GetWDocumentCaption"), left in Description: a server
     /// document shows its name, number and version and its server, marked when it is read-only
-    /// or checked out to the user; another file shows its name.
+    /// or checked out to the user; another file shows its name. It also serves the add-in's
+    /// lookup of a path's server document ("GetWDocumentFromPath"), which reads ActiveFile.
     /// </summary>
     public class WAddinBuildDocCaption : WAddinFileCommand
     {

@@ -42,7 +42,7 @@ namespace OfficeHosts.Tests
     }
 
     /// <summary>Each host add-in in its stand-in host, driven as Office drives it (the host example's path).</summary>
-    public class OfficeHostTests : IClassFixture<ServerFixture>
+    public partial class OfficeHostTests : IClassFixture<ServerFixture>
     {
         private readonly ServerFixture _server;
 

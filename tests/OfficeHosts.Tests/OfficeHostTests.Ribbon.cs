@@ -1,0 +1,52 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Com.weldaVo.iwCommandUtilities;
+using Com.weldaVo.WorkOfficeAddIn.Patcher.Tests;
+using OfficeHost;
+using weldaVo.IWInterfaces;
+using weldaVo.iwObjects;
+using Xunit;
+using Word = Microsoft.Office.Interop.Word;
+
+namespace OfficeHosts.Tests
+{
+    /// <summary>Ribbon, backstage and connection commands as the user presses them in the hosts.</summary>
+    public partial class OfficeHostTests
+    {
+        private static string Text(object doc) => string.Concat(((Word.Document)doc).Paragraphs.Cast<Word.Paragraph>().Select(p => p.Range.Text));
+
+        [Fact]
+        public void WordRibbonCompareMarksUpThePreviousVersion()
+        {
+            using (var dialogs = new DialogCloser())
+            using (var run = new OfficeHostRun("word") { ChosenDocument = _server.NewDocument("Compared in Word", "First version") })
+            {
+                run.Load();
+                run.Press("weldaVo.WorkSiteOpen");
+                run.Type("Second version");
+                run.Press("weldaVo.WorkSiteSaveAsVersion");
+
+                run.Press("weldaVo.WorkSiteCompareDocuments");
+                Assert.Contains("[+First version+]", Text(run.ActiveDocument));
+                Assert.Contains("[-Second version-]", Text(run.ActiveDocument));
+                Assert.Empty(dialogs.Captions);
+            }
+        }
+
+        [Fact]
+        public void ProjectSaveAsNewVersionShowsNoBox()
+        {
+            using (var dialogs = new DialogCloser())
+            using (var run = new OfficeHostRun("project") { ChosenDocument = _server.NewDocument("Plan", "First plan") })
+            {
+                run.Load();
+                run.Press("weldaVo.WorkSiteOpen");
+                run.Press("weldaVo.WorkSiteSaveAsVersion");
+                Assert.Equal(2, Versions(run.ChosenDocument).Length);
+                Assert.Empty(dialogs.Captions);
+            }
+        }
+    }
+}
