@@ -13,7 +13,8 @@ namespace Com.weldaVo.iwAddinExtension
     /// The backstage Open page ("weldaVo.BackstageViewOpenMenu"): the list of the view the filter
     /// selects (the user's recent documents, all or the latest ten, their recent matters, or the
     /// local copies when offline), one backstage item per entry ("grpBoxWOpen.Recent.IMG.Open&lt;n&gt;",
-    /// from 1); choosing an item opens it (a document) through "weldaVo.BSWorkSiteOpen".
+    /// from 1); choosing an item opens it (a document) through "weldaVo.BSWorkSiteOpen", and a
+    /// backstage button runs the command of its own ID.
     /// </summary>
     public class WAddinBackstageView : WAddinCommand, IWAddinBackstageView
     {
@@ -102,6 +103,11 @@ namespace Com.weldaVo.iwAddinExtension
                 actionParams.ActionId = "weldaVo.BSWorkSiteOpen";
                 actionParams.WSType = document.WSType;
                 actionParams.WObject = document;
+            }
+            else if (!controlId.StartsWith(ItemPrefix, StringComparison.Ordinal))
+            {
+                // A backstage button (Open, Save, Save as Version) runs its own command.
+                actionParams.ActionId = controlId;
             }
         }
 

@@ -48,5 +48,22 @@ namespace OfficeHosts.Tests
                 Assert.Empty(dialogs.Captions);
             }
         }
+
+        [Fact]
+        public void TheBackstageButtonsOpenAndSaveAsVersionOnce()
+        {
+            using (var dialogs = new DialogCloser())
+            using (var run = new OfficeHostRun("word") { ChosenDocument = _server.NewDocument("Backstage memo", "Draft") })
+            {
+                run.Load();
+                run.Press("weldaVo.BSWorkSiteOpen");
+                Assert.StartsWith("Backstage memo", Path.GetFileName(run.ActiveDocumentName));
+
+                run.Type("Final");
+                run.Press("weldaVo.BSWorkSiteSaveAsVersion");
+                Assert.Equal(2, Versions(run.ChosenDocument).Length);
+                Assert.Empty(dialogs.Captions);
+            }
+        }
     }
 }
