@@ -56,14 +56,14 @@ namespace Com.weldaVo.iwAddinExtension
             return wObject.Server ?? preferred;
         }
 
-        /// <summary>Signs in to the server when it has no session; false when there is no server or the sign-in failed.</summary>
+        /// <summary>Signs in to the server when it has no session, unless the user works offline; false when there is no server or no session.</summary>
         protected bool Connect(IWWeldaVoServer server)
         {
             if (server == null)
             {
                 return false;
             }
-            if (!server.Connected)
+            if (!server.Connected && !WAddinWorkOffline.IsWorkingOffline)
             {
                 server.AutoLogin(out int returnCode, out string errorMessage, true);
                 if (returnCode != 0)

@@ -65,5 +65,25 @@ namespace OfficeHosts.Tests
                 Assert.Empty(dialogs.Captions);
             }
         }
+
+        [Fact]
+        public void AfterWorkOfflineASaveDoesNotSignInUntilTheUserConnects()
+        {
+            using (new DialogCloser())
+            using (var run = new OfficeHostRun("word") { ChosenDocument = _server.NewDocument("Offline memo", "Draft") })
+            {
+                run.Load();
+                run.Press("weldaVo.WorkSiteOpen");
+                run.Press("weldaVo.WorkOffline");
+                Assert.False(WServerMgr.Instance.PreferredServer.Connected);
+
+                run.Type("Written offline");
+                run.Press("weldaVo.WorkSiteSaveAsVersion");
+                Assert.False(WServerMgr.Instance.PreferredServer.Connected);
+
+                run.Press("weldaVo.WorkOffline");
+                Assert.True(WServerMgr.Instance.PreferredServer.Connected);
+            }
+        }
     }
 }
