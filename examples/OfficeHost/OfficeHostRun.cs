@@ -100,6 +100,10 @@ namespace OfficeHost
             // its dialogs has nothing to watch (its settable delegates allow this).
             WindowHooking.SetHook = app => { };
             WindowHooking.ReleaseHook = () => { };
+            // Windows gives every process LocalAppData (the add-in keeps its add-in inventory
+            // under it); the host sets it here where the system does not.
+            if (Environment.GetEnvironmentVariable("LocalAppData") == null)
+                Environment.SetEnvironmentVariable("LocalAppData", Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData));
             Type type = Assembly.Load(_host.AddIn).GetType("Com.weldaVo.WorkOfficeAddIn.ThisAddIn", true);
             _addIn = (AddInBase)Activator.CreateInstance(type, Application);
             WFilePickers.CreateOpen = server => new ChoosingPicker(this);

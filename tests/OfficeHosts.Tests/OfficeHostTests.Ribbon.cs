@@ -85,5 +85,18 @@ namespace OfficeHosts.Tests
                 Assert.True(WServerMgr.Instance.PreferredServer.Connected);
             }
         }
+
+        [Fact]
+        public void TheHostWritesTheAddInInventoryUnderTheLocalApplicationData()
+        {
+            string inventory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "weldaVo", "Work", "Cache", "winword-addin-config.json");
+            if (File.Exists(inventory))
+                File.Delete(inventory);
+            using (var run = new OfficeHostRun("word"))
+            {
+                run.Load();
+                Assert.True(SpinWait.SpinUntil(() => File.Exists(inventory), 10000));
+            }
+        }
     }
 }
