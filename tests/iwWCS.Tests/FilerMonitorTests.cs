@@ -104,6 +104,17 @@ namespace iwWCS.Tests
             Assert.Equal(WcsStandIn.SyncedDocument, _stand.DocumentId("Synced reply"));
         }
 
+        [Fact]
+        public void MailboxSyncMarksAMessageFoundBySubjectAndSender()
+        {
+            _stand.Deliver("Synced by subject", "Alice Example <alice@example.test>", WcsStandIn.SubjectSyncedSent);
+            _stand.ForgetMailboxSync();
+
+            Assert.True(_stand.Run(monitor => Scheduler.Instance.AddItemToFilerQueue(FILER_TYPE.MAILBOX_SYNC), () => Filed("Synced by subject")));
+
+            Assert.Equal(WcsStandIn.SubjectSyncedDocument, _stand.DocumentId("Synced by subject"));
+        }
+
         /// <summary>
         /// The mail client's add-in queuing the message for filing to DB1!2: a request and its tasks
         /// in the suggestion database, and the message marked queued; when filed, its tasks are done

@@ -71,6 +71,12 @@ namespace iwWCS.Tests
                 ["author"] = "CAROL", ["operator"] = "CAROL", ["msg_id"] = "<syncedreply@example.test>", ["from"] = "carol@example.test",
                 ["to"] = "alice@example.test", ["sent_date"] = DateTime.UtcNow.AddHours(-1), ["content"] = "Synced reply."
             });
+            // Filed without its message id: mailbox sync finds her copy by subject and sender.
+            ((JArray)seed["documents"]).Add(new JObject
+            {
+                ["id"] = SubjectSyncedDocument, ["parent_id"] = "DB1!2", ["name"] = "Synced by subject", ["wstype"] = "email", ["extension"] = "msg", ["class"] = "E-MAIL",
+                ["author"] = "BOB", ["operator"] = "BOB", ["from"] = "bob@example.test", ["to"] = "alice@example.test", ["sent_date"] = SubjectSyncedSent, ["content"] = "Synced by subject."
+            });
             return seed;
         }
 
@@ -81,6 +87,11 @@ namespace iwWCS.Tests
         public ThrottlingProxy Proxy { get; }
 
         public const string SyncedDocument = "DB1!40.1";
+
+        public const string SubjectSyncedDocument = "DB1!41.1";
+
+        /// <summary>When the document filed without its message id was sent.</summary>
+        public static readonly DateTime SubjectSyncedSent = DateTime.UtcNow.AddHours(-2);
 
         /// <summary>The filing service's database of marking requests.</summary>
         public string WcsDatabase => Path.Combine(Root, "data", "weldaVo", "Work", "WCS", "imanWCSDB.DB");
@@ -113,18 +124,18 @@ namespace iwWCS.Tests
             return session.DefaultStore.GetDefaultFolder(MAPIExDefaultFolders.Inbox).GetParentFolder().CreateFolder(name, 1).EntryId;
         }
 
-        /// <summary>Drops a message to the recipients into the Inbox.</summary>
-        public void Deliver(string subject, string to)
+        /// <summary>Drops a message to the recipients into the Inbox, sent a day ago unless sent is given.</summary>
+        public void Deliver(string subject, string to, DateTime? sent = null)
         {
-            Deliver(Path.Combine(Mailbox, "Mailbox", "IPM_SUBTREE", "Inbox"), subject, to);
+            Deliver(Path.Combine(Mailbox, "Mailbox", "IPM_SUBTREE", "Inbox"), subject, to, sent);
         }
 
-        private static void Deliver(string dir, string subject, string to)
+        private static void Deliver(string dir, string subject, string to, DateTime? sent = null)
         {
             Directory.CreateDirectory(dir);
             File.WriteAllText(Path.Combine(dir, Guid.NewGuid().ToString("N") + ".eml"),
                 "From: Bob Sender <bob@example.test>\r\nTo: " + to + "\r\nSubject: " + subject
-                + "\r\nMessage-ID: <" + subject.Replace(" ", "").ToLowerInvariant() + "@example.test>\r\nDate: " + DateTime.UtcNow.AddDays(-1).ToString("r")
+                + "\r\nMessage-ID: <" + subject.Replace(" ", "").ToLowerInvariant() + "@example.test>\r\nDate: " + (sent ?? DateTime.UtcNow.AddDays(-1)).ToString("r")
                 + "\r\nContent-Type: text/plain\r\n\r\nAbout " + subject + ".\r\n");
         }
 
@@ -185,6 +196,15 @@ namespace iwWCS.Tests
             using (RegistryKey key = Registry.CurrentUser.OpenSubKey(WcsKey + "\\ServiceTimes", true))
             {
                 key?.DeleteValue(job, false);
+            }
+        }
+
+        /// <summary>Clears the time of the last mailbox sync, so that the next one asks the server for every candidate.</summary>
+        public void ForgetMailboxSync()
+        {
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(WcsKey + "\\Config\\" + ServerName, true))
+            {
+                key?.DeleteValue("MailboxLastSync", false);
             }
         }
 

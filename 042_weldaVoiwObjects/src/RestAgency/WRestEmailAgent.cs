@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Newtonsoft.Json.Linq;
 using weldaVo.IWInterfaces;
 
@@ -34,21 +33,7 @@ namespace weldaVo.iwObjects
             var query = Query(new Dictionary<string, object> { ["mailbox"] = mailbox, ["after"] = from, ["before"] = to });
             JObject answer = Get(LibraryUrl(database) + "email/mailbox-sync", Limited(query, limit));
             more = Overflow(answer, limit);
-            return Items(answer).Select(e => (IWEmailProfile)new WEmailFilingProfile
-            {
-                ID = (string)e["id"],
-                Database = (string)e["database"],
-                DocumentNumber = (long?)e["document_number"] ?? 0,
-                version = (int?)e["version"] ?? 0,
-                MsgId = (string)e["msg_id"],
-                Subject = (string)e["subject"] ?? (string)e["name"],
-                From = new[] { (string)e["from"] }.Where(f => !string.IsNullOrEmpty(f)).ToArray(),
-                SentDate = (DateTime?)e["sent_date"] ?? DateTime.MinValue,
-                CreateDate = (DateTime?)e["create_date"],
-                HasAttachment = (bool?)e["has_attachment"] ?? false,
-                Operator = (string)e["operator"],
-                ServerName = ServerName
-            }).ToArray();
+            return ToObjects<IWEmailProfile>(answer);
         }
     }
 }
