@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
+using Newtonsoft.Json.Linq;
 
 namespace TORDETOR
 {
@@ -99,22 +100,19 @@ namespace TORDETOR
                 {
                     while (reader.Read())
                     {
-                        // Columns are read by their position in SELECT_COLUMNS.
-                        listProfiles.Add(new WEmailFilingProfile
+                        // Columns are read by their position in SELECT_COLUMNS, into the filed
+                        // e-mail the server gave, which mailbox sync also reads as a document.
+                        listProfiles.Add(new WEmail(new JObject
                         {
-                            ServerName = reader.GetString(0),
-                            Database = reader.GetString(1),
-                            FolderID = reader.IsDBNull(2) ? null : reader.GetString(2),
-                            ID = reader.GetString(3),
-                            CreateDate = reader.GetDateTime(4),
-                            MsgId = reader.IsDBNull(5) ? null : reader.GetString(5),
-                            Subject = reader.IsDBNull(6) ? null : reader.GetString(6),
-                            SentDate = reader.GetDateTime(7),
-                            From = reader.GetString(8).Split(new[] { "; " }, StringSplitOptions.RemoveEmptyEntries),
-                            HasAttachment = reader.GetInt64(9) != 0,
-                            FolderPath = reader.IsDBNull(10) ? null : reader.GetString(10),
-                            RetryCount = reader.GetInt32(11)
-                        });
+                            ["database"] = reader.GetString(1),
+                            ["id"] = reader.GetString(3),
+                            ["create_date"] = reader.GetDateTime(4),
+                            ["msg_id"] = reader.IsDBNull(5) ? null : reader.GetString(5),
+                            ["subject"] = reader.IsDBNull(6) ? null : reader.GetString(6),
+                            ["sent_date"] = reader.GetDateTime(7),
+                            ["from"] = reader.GetString(8),
+                            ["has_attachment"] = reader.GetInt64(9) != 0
+                        }.ToString(), null) { ServerName = reader.GetString(0) });
                     }
                 }
             }
