@@ -300,9 +300,12 @@ namespace iwWCS
                     return;
                 }
 
-                // Always false here, so the orphan path marks as error, and the task path depends
-                // on the document ID found.
-                var isFiled = false;
+                // The server is asked whether the message's document exists; when it cannot tell
+                // (not reachable, 504) the message stays queued for a later run.
+                if (!TryCheckIfFiled(oMessage, out bool isFiled))
+                {
+                    return;
+                }
 
                 if (string.IsNullOrEmpty(oMessage.FilingDocumentID))
                 {

@@ -118,9 +118,10 @@ namespace iwWCS.Tests
         /// <summary>
         /// The mail client's add-in queuing the message for filing to DB1!2: a request and its tasks
         /// in the suggestion database, and the message marked queued; when filed, its tasks are done
-        /// but the add-in stopped before marking the message.
+        /// but the add-in stopped before marking the message. Given a document, the message names it
+        /// as its filed document instead and no request of it is left.
         /// </summary>
-        private void Queue(string folder, string subject, bool filed)
+        private void Queue(string folder, string subject, bool filed, string document = null)
         {
             FilingDatabase.AsAddin(queue =>
             {
@@ -131,8 +132,14 @@ namespace iwWCS.Tests
                 var locations = new List<LocationInfo> { new LocationInfo(_stand.Server.RestAgency.FolderAgent.GetFolder("DB1", "DB1!2"), new RESTObjectCache()) };
                 var items = new ArrayList { new ItemFilingInfo { EntryId = message.EntryId, StoreId = _stand.StoreId, FolderId = folder, SearchKey = message.SearchKey, Description = subject } };
                 var request = new Hashtable { ["FolderEntryID"] = folder, ["StoreEntryID"] = _stand.StoreId, ["FilingOptions"] = "0", ["ServerName"] = WcsStandIn.ServerName };
-                List<int> requestIds = queue.AddFilingRequest(request, ref items, locations, null);
+                List<int> requestIds = document == null ? queue.AddFilingRequest(request, ref items, locations, null) : new List<int>();
                 Assert.True(new MarkAsQueuedHandler().MarkMessageAsQueued(message, locations));
+                if (document != null)
+                {
+                    message.FilingDocumentID = document;
+                    message.FilingFolder = "Documents";
+                    message.SaveChanges();
+                }
                 foreach (IFilingTask task in filed ? queue.GetAllFilingTasks(requestIds).GetTasks() : new List<IFilingTask>())
                 {
                     task.FilingDocumentID = "DB1!1.1";
@@ -149,6 +156,17 @@ namespace iwWCS.Tests
             Assert.True(_stand.Run(monitor => Scheduler.Instance.AddItemToFilerQueue(FILER_TYPE.RECONCILIATION), () => Filed("Queued one")));
 
             Assert.Equal("DB1!1.1", _stand.DocumentId("Queued one"));
+        }
+
+        [Fact]
+        public void ReconciliationAsksTheServerWhetherAQueuedMessagesDocumentExists()
+        {
+            string folder = _stand.MailFolder("Unconfirmed", "Confirmed one", "Unconfirmed one");
+            Queue(folder, "Confirmed one", false, "DB1!1.1");
+            Queue(folder, "Unconfirmed one", false, "DB1!99.1");
+
+            Assert.True(_stand.Run(monitor => Scheduler.Instance.AddItemToFilerQueue(FILER_TYPE.RECONCILIATION),
+                () => (string)_stand.Message("Unconfirmed one")["MessageClass"] == "IPM.Note.WorkSite.Ems.Error" && Filed("Confirmed one")));
         }
 
         [Fact]
