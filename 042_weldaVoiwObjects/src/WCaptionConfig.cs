@@ -10,10 +10,13 @@ namespace weldaVo.iwObjects
         {
         }
 
+        /// <summary>Where the captions of the server of this name are kept.</summary>
+        public static string FileOf(string serverDisplayName) => Path.Combine(FolderOf(serverDisplayName), "captions.json");
+
         protected override void Download(IWWeldaVoServer server, string folder)
         {
             int result = RestService.GetCaptionsByIDs(null, out string json);
-            Save(result, json, Path.Combine(folder, "captions.json"));
+            Save(result, json, FileOf(ServerDisplayName));
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using weldaVo.IWInterfaces;
@@ -24,6 +25,7 @@ namespace weldaVo.iwObjects
         private IWOptionKeys _sysConfigurations;
         private IWRestAgency _restAgency;
         private WAppTypes _typesMapping;
+        private WCaptionInfos _captions;
 
         public WWeldaVoServer(string displayName, string url)
         {
@@ -154,8 +156,26 @@ namespace weldaVo.iwObjects
             return keys;
         }
 
-        /// <summary>Field captions, downloaded with the server's configuration (not read here).</summary>
-        public IWCaptionInfos Captions => null;
+        /// <summary>The server's field captions, downloaded once a session through WCaptionConfig; null until the server gives them.</summary>
+        public IWCaptionInfos Captions
+        {
+            get
+            {
+                if (_captions == null && Connected)
+                {
+                    try
+                    {
+                        new WCaptionConfig(RestService, Display_name) { IgnoreTimeThreshold = true }.ExecuteDownload(0, null);
+                        _captions = new WCaptionInfos(File.ReadAllText(WCaptionConfig.FileOf(Display_name)));
+                    }
+                    catch (IOException e)
+                    {
+                        Log.Warn("no captions from " + Display_name + ": " + e.Message);
+                    }
+                }
+                return _captions;
+            }
+        }
 
         /// <summary>The document types of the preferred library, which the save picker offers; asked of the server until it answers.</summary>
         public IWAppTypes TypesMapping

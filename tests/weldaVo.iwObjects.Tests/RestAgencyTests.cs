@@ -128,6 +128,16 @@ namespace weldaVo.iwObjects.Tests
         }
 
         [Fact]
+        public void CaptionsAreTheLabelsTheServerGives()
+        {
+            IWCaptionInfos captions = _stand.Server.Captions;
+
+            Assert.Equal("Originator", captions.GetLabelByID(WSProfileAttributeID.imProfileAuthor));
+            Assert.Equal("Matter list", captions.GetLabelByID(IWEnumCaptionID.lblWorkList, "Recent matters"));
+            Assert.Null(captions.GetLabelByID(IWEnumCaptionID.lblClients));
+        }
+
+        [Fact]
         public void MakesANewFolderAndReportsTheServersRefusal()
         {
             IWFolder made = _agency.FolderAgent.CreateDocumentFolder(new WWorkspace { ID = "DB1!1", Database = "DB1" }, "Letters");
@@ -166,7 +176,7 @@ namespace weldaVo.iwObjects.Tests
 
     /// <summary>
     /// The document-server stand-in (tests/Shared) with the seed plus a second user, a group, a
-    /// trustee list, saved settings and a form, and its server object signed in as ALICE.
+    /// trustee list, saved settings, a form and captions, and its server object signed in as ALICE.
     /// </summary>
     public sealed class AgencyStandIn : WorkServerStandIn
     {
@@ -185,6 +195,7 @@ namespace weldaVo.iwObjects.Tests
             seed["matters"]["BOB"] = new JArray("DB1!1");
             seed["user_settings"] = JObject.Parse("{'ALICE':{'grid_columns':{'document':['name','author','edit_date']},'mailbox_sync':true}}");
             seed["forms"] = JObject.Parse("{'visible_fields':{'edit_document':['name','author','class']}}");
+            seed["captions"] = JArray.Parse("[{'id':'author','label':'Originator'},{'id':'10','label':'Matter list'}]");
             return seed;
         }
     }
