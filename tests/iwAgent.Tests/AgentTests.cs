@@ -193,11 +193,11 @@ namespace weldaVo.iwAgent.Tests
         [Fact]
         public void CheckForUpdatesHandsItsLinkToTheDesktopsLinkProgram()
         {
-            // The desktop's opener on the path stands for the program registered for iwl links: it writes the link down.
+            // The desktop's opener on the path stands for the program registered for iwl links: it writes each link down (the agent's silent check may start one meanwhile).
             string bin = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "opener")).FullName;
             string opened = Path.Combine(bin, "opened");
             File.Delete(opened);
-            File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > '" + opened + "'\n");
+            File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" >> '" + opened + "'\n");
             System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(bin, "xdg-open")).WaitForExit();
             string path = Environment.GetEnvironmentVariable("PATH");
             Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
@@ -205,7 +205,7 @@ namespace weldaVo.iwAgent.Tests
             try
             {
                 _view.CheckUpdates();
-                Assert.True(Wait.Until(() => File.Exists(opened) && File.ReadAllText(opened).Trim() == CheckLink));
+                Assert.True(Wait.Until(() => File.Exists(opened) && File.ReadAllLines(opened).Contains(CheckLink)));
             }
             finally
             {
@@ -280,6 +280,7 @@ namespace weldaVo.iwAgent.Tests
             var running = new RunningProcess();
             // Another user's link service runs (a process of user nobody): not this session's.
             var other = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("setpriv", "--reuid=65534 --regid=65534 --clear-groups sleep 60") { UseShellExecute = false });
+            Assert.True(Wait.Until(() => File.ReadAllText("/proc/" + other.Id + "/status").Contains("\t65534\t")), "the other user's process did not take its user");
             VelveMexProcess.GetProcessesByName = name => name == WBackgroundAgentStarter.ProcessName ? new IfVelveMexProcess[] { running }
                 : name == WBackgroundIwlStarter.ProcessName ? new[] { VelveMexProcess.CreateInstance(other) } : new IfVelveMexProcess[0];
             try
