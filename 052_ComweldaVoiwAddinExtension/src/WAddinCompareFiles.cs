@@ -7,10 +7,11 @@ using weldaVo.IWInterfaces;
 namespace Com.weldaVo.iwAddinExtension
 {
     /// <summary>
-    /// Compare the active file with another version: the document given by the caller or chosen
+    /// Compare the active file with another version: the document given by the caller (the task
+    /// pane's "weldaVo.Compare.OriginalDocument" when it is not the active version itself) or chosen
     /// in the picker, else (no dialog allowed) the version before the active one. The other
     /// version is fetched read-only; the add-in then has the host compare the two (original =
-    /// active file, revised = the other version) with the settings below.
+    /// the other version, revised = active file) with the settings below.
     /// </summary>
     public class WAddinCompareFiles : WAddinFilesCommand, IWAddinCompareOptions
     {
@@ -58,7 +59,13 @@ namespace Com.weldaVo.iwAddinExtension
             {
                 return 1;
             }
-            if (!IsUIVisible && ContextItems.ObjectByName("weldaVo.SelectedWObject") == null && ActiveFile.WDocument is IWDocument active)
+            IWDocument active = ContextItems.ObjectByName("weldaVo.Compare.RevisedDocument") as IWDocument ?? ActiveFile.WDocument;
+            if (ContextItems.ObjectByName("weldaVo.Compare.OriginalDocument") is IWDocument original && active != null
+                && !(original.DocNum == active.DocNum && original.VersionNumber == active.VersionNumber))
+            {
+                ContextItems.Add("weldaVo.SelectedWObject", original);
+            }
+            else if (!IsUIVisible && ContextItems.ObjectByName("weldaVo.SelectedWObject") == null && active != null)
             {
                 IWDocument previous = ServerOf(active).RestAgency.DocumentAgent.GetDocumentVersions(active, 0)
                     ?.Where(v => v.VersionNumber < active.VersionNumber).OrderByDescending(v => v.VersionNumber).FirstOrDefault();
@@ -72,8 +79,8 @@ namespace Com.weldaVo.iwAddinExtension
             ContextItems.RemoveByName("weldaVo.SelectedWObject");
             if (result == 0)
             {
-                OriginalDocument = ActiveFile;
-                RevisedDocument = SelectedFiles.ItemByIndex(0);
+                OriginalDocument = SelectedFiles.ItemByIndex(0);
+                RevisedDocument = ActiveFile;
             }
             return result;
         }

@@ -132,16 +132,14 @@ namespace Com.weldaVo.WorkOfficeAddIn.Tests
 
                 Document second = host.Word.ActiveDocument;
                 host.Automation.WeldaVoCompareDocuments();
-                Document first = host.Word.ActiveDocument;
-                Assert.Contains(".1)", first.FullName);
-                Assert.Contains("[+First version+]", Text(first));
-                Assert.Contains("[-Second version-]", Text(first));
+                Assert.Same(second, host.Word.ActiveDocument);
+                Assert.Contains("[-First version-]", Text(second));
+                Assert.Contains("[+Second version+]", Text(second));
 
-                first.Close(false);
-                second.Activate();
+                host.Type("Second version");
                 host.Automation.WeldaVoCompareAndCombineDocuments();
                 Document combined = host.Word.ActiveDocument;
-                Assert.Contains(".1)", combined.FullName);
+                Assert.Contains(".2)", combined.FullName);
                 Assert.Contains("First version", Text(combined));
                 Assert.Contains("Second version", Text(combined));
                 Assert.DoesNotContain("[+", Text(combined));

@@ -27,10 +27,12 @@ namespace OfficeHosts.Tests
                 run.Press("weldaVo.WorkSiteOpen");
                 run.Type("Second version");
                 run.Press("weldaVo.WorkSiteSaveAsVersion");
+                string second = run.ActiveDocumentName;
 
                 run.Press("weldaVo.WorkSiteCompareDocuments");
-                Assert.Contains("[+First version+]", Text(run.ActiveDocument));
-                Assert.Contains("[-Second version-]", Text(run.ActiveDocument));
+                Assert.Equal(second, run.ActiveDocumentName);
+                Assert.Contains("[-First version-]", Text(run.ActiveDocument));
+                Assert.Contains("[+Second version+]", Text(run.ActiveDocument));
                 Assert.Empty(dialogs.Captions);
             }
         }
