@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Com.weldaVo.IWAddinInterfaces;
 using Com.weldaVo.iwCommandUtilities;
+using weldaVo.Common.Properties;
 using weldaVo.IWInterfaces;
 using weldaVo.Utilities;
 
@@ -78,7 +79,27 @@ namespace Com.weldaVo.iwAddinExtension
 
         private static string NameOf(IWObject item) => (item as IWDocument)?.Description ?? (item as IWWorkspace)?.Name ?? item?.ID;
 
-        public string GetControlLabel(string controlId, IWEnumBackStageViewFilter filter) => NameOf(Item(controlId)) ?? string.Empty;
+        /// <summary>The label of the backstage's own tab, group and buttons (the ribbon's labels for them); null for other ids.</summary>
+        private static string LabelOf(string controlId)
+        {
+            switch (controlId)
+            {
+                case "weldaVo.BSTabWorkSite":
+                    return LocalizableResources._WELDAVO_NORMAL;
+                case "weldaVo.BSGroupWorkSite":
+                    return LocalizableResources.LABEL_OPENSAVE;
+                case "weldaVo.BSWorkSiteOpen":
+                    return LocalizableResources.LABEL_IMAN_WORKSITESOPEN;
+                case "weldaVo.BSWorkSiteSave":
+                    return LocalizableResources.LABEL_IMAN_WORKSITESAVE;
+                case "weldaVo.BSWorkSiteSaveAsVersion":
+                    return LocalizableResources.LABEL_IMAN_WORKSITESAVEASVER;
+                default:
+                    return null;
+            }
+        }
+
+        public string GetControlLabel(string controlId, IWEnumBackStageViewFilter filter) => NameOf(Item(controlId)) ?? LabelOf(controlId) ?? string.Empty;
 
         public bool GetControlEnabled(string controlId, IWEnumBackStageViewFilter filter) => true;
 
@@ -86,7 +107,7 @@ namespace Com.weldaVo.iwAddinExtension
 
         public string GetControlSupertip(string controlId, IWEnumBackStageViewFilter filter) => Item(controlId)?.ID ?? string.Empty;
 
-        public string GetControlScreentip(string controlId, IWEnumBackStageViewFilter filter) => NameOf(Item(controlId)) ?? string.Empty;
+        public string GetControlScreentip(string controlId, IWEnumBackStageViewFilter filter) => GetControlLabel(controlId, filter);
 
         public bool GetControlPressed(string controlId, IWEnumBackStageViewFilter filter) => false;
 

@@ -38,6 +38,18 @@ namespace OfficeHosts.Tests
         }
 
         [Fact]
+        public void TheBackstageTabGroupAndButtonsShowTheirLabels()
+        {
+            using (var run = new OfficeHostRun("word"))
+            {
+                run.Load();
+                string[] ids = { "weldaVo.BSTabWorkSite", "weldaVo.BSGroupWorkSite", "weldaVo.BSWorkSiteOpen", "weldaVo.BSWorkSiteSave", "weldaVo.BSWorkSiteSaveAsVersion" };
+                Assert.Equal(new[] { "weldaVo", "Open and Save", "Open", "Save", "Save as New Version" }, ids.Select(id => run.Press(id, "getLabel")));
+                Assert.Equal("Save as New Version", run.Press("weldaVo.BSWorkSiteSaveAsVersion", "getScreentip"));
+            }
+        }
+
+        [Fact]
         public void ProjectSaveAsNewVersionShowsNoBox()
         {
             using (var dialogs = new DialogCloser())
