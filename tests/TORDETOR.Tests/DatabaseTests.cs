@@ -5,6 +5,7 @@ using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Xml.Linq;
 using iManEMMCommonObjects;
 using Microsoft.Win32;
 using TORVARO.Common;
@@ -97,6 +98,17 @@ namespace TORDETOR.Tests
 				null
 			};
 			return agent.FilingRequests.Add(request, emails, profile);
+		}
+
+		/// <summary>Any user who can run the output can load the native library: it ships there and is mapped there.</summary>
+		[Fact]
+		public void TheNativeLibraryShipsWithTheOutputAndIsMappedThere()
+		{
+			string output = AppDomain.CurrentDomain.BaseDirectory;
+			string target = (string)XDocument.Load(Path.Combine(output, "SQLitePCLRaw.provider.e_sqlite3.dll.config")).Root.Element("dllmap").Attribute("target");
+
+			Assert.False(Path.IsPathRooted(target), target);
+			Assert.True(File.Exists(Path.Combine(output, target)), target);
 		}
 
 		[Fact]
