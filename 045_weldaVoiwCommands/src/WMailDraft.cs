@@ -10,8 +10,8 @@ namespace weldaVo.iwCommands
 {
     /// <summary>
     /// A new e-mail message the user finishes and sends in the mail program: written as an
-    /// unsent .eml draft ("X-Unsent: 1") in the temp folder, which the mail program opens for
-    /// editing.
+    /// unsent .eml draft ("X-Unsent: 1") in the user's own work folder, which the mail program
+    /// opens for editing.
     /// </summary>
     public class WMailDraft
     {
@@ -38,7 +38,7 @@ namespace weldaVo.iwCommands
         /// <summary>Writes the draft and returns the path of its .eml file.</summary>
         public string Write()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "weldaVo", "Work", "Drafts", Guid.NewGuid().ToString("N"));
+            string folder = Path.Combine(SysWorkFolder.Root, "Drafts", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             using (var message = new MailMessage { From = new MailAddress(Sender), Subject = Subject ?? string.Empty, Body = Body ?? string.Empty })
             {

@@ -238,6 +238,24 @@ namespace weldaVo.iwCommands.Tests
         }
 
         [Fact]
+        public void SendLinkWritesItsDraftWhereTheSharedTempFolderIsNotTheUsers()
+        {
+            // Where another user's drafts would be in the shared temp folder, this user can write nothing.
+            string shared = Path.Combine(Path.GetTempPath(), "weldaVo", "Work", "Drafts");
+            Directory.CreateDirectory(Path.GetDirectoryName(shared));
+            File.WriteAllText(shared, "");
+            try
+            {
+                Assert.Equal(0, Run(new WSendLinkCmd(), _s.Select("!1.1")));
+                Assert.Contains($"lib={_s.Library}&num=1&ver=1", Draft());
+            }
+            finally
+            {
+                File.Delete(shared);
+            }
+        }
+
+        [Fact]
         public void RepliesAndForwardsOfAFiledEmail()
         {
             Assert.Equal(0, Run(new WReplyAllCmd(), _s.Select("!4.1")));
