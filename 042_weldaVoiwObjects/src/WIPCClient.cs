@@ -18,7 +18,7 @@ namespace weldaVo.iwObjects
         {
             try
             {
-                using (var pipe = new NamedPipeClientStream(".", pipeName, PipeDirection.InOut))
+                using (var pipe = new NamedPipeClientStream(".", WIPCServer.InSession(pipeName), PipeDirection.InOut))
                 {
                     pipe.Connect(ConnectTimeout);
                     var writer = new StreamWriter(pipe, new UTF8Encoding(false), 1024, true);

@@ -22,8 +22,15 @@ namespace weldaVo.iwObjects
 
         public WIPCServer(string pipeName)
         {
-            PipeName = pipeName;
+            PipeName = InSession(pipeName);
         }
+
+        /// <summary>
+        /// The pipe of that name in this session, for the server and its senders alike: like the
+        /// programs (one instance per session, <see cref="VelveMexProcess.RunsAlready"/>), their pipes
+        /// are per session (under Mono a pipe is the socket CoreFxPipe_&lt;name&gt; in the temporary folder).
+        /// </summary>
+        internal static string InSession(string pipeName) => pipeName + " " + VelveMexProcess.GetCurrentProcess().SessionId;
 
         public string PipeName { get; }
 

@@ -166,6 +166,31 @@ namespace weldaVo.iwAgent.Tests
         }
 
         [Fact]
+        public void PipeOfAnotherUsersAgentDoesNotBlockThisSessionsAgent()
+        {
+            _view.Close();
+            Func<IfVelveMexProcess> current = VelveMexProcess.GetCurrentProcess;
+            var other = OtherUsersProcess();
+            // Another user's agent, started first, listens on the status pipe of its session.
+            VelveMexProcess.GetCurrentProcess = () => VelveMexProcess.CreateInstance(other);
+            var othersPipe = new WIPCServer(StatusPipe);
+            VelveMexProcess.GetCurrentProcess = current;
+            try
+            {
+                othersPipe.Start();
+                Assert.True(Wait.Until(() => File.Exists(Path.Combine(Path.GetTempPath(), "CoreFxPipe_" + othersPipe.PipeName))));
+                _view.Load();
+                WAgentCommunicator.ActivityBegin(WIPCActivityType.Open, "Opening Budget");
+                Assert.NotNull(WaitFor(() => _view.Shown<FakeRequestView>().FirstOrDefault(r => r.Message == "Opening Budget")));
+            }
+            finally
+            {
+                othersPipe.Stop();
+                other.Kill();
+            }
+        }
+
+        [Fact]
         public void UpdateIsCheckedDownloadedAndInstalledThroughTheUpdateService()
         {
             Installed("10.1.0");
@@ -278,9 +303,8 @@ namespace weldaVo.iwAgent.Tests
         {
             Func<string, IfVelveMexProcess[]> byName = VelveMexProcess.GetProcessesByName;
             var running = new RunningProcess();
-            // Another user's link service runs (a process of user nobody): not this session's.
-            var other = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("setpriv", "--reuid=65534 --regid=65534 --clear-groups sleep 60") { UseShellExecute = false });
-            Assert.True(Wait.Until(() => File.ReadAllText("/proc/" + other.Id + "/status").Contains("\t65534\t")), "the other user's process did not take its user");
+            // Another user's link service runs: not this session's.
+            var other = OtherUsersProcess();
             VelveMexProcess.GetProcessesByName = name => name == WBackgroundAgentStarter.ProcessName ? new IfVelveMexProcess[] { running }
                 : name == WBackgroundIwlStarter.ProcessName ? new[] { VelveMexProcess.CreateInstance(other) } : new IfVelveMexProcess[0];
             try
@@ -298,6 +322,14 @@ namespace weldaVo.iwAgent.Tests
                 VelveMexProcess.GetProcessesByName = byName;
                 other.Kill();
             }
+        }
+
+        /// <summary>A process of another user (nobody), once it runs as that user.</summary>
+        private static System.Diagnostics.Process OtherUsersProcess()
+        {
+            var other = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("setpriv", "--reuid=65534 --regid=65534 --clear-groups sleep 60") { UseShellExecute = false });
+            Assert.True(Wait.Until(() => File.ReadAllText("/proc/" + other.Id + "/status").Contains("\t65534\t")), "the other user's process did not take its user");
+            return other;
         }
 
         /// <summary>A background agent already running in this session.</summary>
