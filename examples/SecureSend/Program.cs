@@ -38,14 +38,21 @@ namespace SecureSend
                 form.Controls.Add(uploader.Control);
                 form.Shown += async (s, e) =>
                 {
-                    await uploader.AddAttachments(files);
-                    foreach (string file in files)
+                    try
                     {
-                        IUploadTask task = uploader.Tasks.Find(file);
-                        Console.WriteLine($"{file}: {task.Status} {task.Result?.name} {task.Result?.size}");
+                        await uploader.AddAttachments(files);
+                        foreach (string file in files)
+                        {
+                            IUploadTask task = uploader.Tasks.Find(file);
+                            Console.WriteLine($"{file}: {task.Status} {task.Result?.name} {task.Result?.size}");
+                        }
+                        link = uploader.CreateSecureMessage(uploader.ParentID, "Files: " + string.Join(", ", files.Select(Path.GetFileName)), args[0], null, null, "Sent securely.");
+                        Console.WriteLine($"secure message {uploader.ParentID} to {args[0]}: {link ?? "not created"}");
                     }
-                    link = uploader.CreateSecureMessage(uploader.ParentID, "Files: " + string.Join(", ", files.Select(Path.GetFileName)), args[0], null, null, "Sent securely.");
-                    Console.WriteLine($"secure message {uploader.ParentID} to {args[0]}: {link ?? "not created"}");
+                    catch (Exception ex)
+                    {
+                        Console.Error.WriteLine("secure send failed: " + ex.Message);
+                    }
                     form.Close();
                 };
                 Application.Run(form);
