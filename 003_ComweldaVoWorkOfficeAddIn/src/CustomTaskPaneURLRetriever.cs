@@ -13,11 +13,11 @@ namespace Com.weldaVo.WorkOfficeAddIn
     {
         private static readonly Dictionary<string, string> PaneRoutes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
-            { "weldaVo.DocActivities", "documents/{0}/activities" },
-            { "weldaVo.EditProfile", "documents/{0}/profile" },
-            { "weldaVo.Versions", "documents/{0}/versions" },
-            { "weldaVo.ManageDocument", "documents/{0}/manage" },
-            { "weldaVo.ClauseFinder", "clauses" },
+            { "weldaVo.DocActivities", "/work/web/documents/{0}/activities" },
+            { "weldaVo.EditProfile", "/work/web/documents/{0}/profile" },
+            { "weldaVo.Versions", "/work/web/documents/{0}/versions" },
+            { "weldaVo.ManageDocument", "/work/web/documents/{0}/manage" },
+            { "weldaVo.ClauseFinder", "/work/web/clauses" },
         };
 
         /// <summary>The buttons that show a web pane, without their numbered copies.</summary>
@@ -49,10 +49,10 @@ namespace Com.weldaVo.WorkOfficeAddIn
             return url;
         }
 
-        /// <summary>The address of the web pages on the server; empty without a server.</summary>
+        /// <summary>The server's host, the base of the routes; empty without a server.</summary>
         public string DetermineBaseTaskPaneURL(string restHostUrl)
         {
-            return string.IsNullOrEmpty(restHostUrl) ? string.Empty : restHostUrl.TrimEnd('/') + "/work/web/";
+            return string.IsNullOrEmpty(restHostUrl) ? string.Empty : restHostUrl.TrimEnd('/');
         }
     }
 }

@@ -85,6 +85,9 @@ namespace OfficeHost
 
         public IWWrapAddinCommon Automation { get; private set; }
 
+        /// <summary>The add-in's task panes, which the host shows beside its windows.</summary>
+        public CustomTaskPaneCollection TaskPanes => _addIn.CustomTaskPanes;
+
         public object ActiveDocument => _host.ActiveDocument(Application);
 
         /// <summary>The full name of the active document; null when none is open.</summary>
@@ -118,13 +121,14 @@ namespace OfficeHost
 
         /// <summary>
         /// Calls the callback that a control's attribute names (onAction by default), as Office
-        /// does when the control is pressed or drawn; a repurposed command (idMso) gets the
-        /// cancel flag, which comes back as the result.
+        /// does when the control is pressed or drawn (or the backstage, by its element name, is
+        /// shown or hidden); a repurposed command (idMso) gets the cancel flag, which comes back
+        /// as the result.
         /// </summary>
         public object Press(string controlId, string attribute = "onAction")
         {
             XElement control = XElement.Parse(CustomUI).Descendants()
-                .FirstOrDefault(e => (string)e.Attribute("id") == controlId || (string)e.Attribute("idMso") == controlId)
+                .FirstOrDefault(e => (string)e.Attribute("id") == controlId || (string)e.Attribute("idMso") == controlId || e.Name.LocalName == controlId)
                 ?? throw new ArgumentException("the ribbon has no control " + controlId);
             string callback = (string)control.Attribute(attribute) ?? throw new ArgumentException(controlId + " has no " + attribute);
             MethodInfo method = Ribbon.GetType().GetMethod(callback);

@@ -1,8 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Threading;
 using Com.weldaVo.iwCommandUtilities;
+using Com.weldaVo.WorkOfficeAddIn;
 using Com.weldaVo.WorkOfficeAddIn.Patcher.Tests;
 using OfficeHost;
 using weldaVo.IWInterfaces;
@@ -46,6 +48,25 @@ namespace OfficeHosts.Tests
                 string[] ids = { "weldaVo.BSTabWorkSite", "weldaVo.BSGroupWorkSite", "weldaVo.BSWorkSiteOpen", "weldaVo.BSWorkSiteSave", "weldaVo.BSWorkSiteSaveAsVersion" };
                 Assert.Equal(new[] { "weldaVo", "Open and Save", "Open", "Save", "Save as New Version" }, ids.Select(id => run.Press(id, "getLabel")));
                 Assert.Equal("Save as New Version", run.Press("weldaVo.BSWorkSiteSaveAsVersion", "getScreentip"));
+            }
+        }
+
+        [Fact]
+        public void ThePropertiesPaneKeepsTheDocumentsPageAfterTheBackstageIsShownAndHidden()
+        {
+            using (var dialogs = new DialogCloser())
+            using (var run = new OfficeHostRun("word") { ChosenDocument = _server.NewDocument("Pane memo", "Draft") })
+            using (var web = new WebClient())
+            {
+                run.Load();
+                run.Press("weldaVo.WorkSiteOpen");
+                run.Press("weldaVo.EditProfile");
+                run.Press("backstage", "onShow");
+                run.Press("backstage", "onHide");
+
+                web.Headers.Add("X-Auth-Token", _server.Stand.Server.Token.ToString());
+                Assert.Contains("<h1>Pane memo</h1>", web.DownloadString(run.TaskPanes.Select(p => p.Control).OfType<DocWebControl>().Single().Url));
+                Assert.Empty(dialogs.Captions);
             }
         }
 
