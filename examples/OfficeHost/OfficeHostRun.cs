@@ -109,6 +109,11 @@ namespace OfficeHost
                 Environment.SetEnvironmentVariable("LocalAppData", Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData));
             Type type = Assembly.Load(_host.AddIn).GetType("Com.weldaVo.WorkOfficeAddIn.ThisAddIn", true);
             _addIn = (AddInBase)Activator.CreateInstance(type, Application);
+            // Office lists the add-ins it loads in its COM add-ins, by their ProgId (the add-in's
+            // registry key, which names no description and no class id), with the object the
+            // add-in hands out.
+            var comAddIn = new AddIn(_host.AddIn, _host.AddIn, string.Empty);
+            (Application.GetType().GetProperty("COMAddIns")?.GetValue(Application) as AddInList)?.Add(comAddIn);
             WFilePickers.CreateOpen = server => new ChoosingPicker(this);
             Ribbon = _addIn.Load(ribbon =>
             {
@@ -116,6 +121,7 @@ namespace OfficeHost
                 string onLoad = (string)XElement.Parse(CustomUI).Attribute("onLoad");
                 ribbon.GetType().GetMethod(onLoad).Invoke(ribbon, new object[] { RibbonUI });
             }, out object automation);
+            comAddIn.Object = automation;
             Automation = (IWWrapAddinCommon)automation;
         }
 

@@ -131,6 +131,7 @@ namespace OfficeHosts.Tests
             {
                 run.Load();
                 Assert.True(SpinWait.SpinUntil(() => File.Exists(inventory), 10000));
+                Assert.True(SpinWait.SpinUntil(() => File.ReadAllText(inventory).Contains("\"progId\": \"weldaVo.WordVstoAddIn.15\""), 10000));
             }
         }
     }
