@@ -168,6 +168,8 @@ namespace weldaVo.iwAgent.Tests
         [Fact]
         public void PipeOfAnotherUsersAgentDoesNotBlockThisSessionsAgent()
         {
+            // No update check reaches the update service: one still on its way when the test ends would reach the next test's agent.
+            _s.OnLink = null;
             _view.Close();
             Func<IfVelveMexProcess> current = VelveMexProcess.GetCurrentProcess;
             var other = OtherUsersProcess();
