@@ -111,10 +111,15 @@ namespace WorkServer
                 ?? throw ApiException.NotFound("filing folder " + call["sid"]);
         }
 
-        /// <summary>Copies the posted fields; folder_id is the folder's number in this library.</summary>
+        /// <summary>Copies the posted fields; folder_id is the folder's number in this library (2 for DB1!2), a number to the server, so an ID is refused.</summary>
         private static void Fill(Call call, JObject record, JObject body)
         {
-            JObject folder = call.Store.Container(call.Library, (string)body["folder_id"] ?? (string)record["folder_id"]);
+            string folderId = (string)body["folder_id"] ?? (string)record["folder_id"];
+            if (!int.TryParse(folderId, out _))
+            {
+                throw ApiException.BadRequest("folder_id must be the folder's number in the library (2 for " + call.Library + "!2), not " + folderId);
+            }
+            JObject folder = call.Store.Container(call.Library, folderId);
             foreach (var p in body.Properties().Where(p => p.Name != "sid" && p.Name != "database"))
             {
                 record[p.Name] = p.Value.DeepClone();

@@ -79,14 +79,15 @@ namespace Interop.MIVONOR
                     WriteJson(Path.Combine(sDir, StoreFile), new StoreRecord { DisplayName = "Mailbox", IsDefault = true });
                     dirs.Add(sDir);
                 }
-                return dirs.Select(LoadStore).ToList();
+                return dirs.Select(d => LoadStore(d, dirs.Count == 1)).ToList();
             }
         }
 
-        private static StoreRecord LoadStore(string sDir)
+        /// <summary>Reads a store's store.json, writing one when it is missing (the only store of a mailbox is its default one, as in a mail profile).</summary>
+        private static StoreRecord LoadStore(string sDir, bool bOnly)
         {
             string sFile = Path.Combine(sDir, StoreFile);
-            StoreRecord store = File.Exists(sFile) ? ReadJson<StoreRecord>(sFile) : new StoreRecord { DisplayName = Path.GetFileName(sDir) };
+            StoreRecord store = File.Exists(sFile) ? ReadJson<StoreRecord>(sFile) : new StoreRecord { DisplayName = Path.GetFileName(sDir), IsDefault = bOnly };
             if (string.IsNullOrEmpty(store.EntryId) || !File.Exists(sFile))
             {
                 store.EntryId = store.EntryId ?? NewEntryId();
