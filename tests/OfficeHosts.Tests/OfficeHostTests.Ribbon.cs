@@ -51,11 +51,13 @@ namespace OfficeHosts.Tests
             }
         }
 
-        [Fact]
-        public void ThePropertiesPaneKeepsTheDocumentsPageAfterTheBackstageIsShownAndHidden()
+        [Theory]
+        [InlineData("word")]
+        [InlineData("excel")]
+        public void ThePropertiesPaneKeepsTheDocumentsPageAfterTheBackstageIsShownAndHidden(string host)
         {
             using (var dialogs = new DialogCloser())
-            using (var run = new OfficeHostRun("word") { ChosenDocument = _server.NewDocument("Pane memo", "Draft") })
+            using (var run = new OfficeHostRun(host) { ChosenDocument = _server.NewDocument("Pane memo " + host, "Draft") })
             using (var web = new WebClient())
             {
                 run.Load();
@@ -65,7 +67,7 @@ namespace OfficeHosts.Tests
                 run.Press("backstage", "onHide");
 
                 web.Headers.Add("X-Auth-Token", _server.Stand.Server.Token.ToString());
-                Assert.Contains("<h1>Pane memo</h1>", web.DownloadString(run.TaskPanes.Select(p => p.Control).OfType<DocWebControl>().Single().Url));
+                Assert.Contains($"<h1>Pane memo {host}</h1>", web.DownloadString(run.TaskPanes.Select(p => p.Control).OfType<DocWebControl>().Single().Url));
                 Assert.Empty(dialogs.Captions);
             }
         }

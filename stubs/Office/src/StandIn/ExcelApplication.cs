@@ -108,7 +108,12 @@ namespace OfficeStandIn
 				_workbooks.Add(wb);
 				if (addToRecent)
 					AddRecent(fullName);
+				// While WorkbookOpen runs the workbook's window is Excel's active one (a task pane
+				// added then belongs to it); the activation events follow the open.
+				ExcelWorkbook previous = _active;
+				_active = wb;
 				WorkbookOpen?.Invoke(wb);
+				_active = previous;
 			}
 			SetActive(wb);
 			return wb;
