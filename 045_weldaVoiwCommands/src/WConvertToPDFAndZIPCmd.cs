@@ -17,7 +17,7 @@ namespace weldaVo.iwCommands
     {
         protected override void Run(IList<IWDocument> documents)
         {
-            string folder = Path.Combine(Path.GetTempPath(), "weldaVo", "Work", "Pdf", Path.GetRandomFileName());
+            string folder = Path.Combine(SysWorkFolder.Root, "Pdf", Path.GetRandomFileName());
             Directory.CreateDirectory(folder);
             Application word = null;
             var files = new List<string>();

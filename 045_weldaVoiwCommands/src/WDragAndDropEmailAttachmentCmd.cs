@@ -5,19 +5,20 @@ using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using weldaVo.IWInterfaces;
+using weldaVo.Utilities;
 
 namespace weldaVo.iwCommands
 {
     /// <summary>
     /// Makes the selected documents ready to be dropped into an e-mail as attachments: copies
-    /// are saved in a folder of their own in the temp folder and put on the clipboard as files,
-    /// to be pasted or dropped into the message. The paths are the extended data.
+    /// are saved in a folder of their own in the user's work folder and put on the clipboard as
+    /// files, to be pasted or dropped into the message. The paths are the extended data.
     /// </summary>
     public class WDragAndDropEmailAttachmentCmd : WDocumentCommand
     {
         protected override void Run(IList<IWDocument> documents)
         {
-            string folder = Path.Combine(Path.GetTempPath(), "weldaVo", "Work", "Attachments", Path.GetRandomFileName());
+            string folder = Path.Combine(SysWorkFolder.Root, "Attachments", Path.GetRandomFileName());
             var files = new StringCollection();
             foreach (IWDocument document in documents)
             {

@@ -238,20 +238,27 @@ namespace weldaVo.iwCommands.Tests
         }
 
         [Fact]
-        public void SendLinkWritesItsDraftWhereTheSharedTempFolderIsNotTheUsers()
+        public void DraftsZipsAndAttachmentsAreWrittenWhereTheSharedTempFolderIsNotTheUsers()
         {
-            // Where another user's drafts would be in the shared temp folder, this user can write nothing.
-            string shared = Path.Combine(Path.GetTempPath(), "weldaVo", "Work", "Drafts");
-            Directory.CreateDirectory(Path.GetDirectoryName(shared));
-            File.WriteAllText(shared, "");
+            // Where another user's folders would be in the shared temp folder, this user can write nothing.
+            string[] shared = new[] { "Drafts", "Pdf", "Attachments" }.Select(f => Path.Combine(Path.GetTempPath(), "weldaVo", "Work", f)).ToArray();
+            Directory.CreateDirectory(Path.GetDirectoryName(shared[0]));
+            Array.ForEach(shared, f => File.WriteAllText(f, ""));
             try
             {
                 Assert.Equal(0, Run(new WSendLinkCmd(), _s.Select("!1.1")));
                 Assert.Contains($"lib={_s.Library}&num=1&ver=1", Draft());
+
+                var context = _s.Select("!1.1");
+                Assert.Equal(0, Run(new WConvertToPDFAndZIPCmd(), context));
+                _made.Add(Extended<string>(context));
+                context = _s.Select("!1.1");
+                Assert.Equal(0, Run(new WDragAndDropEmailAttachmentCmd(), context));
+                LinkStandIn.DeleteTree(Path.GetDirectoryName(Extended<string[]>(context)[0]));
             }
             finally
             {
-                File.Delete(shared);
+                Array.ForEach(shared, File.Delete);
             }
         }
 
