@@ -348,16 +348,23 @@ namespace Interop.MIVONOR
             return JsonConvert.DeserializeObject<T>(File.ReadAllText(sFile), s_settings);
         }
 
-        /// <summary>Writes through a temporary file, so a reader in another process never sees half a file.</summary>
+        /// <summary>
+        /// Writes through a temporary file that then takes the record's place in one step (File.Replace,
+        /// a rename under Mono), so a reader in another thread or process finds the old record or the
+        /// new one, whole, and never none.
+        /// </summary>
         internal static void WriteJson(string sFile, object value)
         {
             string sTemp = sFile + ".tmp";
             File.WriteAllText(sTemp, JsonConvert.SerializeObject(value, s_settings));
             if (File.Exists(sFile))
             {
-                File.Delete(sFile);
+                File.Replace(sTemp, sFile, null);
             }
-            File.Move(sTemp, sFile);
+            else
+            {
+                File.Move(sTemp, sFile);
+            }
         }
     }
 }
