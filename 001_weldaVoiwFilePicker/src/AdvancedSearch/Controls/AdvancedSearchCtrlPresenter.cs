@@ -766,11 +766,11 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
 
         /// <summary>
         /// The handlers are removed before the pick-list presenter is disposed, so its final events
-        /// no longer reach this presenter. View must not be null here.
+        /// no longer reach this presenter. With no view there is nothing to release.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
-            if (!disposing) return;
+            if (!disposing || View == null) return;
 
             // Unregister events
             UnregisterEventHandlers();
