@@ -36,6 +36,8 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
         private bool _itemSelected;
         private IAdvancedSearchMultiSelectWndwRecordModel _tempSelectedValue;
         private bool postBackgroundWorkInProgress;
+        private bool _searchPending;
+        private object _pendingSearchControl;
 
         #endregion
 
@@ -167,12 +169,14 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
                 if (e.Error != null)
                 {
                     postBackgroundWorkInProgress = false;
+                    StartPendingSearch();
                     return;
                 }
 
                 if (e.Cancelled)
                 {
                     postBackgroundWorkInProgress = false;
+                    StartPendingSearch();
                     return;
                 }
                 // The result is applied only when the view model is the multi-select type; for any
@@ -200,6 +204,17 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
             // Also reached after a swallowed exception, so the flag cannot stay set and block
             // later typing.
             postBackgroundWorkInProgress = false;
+            StartPendingSearch();
+        }
+
+        private void StartPendingSearch()
+        {
+            if (!_searchPending)
+                return;
+            _searchPending = false;
+            var control = _pendingSearchControl;
+            _pendingSearchControl = null;
+            SetListBoxData(control);
         }
 
         /// <summary>
@@ -233,8 +248,8 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
         }
 
         /// <summary>
-        /// Runs off the UI thread; only a cancel flagged before start is honoured, so a search
-        /// already under way runs to the end and its result is then dropped as cancelled.
+        /// Runs off the UI thread; a search already under way runs to the end, and if a cancel
+        /// was flagged meanwhile its result is then dropped as cancelled.
         /// </summary>
         private void BackgroundWorkerDoWork(object sender, DoWorkEventArgs e)
         {
@@ -249,6 +264,8 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
                 WorkResult = GetListBoxData(),
                 ControlResult = e.Argument
             };
+            if (((BackgroundWorker)sender).CancellationPending)
+                e.Cancel = true;
         }
 
         /// <summary>
@@ -257,6 +274,7 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
         /// </summary>
         private void OnMultiSelectWindowClosed(object sender, EventArgs e)
         {
+            _searchPending = false;
             if (_backgroundWorker == null || _backgroundWorker.CancellationPending)
                 return;
             _multiSelectWindowClosed = true;
@@ -450,8 +468,8 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
 
         /// <summary>
         /// Passing the combo box shows the "loading" message and clears the old list first. Only
-        /// one search runs at a time: if one is still running, this call cancels it and returns
-        /// without starting a new one, so the newest request is lost until the next trigger.
+        /// one search runs at a time: if one is still running, this call cancels it and the newest
+        /// request is started once the running one has completed.
         /// </summary>
         private void SetListBoxData(object control = null)
         {
@@ -468,8 +486,12 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
             if (_backgroundWorker == null)
                 return;
             if (_backgroundWorker.IsBusy)
+            {
+                _searchPending = true;
+                _pendingSearchControl = control ?? _pendingSearchControl;
                 _backgroundWorker.CancelAsync();
-            if (_backgroundWorker.CancellationPending)
+            }
+            if (_backgroundWorker.IsBusy && _backgroundWorker.CancellationPending)
                 return;
 
             if (_viewModel is AdvancedSearchMultiSelectCtrlViewModel ctrlvm)
@@ -488,7 +510,7 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
                 // busy.
                 if (_backgroundWorker.IsBusy)
                     _backgroundWorker.CancelAsync();
-                if (_backgroundWorker.CancellationPending)
+                if (_backgroundWorker.IsBusy && _backgroundWorker.CancellationPending)
                     return;
                 _backgroundWorker.RunWorkerAsync(control);
             }
