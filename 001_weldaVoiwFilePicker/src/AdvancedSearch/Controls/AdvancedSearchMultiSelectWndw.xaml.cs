@@ -161,6 +161,8 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
 
             foreach (IAdvancedSearchMultiSelectWndwRecordModel record in selectedItems)
             {
+                // Records no longer in the list were dropped by a reset, not deselected by the user.
+                if (!RecordsListBox.Items.Contains(record)) continue;
                 DeleteSelectedItem(record);
             }
         }
