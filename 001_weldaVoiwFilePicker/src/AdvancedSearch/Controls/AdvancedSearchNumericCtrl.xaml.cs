@@ -38,7 +38,7 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
             System.Windows.Controls.TextBox txt = (System.Windows.Controls.TextBox)sender;
             // Validates the text as it would read after the keystroke, so a character that makes
             // the whole value invalid is blocked before it reaches the box.
-            AdvancedSearchValidationEventArgs searchArgs = new AdvancedSearchValidationEventArgs { Value = txt.Text + e.Text, PreviewKey = System.Windows.Input.Key.None };
+            AdvancedSearchValidationEventArgs searchArgs = new AdvancedSearchValidationEventArgs { Value = txt.Text.Remove(txt.SelectionStart, txt.SelectionLength).Insert(txt.SelectionStart, e.Text), PreviewKey = System.Windows.Input.Key.None };
             this.Validation?.Invoke(sender, searchArgs);
             // Valid defaults to false, so with no Validation subscriber every typed character is
             // rejected.
