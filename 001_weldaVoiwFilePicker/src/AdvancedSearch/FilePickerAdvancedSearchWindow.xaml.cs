@@ -224,7 +224,7 @@ namespace weldaVo.iwFilePicker.AdvancedSearch
                     tempLanguages += "," + item.Value;
             }
 
-            viewModel.SelectedLanguages = tempLanguages.Split(',');
+            viewModel.SelectedLanguages = string.IsNullOrEmpty(tempLanguages) ? new string[] { } : tempLanguages.Split(',');
             // Stored on every selection change, which is how the choice is kept for the next
             // session.
             FilePickerDataServiceBase.WriteAdvancedSearchSearchLanguages(viewModel.SelectedLanguages);
