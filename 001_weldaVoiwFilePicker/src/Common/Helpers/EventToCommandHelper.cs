@@ -116,8 +116,8 @@ namespace weldaVo.iwFilePicker.Common.Helpers
             // Cleanup on Unloaded (WPF memory leak prevention)
             if (uiElement is FrameworkElement fe)
             {
-                // After Unloaded the event stays detached until Command or EventName is set again;
-                // reloading the element alone does not reattach it.
+                // After Unloaded the event stays detached until the element is loaded again or
+                // Command or EventName is set again.
                 fe.Unloaded += OnElementUnloaded;
             }
         }
@@ -153,6 +153,21 @@ namespace weldaVo.iwFilePicker.Common.Helpers
         {
             if (sender is UIElement uiElement)
                 DetachEvent(uiElement);
+
+            if (sender is FrameworkElement fe)
+            {
+                fe.Loaded -= OnElementLoaded;
+                fe.Loaded += OnElementLoaded;
+            }
+        }
+
+        private static void OnElementLoaded(object sender, RoutedEventArgs e)
+        {
+            if (sender is FrameworkElement fe)
+            {
+                fe.Loaded -= OnElementLoaded;
+                AttachEvent(fe);
+            }
         }
         #endregion
 
