@@ -96,11 +96,19 @@ namespace weldaVo.iwFilePicker.Common
         {
             // CreateBitmapSourceFromHBitmap copies the pixels, so the returned source does not
             // depend on the Bitmap staying alive.
-            return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                                            source.GetHbitmap(),
+            IntPtr hBitmap = source.GetHbitmap();
+            try
+            {
+                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
+                                            hBitmap,
                                             IntPtr.Zero,
                                             Int32Rect.Empty,
                                             BitmapSizeOptions.FromEmptyOptions());
+            }
+            finally
+            {
+                MiscUtility.DeleteObject(hBitmap);
+            }
         }
 
         #region Private Methods
