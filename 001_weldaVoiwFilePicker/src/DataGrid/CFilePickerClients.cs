@@ -136,6 +136,7 @@ namespace weldaVo.iwFilePicker.DataGrid
                     string[] vals = strQueryval.Split(',');
                     for (int i = 0; i < vals.Length; i++)
                     {
+                        query.Remove("query");
                         query.Add("query", vals[i]);
                         IWObject[] searchVals = GetClientsFromServer(SelectedFilters, query, db);
                         for (int index = 0; index < searchVals.Length; index++)
