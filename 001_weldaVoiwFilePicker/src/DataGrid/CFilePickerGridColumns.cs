@@ -330,7 +330,7 @@ namespace weldaVo.iwFilePicker.DataGrid
                     new List<IFilePickerGridColumn>(5)
                     {
                         new CFilePickerGridColumn(@"ImageKey", @"ImageKey", DataGridColumnType.Image),
-                        new CFilePickerGridColumn(LocalRes.NATIVE_FILE_PICKER_TITLE, "title", DataGridColumnType.Image),
+                        new CFilePickerGridColumn(LocalRes.NATIVE_FILE_PICKER_TITLE, "title", DataGridColumnType.Text),
                         new CFilePickerGridColumn(LocalRes.NATIVE_FILE_PICKER_DOCUMENT_NUMBER, "documentnumber",
                             DataGridColumnType.Text),
                         new CFilePickerGridColumn(LocalRes.NATIVE_FILE_PICKER_CREATED_DATE, "create_date",
@@ -359,7 +359,7 @@ namespace weldaVo.iwFilePicker.DataGrid
                     new List<IFilePickerGridColumn>(5)
                     {
                         new CFilePickerGridColumn(@"ImageKey", @"ImageKey", DataGridColumnType.Image),
-                        new CFilePickerGridColumn(LocalRes.NATIVE_FILE_PICKER_DOC_STATUS, "docStatus ",
+                        new CFilePickerGridColumn(LocalRes.NATIVE_FILE_PICKER_DOC_STATUS, "DocStatus",
                             DataGridColumnType.Image),
                         new CFilePickerGridColumn(LocalRes.NATIVE_FILE_PICKER_FROM, "from", DataGridColumnType.Text),
                         new CFilePickerGridColumn(LocalRes.NATIVE_FILE_PICKER_TO, "to", DataGridColumnType.Text),
@@ -568,7 +568,7 @@ namespace weldaVo.iwFilePicker.DataGrid
 
             else if (oContainer is IFilePickerRecentWorkSpaces)
             {
-                _GridViewColumns.WorkspaceList = listFields;
+                _GridViewColumns.Workspace_ShortcutList = listFields;
             }
 
             else if (oContainer is IFilePickerRecentDocuments || oContainer is IFilePickerSearchDocuments)
@@ -576,7 +576,12 @@ namespace weldaVo.iwFilePicker.DataGrid
                 _GridViewColumns.DocumentList = listFields;
             }
 
-            else if (oContainer is IFilePickerFolder || oContainer is IFilePickerWorkSpace)
+            else if (oContainer is IFilePickerFolder)
+            {
+                _GridViewColumns.FolderList = listFields;
+            }
+
+            else if (oContainer is IFilePickerWorkSpace)
             {
                 _GridViewColumns.WorkspaceList = listFields;
             }
