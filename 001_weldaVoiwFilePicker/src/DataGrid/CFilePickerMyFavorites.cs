@@ -127,10 +127,10 @@ namespace weldaVo.iwFilePicker.DataGrid
                 var db = FilePickerDataServiceBase.UserPreferredDatabase(_serverInstance);
                 var shortcuts = _agency.WorkspaceAgent.GetMyFavorites(db, selectedFilters);
                 myFav.Add(shortcuts);
-                // With no database list there is a single response, so it goes to ResponseAsJson
-                // instead of jsonList; GetRawObjectFieldData then returns an empty list, because
-                // it reads only jsonList.
+                // With no database list there is a single response; it goes to jsonList as well as
+                // ResponseAsJson, because GetRawObjectFieldData reads only jsonList.
                 ResponseAsJson = _agency.WorkspaceAgent.ResponseAsJson;
+                jsonList.Add(ResponseAsJson);
             }
 
             return GetIwObjectArray(myFav);
