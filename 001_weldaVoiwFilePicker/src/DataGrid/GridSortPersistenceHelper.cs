@@ -75,12 +75,14 @@ namespace weldaVo.iwFilePicker.DataGrid
             if ((bool)e.NewValue)
             {
                 grid.Loaded += OnGridLoaded;
+                grid.Unloaded += OnGridUnloaded;
                 grid.Sorting += OnGridSorting;
                 itemsSourcePropertyDescriptor.AddValueChanged(grid, OnGridItemsSourceChanged);
             }
             else
             {
                 grid.Loaded -= OnGridLoaded;
+                grid.Unloaded -= OnGridUnloaded;
                 grid.Sorting -= OnGridSorting;
                 itemsSourcePropertyDescriptor.RemoveValueChanged(grid, OnGridItemsSourceChanged);
             }
@@ -103,7 +105,22 @@ namespace weldaVo.iwFilePicker.DataGrid
         {
             if (!(sender is System.Windows.Controls.DataGrid grid))
                 return;
+            var itemsSourcePropertyDescriptor =
+                DependencyPropertyDescriptor.FromProperty(
+                    System.Windows.Controls.ItemsControl.ItemsSourceProperty,
+                    typeof(System.Windows.Controls.DataGrid));
+            itemsSourcePropertyDescriptor.RemoveValueChanged(grid, OnGridItemsSourceChanged);
+            itemsSourcePropertyDescriptor.AddValueChanged(grid, OnGridItemsSourceChanged);
             ApplySavedSort(grid);
+        }
+        private static void OnGridUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (!(sender is System.Windows.Controls.DataGrid grid))
+                return;
+            DependencyPropertyDescriptor.FromProperty(
+                    System.Windows.Controls.ItemsControl.ItemsSourceProperty,
+                    typeof(System.Windows.Controls.DataGrid))
+                .RemoveValueChanged(grid, OnGridItemsSourceChanged);
         }
         private static void OnGridItemsSourceChanged(object sender, System.EventArgs e)
         {
