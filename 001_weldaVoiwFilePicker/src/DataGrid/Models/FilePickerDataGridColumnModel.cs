@@ -34,9 +34,8 @@ namespace weldaVo.iwFilePicker.DataGrid.Models
             {
                 if ((ServerInstance != null) && (!OverrideHeaderText) )
                 {
-                    // Enum.IsDefined throws on a null ColumnId, so a column with a server attached
-                    // needs a ColumnId.
-                    if (Enum.IsDefined(typeof(WSProfileAttributeID), ColumnId))
+                    // A null or blank ColumnId falls back to the stored text.
+                    if (ProfileAttributeId != null)
                     {
                         string headerText = ServerInstance.Captions?.GetLabelByID((WSProfileAttributeID)ProfileAttributeId, defaultHeaderText);
                         return (headerText != null) ? headerText : defaultHeaderText;
