@@ -329,9 +329,9 @@ namespace weldaVo.iwFilePicker.DataService
                 var cols = new List<string>();
                 // The three lists are joined and then de-duplicated so a column named in several
                 // lists appears once.
-                cols.AddRange(columns.GetAvailableColumns());
-                cols.AddRange(columns.GetDefaultColumns());
-                cols.AddRange(columns.GetRequiredColumns());
+                cols.AddRange(columns.GetAvailableColumns() ?? new List<string>());
+                cols.AddRange(columns.GetDefaultColumns() ?? new List<string>());
+                cols.AddRange(columns.GetRequiredColumns() ?? new List<string>());
 
                 return GetGridViewFields(cols.Distinct().ToList());
             }
