@@ -1,6 +1,7 @@
 using System.Linq;
 using weldaVo.iwFilePicker;
 using weldaVo.iwFilePicker.DataGrid;
+using weldaVo.iwFilePicker.DataService;
 using weldaVo.iwFilePicker.SearchPanel;
 using Xunit;
 
@@ -25,6 +26,15 @@ namespace iwFilePicker.Tests
             IFilePickerItem[] found = search.Children;
 
             Assert.Contains(found.OfType<IFilePickerDocument>(), document => document.Name == "Welcome");
+        }
+
+        [Fact]
+        public void DisposingOneFilterMenuServiceLeavesTheOtherItsServer()
+        {
+            var kept = new FilePickerFilterMenuService(_standIn.Server);
+            new FilePickerFilterMenuService(_standIn.Server).Dispose();
+
+            Assert.Contains("DB1", kept.GetDatabaseList());
         }
     }
 }

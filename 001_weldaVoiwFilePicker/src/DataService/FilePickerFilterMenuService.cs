@@ -11,6 +11,7 @@ namespace weldaVo.iwFilePicker.DataService
   using System.Collections.Generic;
   using System.Collections.ObjectModel;
   using System.Linq;
+  using System.Threading;
   using System.Threading.Tasks;
   using static weldaVo.iwFilePicker.AddRemoveColumn.FilePickerAddRemoveColumnDialogViewModel;
 
@@ -22,9 +23,13 @@ namespace weldaVo.iwFilePicker.DataService
 
     /// <summary>
     /// Shared by every instance because it is static. Each constructor call replaces it for all
-    /// instances, and disposing any instance clears it for all of them.
+    /// instances, and disposing the last live instance clears it.
     /// </summary>
     private static IWWeldaVoServer Server;
+
+    private static int liveInstances;
+
+    private bool disposed;
 
     /// <summary>
     /// Menu options to hide per filter type, checked by ExcludedFilters. Only the has-attachment
@@ -40,6 +45,7 @@ namespace weldaVo.iwFilePicker.DataService
       // Runs on every construction, so the most recently built service decides which server every
       // instance talks to.
       InitializeServer(wServer);
+      Interlocked.Increment(ref liveInstances);
     }
 
     private static void InitializeServer(IWWeldaVoServer wServer)
@@ -589,14 +595,17 @@ namespace weldaVo.iwFilePicker.DataService
       return customsArr;
     }
     /// <summary>
-    /// Only an explicit Dispose clears the shared server. The call with false does nothing.
+    /// Only an explicit Dispose of the last live instance clears the shared server. The call with
+    /// false does nothing.
     /// </summary>
     protected virtual void Dispose(bool disposing)
     {
-      if (!disposing)
+      if (!disposing || disposed)
         return;
 
-      Server = null;
+      disposed = true;
+      if (Interlocked.Decrement(ref liveInstances) == 0)
+        Server = null;
     }
 
     public void Dispose()
