@@ -35,12 +35,13 @@ namespace weldaVo.iwFilePicker.ErrorBar.Presenters
                 {
                     _errorBarViewModel.ErrorText = value;
                 }
-                // Null or whitespace-only text hides the bar; any other text shows both the bar
-                // and the button, so the offline case also ends with the button visible.
+                // Null or whitespace-only text hides the bar; any other text shows the bar, and
+                // the button on forms that are not offline.
                 if (_errorBarViewModel.ErrorText != null && _errorBarViewModel.ErrorText.Trim() != string.Empty)
                 {
                     ErrorBarVisibility = Visibility.Visible;
-                    ErrorButtonVisibility = Visibility.Visible;
+                    if (FormType != IWEnumFormType.FormType_Open_Offline && FormType != IWEnumFormType.FormType_Save_Offline)
+                        ErrorButtonVisibility = Visibility.Visible;
                 }
                 else
                 {
