@@ -482,14 +482,18 @@ namespace weldaVo.iwFilePicker
             switch (e.Action)
             {
                     case NotifyCollectionChangedAction.Add:
-                        // Only the first item of the change is handled; an Add or Remove carrying
-                        // several items creates or removes one control. Replace, Move and Reset
-                        // are ignored, so after a Clear on the source the panel keeps its
-                        // controls.
-                        SetPropertiesControls(PropertiesChangeType.Add, e.NewItems[0]);
+                        // Every item of the change is handled; an Add or Remove carrying several
+                        // items creates or removes one control per item. Replace and Move are
+                        // ignored; Reset rebuilds all controls from the source.
+                        foreach (var addedItem in e.NewItems)
+                            SetPropertiesControls(PropertiesChangeType.Add, addedItem);
                         break;
                     case NotifyCollectionChangedAction.Remove:
-                        SetPropertiesControls(PropertiesChangeType.Delete, e.OldItems[0]);
+                        foreach (var removedItem in e.OldItems)
+                            SetPropertiesControls(PropertiesChangeType.Delete, removedItem);
+                        break;
+                    case NotifyCollectionChangedAction.Reset:
+                        SetPropertiesControls(PropertiesChangeType.Initial);
                         break;
             }
         }
