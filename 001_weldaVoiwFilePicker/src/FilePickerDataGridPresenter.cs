@@ -752,7 +752,7 @@ namespace weldaVo.iwFilePicker
                 ContainerName = name,
                 ContainerWSTypes = e.SelectedContainerWSTypes,
                 SearchItemsSource = searchItemsSource,
-                SelectedContainerDatabase = e.WObject.Database
+                SelectedContainerDatabase = GetContainerDatabase(e.WObject)
             };
 
             return searchTerm1;
