@@ -95,7 +95,7 @@ namespace weldaVo.iwFilePicker
 
             // Up is recorded as a new entry, so Back returns to the child. A null Parent is still
             // added and returned.
-            var parent = _containers[_index].Parent;
+            var parent = _containers[_index]?.Parent;
             Add(parent);
             return parent;
         }
