@@ -607,6 +607,7 @@ namespace weldaVo.iwFilePicker
                 _cancellationTokenSource?.Dispose();
 
                 _cancellationTokenSource = new CancellationTokenSource();
+                var cancellationToken = _cancellationTokenSource.Token;
 
                 // Shows selected item to view file info message while profile being load.
                 WorkPanelPresenter.ShowSelectedItemToViewMessage(false);
@@ -625,7 +626,7 @@ namespace weldaVo.iwFilePicker
                         // newer selection cancels it and the TaskCanceledException below ends this
                         // handler quietly.
                         var iWorkspaceDocument = await Task.Run(() => iwDocument.Server.RestAgency.DocumentAgent
-                            .GetDocument(iwDocument), _cancellationTokenSource.Token);
+                            .GetDocument(iwDocument), cancellationToken);
 
                         if (iWorkspaceDocument != null)
                         {
@@ -644,7 +645,7 @@ namespace weldaVo.iwFilePicker
                     if (folderAgent != null)
                     {
                         wObject = await Task.Run(() => folderAgent.GetFolder(wObject.Database,
-                            wObject.ID), _cancellationTokenSource.Token);
+                            wObject.ID), cancellationToken);
 
                         if (wObject != null)
                         {
@@ -653,15 +654,15 @@ namespace weldaVo.iwFilePicker
                     }
                 }
                 // This delay is required for CTS Cancel and cancel the folder and document details api call.
-                await Task.Delay(500, _cancellationTokenSource.Token);
+                await Task.Delay(500, cancellationToken);
                 // The delay throws when it is cancelled, so this check only matters if
                 // cancellation arrives after the delay has finished but before the panel view
                 // starts.
-                if (_cancellationTokenSource.IsCancellationRequested)
+                if (cancellationToken.IsCancellationRequested)
                 {
                     return;
                 }
-                await WorkPanelPresenter.View(e.WObject, _cancellationTokenSource.Token);
+                await WorkPanelPresenter.View(e.WObject, cancellationToken);
             }
             catch (TaskCanceledException)
             {
@@ -898,6 +899,10 @@ namespace weldaVo.iwFilePicker
             stopwatch.Start();
             await GridPresenter.Open(searchResults);
             stopwatch.Stop();
+            if (SearchTabPresenter.SearchItem == null)
+            {
+                return;
+            }
             SearchTabPresenter.SearchItem.SearchElapsedTime = stopwatch.ElapsedMilliseconds;
             TrackResultCount(GridPresenter.RowCountModel.RowCount);
             TrackCustomContainerViewChange(SearchTabPresenter.SearchItem.SearchItemsSource);
