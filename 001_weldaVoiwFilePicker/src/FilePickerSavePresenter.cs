@@ -107,7 +107,7 @@ namespace weldaVo.iwFilePicker
             {
                 // Returns empty text unless the current toolbar object is a folder, so a workspace
                 // or other selection yields no profile.
-                if (!(ToolbarPresenter.Current.WObject is IWFolder folder)) return string.Empty;
+                if (!(ToolbarPresenter.Current?.WObject is IWFolder folder)) return string.Empty;
                 if (folder is IWFolderShortcut shortcutfolder)
                 {
                     // A shortcut is resolved to its target; if that does not yield a folder, the
@@ -308,7 +308,7 @@ namespace weldaVo.iwFilePicker
                 return null;
 
             var folder = ActiveServer.RestAgency.FolderAgent.GetFolder(parentFolder.Database, parentFolder.ID);
-            return new CFilePickerFolder(ActiveServer.RestAgency, ActiveServer, folder);
+            return folder is null ? null : new CFilePickerFolder(ActiveServer.RestAgency, ActiveServer, folder);
         }
 
         private static IWWorkspace GetOfflineDocumentWorkspace(IWDocument document)
