@@ -1485,6 +1485,7 @@ namespace weldaVo.iwFilePicker
             {
                 var userSelectedLibraries = new string[] { db };
                 AddFiltersToSelection(userSelectedLibraries);
+                this.UpdateDisplay();
                 InvokeSelectedLibraries();
             }
         }
