@@ -445,7 +445,7 @@ namespace weldaVo.iwFilePicker
             // Keeps the main content column at least MinimumContentColumnWidth wide by capping the
             // work pane. Example: CombinedGrid 1200, navigation bar 200 and splitter 5 give 1200 -
             // 200 - 5 - 409 = 586 as the pane's maximum.
-            PartWorkPaneColumn.MaxWidth = CombinedGrid.ActualWidth - PartNavigationBar.ActualWidth - PartGridSplitter.Width - MinimumContentColumnWidth;
+            PartWorkPaneColumn.MaxWidth = Math.Max(0, CombinedGrid.ActualWidth - PartNavigationBar.ActualWidth - PartGridSplitter.Width - MinimumContentColumnWidth);
         }
 
         /// <summary>
