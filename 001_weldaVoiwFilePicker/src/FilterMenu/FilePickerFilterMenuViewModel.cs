@@ -68,9 +68,8 @@ namespace weldaVo.iwFilePicker.FilterMenu
 
                 _selectedItem = e;
                 SelectionStateChanged = true;
-                // Raised with the caller name Command_SelectedItem rather than SelectedItem, so
-                // bindings to SelectedItem are not refreshed by this path.
-                OnPropertyChanged();
+                // Raised with the name SelectedItem so bindings to SelectedItem are refreshed by this path.
+                OnPropertyChanged(nameof(SelectedItem));
             }
 
             NotifyPresenter?.Invoke(sender, EventArgs.Empty);
