@@ -248,9 +248,10 @@ namespace weldaVo.iwFilePicker.FilterMenuPills
       if (UpdatedPillsFilters.ContainsKey(type))
       {
         filterOption = UpdatedPillsFilters[type];
-        // The entry is removed from whichever map UpdatedPillsFilters returns at that moment, so
+        // The entry is removed from the map UpdatedPillsFilters returns and from the stored map, so
         // the pills rebuilt next no longer show this type.
         UpdatedPillsFilters.Remove(type);
+        _updatedFilters?.Remove(type);
       }
       // The pills are rebuilt and the grid refreshed before the menu entries are removed.
       SubMenuItemClosed(sender, EventArgs.Empty);
