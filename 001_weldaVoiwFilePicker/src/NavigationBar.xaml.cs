@@ -21,6 +21,7 @@ namespace weldaVo.iwFilePicker {
         private readonly SolidColorBrush _inactiveSelectedBrush;
         private readonly SolidColorBrush _buttonHoverBackgroundBrush;
         private readonly SolidColorBrush _backgroundBrush;
+        private const int CollapsedMenuWidth = 40;
         #region Constructor
         /// <summary>
         /// InitializeComponent must run first, because the Theme setter reads MenuItemsControl.
@@ -109,9 +110,12 @@ namespace weldaVo.iwFilePicker {
         /// The width of the collapsed menu.
         /// </value>
         public int MenuWidth {
-            // Reads the stored GridLength value of the first column, not its rendered ActualWidth,
-            // so it does not follow layout.
-            get { return (int)this.NavigationGrid.ColumnDefinitions[0].Width.Value; }
+            // Reads the stored GridLength value of the first column, or the collapsed width once the
+            // column is Auto, not its rendered ActualWidth, so it does not follow layout.
+            get {
+                var width = this.NavigationGrid.ColumnDefinitions[0].Width;
+                return width.IsAuto ? CollapsedMenuWidth : (int)width.Value;
+            }
         }
 
         /// <summary>
@@ -222,7 +226,7 @@ namespace weldaVo.iwFilePicker {
         /// Collapses the menu to its minimal width, which minimizes the width of and eliminates any display of the menu items.
         /// </summary>
         public void Collapse() {
-            this.NavigationGrid.ColumnDefinitions[0].Width = new GridLength(40, GridUnitType.Auto);
+            this.NavigationGrid.ColumnDefinitions[0].Width = new GridLength(CollapsedMenuWidth, GridUnitType.Auto);
             foreach (var itm in MenuItemsControl.Items) {
                 var menuButton = itm as MenuButton;
                 if (menuButton != null) {
