@@ -7,6 +7,7 @@ using weldaVo.iwFilePicker.Common;
 using weldaVo.iwFilePicker.DataGrid;
 using weldaVo.iwFilePicker.DataService;
 using weldaVo.iwFilePicker.NewFolder;
+using weldaVo.iwFilePicker.SearchPanel;
 using weldaVo.iwObjects;
 using weldaVo.IWInterfaces;
 using Xunit;
@@ -49,6 +50,12 @@ namespace iwFilePicker.Tests
             Assert.Equal("12", fields["document_number"]?.Trim());
             Assert.Equal("ALICE", fields["owner"]?.Trim());
             Assert.Empty(CFilePickerSearchParser.Parse(string.Empty));
+        }
+
+        [Fact]
+        public void KeywordSearchKeepsTheSeparatorsInItsTerm()
+        {
+            Assert.Equal("title:Q3: plan", new SearchItem(SearchType.Documents, "title: Q3: plan").SearchText);
         }
 
         [Fact]

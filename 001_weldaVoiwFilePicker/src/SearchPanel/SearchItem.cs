@@ -463,10 +463,9 @@ namespace weldaVo.iwFilePicker.SearchPanel
             }
 
             var splitChar = keyWord[keyWord.Length - 1];
-            // Each piece is trimmed, and the separator is written back only after the first piece.
-            // "# 123" gives "#123", while "fr: a:b" gives "fr:ab", so later separators are
-            // dropped.
-            var stringArray = searchText.Split(splitChar);
+            // The text is split at the first separator only, and each piece is trimmed. "# 123"
+            // gives "#123", and "fr: a:b" gives "fr:a:b", so later separators are kept.
+            var stringArray = searchText.Split(new[] { splitChar }, 2);
             if (stringArray.Length == 0)
             {
                 return searchText.Trim();
