@@ -46,11 +46,12 @@ namespace weldaVo.iwFilePicker.SecurityPanel
                 resolvedObject = FilePickerDataServiceBase.ResolveShortcut(iWObject);
 
                 // An unresolved shortcut clears the data and shows the notice. CurrentObject is
-                // not updated, so selecting the same shortcut again will retry.
+                // cleared, so selecting the same shortcut or any other object again will load.
                 if (resolvedObject == null)
                 {
                     _view.DataContext = null;
                     _view.DisplayUnableToAccessView = true;
+                    CurrentObject = null;
                     return;
                 }
             }
