@@ -128,8 +128,7 @@ namespace weldaVo.iwFilePicker.SelectUsers
             _view.DataContext = vm;
             _userCollectionView = GetDefaultView(vm.Users);
             _userCollectionView.Filter = Filter;
-            // Sort keys apply in order: the current user first, then selected users, then the name
-            // label.
+            // Sort keys apply in order: the current user first, then selected users, then the name.
             _userCollectionView.SortDescriptions.Add(new SortDescription()
             {
                 PropertyName = nameof(UserItem.IsCurrentUser),
@@ -142,7 +141,7 @@ namespace weldaVo.iwFilePicker.SelectUsers
             });
             _userCollectionView.SortDescriptions.Add(new SortDescription()
             {
-                PropertyName = LocalizableResources.NATIVE_FILE_PICKER_NAMELABEL,
+                PropertyName = nameof(UserItem.Name),
                 Direction = System.ComponentModel.ListSortDirection.Ascending
             });
         }
@@ -151,7 +150,7 @@ namespace weldaVo.iwFilePicker.SelectUsers
         {
             ((FilePickerUserSelectionViewModel)_view.DataContext).SearchText = e;
             // Refresh re-runs Filter against the new text.
-            _userCollectionView.Refresh();
+            _userCollectionView?.Refresh();
         }
 
         /// <summary>
@@ -184,7 +183,7 @@ namespace weldaVo.iwFilePicker.SelectUsers
             }
             _view.Loaded -= OnViewLoaded;
             _view.TextChanged -= OnTextChanged;
-            _userCollectionView.Filter = null;
+            if (_userCollectionView != null) _userCollectionView.Filter = null;
             _userCollectionView = null;
         }
 
