@@ -210,22 +210,22 @@ namespace weldaVo.iwFilePicker.TabBar
 					collection = new ObservableCollection<TabBarSearchItem>
 					{
 						new TabBarSearchItem(LocalizableResources.NATIVE_FILE_PICKER_WORKSPACES_LABEL,
-							SearchType.Workspaces, _view),
+							SearchType.Workspaces, _view) {ServerInstance = ServerInstance, InOutlook = true},
 						new TabBarSearchItem(LocalizableResources.NATIVE_FILE_PICKER_FOLDERS_LABEL,
-							SearchType.Folders, _view),
-						new TabBarSearchItem(CLIENTSTEXT, SearchType.Clients, _view)
+							SearchType.Folders, _view) {InOutlook = true},
+						new TabBarSearchItem(CLIENTSTEXT, SearchType.Clients, _view) {InOutlook = true}
 					};
 				}
 				else
 				{
 					collection = new ObservableCollection<TabBarSearchItem>
 					{
-						new TabBarSearchItem(LocalizableResources.NATIVE_FILE_PICKER_DOCUMENTS_LABEL, SearchType.Documents, _view),
-						new TabBarSearchItem(LocalizableResources.NATIVE_FILE_PICKER_EMAILS_LABEL, SearchType.Emails, _view),
-						new TabBarSearchItem(LocalizableResources.NATIVE_FILE_PICKER_DOCS_EMAILS_LABEL, SearchType.Docs_And_Emails, _view),
-						new TabBarSearchItem(LocalizableResources.NATIVE_FILE_PICKER_WORKSPACES_LABEL, SearchType.Workspaces, _view),
-						new TabBarSearchItem(LocalizableResources.NATIVE_FILE_PICKER_FOLDERS_LABEL, SearchType.Folders, _view),
-						new TabBarSearchItem(CLIENTSTEXT, SearchType.Clients, _view)
+						new TabBarSearchItem(LocalizableResources.NATIVE_FILE_PICKER_DOCUMENTS_LABEL, SearchType.Documents, _view) {InOutlook = true},
+						new TabBarSearchItem(LocalizableResources.NATIVE_FILE_PICKER_EMAILS_LABEL, SearchType.Emails, _view) {InOutlook = true},
+						new TabBarSearchItem(LocalizableResources.NATIVE_FILE_PICKER_DOCS_EMAILS_LABEL, SearchType.Docs_And_Emails, _view) {InOutlook = true},
+						new TabBarSearchItem(LocalizableResources.NATIVE_FILE_PICKER_WORKSPACES_LABEL, SearchType.Workspaces, _view) {ServerInstance = ServerInstance, InOutlook = true},
+						new TabBarSearchItem(LocalizableResources.NATIVE_FILE_PICKER_FOLDERS_LABEL, SearchType.Folders, _view) {InOutlook = true},
+						new TabBarSearchItem(CLIENTSTEXT, SearchType.Clients, _view) {InOutlook = true}
 					};
 				}
 				ItemsSource = collection;
