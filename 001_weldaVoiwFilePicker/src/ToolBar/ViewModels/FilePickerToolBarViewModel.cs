@@ -661,12 +661,11 @@ namespace weldaVo.iwFilePicker.ToolBar.ViewModels
 		}
 
 		/// <summary>
-		/// The caller type is not passed on, so this always rebuilds the list as if the form were
-		/// opened from the UI.
+		/// Rebuilds the search type list for the given caller type.
 		/// </summary>
 		public void ToolBarOpenFormViewModel(OpenFormCallerType openFormType)
 		{
-			SetSearchByTypeData();
+			SetSearchByTypeData(openFormType);
 		}
 
 		public IFilePickerToolBarSearchTypeKeyWordModel GetSearchTypeKeyWordData(SearchType searchType, string keyWord)
