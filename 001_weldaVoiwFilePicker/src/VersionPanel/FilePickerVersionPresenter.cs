@@ -96,6 +96,7 @@ namespace weldaVo.iwFilePicker.VersionPanel
             // Copied when the list loads. Changing the property later does not affect the rows
             // shown until the next load.
             viewModel.MultipleSelection = MultipleSelection;
+            _view.DisplayUnableToAccessView = false;
             _view.DataContext = viewModel;
         }
 
