@@ -1036,6 +1036,7 @@ namespace weldaVo.iwFilePicker
                     {
                         SearchTypePopUp.IsOpen = false;
                         Keyboard.Focus(SearchTypeButton);
+                        isFromKeyboardNavigation = false;
                         return;
                     }
                     else
