@@ -10,6 +10,7 @@ using weldaVo.iwObjects;
 using weldaVo.Utilities;
 using weldaVo.Work.Integration.Objects;
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -244,10 +245,14 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			IWOfficeDocument officeObject = null;
 			Log.TraceEnter(String.Format("FilesNeed2Close's count = {0}.", _aFilesNeed2Close.Count));
 			// close those pending files
+			var visitedKeys = new HashSet<object>();
 			var enumerator = _aFilesNeed2Close.GetEnumerator();
 			while (enumerator.MoveNext())
 			{
 				var item = enumerator.Current;
+				// Entries already handled in this pass are skipped when the walk restarts.
+				if (!visitedKeys.Add(item.Key))
+					continue;
 				IWAddinFile addinFile = item.Value;
 				if (addinFile == null)
 				{
@@ -411,9 +416,9 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					}
 
 					Log.Debug("OnHandlingPendingFiles: '" + addinFile.FullName + "'");
-					// officeObject may still hold the document found for the last close item. In
-					// that case it is never looked up again for delete items, and none of them can
-					// pass the officeObject == null check below.
+					// officeObject is cleared so the document is looked up again for each delete
+					// item.
+					officeObject = null;
 					if (officeObject == null)
 					{
 						officeObject = OfficeApplication.GetOfficeDocument(addinFile.FullName, true);
@@ -434,8 +439,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
 							_aFilesNeed2Del.Remove(item.Key);
 
 							NotifyFileDeleted(addinFile);
+							enumerator = _aFilesNeed2Del.GetEnumerator();
 						}
-						enumerator = _aFilesNeed2Del.GetEnumerator();
 					}
 				}
 			}
