@@ -209,6 +209,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
                     if (wAddinDetectFile.TargetFile2DownloadAndOpen != null)
                     {
+                        result = true;
                         DownloadAndReopen(wAddinDetectFile.TargetFile2DownloadAndOpen, op);
                     }
 
