@@ -149,6 +149,12 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 boolInvalidateUI = true;
                 BSOpenFilter = IWEnumBackStageViewFilter.ENUM_OPEN_VF_FAVORITES;
             }
+            else if (ribbonControlID == "imTopSaveButtons.BrowseFavorites" &&
+                _enumBSSaveViewFilter != IWEnumBackStageViewFilter.ENUM_OPEN_VF_FAVORITES)
+            {
+                boolInvalidateUI = true;
+                _enumBSSaveViewFilter = IWEnumBackStageViewFilter.ENUM_OPEN_VF_FAVORITES;
+            }
             else if (ribbonControlID == "imGrpOpenInfo.FilterTypeLimit" ||
                 ribbonControlID == "imGrpSaveInfo.FilterTypeLimit")
             {
