@@ -182,7 +182,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
         private void Instance_PreferredServerChanged(object sender, EventArgs e)
         {
             _lastPreferredServer = ServerMgr.PreferredServer;
-            _captionInfos = _lastPreferredServer.Captions;
+            _captionInfos = _lastPreferredServer?.Captions;
             // A preferred-server switch also replaces the cached captions and refreshes the
             // backstage view.
             WBSInvalidateView(true);
@@ -236,9 +236,10 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     WBrowserPreloaders.IsFeatureEnabled() &&
                    !WOptionsSettings.NativeFilePicker.TurnedOn)
                 {
-                    // An invisible modal form. ShowDialog returns only after the form is closed,
+                    // An invisible modal form that closes itself once shown, so ShowDialog returns,
                     // and Close afterwards disposes it.
                     Form f = new Form { AllowTransparency = true, Opacity = 0 };
+                    f.Shown += (s, ev) => f.Close();
                     f.ShowDialog();
                     f.Close();
                 }
