@@ -496,6 +496,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 		{
 			Log.TraceEnter();
 			IWDocument virtualDoc = GetVirtualDocnRaiseSaveAsEvent(wSave2Server, wCurrentFile, ref Cancel);
+			IWDocument uploadedDoc = null;
 			if (virtualDoc == null || Cancel)
 			{
 				Log.TraceExit("Unable to get virtual document " + wCurrentFile.FullName);
@@ -512,6 +513,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				if (IsServerAvailable(virtualDoc))
 				{
 					IWDocument result = UploadVirtualFileToServer(wSave2Server, virtualDoc, preSaveFile, wCurrentFile, exportAsFixedFormatParameters, ref Cancel);
+					uploadedDoc = result;
 					// The export is related to its source only when the source already had a
 					// server document and the caller asked for it.
 					if (preSaveFile.WDocument != null && exportAsFixedFormatParameters != null && exportAsFixedFormatParameters.RelateToFixedFormatDocument)
@@ -536,7 +538,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			}
 			_cmdMgr.UpdateGlobalCache(wSave2Server);
 			Log.TraceExit();
-			return null;
+			return uploadedDoc;
 		}
 
 		public bool HandleFileClose(IWAddinFile wAddinFile, ref bool Cancel)

@@ -58,6 +58,21 @@ namespace Com.weldaVo.WorkOfficeAddIn.Tests
         }
 
         [Fact]
+        public void SaveHandsTheUploadedDocumentBackToTheCaller()
+        {
+            using (var host = new AddinHost())
+            {
+                Document doc = OpenLocal(host, "Agenda");
+                host.Picker.Name = "Agenda";
+                bool cancel = false;
+                IWDocument saved = host.Manager.SaveToweldaVo(IWEnumSaveDisposition.WS_SaveDisposition_NewDoc, string.Empty, ref cancel);
+
+                Assert.NotNull(saved);
+                Assert.Equal(WDocProfileManager.GetWDocumentFromPath(doc.FullName).ID, saved.ID);
+            }
+        }
+
+        [Fact]
         public void ACancelledSavePickerLeavesTheFileWhereItWas()
         {
             using (var host = new AddinHost())
