@@ -238,6 +238,9 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     return false;
             }
 
+            if (preSaveFile.WDocument == null)
+                return false;
+
             if (String.Compare(preSaveFile.WDocument.ID, doc.ID, StringComparison.OrdinalIgnoreCase) != 0 ||
                 (!String.IsNullOrEmpty(doc.VirtualID) && String.Compare(doc.VirtualID, doc.ID, StringComparison.OrdinalIgnoreCase) != 0))
             {
@@ -313,7 +316,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             Log.TraceEnter();
 
             string lcLocalPath = string.Empty;
-            // The Work document's file path is preferred over the local full name as the key.
+            // The Work document's file path is preferred over the local full name for the comparison.
             if (!string.IsNullOrEmpty(preSaveFile.WDocument?.FilePath))
                 lcLocalPath = preSaveFile.WDocument.FilePath.ToUpperInvariant();
             else if (!String.IsNullOrEmpty(preSaveFile.FullName))
@@ -346,9 +349,10 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 FileUtil.FileExists(preSaveFile.FullName) == 1) //since we need to add it to the @aModifiedDate
             {
                 var fileInfo = new FileInfo(preSaveFile.FullName);
+                var lcFullPath = preSaveFile.FullName.ToUpperInvariant();
                 //inner collection will communicate the last save time after the file saved successfully on disc.
-                _aModifiedDate.Add(lcLocalPath, fileInfo.LastWriteTimeUtc);
-                _aPostSavedFile.Add(lcLocalPath, preSaveFile);
+                _aModifiedDate.Add(lcFullPath, fileInfo.LastWriteTimeUtc);
+                _aPostSavedFile.Add(lcFullPath, preSaveFile);
             }
 
             Log.TraceExit();
