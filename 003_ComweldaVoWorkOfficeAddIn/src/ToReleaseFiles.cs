@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Threading;
 
 using Com.weldaVo.iwCommandUtilities;
 using weldaVo.iwObjects;
@@ -116,7 +117,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
         /// <summary>
         /// Runs until adding has completed and every pending path has been processed. TryTake
-        /// without a timeout returns at once, so this loop polls without waiting.
+        /// waits until a file arrives or adding completes.
         /// </summary>
         public void MonitorAndReleaseFiles()
         {
@@ -126,9 +127,9 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
                 try
                 {
-                    // A failed take clears _isRunning, so the loop then depends only on leftover
-                    // entries in _hashSet.
-                    _isRunning = _queue.TryTake(out wAddinFile);
+                    // A failed take means adding has completed, so the loop then depends only on
+                    // leftover entries in _hashSet.
+                    _ = _queue.TryTake(out wAddinFile, Timeout.Infinite);
                 }
                 catch (InvalidOperationException) { }
                 catch (Exception ex)
