@@ -285,7 +285,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
         /// </summary>
         public void WeldaVoInsertPicture()
         {
-            this.CheckAndExecuteControl("weldaVo.WorkSitePicture");
+            this.CheckAndExecuteControl("weldaVo.WorkSitePicture2");
         }
 
         /// <summary>
