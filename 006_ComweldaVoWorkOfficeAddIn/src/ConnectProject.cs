@@ -862,13 +862,14 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			{
 				this.OnOnlineProjectBeforeSave(pj, wDoc);
 			}
-			this.End_CleanupEvent(pj, locked);
 			// Two saves in a row with different full names mean a Save As. In that case the new
 			// project is queued for the task-pane refresh on the UI timer and the remembered name
 			// is cleared. Otherwise the current name is remembered for the next save.
+			bool keepPj = false;
 			if (!string.IsNullOrEmpty(this._strOldFilename) && !this._strOldFilename.Equals(pj.FullName, StringComparison.OrdinalIgnoreCase))
 			{
 				this._newpj = pj;
+				keepPj = true;
 				this._updateUITimer.Start();
 				this._strOldFilename = null;
 			}
@@ -876,6 +877,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			{
 				this._strOldFilename = pj.FullName;
 			}
+			// A project queued for the timer is released there, after its task pane is updated.
+			this.End_CleanupEvent(keepPj ? null : pj, locked);
 			Log.TraceExit(string.Format("{0}, cancel flag : {1}", fullName, Info.Cancel), 0);
 		}
 
@@ -888,8 +891,12 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				ServerName = ((wDoc != null) ? wDoc.Server?.Display_name : null),
 				SaveAsUI = (SaveAsUi ? 1 : 0)
 			};
-			// Unlike the other plug-in raisers, this one has no null check on ThisHost.
-			WPlugInHost.ThisHost.OnAction(ProjectPlugInHost.SupportedActions.IMWProcDocumentBeforeSave, woEvent);
+			// Like the other plug-in raisers, this one checks ThisHost for null.
+			WPlugInHost thisHost = WPlugInHost.ThisHost;
+			if (thisHost != null)
+			{
+				thisHost.OnAction(ProjectPlugInHost.SupportedActions.IMWProcDocumentBeforeSave, woEvent);
+			}
 			Info.Cancel = woEvent.Cancel;
 		}
 
@@ -1195,6 +1202,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				{
 					umipwprojectRibbon.UpdateCustomTaskPane(this._newpj);
 				}
+				ComUtil.ComRelease(this._newpj);
 				this._newpj = null;
 			}
 		}
