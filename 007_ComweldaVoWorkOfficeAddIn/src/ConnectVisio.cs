@@ -409,7 +409,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					ServerName = existingDoc?.Server?.Display_name,
 					SaveAsUI = -1
 				};
-				WPlugInHost.ThisHost.OnAction(VisioPlugInHost.SupportedActions.SessionSaveAs, args);
+				WPlugInHost.ThisHost?.OnAction(VisioPlugInHost.SupportedActions.SessionSaveAs, args);
 				// Plug-ins are notified before this check, even for templates and local files.
 				// Those file types, and any plug-in cancel, end the handling here.
 				if (args.Cancel ||
@@ -481,7 +481,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     ServerName = existingDoc?.Server?.Display_name,
                     SaveAsUI = -1
                 };
-                WPlugInHost.ThisHost.OnAction(VisioPlugInHost.SupportedActions.BeforeSave, args);
+                WPlugInHost.ThisHost?.OnAction(VisioPlugInHost.SupportedActions.BeforeSave, args);
 				// Plug-ins are notified before this check, even for templates and local files.
 				// Those file types, and any plug-in cancel, end the handling here.
 				if (args.Cancel ||
@@ -539,7 +539,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             finally
 			{
                 (addinFile as IWAddinFileCache)?.Dispose();
-				End_Document(doc, bEventHandling);
+				bool bKeepDoc = false;
 
 				// bug 18508- In some instances, we won't get a "document new name" event in
 				// weldaVo Work, so check following -
@@ -549,8 +549,19 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     !_strOldfilename.Equals(doc.FullName, StringComparison.OrdinalIgnoreCase))
 				{
 					_doc = doc;
+					bKeepDoc = true;
 					_updateUITimer.Start();
 					_strOldfilename = null;
+				}
+
+				if (bKeepDoc)
+				{
+					if (bEventHandling)
+						_wsCmdMgr.LeaveOfficeEventHandling();
+				}
+				else
+				{
+					End_Document(doc, bEventHandling);
 				}
 			}
 		}
@@ -1382,6 +1393,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             if(_doc != null)
             {
                 _visThisAddin.Ribbon.UpdateCustomTaskPane(_doc);
+                ComUtil.ComRelease(_doc);
                 _doc = null;
             }
         }
