@@ -1331,9 +1331,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             if (eventArgs.Cancel)
             {
                 Cancel = true;
-                // A cancel from a plug-in runs cleanup here. The caller then runs it again on its
-                // own return path.
-                CleanupClosedFile(Doc, Cancel, locked, MonitorNormalTemplate(), bSaved, wDoc);
+                // After a cancel from a plug-in, cleanup is left to the caller's own return path.
             }
 
             Log.TraceExit();
@@ -1418,6 +1416,11 @@ namespace Com.weldaVo.WorkOfficeAddIn
                         AddDocumentToPostProtected(doc);
                         break;
                 }
+
+                if (CloseReason != (int)Word.WdProtectedViewCloseReason.wdProtectedViewCloseEdit)
+                {
+                    RemoveDocumentFromPostProtected(doc);
+                }
             }
 
             ComUtil.PopCheckpoint(Pvw);
@@ -1478,9 +1481,6 @@ namespace Com.weldaVo.WorkOfficeAddIn
                         {
                             if (wOfficeDoc != null && wOfficeDoc.IsOperatingInsideOtherContainer())
                             {
-                                ComUtil.PopCheckpoint(doc);
-                                ComUtil.PopCheckpoint(Pvw);
-                                CleanupProtectedViewObject(Pvw, doc, locked);
                                 Log.TraceExit();
                                 return;
                             }

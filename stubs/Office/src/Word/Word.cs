@@ -458,6 +458,7 @@ namespace Microsoft.Office.Interop.Word
 	public enum WdMergeTarget { wdMergeTargetSelected, wdMergeTargetCurrent, wdMergeTargetNew }
 	public enum WdParagraphAlignment { wdAlignParagraphLeft, wdAlignParagraphCenter, wdAlignParagraphRight, wdAlignParagraphJustify, wdAlignParagraphDistribute, wdAlignParagraphJustifyMed, wdAlignParagraphJustifyHi = 7, wdAlignParagraphJustifyLow, wdAlignParagraphThaiJustify }
 	public enum WdPrintOutRange { wdPrintAllDocument, wdPrintSelection, wdPrintCurrentPage, wdPrintRangeOfPages = 4 }
+	public enum WdProtectedViewCloseReason { wdProtectedViewCloseNormal, wdProtectedViewCloseEdit, wdProtectedViewCloseForced }
 	public enum WdProtectionType { wdNoProtection = -1 }
 	public enum WdKey { wdKeyO = 79, wdKeyS = 83, wdKeyControl = 512 }
 	public enum WdKeyCategory { wdKeyCategoryCommand = 1 }
