@@ -1140,7 +1140,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			try
 			{
 				DocWebControl docTaskPaneControl = (taskPane.Control as DocWebControl);
-				if (docTaskPaneControl == null)
+				IWAddinTaskPaneHost taskPaneHost = taskPane.Control as IWAddinTaskPaneHost;
+				if (docTaskPaneControl == null && taskPaneHost == null)
 				{
 					return false;
 				}
@@ -1149,17 +1150,16 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				// case. If no name is stored, it matches when the pane's window is the document's
 				// active window. The same test is then repeated for task-pane hosts. Any exception
 				// counts as no match.
-				if (!string.IsNullOrEmpty(docTaskPaneControl.DocumentFullName))
+				if (!string.IsNullOrEmpty(docTaskPaneControl?.DocumentFullName))
 				{
 					if (docTaskPaneControl.DocumentFullName.Equals(doc?.FullName, StringComparison.OrdinalIgnoreCase))
 						return true;
 				}
-				else if (taskPane.Window == doc.ActiveWindow)
+				else if (docTaskPaneControl != null && taskPane.Window == doc.ActiveWindow)
 				{
 					return true;
 				}
 
-				IWAddinTaskPaneHost taskPaneHost = taskPane.Control as IWAddinTaskPaneHost;
 				if (!string.IsNullOrEmpty(taskPaneHost?.DocumentFullName))
 				{
 					if (taskPaneHost.DocumentFullName.Equals(doc.FullName, StringComparison.OrdinalIgnoreCase))
