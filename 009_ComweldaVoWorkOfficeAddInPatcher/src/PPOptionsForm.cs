@@ -187,6 +187,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                         if (m_exportParameters.KeepIRM)
                         {
                             checkBoxPreserve.Enabled = true;
+                            checkBoxPreserve.Checked = true;
                         }
 
                         break;
@@ -389,7 +390,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
             else if(radioButtonCustom.Checked)
             {
                 m_exportParameters.RangeType = PpPrintRangeType.ppPrintNamedSlideShow;
-                m_exportParameters.SlideShowName = comboBoxCustom.SelectedText;
+                m_exportParameters.SlideShowName = comboBoxCustom.Text;
             }
 
 
