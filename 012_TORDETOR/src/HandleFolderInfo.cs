@@ -103,8 +103,8 @@ namespace TORDETOR
             {
                 m_oConnectionHandler.SetMutexAndOpenConnection();
                 int nTaskStatus = 0, nRetryCount = 0;
-                // Defaults to 1, so a missing FolderInfo_SID updates the record with id 1.
-                long nFolderInfoSID = 1;
+                // Defaults to 0, so a missing FolderInfo_SID updates no record.
+                long nFolderInfoSID = 0;
                 if (htParams["TaskStatus"] != null)
                     nTaskStatus = (int)htParams["TaskStatus"];
                 if (nTaskStatus == -1)

@@ -300,6 +300,16 @@ namespace TORDETOR.Tests
 		}
 
 		[Fact]
+		public void AnUpdateWithoutAFolderRequestIdLeavesTheFirstRequestAlone()
+		{
+			IFolderInfo folders = Suggestions().FolderInfo;
+			int id = folders.InsertFolderInfo(new CFolderInfo { m_sOutlookFolderEntryID = "F1", m_sStoreEntryID = "S1", m_sWorkFolderID = "401" });
+
+			Assert.False(folders.UpdateFolderInfo(new Hashtable { { "TaskStatus", 2 } }));
+			Assert.Equal(id, folders.GetFoldersRequests(new Hashtable { { "TaskStatus", 0 }, { "RetryCount", 3 } }).Single().m_nRequestID);
+		}
+
+		[Fact]
 		public void MailboxSyncBacklogAndCatchUpKeepTheirEntries()
 		{
 			WCSQueryAgent agent = Wcs();
