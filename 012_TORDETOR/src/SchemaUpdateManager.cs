@@ -34,16 +34,24 @@ namespace TORDETOR
                 }
 
                 // The checks are separate ifs rather than else-ifs, so a 2.7 database runs 2.8,
-                // then 2.9, then 3.0 in order. Each step's result overwrites bResult, so only the
-                // last step's outcome is returned, and a database already at 3.0 returns false.
+                // then 2.9, then 3.0 in order. A failed step ends the upgrade and returns false;
+                // otherwise the last step's outcome is returned, and a database already at 3.0 returns false.
                 if( dbSchemaVersion <= 2.7)
                 {
                     bResult = UpdateDBSchemaVer2Dot8(conn);
+                    if (!bResult)
+                    {
+                        return false;
+                    }
                 }
 
                 if( dbSchemaVersion <= 2.8)
                 {
                     bResult = UpdateDBSchemaVer2Dot9(conn);
+                    if (!bResult)
+                    {
+                        return false;
+                    }
                 }
 
                 if (dbSchemaVersion <= 2.9)
