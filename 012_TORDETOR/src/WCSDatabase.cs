@@ -10,6 +10,7 @@ namespace TORDETOR
     public class WCSDatabase : Database
     {
         private WCSQueryAgent m_oQueryAgent;
+        private readonly object m_oInitLock = new object();
 
         private static int _failCount = 0;
         private const int MAX_FAIL_COUNT = 3;
@@ -24,6 +25,7 @@ namespace TORDETOR
             {
                 // The fail count is static and shared by all instances, so after three failed
                 // attempts no instance tries to initialize again until the process restarts.
+                lock (m_oInitLock)
                 if (!m_bInitialized && Volatile.Read(ref _failCount) < MAX_FAIL_COUNT) // Initialize once
                 {
                     // Migration runs before the path is checked, so a moved database is found at
