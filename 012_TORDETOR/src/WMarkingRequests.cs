@@ -49,13 +49,16 @@ namespace TORDETOR
             var changes = 0;
             if (connection != null && listMarkingRequests != null)
             {
-                // Inserts happen in one transaction; each failed Add returns -1 and lowers the
-                // total.
+                // Inserts happen in one transaction; each failed Add returns -1 and is not
+                // counted in the total.
                 using (var tran = connection.StartTransaction())
                 {
                     foreach (var mrReq in listMarkingRequests)
                     {
-                        changes += Add(connection, mrReq);
+                        if (Add(connection, mrReq) != -1)
+                        {
+                            changes++;
+                        }
                     }
                     tran.Commit();
                 }

@@ -310,6 +310,14 @@ namespace TORDETOR.Tests
 		}
 
 		[Fact]
+		public void AddingSeveralMarkingRequestsCountsThem()
+		{
+			Hashtable Request(string message) => new Hashtable { { "StoreEntryId", "S" }, { "FolderEntryId", "F" }, { "MessageEntryId", message }, { "WorkServerName", "srv" }, { "WorkDatabaseName", "DB1" } };
+
+			Assert.Equal(2, Wcs().MarkingRequests.Add(new List<Hashtable> { Request("M1"), Request("M2") }));
+		}
+
+		[Fact]
 		public void MailboxSyncBacklogAndCatchUpKeepTheirEntries()
 		{
 			WCSQueryAgent agent = Wcs();
