@@ -800,7 +800,7 @@ namespace dalveMex
 				// processes in that session exclude each other from printing. The wait is capped
 				// at 3 seconds. On timeout the print is skipped, and the settings just loaded stay
 				// in effect.
-				using (Mutex mutex = new Mutex(true, "Local\\{0313846D-9050-4A73-991B-CA304764231D}"))
+				using (Mutex mutex = new Mutex(false, "Local\\{0313846D-9050-4A73-991B-CA304764231D}"))
                 {
 					if (mutex.WaitOne(TimeSpan.FromSeconds(3), true))
 					{
@@ -1050,6 +1050,23 @@ namespace dalveMex
 			PaintLinkedFolderIcons = DEFAULT_VALUES.PAINT_LINKED_FOLDER_ICONS;
 
 			EmmToolbarDisplayDelay = DEFAULT_VALUES.EMM_TOOLBAR_DISPLAY_DELAY;
+
+			AutoSelectFileTo = DEFAULT_VALUES.AUTO_SELECT_FILE_TO;
+			PreloadWorkPane = DEFAULT_VALUES.PRELOAD_WORKPANE;
+			WaitTimeForSuggestion = DEFAULT_VALUES.WAIT_TIME_FOR_SUGGESTION;
+			EnableCopyFolder = DEFAULT_VALUES.ENABLE_COPYFOLDER;
+			EnableMoveFolder = DEFAULT_VALUES.ENABLE_MOVEFOLDER;
+			CheckForCloudEMEnabled = DEFAULT_VALUES.USE_CLOUDEM;
+			CloudEM_BaseURL = DEFAULT_VALUES.CLOUDEM_BASEURL;
+			ReplyPrefix = DEFAULT_VALUES.REPLY_PREFIX;
+			ForwardPrefix = DEFAULT_VALUES.FORWARD_PREFIX;
+			EnableOldChangeDescription = DEFAULT_VALUES.ENABLE_OLD_CHANGE_DESCRIPTION_ON_SEND;
+			AddLuggageTagToCustomDescription = DEFAULT_VALUES.ADD_LUGGAGE_TAG_TO_CUSTOM_DESCRIPTION;
+			EnableRetryFilingAction = DEFAULT_VALUES.ENABLE_RETRY_FILING_ACTION;
+			DisplayRenameOnFiling = DEFAULT_VALUES.DISPLAY_RENAME_ON_FILING;
+			EmailAttachmentCopyPreviousComment = DEFAULT_VALUES.EMAIL_ATTACHMENT_COPY_PREVIOUS_COMMENT;
+			EmailPrintTemplate = string.Empty;
+			DelayWindowResizeOnStartup = 2;
 		}
 
 		/// <summary>
