@@ -217,6 +217,10 @@ namespace dalveMex
                                 mRESTObjectCache.GetFolder(null, tempFolder.Parent_ID, out tempFolder);
                             }
                         }
+                        else
+                        {
+                            break;
+                        }
                         folderPaths.Insert(0, tempFolder);
                     }
                     //By default, make rootfolder as workspace object
@@ -704,6 +708,7 @@ namespace dalveMex
                     }
                     else
                     {
+                        bExisting = false;
                         flDetails = Find(mDefaultMoniker);
                         if (flDetails != null)
                         {
