@@ -69,9 +69,9 @@ namespace dalveMex
         {
             string strStartUrl = GetStartUrl(server);
             domain = string.Empty;
-            if (!string.IsNullOrEmpty(strStartUrl))
+            if (!string.IsNullOrEmpty(strStartUrl) && !string.IsNullOrEmpty(server?.RestHostUrl))
             {
-                // The Uri constructor throws if RestHostUrl is empty or relative while a start URL
+                // The Uri constructor throws if RestHostUrl is relative while a start URL
                 // was found from config.
                 string strServerBaseUrl = server?.RestHostUrl ?? null ?? string.Empty;
                 Uri serverBaseUri = new Uri(strServerBaseUrl.TrimEnd('/'));
