@@ -250,9 +250,9 @@ namespace dalveMex
                 {
                     foreach (var loc in filingLocations)
                     {
-                        Hashtable h = loc.ToHashTable();
-                        // FileAsPrivate is set after ToHashTable has already run.
                         loc.FileAsPrivate = bIsPrivate;
+                        // FileAsPrivate is set before ToHashTable runs.
+                        Hashtable h = loc.ToHashTable();
                         if (h != null)
                         {
                             h.Add("ConversationThread", mail.ConversationIndex);
@@ -1731,11 +1731,12 @@ namespace dalveMex
 
                             lock (InstanceLock)
                             {
+                                SetInputParam(ref htInput, "LuggageTag", luggageTag.NormalizedTag);
                                 // Filed emails don't belong to anyone, so use the real agent
                                 if (TryGetAgent<WQueryAgent>(out var agent))
                                 {
-                                    // htInput holds no key at this point, unlike the MAPI
-                                    // overload, which sets LuggageTag before it queries.
+                                    // htInput holds the LuggageTag key at this point, as in the
+                                    // MAPI overload.
                                     htResults = agent.Locations.GetSuggestions(htInput);
                                 }
                             }
