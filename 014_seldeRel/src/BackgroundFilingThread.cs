@@ -2303,7 +2303,7 @@ namespace seldeRel
                     TryPrepareContextItems(mxMessage, fileName, FileAsPrivate, entryid.Description, out var context))
                 {
 
-                    var cancelUpload = NotifyEMailUploadEvent(sTempPath, Path.GetFileName(fileName));
+                    var cancelUpload = NotifyEMailUploadEvent(fileName, Path.GetFileName(fileName));
 
                     if (!cancelUpload)
                     {
