@@ -65,12 +65,12 @@ namespace seldeRel
 				 */
 
 				var monikers = sClassicFolderMoniker.ToLowerInvariant().Split( new char[]{'!'}).Where(x=>!string.IsNullOrEmpty(x));
-				// Only inputs with exactly two non-empty parts after splitting on '!' are
-				// converted; the NRL form with its extra leading segment yields three parts and
+				// Only inputs with exactly three non-empty parts after splitting on '!' are
+				// converted; the NRL form with its extra leading segment yields four parts and
 				// returns empty here.
-				if(monikers.Count() != 2)
+				if(monikers.Count() != 3)
 				{
-					Log.TraceExit("Does not have 2 parts" );
+					Log.TraceExit("Does not have 3 parts" );
 					return string.Empty;
 				}
 				string db = string.Empty; string folderid = string.Empty;
@@ -93,13 +93,12 @@ namespace seldeRel
 
 					if(x.StartsWith("folder"))
 					{
-						// Splitting "folder,srv:version:276116_1" on ',' and ':' gives four items,
-						// not three, so folderid stays empty and the method returns empty for that
-						// sample.
+						// Splitting "folder,srv:version:276116_1" on ',' and ':' gives four items;
+						// the last one is the folder id.
 						string[] ar = x.Split( new char[]{',', ':'}, StringSplitOptions.RemoveEmptyEntries );
-						if(ar.Length == 3)
+						if(ar.Length == 4)
 						{
-							folderid = ar[2];
+							folderid = ar[3];
 						}
 
 						if(string.IsNullOrEmpty(folderid))
