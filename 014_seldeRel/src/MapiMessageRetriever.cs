@@ -110,6 +110,7 @@ namespace seldeRel
             if (oCachedStore == null || oCachedStore.EntryId != sStoreID)
             {
                 oCachedStore?.SafeDetach();
+                oCachedStore = null;
                 oCachedStore = m_oMXSession?.OpenStore(sStoreID);
             }
             return oCachedStore;
