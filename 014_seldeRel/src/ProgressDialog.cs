@@ -54,6 +54,7 @@ namespace seldeRel
             if (m_oProgressDialog == null)
             {
                 m_oProgressDialog = dalveMex.iwFilingProgress.CreateInstance();
+                this.bDisposed = false;
                 m_oProgressDialog.Initialize(new System.Drawing.Point(oWindowRect.Right, oWindowRect.Bottom));
                 m_oProgressDialog.ShowControl();
                 // Places the dialog 20 pixels in from the parent's right and bottom edges, for
