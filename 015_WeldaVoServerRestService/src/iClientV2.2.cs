@@ -198,7 +198,7 @@ namespace WeldaVo.Server.Rest.Service
                         //here we will delete the non registry config file
                         foreach (var file in files)
                         {
-                            if (!handledFiles.Contains(file))
+                            if (!handledFiles.Contains(file) && !handledFiles.Contains(Path.GetFileName(file)))
                             {
                                 //if the file does not exist in Registry Global Settings, we delete it after generating the manifest.
                                 manifest.AddEntry(WConfigurationManifestEntryTypes.Delete, file);
@@ -965,6 +965,7 @@ namespace WeldaVo.Server.Rest.Service
             catch (WebException ex) when (((HttpWebResponse)ex.Response)?.StatusCode == HttpStatusCode.Unauthorized)
             {
                 Relogin();
+                InternalCheckoutDocument(customerId, libraryId, documentId, jsonPost, path);
             }
         }
         private void InternalCheckoutDocument(string customerId, string libraryId, string documentId, string jsonPost, string path)
