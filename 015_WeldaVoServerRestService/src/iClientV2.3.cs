@@ -509,10 +509,11 @@ namespace WeldaVo.Server.Rest.Service
                     {
                         // A path entry becomes the root workspace when it is a workspace, or a
                         // folder with a non-empty parent_id. The entries are visited in order and
-                        // a later match overwrites an earlier one, so the last matching entry in
-                        // the path wins.
-                        if (f["wstype"]?.ToString() == "workspace" ||
-                            (f["wstype"]?.ToString() == "folder" && !string.IsNullOrEmpty(f["parent_id"]?.ToString())))
+                        // only the first match is kept, so the first matching entry in the path
+                        // wins.
+                        if (rootWorkspace == null &&
+                            (f["wstype"]?.ToString() == "workspace" ||
+                            (f["wstype"]?.ToString() == "folder" && !string.IsNullOrEmpty(f["parent_id"]?.ToString()))))
                             {
                                 // The workspace is built from the raw JSON text of this single
                                 // path entry, not from the whole response.
