@@ -421,6 +421,11 @@ namespace WeldaVo.Server.Rest.Service
 			{
 				data = jresult[JSON_FIELD_LABEL_DATA];
 			}
+			else if (m_iLastHttpReturnCode != 200)
+			{
+				Log.TraceExit("return : -1, reason: request failed");
+				return -1;
+			}
 			if (data != null && data.HasValues)
 			{
 				WObjects result = new WObjects();
@@ -446,8 +451,8 @@ namespace WeldaVo.Server.Rest.Service
 			}
 
 			Log.TraceExit(string.Format("requestUrl : {0}, time : {1} ms, op-id : {2}.", strServerURL + reqParam, (DateTime.Now - dtBeginTimer).TotalMilliseconds, m_strOpId));
-			// An empty or failed response still returns 0 with objlist null, so callers must check
-			// objlist rather than the return code.
+			// A failed request returns -1; an empty response still returns 0 with objlist null, so
+			// callers must check objlist as well as the return code.
 			return 0;
 		}
 
@@ -755,6 +760,11 @@ namespace WeldaVo.Server.Rest.Service
 			{
 				data = jresult[JSON_FIELD_LABEL_DATA];
 			}
+			else if (m_iLastHttpReturnCode != 200)
+			{
+				Log.TraceExit("return : -1, reason: request failed");
+				return -1;
+			}
 			if (data != null && data.HasValues)
 			{
 				WObjects result = new WObjects();
@@ -868,8 +878,8 @@ namespace WeldaVo.Server.Rest.Service
 			}
 
 			Log.TraceExit(string.Format("requestUrl : {0}, newDoc: {1}, time : {2} ms, op-id : {3}.", strServerURL + string.Format(REST_DOCUMENT_CREATE_COPY, copiedDoc.ID), newDoc != null ? newDoc.ID : "", (DateTime.Now - dtBeginTimer).TotalMilliseconds, m_strOpId));
-			// 0 is returned even when the copy request failed and newDoc is null.
-			return 0;
+			// -1 is returned when the copy request failed and newDoc is null.
+			return (newDoc != null) ? 0 : -1;
 		}
 
 
@@ -940,13 +950,13 @@ namespace WeldaVo.Server.Rest.Service
 			string reqParam = string.Format(REST_FOLDERS_OP, fld.ID);
 			JObject jresult = ExecuteHttpPostRequest(strServerURL + reqParam, strBody, ref strjson);
 			// Each level is checked so that a response without data or without the id field leaves
-			// newfldid null instead of throwing; 0 is still returned.
+			// newfldid null instead of throwing; -1 is then returned.
 			if (jresult != null && jresult.HasValues && jresult[JSON_FIELD_LABEL_DATA] != null && jresult[JSON_FIELD_LABEL_DATA][JSON_FIELD_LABEL_RELATED_DOCUMENTS_ID] != null)
 			{
 				newfldid = jresult[JSON_FIELD_LABEL_DATA][JSON_FIELD_LABEL_RELATED_DOCUMENTS_ID].ToString();
 			}
 			Log.TraceExit(string.Format("requestUrl : {0}, folder profile : {1}, time : {2} ms, op-id : {3}.", strServerURL + string.Format(REST_FOLDERS_OP, fld.ID), strBody, (DateTime.Now - dtBeginTimer).TotalMilliseconds, m_strOpId));
-			return 0;
+			return (newfldid != null) ? 0 : -1;
 		}
 
 		/// <summary>
