@@ -161,24 +161,24 @@ namespace WeldaVo.Server.Rest.Service
             hwRequest.ContentLength = memstrm.Length;
             hwRequest.AllowWriteStreamBuffering = false;
 
-            // Waits at most 90000 ms (90 s) for the request stream. The TimeoutException is thrown
-            // outside the try and propagates to the caller.
-            Task<Stream> reqStreamTask = hwRequest.GetRequestStreamAsync();
-            if (!reqStreamTask.Wait(90000))
-            {
-                throw new TimeoutException("Getting request stream times out!");
-            }
-
-            using (Stream requestStream = reqStreamTask.Result)
-            {
-                memstrm.WriteTo(requestStream);
-            }
-            memstrm.Close();
-
             var resultJson = "";
 
             try
             {
+                // Waits at most 90000 ms (90 s) for the request stream. A failure or the
+                // TimeoutException is handled by the catch below and returns -1.
+                Task<Stream> reqStreamTask = hwRequest.GetRequestStreamAsync();
+                if (!reqStreamTask.Wait(90000))
+                {
+                    throw new TimeoutException("Getting request stream times out!");
+                }
+
+                using (Stream requestStream = reqStreamTask.Result)
+                {
+                    memstrm.WriteTo(requestStream);
+                }
+                memstrm.Close();
+
                 // Waiting on the task wraps faults in an AggregateException. Error responses such
                 // as 4xx or 5xx surface here as a WebException, which the catch unwraps.
                 Task<WebResponse> respTask = hwRequest.GetResponseAsync();
@@ -379,24 +379,24 @@ namespace WeldaVo.Server.Rest.Service
             hwRequest.ContentLength = memstrm.Length;
             hwRequest.AllowWriteStreamBuffering = false;
 
-            // Same 90 s limits and the same behaviour outside the try as in
-            // UpdateDocumentWithProfile.
-            Task<Stream> reqStreamTask = hwRequest.GetRequestStreamAsync();
-            if (!reqStreamTask.Wait(90000))
-            {
-                throw new TimeoutException("Getting request stream times out!");
-            }
-
-            using (Stream requestStream = reqStreamTask.Result)
-            {
-                memstrm.WriteTo(requestStream);
-            }
-            memstrm.Close();
-
             var resultJson = "";
 
             try
             {
+                // Same 90 s limits as in UpdateDocumentWithProfile; a failure is handled by the
+                // catch below and returns -1.
+                Task<Stream> reqStreamTask = hwRequest.GetRequestStreamAsync();
+                if (!reqStreamTask.Wait(90000))
+                {
+                    throw new TimeoutException("Getting request stream times out!");
+                }
+
+                using (Stream requestStream = reqStreamTask.Result)
+                {
+                    memstrm.WriteTo(requestStream);
+                }
+                memstrm.Close();
+
                 Task<WebResponse> respTask = hwRequest.GetResponseAsync();
                 if (!respTask.Wait(90000))
                 {
@@ -628,7 +628,7 @@ namespace WeldaVo.Server.Rest.Service
             }
 
             Log.TraceExit($"requestUrl : {strURL + "filing-folders"}, sendJson : {strContent}, time : {(System.DateTime.Now - now).TotalSeconds}, op-id : {this.m_strOpId}");
-            return 0;
+            return (jret != null && m_iLastHttpReturnCode == (int)HttpStatusCode.OK) ? 0 : -1;
         }
 
         /// <summary>
