@@ -960,14 +960,14 @@ namespace WeldaVo.Server.Rest.Service
                 request.ContentType = CONTENT_TYPE_APPLICATION_JSON;
                 request.ContentLength = byteData.Length;
                 request.Headers.Add("OP-ID: " + m_strOpId);
-                using (Stream postStream = request.GetRequestStream())
-                {
-                    // Send the data.
-                    postStream.Write(byteData, 0, byteData.Length);
-                }
-
                 try
                 {
+                    using (Stream postStream = request.GetRequestStream())
+                    {
+                        // Send the data.
+                        postStream.Write(byteData, 0, byteData.Length);
+                    }
+
                     using (WebResponse webResponse = request.GetResponse())
                     using (Stream responseStream = webResponse.GetResponseStream())
                     {
@@ -1033,6 +1033,8 @@ namespace WeldaVo.Server.Rest.Service
                         // cookie.
                         if (m_strToken != null)
                         {
+                            // The aborted request cannot be sent again, so a new one is built.
+                            request = RecreateRequest(request);
                             // continue loop
                             continue;
                         }
@@ -1045,6 +1047,33 @@ namespace WeldaVo.Server.Rest.Service
 
             Log.TraceExit(string.Format("no result : url : {0}, time : {1} ms.", strtext, (DateTime.Now - start).TotalMilliseconds));
             return null;
+        }
+
+        private static WebRequest RecreateRequest(WebRequest request)
+        {
+            WebRequest newRequest = WebRequest.Create(request.RequestUri);
+            newRequest.Method = request.Method;
+            HttpWebRequest oldHttp = request as HttpWebRequest;
+            HttpWebRequest newHttp = newRequest as HttpWebRequest;
+            if (oldHttp != null && newHttp != null)
+            {
+                newHttp.Timeout = oldHttp.Timeout;
+                newHttp.Credentials = oldHttp.Credentials;
+                newHttp.PreAuthenticate = oldHttp.PreAuthenticate;
+                newHttp.Proxy = oldHttp.Proxy;
+                newHttp.Accept = oldHttp.Accept;
+                newHttp.UserAgent = oldHttp.UserAgent;
+            }
+            foreach (string name in request.Headers.AllKeys)
+            {
+                if (!WebHeaderCollection.IsRestricted(name)
+                    && !string.Equals(name, "OP-ID", StringComparison.OrdinalIgnoreCase)
+                    && !string.Equals(name, "Cookie", StringComparison.OrdinalIgnoreCase))
+                {
+                    newRequest.Headers[name] = request.Headers[name];
+                }
+            }
+            return newRequest;
         }
 
         private void GetTokenFromCookie(WebResponse response)

@@ -195,6 +195,19 @@ namespace WeldaVo.Server.Rest.Service.Tests
         }
 
         [Fact]
+        public void An401OnAPutSignsInAgainAndSendsTheProfileAgain()
+        {
+            var client = _server.Client();
+            IWDocument doc = Upload(client, "DB1!2", "Memo", "m");
+            doc.Description = "Memo, final";
+            _server.Admin("expire-tokens");
+
+            Assert.Equal(0, client.UpdateDocumentProfile(doc, ref _json));
+            client.GetFolderChildren(Folder("DB1!2"), 0, out IWObjects children, ref _json);
+            Assert.Contains("Memo, final", children.Cast<IWObject>().OfType<IWDocument>().Select(d => d.Description));
+        }
+
+        [Fact]
         public void ATokenSentInSetCookieReplacesTheSessionToken()
         {
             var client = _server.Client();
