@@ -301,21 +301,21 @@ namespace WeldaVo.Server.Rest.Service
                 AddCookie(request, new Cookie(REST_X_AUTH_TOKEN, m_strToken?.ToString()));
                 request.ContentType = CONTENT_TYPE_APPLICATION_JSON;
                 request.Headers.Add("OP-ID: " + m_strOpId);
-                if (!string.IsNullOrEmpty(strInputjson))
-                {
-                    byte[] bytes = Encoding.UTF8.GetBytes(strInputjson);
-                    // ContentLength is the UTF-8 byte count, not the character count. For example,
-                    // "é" is one char but two bytes.
-                    request.ContentLength = bytes.Length;
-                    // GetRequestStream is outside the try, so a connection failure while sending
-                    // the body propagates as an exception instead of returning null.
-                    using (Stream stream = request.GetRequestStream())
-                    {
-                        stream.Write(bytes, 0, bytes.Length);
-                    }
-                }
                 try
                 {
+                    if (!string.IsNullOrEmpty(strInputjson))
+                    {
+                        byte[] bytes = Encoding.UTF8.GetBytes(strInputjson);
+                        // ContentLength is the UTF-8 byte count, not the character count. For example,
+                        // "é" is one char but two bytes.
+                        request.ContentLength = bytes.Length;
+                        // GetRequestStream is inside the try, so a connection failure while sending
+                        // the body is handled below and the method returns null.
+                        using (Stream stream = request.GetRequestStream())
+                        {
+                            stream.Write(bytes, 0, bytes.Length);
+                        }
+                    }
                     using (WebResponse response = request.GetResponse())
                     {
                         using (Stream stream = response.GetResponseStream())
@@ -391,17 +391,17 @@ namespace WeldaVo.Server.Rest.Service
                 AddCookie(request, new Cookie(REST_X_AUTH_TOKEN, m_strToken?.ToString()));
                 request.ContentType = CONTENT_TYPE_APPLICATION_JSON;
                 request.Headers.Add("OP-ID: " + m_strOpId);
-                if (!string.IsNullOrEmpty(strInputjson))
-                {
-                    byte[] bytes = Encoding.UTF8.GetBytes(strInputjson);
-                    request.ContentLength = bytes.Length;
-                    using (Stream stream = request.GetRequestStream())
-                    {
-                        stream.Write(bytes, 0, bytes.Length);
-                    }
-                }
                 try
                 {
+                    if (!string.IsNullOrEmpty(strInputjson))
+                    {
+                        byte[] bytes = Encoding.UTF8.GetBytes(strInputjson);
+                        request.ContentLength = bytes.Length;
+                        using (Stream stream = request.GetRequestStream())
+                        {
+                            stream.Write(bytes, 0, bytes.Length);
+                        }
+                    }
                     using (WebResponse response = request.GetResponse())
                     {
                         using (Stream stream = response.GetResponseStream())
@@ -493,9 +493,9 @@ namespace WeldaVo.Server.Rest.Service
                     GetTokenFromCookie(response);
                     if (response.ContentLength > 0)
                     {
-                        // File.OpenWrite does not truncate an existing file, so a shorter download
-                        // leaves stale trailing bytes from the old content.
-                        using (Stream responstream = File.OpenWrite(path))
+                        // File.Create truncates an existing file, so no stale trailing bytes from
+                        // the old content remain.
+                        using (Stream responstream = File.Create(path))
                         {
                             using (Stream file = response.GetResponseStream())
                             {
@@ -508,7 +508,7 @@ namespace WeldaVo.Server.Rest.Service
                         // With no declared length, the stream may still carry chunked data, so it
                         // is copied whenever it exists. The file is created even when the body is
                         // empty.
-                        using (Stream responstream = File.OpenWrite(path))
+                        using (Stream responstream = File.Create(path))
                         {
                             using (Stream file = response.GetResponseStream())
                             {

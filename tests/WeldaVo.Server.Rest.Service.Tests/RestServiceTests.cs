@@ -208,6 +208,18 @@ namespace WeldaVo.Server.Rest.Service.Tests
         }
 
         [Fact]
+        public void ADownloadOverALongerFileLeavesOnlyTheDocument()
+        {
+            var client = _server.Client();
+            IWDocument doc = Upload(client, "DB1!2", "Short", "new");
+            string copy = Path.Combine(_temp, "copy.txt");
+            File.WriteAllText(copy, "an older, longer content");
+
+            Assert.Equal(0, client.GetDocumentFile((IWObject)doc, copy));
+            Assert.Equal("new", File.ReadAllText(copy));
+        }
+
+        [Fact]
         public void ATokenSentInSetCookieReplacesTheSessionToken()
         {
             var client = _server.Client();
