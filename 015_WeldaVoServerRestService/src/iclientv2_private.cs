@@ -862,7 +862,7 @@ namespace WeldaVo.Server.Rest.Service
                             // Matching is exact and case-sensitive on the full path. A local file
                             // whose name differs only in case from the server's name is listed for
                             // deletion.
-                            if (!fetchedFilePaths.Contains(configurationFilePath))
+                            if (!fetchedFilePaths.Contains(configurationFilePath) && !fetchedFilePaths.Contains(Path.GetFileName(configurationFilePath)))
                             {
                                 configurationManifest.AddEntry(WConfigurationManifestEntryTypes.Delete, configurationFilePath);
                             }
