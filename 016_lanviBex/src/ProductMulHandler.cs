@@ -85,6 +85,12 @@ namespace lanviBex
                 CleanUpWorkDirectory();
 
 
+                if (runningApp != null)
+                {
+                    WLogger.Info(runningApp.Name + " is using " + runningApp.RunningLocation + ". ");
+                    return false;
+                }
+
                 WLogger.Info("All previous installed products have been removed successfully. ");
                 return true;
             }
@@ -334,7 +340,7 @@ namespace lanviBex
                 // Bundle entries are never removed in these modes.
                 if (info.IsSxSBundle || info.IsBundle) { continue; }
 
-                if (info.Guid == selAppInfo.Guid) { continue; }
+                if (selAppInfo != null && info.Guid == selAppInfo.Guid) { continue; }
 
                 var result = IsUsed(info);
                 // A build in use is kept; only the first blocking app is reported to the caller.

@@ -72,7 +72,7 @@ namespace lanviBex.Tests
 			var latest = Installed.Product("Keep Test", "3.0", Folder("b3"));
 			RunOffice(Folder("b1"));
 
-			Assert.Equal(0, WProgram.Execute(new[] { "/S", "/K", "Keep Test" }));
+			Assert.Equal(-1, WProgram.Execute(new[] { "/S", "/K", "Keep Test" }));
 
 			Assert.True(Installed.Has(inUse) && Directory.Exists(Folder("b1")));
 			Assert.False(Installed.Has(old) || Directory.Exists(Folder("b2")));
