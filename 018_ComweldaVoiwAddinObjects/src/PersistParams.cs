@@ -112,11 +112,13 @@ namespace Com.weldaVo.iwAddinObjects
                 m_reg = Registry.CurrentUser.OpenSubKey(_exportAsFixedFormatPath, true);
                 if(m_reg != null)
                 {
-                    // The General subkey is only opened and closed here; OpenAfterExport is
-                    // written by Persist but never read back.
+                    // read general settings
                     RegistryKey subKey = m_reg.OpenSubKey(_generalSubkey);
                     if(subKey != null)
                     {
+                        bool openAfterExport;
+                        if (bool.TryParse((string)subKey.GetValue(_valNameOpenAfterExport), out openAfterExport))
+                            this.OpenAfterExport = openAfterExport;
                         subKey.Close();
                     }
                     // read PDF presaves

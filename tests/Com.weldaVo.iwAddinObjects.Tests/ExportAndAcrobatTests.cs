@@ -34,7 +34,7 @@ namespace Com.weldaVo.iwAddinObjects.Tests
                 Assert.True(loaded.UseISO19005_1);
                 Assert.False(loaded.BitmapMissingFonts);
                 Assert.False(loaded.KeepIRM);
-                Assert.True(loaded.OpenAfterExport);
+                Assert.False(loaded.OpenAfterExport);
 
                 using (RegistryKey pdf = Registry.CurrentUser.OpenSubKey(ExportKey + @"\PDF", true))
                 {
