@@ -44,6 +44,7 @@ namespace Com.weldaVo.iwAddinObjects
         private int _nTimeout;
         private bool _bInitializedWDocument;
         private object _compatibleObject;
+        private bool _bSharedOfficeDocument;
 
         /// <summary>
         /// constructor
@@ -74,7 +75,9 @@ namespace Com.weldaVo.iwAddinObjects
             {
                 FullName = source.FullName,
                 WDocument = source?.WDocument?.Clone(),
-                CachedOfficeDocument = (source as IWAddinFileCache)?.CachedOfficeDocument
+                CachedOfficeDocument = (source as IWAddinFileCache)?.CachedOfficeDocument,
+                CreatedFromCache = (source as IWAddinFileCache)?.CachedOfficeDocument != null,
+                _bSharedOfficeDocument = (source as IWAddinFileCache)?.CachedOfficeDocument != null
             };
         }
 
@@ -401,8 +404,10 @@ namespace Com.weldaVo.iwAddinObjects
             {
                 if (disposing)
                 {
-                    // Cleared so disposal also releases a document that came from the cache.
-                    CreatedFromCache = false;
+                    // Cleared so disposal also releases a document that came from the cache,
+                    // unless the document is shared with the file this one was copied from.
+                    if (!_bSharedOfficeDocument)
+                        CreatedFromCache = false;
                     DisposeCachedOfficeDocument();
                 }
                 disposedValue = true;
