@@ -123,15 +123,15 @@ namespace weldaVo.iwAgent
             if (result == null) return string.Empty;
             // Returns an empty string when no update is due. Otherwise the date is formatted in
             // the same layout DisplayUpdateCountDown parses.
-            return result.Value.ToString(DateTimeStrFormat);
+            return result.Value.ToString(DateTimeStrFormat, CultureInfo.InvariantCulture);
         }
 
         public static bool IsUpdateCountdownOverdue(WUpdateChannel wUpdateChannel)
         {
             var result = InternalGetUpdateDueDate(wUpdateChannel, countdownOverdueOnly: true);
-            // Counts the date as overdue one minute early. The comparison uses local time against
-            // a value that InternalGetUpdateDueDate stores from UtcNow.
-            return (result != null && result.Value < DateTime.Now.AddMinutes(1));
+            // Counts the date as overdue one minute early. The comparison uses UTC time, matching
+            // the value that InternalGetUpdateDueDate stores from UtcNow.
+            return (result != null && result.Value < DateTime.UtcNow.AddMinutes(1));
         }
 
         public static void  Reset()
