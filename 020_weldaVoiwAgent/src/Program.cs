@@ -56,8 +56,11 @@ namespace weldaVo.iwAgent
 					return;
 				}
 			}
-			catch
-			{ }
+			catch (Exception ex)
+			{
+				// A failed check is logged and does not stop the start.
+				Log.Warn("startup checks failed, the agent starts anyway", ex);
+			}
 
 			// A zero timeout means a second agent in the same session gives up at once instead of
 			// waiting for the first to exit.
