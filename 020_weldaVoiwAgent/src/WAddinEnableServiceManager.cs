@@ -1117,7 +1117,7 @@ namespace weldaVo.iwAgent
                 RegistryKey currentuserkey = hkcu.OpenSubKey(strDeleteKey, true);
                 if (currentuserkey != null)
                 {
-                    currentuserkey.DeleteValue(regname);
+                    currentuserkey.DeleteValue(regname, false);
                     currentuserkey.Close();
                     return true;
                 }
