@@ -227,9 +227,11 @@ namespace weldaVo.iwAgent
 				{
 					using (WAgentServerAccessLock l = new WAgentServerAccessLock())
 					{
+						bool locked = false;
 						try
 						{
-							if (l.Lock(600000))
+							locked = l.Lock(600000);
+							if (locked)
 							{
 								ProcessDownloadQueue();
 							}
@@ -240,7 +242,10 @@ namespace weldaVo.iwAgent
 						}
 						finally
 						{
-							l.Release();
+							if (locked)
+							{
+								l.Release();
+							}
 						}
 					}
 				}
