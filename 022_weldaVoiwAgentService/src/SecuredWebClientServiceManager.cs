@@ -212,6 +212,21 @@ namespace weldaVo.iwAgentService
             catch (Exception ex)
             {
                 Log.Exception(ex, "");
+
+                WMonoHttpListener listener = result.AsyncState as WMonoHttpListener;
+                if (listener != null && listener.IsListening)
+                {
+                    try
+                    {
+                        listener.BeginGetContext(UnsecuredAsyncListen, listener);
+                        return;
+                    }
+                    catch (Exception rearmEx)
+                    {
+                        Log.Exception(rearmEx, "");
+                    }
+                }
+
                 _unsecuredStoppedHandle.Set();
             }
         }
