@@ -602,7 +602,7 @@ namespace Com.weldaVo.iwCommandUtilities
             permissions.Clear();
 
             IWSecurity security = Server.RestAgency.DocumentAgent.GetDocumentSecurity(_wdoc);
-            if ((security == null) || (!security.ACLs.Any()))
+            if (security == null)
             {
                 Log.Error("failed to get document security, id: " + _wdoc.ID);
                 Log.TraceExit();
@@ -804,11 +804,12 @@ namespace Com.weldaVo.iwCommandUtilities
                 return 0; // nothing committed
             }
 
-            // The list is not cleared after sending, so a later commit sends these entries again.
+            // The list is cleared after sending, so a later commit sends only new entries.
             if (!Server.RestAgency.DocumentAgent.UpdateDocumentHistory(_wdoc, HistoryRequest.ToArray()))
             {
                 Log.Error(string.Format("failed to log activities on document {0}", _wdoc.ID));
             }
+            HistoryRequest.Clear();
 
             return (Server.RestAgency.DocumentAgent as IWRestAgentStatus).LastReturnCode;
         }

@@ -83,5 +83,14 @@ namespace Com.weldaVo.iwCommandUtilities.Tests
             Assert.Equal(VelveMexAccessRight.CO_READ_WRITE, permissions["bob@example.test"]);
             Assert.Equal(VelveMexAccessRight.CO_READ_WRITE, permissions["alice@example.test"]);
         }
+
+        [Fact]
+        public void APublicDocumentWithoutTrusteesGivesPublicAccessAndTheAuthor()
+        {
+            var permissions = new Permissions();
+            Document("DB1!1.1").ConvertSecurityToPermissions(permissions);
+            Assert.True(permissions.Public);
+            Assert.Equal(VelveMexAccessRight.CO_READ_WRITE, Assert.Single(permissions).Value);
+        }
     }
 }
