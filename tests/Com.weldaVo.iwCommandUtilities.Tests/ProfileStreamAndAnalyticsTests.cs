@@ -32,6 +32,24 @@ namespace Com.weldaVo.iwCommandUtilities.Tests
         }
 
         [Fact]
+        public void AStreamOfAnotherNameKeepsTheFirst()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "ini-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                WDesktopInweldaVor.WriteAlternateStream(folder, "weldaVo", "first");
+                WDesktopInweldaVor.WriteAlternateStream(folder, "other", "second");
+                Assert.Equal("first", WDesktopInweldaVor.ReadAlternateStream(folder, "weldaVo")?.ToString());
+            }
+            finally
+            {
+                File.SetAttributes(Path.Combine(folder, "desktop.ini"), FileAttributes.Normal);
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void OnlyMappedCommandsAreLoggedWithTheirSource()
         {
             string log = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),

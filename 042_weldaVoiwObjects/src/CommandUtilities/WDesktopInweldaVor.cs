@@ -38,14 +38,17 @@ namespace Com.weldaVo.iwCommandUtilities
                 File.SetAttributes(sFilePath, FileAttributes.Normal);
             }
 
-            // FileMode.Create truncates any existing file, so every write replaces the whole
-            // desktop.ini, including any other sections it held.
-            using (BinaryWriter bWriter = new BinaryWriter(File.Open(sFilePath, FileMode.Create)))
+            // The file is created only when absent, so an existing desktop.ini keeps
+            // any other sections it held.
+            if (FileUtil.FileExists(sFilePath) != 1)
             {
-                // Writing the UTF-16 little-endian byte order mark to an empty file makes the
-                // profile API below store the section in Unicode instead of ANSI.
-                bWriter.Write((byte)0xFF);
-                bWriter.Write((byte)0xFE);
+                using (BinaryWriter bWriter = new BinaryWriter(File.Open(sFilePath, FileMode.Create)))
+                {
+                    // Writing the UTF-16 little-endian byte order mark to an empty file makes the
+                    // profile API below store the section in Unicode instead of ANSI.
+                    bWriter.Write((byte)0xFF);
+                    bWriter.Write((byte)0xFE);
+                }
             }
 
             VelveMexNativeMethods.WritePrivateProfileString(altStreamName, KEY_PROFILE, prfText, sFilePath);
