@@ -279,7 +279,7 @@ namespace Com.weldaVo.iwCommandUtilities
                 if (isOpen) nwDoc?.Close();
             }
 
-            return strOutput;
+            return string.Empty;
         }
 
         private bool ModifyOpenXMLFile()
@@ -309,6 +309,7 @@ namespace Com.weldaVo.iwCommandUtilities
                 }
 
                 ((IWSLinkStream)nwDoc).Stream = _wDoc.AdditionalProperties?.ItemByName("weldaVoLink")?.Value;
+                retVal = true;
             }
             catch (Exception ex)
             {
