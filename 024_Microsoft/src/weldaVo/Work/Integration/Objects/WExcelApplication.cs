@@ -1030,6 +1030,7 @@ namespace weldaVo.Work.Integration.Objects
 
                     // Do not use pvWindows.Open overloaded method with update links false -OLE will assume we have cancelled and hence urls will not update even we set it to update
                     pvWindows?.Open(fileName, Type.Missing, true, loadOption);
+                    opened = pvWindows != null;
                 }
                 else
                 {                    
@@ -1064,8 +1065,8 @@ namespace weldaVo.Work.Integration.Objects
                 }
 
                 // opened is set to true before the Cancel check, so Cancel is the only thing that
-                // turns a completed Workbooks.Open into false. The protected-view branch never
-                // sets opened, so it returns false unless an exception is handled first.
+                // turns a completed Workbooks.Open into false. The protected-view branch sets
+                // opened once the open call completes without an exception.
                 if (Cancel)
                 {
                     opened = false;
