@@ -89,7 +89,7 @@ namespace weldaVo.Work.Integration.Objects
             finally
             {
                 ComUtil.ComRelease(presentation);
-                ComUtil.ComRelease(presentation);
+                presentation = null;
             }
 
             Log.TraceExit($"{opened}");
