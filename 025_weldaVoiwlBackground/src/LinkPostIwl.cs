@@ -82,11 +82,6 @@ namespace weldaVo.iwlBackground
             Verb = iwlContract.Verb.Contains(".") ? iwlContract.Verb : "weldaVo.iwCommands." + iwlContract.Verb;
         }
 
-        if ((null != iwlContract.Verb) && (iwlContract.Verb.Equals("weldaVo.iwCommands.WShellFileOpenCmd", StringComparison.OrdinalIgnoreCase)))
-        {
-            iwlContract.CustomProperties.Add("weldaVo.ShellFileOpenCommandOrigin", "weldaVo.CalledFromZipHttpServer");
-        }
-
         // validate input
         if(string.IsNullOrEmpty(Server))
         {
@@ -122,6 +117,11 @@ namespace weldaVo.iwlBackground
         if (string.IsNullOrEmpty(ManagedCommand))
         {
             ManagedCommand = ProtectedByDefault ? "weldaVo.iwCommands.WProtectedFileOpenCmd" : "weldaVo.iwCommands.WShellFileOpenCmd";
+        }
+
+        if ((null != ManagedCommand) && (ManagedCommand.Equals("weldaVo.iwCommands.WShellFileOpenCmd", StringComparison.OrdinalIgnoreCase)))
+        {
+            iwlContract.CustomProperties.Add("weldaVo.ShellFileOpenCommandOrigin", "weldaVo.CalledFromZipHttpServer");
         }
 
         AddCustomProperties(iwlContract.CustomProperties);
