@@ -168,7 +168,7 @@ namespace weldaVo.Work.Link
         {
             foreach (var supportedCommand in this.ProhibitedCommands)
             {
-                if (supportedCommand.EndsWith(managedCommand))
+                if (managedCommand != null && supportedCommand.EndsWith(managedCommand))
                 {
                     return true;
                 }
@@ -186,7 +186,7 @@ namespace weldaVo.Work.Link
         {
             foreach (var mcommand in this.LegacyCommandMap.Keys)
             {
-                if (mcommand.EndsWith(managedCommand))
+                if (managedCommand != null && mcommand.EndsWith(managedCommand))
                 {
                     var classicCommand = LegacyCommandMap[mcommand];
                     Log.Debug($"mapped to legacy command {classicCommand}");
