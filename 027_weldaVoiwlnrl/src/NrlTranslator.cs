@@ -372,7 +372,8 @@ namespace weldaVo.iwlnrl
                             SourceDatabase = database,
                             SourceNumber = num,
                             TargetDatabase = conversion.Target.DatabaseName,
-                            TargetNumber = num
+                            TargetNumber = num,
+                            TargetServer = conversion.Target.ServerName
                         };
                         Log.Debug($"resolved folder {num}, source: {database}, target: {result.TargetDatabase}");
                         break;
