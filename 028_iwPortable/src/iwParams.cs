@@ -66,7 +66,7 @@ namespace iwPortable
             _hasNameFilter = string.Empty != nameFilter.Trim();
             _hasTypeFilter = string.Empty != typeFilter.Trim();
             _types = trimTypeFilters(typeFilter.Split(new Char[] { ',' }));
-            _nameFilter = nameFilter;
+            _nameFilter = nameFilter.ToLower();
             SetFileExtFilter();
             SetFilterUID(typeFilter);
         }
