@@ -46,6 +46,7 @@ namespace iwPortable
         private iwThreadSafeResultCache _matterDocumentCache = new iwThreadSafeResultCache();
         private iwThreadSafeList<iwPortableWorkspace> _recentMatters = new iwThreadSafeList<iwPortableWorkspace>();
         private iwThreadSafeResultCache _recentDocumentFilterCache = new iwThreadSafeResultCache();
+        private volatile bool _recentDocumentsLoaded = false;
 
         private iwThreadSafeList<iwPortableDocument> _olderDocuments = new iwThreadSafeList<iwPortableDocument>();
         private iwThreadSafeResultCache _searchDocumentCache = new iwThreadSafeResultCache();
@@ -125,6 +126,7 @@ namespace iwPortable
             Log.TraceEnter();
             // Recent documents load first so their paths can be excluded from the full load.
             List<string> files_to_skip = loader.scanForRecentDocuments(_rootPath, ref _recentDocuments);
+            _recentDocumentsLoaded = true;
             loader2.loadAllDocumentsForSearch(_rootPath, files_to_skip, ref _matterDocumentCache, ref _searchDocumentCache, ref _olderDocuments);
             Log.Debug("iwPortable Document load background thread exiting");
             Log.TraceExit();
@@ -138,7 +140,7 @@ namespace iwPortable
             // the loader invalidates this cache as the older list grows.
             if (!_searchDocumentCache.TryGetItem(filters.FilterUID, out wList))
             {
-                wList = getRecentDocumentsAsArray(filters);
+                wList = new List<iwPortableDocument>(getRecentDocumentsAsArray(filters));
                 var wSearchArray = _olderDocuments.GetCopy();
                 wSearchArray = wSearchArray.Where(p => filters.passesFilter(p)).ToList();
                 wList.AddRange(wSearchArray);
@@ -154,9 +156,13 @@ namespace iwPortable
             List<iwPortableDocument> wList = null;
             if (!_recentDocumentFilterCache.TryGetItem(filters.FilterUID, out wList))
             {
+                bool recentLoaded = _recentDocumentsLoaded;
                 wList = _recentDocuments.GetCopy().Where(d => filters.passesFilter(d))
                                   .ToList();
-                _recentDocumentFilterCache.Add(filters.FilterUID, wList);
+                if (recentLoaded)
+                {
+                    _recentDocumentFilterCache.Add(filters.FilterUID, wList);
+                }
             }
             Log.TraceExit();
             return wList;

@@ -4,6 +4,8 @@ using System.Collections.Specialized;
 using System.IO;
 using iwPortable;
 using weldaVo.iwObjects;
+using weldaVo.Utilities;
+using Com.weldaVo.iwCommandUtilities;
 using Xunit;
 
 namespace iwPortable.Tests
@@ -95,6 +97,23 @@ namespace iwPortable.Tests
             cache.Add("t:WORD", results);
             cache.InvalidateConditionally(11, true);
             Assert.False(cache.TryGetItem("t:WORD", out found));
+        }
+
+        [Fact]
+        public void ASearchLeavesTheRecentDocumentsAsTheyWere()
+        {
+            string name = "Ledger " + Guid.NewGuid().ToString("N");
+            string path = Path.Combine(Directory.CreateDirectory(Path.Combine(SysWorkFolder.DocumentRoot, name)).FullName, "ledger.docx");
+            File.WriteAllText(path, "older");
+            new WDocument { ID = "DB1!7.1", Description = name, DocExtension = "docx" }.WriteDocumentProfile(path);
+            using (var cache = new iwPortableCache())
+            {
+                cache.populateDocumentsAsyc();
+                var filters = new iwDocFilters(Query("name", name));
+                Assert.Empty(cache.getRecentDocumentsAsArray(filters));
+                Assert.Single(cache.searchDocuments(filters));
+                Assert.Empty(cache.getRecentDocumentsAsArray(filters));
+            }
         }
 
         [Fact]
