@@ -62,6 +62,7 @@ namespace weldaVo.Work.FileUpload
             }
             catch (WebException e) when (e.Status == WebExceptionStatus.RequestCanceled && cancelTokenSrc.Token.IsCancellationRequested)
             {
+                task = null;
                 status = TaskStatus.Canceled;
             }
             finally
@@ -96,6 +97,7 @@ namespace weldaVo.Work.FileUpload
             }
             catch (WebException e) when (e.Status == WebExceptionStatus.RequestCanceled && cancelTokenSrc.Token.IsCancellationRequested)
             {
+                task = null;
                 status = TaskStatus.Canceled;
             }
             finally
