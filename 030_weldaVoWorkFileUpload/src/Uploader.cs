@@ -273,12 +273,16 @@ namespace weldaVo.Work.FileUpload
                 tasks.Remove(id);
                 UI_RemoveAttachment(id);
                 OnTasksUpdated(this, new Share.Rest.FileUploadEventArgs(id, 0));
-                // An upload still in flight has no server id yet, so after one second its result
-                // is checked again and deleted if present.
+                // An upload still in flight has no server id yet, so it is cancelled and, once it
+                // has ended, its result is checked again and deleted if present.
                 if(attachment == null && (task.Status == TaskStatus.Running || task.Status == TaskStatus.WaitingForActivation || task.Status == TaskStatus.WaitingToRun|| task.Status == TaskStatus.WaitingForChildrenToComplete))
                 {
-                    //attachment has not id yet(uploading), let it finish and then delete it
-                    await Task.Delay(1000);
+                    //attachment has not id yet(uploading), stop it, let it end and then delete it
+                    task.Cancel();
+                    do
+                    {
+                        await Task.Delay(1000);
+                    } while (task.Status == TaskStatus.Running || task.Status == TaskStatus.WaitingForActivation || task.Status == TaskStatus.WaitingToRun || task.Status == TaskStatus.WaitingForChildrenToComplete);
                     attachment = task.Result;
                     if (attachment != null)
                     {
