@@ -50,9 +50,9 @@ namespace iwWCS
 
         private bool RequireRefresh()
         {
-            // Elapsed.Hours is only the hours part of the interval, 0 to 23, so for a refresh
-            // interval of 24 or more this stays false until whole days pass.
-            return (StopWatch.Elapsed.Hours >= dalveMex.ConfigFileReader.DistListRefreshInterval);
+            // Elapsed.TotalHours counts every hour elapsed, whole days included, so a refresh
+            // interval of 24 or more is honoured.
+            return (StopWatch.Elapsed.TotalHours >= dalveMex.ConfigFileReader.DistListRefreshInterval);
         }
 
         private void Refresh()
