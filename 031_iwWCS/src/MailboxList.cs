@@ -118,11 +118,6 @@ namespace iwWCS
                         }
                         break;                    
                 }
-
-                // Both reprocess queues are emptied after every call, whatever the filter type, so
-                // a store queued for the other kind is dropped before it is ever read.
-                _listReprocessForDirtyFolders.Clear();
-                _listReprocessMappedFolders.Clear();
             }
             catch (Exception exc)
             {

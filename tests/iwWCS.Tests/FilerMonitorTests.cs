@@ -82,6 +82,24 @@ namespace iwWCS.Tests
         }
 
         [Fact]
+        public void AStoreQueuedForReprocessingOutlivesADirtyFolderRun()
+        {
+            _stand.ClearMailboxLock();
+            _stand.ForgetLastRun("MappedFolders");
+
+            Assert.True(_stand.Run(monitor =>
+            {
+                _stand.WaitForRun("MappedFolders");
+                _stand.MapFolder(_stand.MailFolder("Requeued", "Requeued one"));
+                Scheduler.Instance.AddItemToFilerQueue(FILER_TYPE.MAPPED_FOLDER);
+                Wait.Until(() => MappedFolder.Instance.IsAnyStoreNeedsToReProcess(false), 20000);
+                _stand.ClearMailboxLock();
+                Scheduler.Instance.AddItemToFilerQueue(FILER_TYPE.DIRTY_FOLDER);
+                Scheduler.Instance.AddItemToFilerQueue(FILER_TYPE.REPROCESS_MAPPEDFOLDER);
+            }, () => Filed("Requeued one")));
+        }
+
+        [Fact]
         public void TheInboxFilerFilesAMessageSentToAFolderAddress()
         {
             // Copied to folder 2 of DB1 at the server's email domain.
