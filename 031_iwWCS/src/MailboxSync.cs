@@ -348,8 +348,10 @@ namespace iwWCS
                                         if (bmatch != null && bmatch.Length > 0)
                                         {
                                             Log.Debug("found the matched candidate for message: " + message.MessageId);
-                                            ProcessCandidate(server, database, bmatch, message);
-                                            Array.ForEach(bmatch, x => processedCandidates.Add(x));
+                                            if (ProcessCandidate(server, database, bmatch, message))
+                                            {
+                                                Array.ForEach(bmatch, x => processedCandidates.Add(x));
+                                            }
                                         }
                                         else
                                         {
@@ -577,9 +579,9 @@ namespace iwWCS
 
                                     // Catch-up results are only queued in the backlog. They are
                                     // matched against the mailbox when ProcessBacklog runs.
-                                    backlog.Add(server.Display_name, candidates);
+                                    bool added = backlog != null && backlog.Add(server.Display_name, candidates);
 
-                                    if (overflow)
+                                    if (added && overflow)
                                     {
                                         // Updated range with new after
                                         IWEmailProfile last = candidates.OrderByDescending(x => x.CreateDate).Last();
@@ -588,7 +590,7 @@ namespace iwWCS
                                         // the range.
                                         catchup.Update(id, after, last.CreateDate.Value);
                                     }
-                                    else
+                                    else if (added)
                                     {
                                         // No more candidates
                                         // Remove this entry from query

@@ -133,6 +133,24 @@ namespace iwWCS.Tests
             Assert.Equal(WcsStandIn.SubjectSyncedDocument, _stand.DocumentId("Synced by subject"));
         }
 
+        [Fact]
+        public void MailboxSyncKeepsACandidateWhosePathLookupFailedForTheNextRun()
+        {
+            _stand.MailFolder("Inbox", "Path later");
+            _stand.ForgetMailboxSync();
+            _stand.Proxy.RefusePaths = true;
+            try
+            {
+                _stand.Run(monitor => Scheduler.Instance.AddItemToFilerQueue(FILER_TYPE.MAILBOX_SYNC), () => _stand.MailboxSynced());
+            }
+            finally
+            {
+                _stand.Proxy.RefusePaths = false;
+            }
+
+            Assert.True(_stand.Run(monitor => Scheduler.Instance.AddItemToFilerQueue(FILER_TYPE.MAILBOX_SYNC), () => Filed("Path later")));
+        }
+
         /// <summary>
         /// The mail client's add-in queuing the message for filing to DB1!2: a request and its tasks
         /// in the suggestion database, and the message marked queued; when filed, its tasks are done

@@ -44,6 +44,9 @@ namespace iwWCS.Tests
 
         public int RefusedUploads;
 
+        /// <summary>While set, document path lookups (GET …/path) fail with 503.</summary>
+        public volatile bool RefusePaths;
+
         private void Forward(HttpListenerContext context)
         {
             try
@@ -53,6 +56,12 @@ namespace iwWCS.Tests
                 {
                     Interlocked.Increment(ref RefusedUploads);
                     context.Response.StatusCode = 429;
+                    context.Response.Close();
+                    return;
+                }
+                if (RefusePaths && incoming.HttpMethod == "GET" && incoming.Url.AbsolutePath.EndsWith("/path"))
+                {
+                    context.Response.StatusCode = 503;
                     context.Response.Close();
                     return;
                 }

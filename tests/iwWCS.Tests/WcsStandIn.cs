@@ -77,6 +77,13 @@ namespace iwWCS.Tests
                 ["id"] = SubjectSyncedDocument, ["parent_id"] = "DB1!2", ["name"] = "Synced by subject", ["wstype"] = "email", ["extension"] = "msg", ["class"] = "E-MAIL",
                 ["author"] = "BOB", ["operator"] = "BOB", ["from"] = "bob@example.test", ["to"] = "alice@example.test", ["sent_date"] = SubjectSyncedSent, ["content"] = "Synced by subject."
             });
+            // Filed by someone else, to ALICE, like the first: for a sync whose path lookups fail.
+            ((JArray)seed["documents"]).Add(new JObject
+            {
+                ["id"] = "DB1!42.1", ["parent_id"] = "DB1!2", ["name"] = "Path later", ["wstype"] = "email", ["extension"] = "msg", ["class"] = "E-MAIL",
+                ["author"] = "CAROL", ["operator"] = "CAROL", ["msg_id"] = "<pathlater@example.test>", ["from"] = "carol@example.test",
+                ["to"] = "alice@example.test", ["sent_date"] = DateTime.UtcNow.AddHours(-1), ["content"] = "Path later."
+            });
             return seed;
         }
 
@@ -207,6 +214,9 @@ namespace iwWCS.Tests
                 key?.DeleteValue("MailboxLastSync", false);
             }
         }
+
+        /// <summary>Whether a mailbox sync has recorded its time.</summary>
+        public bool MailboxSynced() => Registry.CurrentUser.OpenSubKey(WcsKey + "\\Config\\" + ServerName)?.GetValue("MailboxLastSync") != null;
 
         /// <summary>Waits (at most seconds) until the job has a new completion time.</summary>
         public bool WaitForRun(string job, int seconds = 30)
