@@ -136,7 +136,7 @@ namespace iwWCS
                                             }
                                             if (IWEnumConnectionMode.eOnline == oWServer.IsConnected)
                                             {
-                                                if (string.IsNullOrEmpty(m_sWorkSiteUserId))
+                                                if (string.IsNullOrEmpty(entry.Value))
                                                 {
                                                     m_sWorkSiteUserId = oWServer.LoginUserID;
                                                 }
@@ -272,10 +272,11 @@ namespace iwWCS
             {
                 if (dirtyFolders != null && dirtyFolders.Count > 0)
                 {
-                    // When there are dirty folders, the result starts as false and then carries
-                    // the result of the last folder processed. Earlier folder results are
-                    // overwritten, not combined.
+                    // When there are dirty folders, the result starts as false and becomes true
+                    // only when at least one folder was processed and every processed folder
+                    // succeeded.
                     bSuccess = false;
+                    bool bAnyFolderFailed = false;
 
                     DirtyFolder[] dirtyFolderArray = new DirtyFolder[dirtyFolders.Count];
                     dirtyFolders.CopyTo(dirtyFolderArray);
@@ -296,9 +297,15 @@ namespace iwWCS
                                 List<IWFilingFolder> listTmp = new List<IWFilingFolder>();
                                 listTmp.Add(oFilingFolder);
                                 bSuccess = ProcessMappedFolders(server, listTmp.ToArray(), true, out bAbortProcessing);
+                                bAnyFolderFailed |= !bSuccess;
                                 TryToReleaseMailbox();
+                                if (bAbortProcessing)
+                                {
+                                    break;
+                                }
                             }
                         }
+                        bSuccess &= !bAnyFolderFailed;
                     }
                 }
             }
