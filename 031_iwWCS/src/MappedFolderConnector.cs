@@ -94,6 +94,7 @@ namespace iwWCS
                 // A null result is cached too, so a user with no folders is not queried again by
                 // this instance.
                 _mapMappedFoldersForUser[sKey] = mappedFolders;
+                mappedFolders = CopyMappedFolders(mappedFolders);
             }
             catch (Exception e)
             {
@@ -246,6 +247,7 @@ namespace iwWCS
                     {
                         if (Scheduler.Instance.IsOutlookShutdownEventRaised())
                             break;
+                        wsUser = storeUser.Value;
 
                         // With other-mailbox processing off, only the server's own login user is
                         // read. An empty store user never equals a login ID here, so it is skipped
@@ -260,8 +262,8 @@ namespace iwWCS
                             continue;
 
                         // Falls back to the login ID only when other-mailbox processing is on. The
-                        // fallback sticks for later servers of the same store, because wsUser is
-                        // reassigned.
+                        // store user is reset for each server, so each server falls back to its
+                        // own login ID.
                         if (string.IsNullOrEmpty(wsUser))
                         {
                             wsUser = server.LoginUserID;
@@ -335,7 +337,7 @@ namespace iwWCS
                         Log.Info("Got mapped folders for - " + sUser);
                         if (mappedFolders == null)
                         {
-                            mappedFolders = iwObject;
+                            mappedFolders = CopyMappedFolders(iwObject);
                         }
                         else
                         {
