@@ -109,8 +109,13 @@ namespace iwWCS
 
             try
             {
-                // The lock is rewritten with a fresh start time first; the acquire pass then only
-                // confirms that this instance still owns it. The first result is overwritten.
+                // The lock is rewritten with a fresh start time only while this instance still owns
+                // it; the acquire pass then confirms ownership. The first result is overwritten.
+                CMailboxPropertyInfo oPropInfo = new CMailboxPropertyInfo(_sLoggedInUser, _sStartTime, _sUniqueID);
+                oPropInfo.Parse(GetMutexPropertyInfo());
+                if (!(oPropInfo.CurrentID == oPropInfo.ID && oPropInfo.CurrentUser.ToLower() == oPropInfo.UserEmail.ToLower()
+                      && oPropInfo.CurrentTime.ToLower() == oPropInfo.RecordedTime.ToLower()))
+                    return bRtn;
                 _sFolderInUseValue = CreatePropertyValue(_sMailbox);
                 bRtn = CreateMutexProperty(_oHiddenFolder, _sFolderInUseValue);
                 bRtn = TryToAcquireMailbox(_oHiddenFolder, bAddMoreTime: true);
@@ -151,12 +156,12 @@ namespace iwWCS
         protected void Initialize(string sStoreID, bool bProcessDirtyFolders, bool bPrimaryMailBox, 
             int nIndex = 1) 
         {
+            _bPrimaryMailBox      = bPrimaryMailBox;
             // get default store
             IMAPIExFolder mxDefaultFolder = GetDefaultFolder(sStoreID);
             if (mxDefaultFolder != null)
                 _oHiddenFolder = mxDefaultFolder;
 
-            _bPrimaryMailBox      = bPrimaryMailBox;
             _bProcessDirtyFolders = bProcessDirtyFolders;
 
             // switch to store based
