@@ -151,8 +151,8 @@ namespace iwWCS
                 if (associatedMessage != null)
                 {
                     filingLocations = associatedMessage.FilingLocations;
-                    // This is a case-sensitive substring test on the whole stored string.
-                    if (!filingLocations.Contains(sUser))
+                    // This is a case-sensitive test against each comma-separated stored entry.
+                    if (Array.IndexOf(filingLocations.Split(','), sUser) < 0)
                     {
                         // A stored value of length 0 or 1 is replaced rather than appended to.
                         if (filingLocations.Length > 1)
