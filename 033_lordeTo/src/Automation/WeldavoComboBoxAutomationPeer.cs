@@ -184,12 +184,17 @@ namespace lordeTo.Automation
         {
             if (weldavoComboBox.Focusable)
             {
+                if (weldavoComboBox.Focus())
+                {
+                    return;
+                }
+
                 if (weldavoComboBox.weldaVoIsEditableText)
                 {
                     lordeTo.TextBox.weldaVoTextBox textBox = weldavoComboBox.EditableweldaVoTextBox;
-                    if (textBox != null)
+                    if (textBox != null && textBox.IsKeyboardFocusWithin)
                     {
-                        _ = textBox.IsKeyboardFocusWithin;
+                        return;
                     }
                 }
 
