@@ -746,6 +746,7 @@ namespace lordeTo.Buttons
         public weldaVoDropDownButton()
         {
             Unloaded += OnUnloaded;
+            Loaded += OnLoaded;
         }
         #endregion
 
@@ -1405,7 +1406,7 @@ namespace lordeTo.Buttons
             // The container can be null when the highlighted item has not been generated yet; the
             // Return key is then ignored.
             weldaVoComboBoxItem itemHit = GetItemContainer(_highlightedRecordIndex);
-            object obj = ItemContainerGenerator.ItemFromContainer(itemHit);
+            object obj = itemHit == null ? null : ItemContainerGenerator.ItemFromContainer(itemHit);
 
             if (itemHit == null || obj == null || IsUpdatingSelectedItems)
             {
@@ -1530,7 +1531,7 @@ namespace lordeTo.Buttons
         #endregion
         /// <summary>
         /// This undoes the subscriptions from OnApplyTemplate. It also removes itself from
-        /// Unloaded, and only the constructor adds it.
+        /// Unloaded, and the constructor and OnLoaded add it.
         /// </summary>
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
@@ -1558,6 +1559,46 @@ namespace lordeTo.Buttons
             }
 
             Unloaded -= OnUnloaded;
+        }
+
+        /// <summary>
+        /// Attaches the handlers again when the control is loaded after being unloaded. Any
+        /// existing subscriptions are removed first so each handler is attached once. Before the
+        /// template is applied (a control loaded while collapsed), OnApplyTemplate attaches them.
+        /// </summary>
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            if (VisualTreeHelper.GetChildrenCount(this) == 0)
+            {
+                return;
+            }
+
+            OnUnloaded(this, e);
+
+            MouseWheel += OnweldaVoDropDownButton_MouseWheel;
+            PreviewMouseDown += OnweldaVoDropDownButton_PreviewMouseDown;
+            GotFocus += OnweldaVoDropDownButton_GotFocus;
+            LostMouseCapture += OnweldaVoDropDownButton_LostMouseCapture;
+            MouseDown += OnweldaVoDropDownButton_MouseDown;
+            IsKeyboardFocusedChanged += OnweldaVoDropDownButton_IsKeyboardFocusedChanged;
+
+            if (_weldaVoDropDownMainButton != null)
+            {
+                _weldaVoDropDownMainButton.Click += OnweldaVoDropDownButtonClicked;
+            }
+
+            if (_weldaVoPopup != null)
+            {
+                _weldaVoPopup.Opened += OnweldaVoPopup_Opened;
+                _weldaVoPopup.Closed += OnweldaVoPopup_Closed;
+            }
+
+            if (_selectAllToggleButton != null)
+            {
+                _selectAllToggleButton.Click += OnweldaVoSelectAllToggleButton_Click;
+            }
+
+            Unloaded += OnUnloaded;
         }
 
         /// <summary>
