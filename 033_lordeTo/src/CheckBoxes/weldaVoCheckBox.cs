@@ -27,6 +27,15 @@ namespace lordeTo.CheckBoxes
         /// </summary>
         private Brush _originalBorderBrush;
         private Brush _originalBackgroundBrush;
+        private Border _weldaVoCheckBoxBorder;
+
+        private void UpdateErrorToolTip()
+        {
+            if (_weldaVoCheckBoxBorder != null)
+            {
+                _weldaVoCheckBoxBorder.ToolTip = weldaVoCheckBoxHasError ? weldaVoCheckBoxErrorText : null;
+            }
+        }
 
         public static readonly DependencyProperty weldaVoCheckBoxBorderRadiusProperty =
             DependencyProperty.Register(
@@ -241,9 +250,9 @@ namespace lordeTo.CheckBoxes
                 // are null and nothing happens, and OnApplyTemplate sets the initial visibility
                 // instead.
                 case nameof(weldaVoLabelRightAlign):
-                    // An empty label text hides both labels whatever the alignment. Only a change
-                    // of the alignment runs this; a later change of the label text does not
-                    // re-evaluate visibility until the template is applied again.
+                case nameof(weldaVoCheckBoxLabelText):
+                    // An empty label text hides both labels whatever the alignment. A change of
+                    // either the alignment or the label text runs this.
                     if (_weldaVoLeftLabel != null && _weldaVoRightLabel != null &&
                         string.IsNullOrEmpty(weldaVoCheckBoxLabelText))
                     {
@@ -251,12 +260,12 @@ namespace lordeTo.CheckBoxes
                         _weldaVoRightLabel.Visibility = Visibility.Collapsed;
 
                     }
-                    else if (_weldaVoLeftLabel != null && _weldaVoRightLabel != null && e.NewValue != null && !((bool)e.NewValue))
+                    else if (_weldaVoLeftLabel != null && _weldaVoRightLabel != null && !weldaVoLabelRightAlign)
                     {
                         _weldaVoLeftLabel.Visibility = Visibility.Visible;
                         _weldaVoRightLabel.Visibility = Visibility.Collapsed;
                     }
-                    else if (_weldaVoLeftLabel != null && _weldaVoRightLabel != null && e.NewValue != null && (bool)e.NewValue)
+                    else if (_weldaVoLeftLabel != null && _weldaVoRightLabel != null && weldaVoLabelRightAlign)
                     {
                         _weldaVoLeftLabel.Visibility = Visibility.Collapsed;
                         _weldaVoRightLabel.Visibility = Visibility.Visible;
@@ -300,6 +309,11 @@ namespace lordeTo.CheckBoxes
                         BorderBrush = _originalBorderBrush;
                         Background = _originalBackgroundBrush;
                     }
+                    UpdateErrorToolTip();
+                    break;
+
+                case nameof(weldaVoCheckBoxErrorText):
+                    UpdateErrorToolTip();
                     break;
             }
         }
@@ -332,10 +346,10 @@ namespace lordeTo.CheckBoxes
             }
 
             // Show tooltip if error is set
-            if (Template.FindName("weldaVoCheckBoxBorder", this) is Border borderElement)
+            _weldaVoCheckBoxBorder = Template.FindName("weldaVoCheckBoxBorder", this) as Border;
+            if (_weldaVoCheckBoxBorder is Border borderElement)
             {
-                // The tooltip is set only here, so toggling HasError after the template is applied
-                // does not add or remove it, and a later change of ErrorText is not picked up.
+                // Later changes of HasError or ErrorText update the tooltip in OnPropertyChanged.
                 borderElement.ToolTip = weldaVoCheckBoxHasError ? weldaVoCheckBoxErrorText : null;
             }
         }
