@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Automation.Peers;
+using System.Windows.Automation.Provider;
 using System.Windows.Controls;
 using System.Windows.Media;
 
@@ -35,14 +36,14 @@ namespace lordeTo
 
         protected override List<AutomationPeer> GetChildrenCore()
         {
-            List<AutomationPeer> automationPeerList = base.GetChildrenCore();
+            List<AutomationPeer> automationPeerList = base.GetChildrenCore() ?? new List<AutomationPeer>();
 
             // Add weldaVo No Content Tab Control Automation Peers
             if (Owner is weldaVoNoContentTab)
             {
-                // Assumes the first base child exists and is the list box peer; an empty child
-                // list would throw here before the try block.
-                if (automationPeerList[0] is ListBoxAutomationPeer listBoxAutomationPeer)
+                // Expects the first base child to be the list box peer; an empty child
+                // list adds nothing.
+                if (automationPeerList.Count > 0 && automationPeerList[0] is ListBoxAutomationPeer listBoxAutomationPeer)
                 {
                     try
                     {
@@ -111,11 +112,11 @@ namespace lordeTo
         }
 
         /// <summary>
-        /// Claims the Value pattern by returning this peer.
+        /// Claims the Value pattern by returning this peer when it provides values.
         /// </summary>
         public override object GetPattern(PatternInterface patternInterface)
         {
-            if (patternInterface == PatternInterface.Value)
+            if (patternInterface == PatternInterface.Value && this is IValueProvider)
             {
                 return this;
             }
