@@ -162,6 +162,13 @@ namespace lordeTo.ScrollBars
             return null;
         }
 
+        // Converts a thumb drag into the scroll bar's value units, which match the viewer's offset units.
+        private static double GetValueChange(object sender, DragDeltaEventArgs e)
+        {
+            Track track = (Track)VisualTreeHelper.GetParent((Thumb)sender);
+            return track.ValueFromDistance(e.HorizontalChange, e.VerticalChange);
+        }
+
         // Respond to some extra expected functionality
 
         private void LineUpButton_Click(object sender, RoutedEventArgs e)
@@ -177,7 +184,7 @@ namespace lordeTo.ScrollBars
                 return;
             }
 
-            // With CanContentScroll the viewer scrolls logically. Only ListBox gets the extra
+            // With CanContentScroll the viewer scrolls logically. Only a pixel-unit ListBox gets the extra
             // pixel adjustment here; every other ItemsControl is left to the scroll bar's own line
             // handling.
             if (scrollViewer.CanContentScroll)
@@ -188,7 +195,7 @@ namespace lordeTo.ScrollBars
                     return;
                 }
 
-                if (itemsControl is ListBox)
+                if (itemsControl is ListBox && VirtualizingPanel.GetScrollUnit(itemsControl) == ScrollUnit.Pixel)
                 {
                     double? step = GetAverageItemHeight(itemsControl);
                     // A missing or non-positive average returns before Handled is touched, so the
@@ -248,7 +255,7 @@ namespace lordeTo.ScrollBars
                     return;
                 }
 
-                if (itemsControl is ListBox)
+                if (itemsControl is ListBox && VirtualizingPanel.GetScrollUnit(itemsControl) == ScrollUnit.Pixel)
                 {
                     double? step = GetAverageItemHeight(itemsControl);
                     if (!step.HasValue || step.Value <= 0)
@@ -293,7 +300,7 @@ namespace lordeTo.ScrollBars
             }
 
             // Always update scroll position regardless of CanContentScroll
-            double actualOffset = scrollViewer.HorizontalOffset + e.HorizontalChange;
+            double actualOffset = scrollViewer.HorizontalOffset + GetValueChange(sender, e);
             double clippedOffset = Math.Max(0, Math.Min(scrollViewer.ScrollableWidth, actualOffset));
             scrollViewer.ScrollToHorizontalOffset(clippedOffset);
 
@@ -308,7 +315,7 @@ namespace lordeTo.ScrollBars
                 return;
             }
 
-            // Under logical scrolling the drag is converted into whole rows of the average height.
+            // Under logical scrolling the drag is converted into whole rows.
             // Sub-row movements are dropped and not accumulated, so a slow drag whose every delta
             // rounds to 0 never scrolls.
             if (scrollViewer.CanContentScroll)
@@ -326,14 +333,16 @@ namespace lordeTo.ScrollBars
                     return;
                 }
 
+                bool pixelUnit = itemsControl is ListBox && VirtualizingPanel.GetScrollUnit(itemsControl) == ScrollUnit.Pixel;
+                double change = GetValueChange(sender, e);
                 // Math.Round uses banker's rounding. Example: a drag of 50 with step 20 gives 2.5,
                 // which rounds to 2 rows.
-                double rows = Math.Round(e.VerticalChange / step.Value);
+                double rows = Math.Round(pixelUnit ? change / step.Value : change);
                 if (rows != 0)
                 {
-                    if (itemsControl is ListBox)
+                    if (pixelUnit)
                     {
-                        // For a ListBox the offset is moved by rows times the average height.
+                        // For a pixel-unit ListBox the offset is moved by rows times the average height.
                         // Example: 2 rows times 20 is 40.
                         double actualOffset = scrollViewer.VerticalOffset + (rows * step.Value);
                         double clippedOffset = Math.Max(0, Math.Min(scrollViewer.ScrollableHeight, actualOffset));
@@ -342,7 +351,7 @@ namespace lordeTo.ScrollBars
                         return;
                     }
 
-                    // Other ItemsControls add the row count itself, since their logical offset
+                    // Other cases add the row count itself, since their logical offset
                     // counts items. Example: 2 rows adds 2.
                     double newOffset = scrollViewer.VerticalOffset + rows;
                     double clippedOffset2 = Math.Max(0, Math.Min(scrollViewer.ScrollableHeight, newOffset));
@@ -354,7 +363,7 @@ namespace lordeTo.ScrollBars
             else
             {
                 // Pixel scrolling follows the drag directly, clamped to 0..ScrollableHeight.
-                double actualOffset = scrollViewer.VerticalOffset + e.VerticalChange;
+                double actualOffset = scrollViewer.VerticalOffset + GetValueChange(sender, e);
                 double clippedOffset = Math.Max(0, Math.Min(scrollViewer.ScrollableHeight, actualOffset));
                 scrollViewer.ScrollToVerticalOffset(clippedOffset);
                 e.Handled = true;
