@@ -378,9 +378,10 @@ namespace lordeTo.TextBox
             {
                 if (textBox != null)
                 {
-                    // This restores the outer control's Background, not the inner box's, and may
-                    // set it to null if no background was ever captured.
+                    // This restores the outer control's Background, which may be set to null if no
+                    // background was ever captured, and clears the inner box's watermark background.
                     Background = _multiLineTextboxOriginalBackgroundBursh;
+                    textBox.ClearValue(Control.BackgroundProperty);
                     textBox.Foreground = Foreground;
                 }
             }
