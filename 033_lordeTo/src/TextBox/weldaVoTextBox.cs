@@ -389,6 +389,12 @@ namespace lordeTo.TextBox
             {
                 SetControlsState();
             }
+
+            if ((e.Property == weldaVoTextBoxHasErrorProperty || e.Property == weldaVoTextBoxErrorTextProperty)
+                && _weldaVoTextBoxBorder != null)
+            {
+                _weldaVoTextBoxBorder.ToolTip = weldaVoTextBoxHasError ? weldaVoTextBoxErrorText : null;
+            }
         }
 
         private void EnableReadOnlyState(bool isReadOnly)
@@ -424,8 +430,8 @@ namespace lordeTo.TextBox
 
             if (_weldaVoTextBoxBorder != null)
             {
-                // The tooltip is set once here, from the error state at template time; later
-                // changes to HasError or ErrorText do not update it in this code.
+                // The tooltip is set here from the error state at template time; later changes
+                // to HasError or ErrorText update it in OnPropertyChanged.
                 _weldaVoTextBoxBorder.ToolTip = weldaVoTextBoxHasError ? weldaVoTextBoxErrorText : null;
             }
 
@@ -467,9 +473,9 @@ namespace lordeTo.TextBox
 
         protected override void OnPreviewKeyDown(KeyEventArgs e)
         {
-            if (e.Key == Key.Escape)
+            if (e.Key == Key.Escape && !IsReadOnly)
             {
-                // Escape clears the text even when the box is read-only, and the key still goes on
+                // Escape clears the text unless the box is read-only, and the key still goes on
                 // to the base handler.
                 Clear();
             }
