@@ -151,7 +151,7 @@ namespace iwZipHttpServer
 
                         case "document_statuses":
                             string documentsArray = Convert.GetDocumentsArrayFromBody(context.Request.InputStream);
-                            if (!string.IsNullOrEmpty(documentsArray))
+                            if ((string.IsNullOrEmpty(context.Request.Headers["Origin"]) || IsAllowedOrigin(context.Request)) && !string.IsNullOrEmpty(documentsArray))
                             {
                                 string documentStatusesResponse = iwPortable.DocumentStatuses.GetDocumentStatuses(documentsArray);
                                 response = new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(documentStatusesResponse));
@@ -194,7 +194,7 @@ namespace iwZipHttpServer
                                 statusCode = ProcessRestSdkRequest(filename, context, out jsonResponseData);
                                 if (statusCode == HttpStatusCode.OK)
                                 {
-                                    response = new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes("{}"));
+                                    response = new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(string.IsNullOrEmpty(jsonResponseData) ? "{}" : jsonResponseData));
                                 }
                             }
                             break;

@@ -165,6 +165,18 @@ namespace iwZipHttpServer.Tests
         }
 
         [Fact]
+        public void RestSdkAnswerCarriesTheServiceResponse()
+        {
+            _server.OnRequest = e =>
+            {
+                ((WHttpServerRestSdkRequestEventArgs)e).ReturnCode = HttpStatusCode.OK;
+                ((WHttpServerRestSdkRequestEventArgs)e).Response = "{\"saved\":true}";
+                e.Handled = true;
+            };
+            Assert.Equal("{\"saved\":true}", LoopbackServer.Text(_server.Send("POST", "api/file/save-sync", body: "{}")));
+        }
+
+        [Fact]
         public void AuthCompleteShowsTheLocalizedPage()
         {
             HttpResponseMessage response = _server.Send("GET", "auth-complete");
