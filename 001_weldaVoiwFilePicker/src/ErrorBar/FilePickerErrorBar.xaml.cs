@@ -13,7 +13,7 @@ namespace weldaVo.iwFilePicker.ErrorBar
     /// <summary>
     /// The error text property
     /// </summary>
-    public static readonly DependencyProperty ErrortTextProperty =
+    public static readonly DependencyProperty ErrorTextProperty =
       DependencyProperty.Register("ErrorText", typeof(string), typeof(FilePickerErrorBar), new PropertyMetadata(string.Empty));
 
     /// <summary>
@@ -89,10 +89,8 @@ namespace weldaVo.iwFilePicker.ErrorBar
     /// </value>
     public string ErrorText
     {
-      // The text is registered under the name "ErrorText", which the XAML binds to, even though
-      // the field is spelled differently.
-      get { return (string)GetValue(ErrortTextProperty); }
-      set { SetValue(ErrortTextProperty, value); }
+      get { return (string)GetValue(ErrorTextProperty); }
+      set { SetValue(ErrorTextProperty, value); }
     }
     /// <summary>
     /// Gets or sets the button back ground.
