@@ -104,8 +104,8 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
             _view.IsweldaVoComboBoxGotFocus += OnIsweldaVoComboBoxGotFocus;
             _view.MultiSelectLoaded += OnLoaded;
 
-            if (_view is IAdvancedSearchVerbCtrl view1)
-                view1.SearchVerbChanged += OnSearchVerbChanged;
+            if (_view is IAdvancedSearchVerbCtrl verbCtrl)
+                verbCtrl.SearchVerbChanged += OnSearchVerbChanged;
         }
 
         #endregion
@@ -500,10 +500,10 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
                 {
                     // Selected items are copied and reassigned through an empty list so bindings
                     // see a real change and all copies carry Selected = true.
-                    var iwObjects = GetCopyOfSelectedItems();
+                    var selectedItemsCopy = GetCopyOfSelectedItems();
                     ctrlvm.SelectedItems = new List<IAdvancedSearchMultiSelectWndwRecordModel>();
                     ctrlvm.SecondValue = new List<IAdvancedSearchMultiSelectWndwRecordModel>();
-                    ctrlvm.SelectedItems = iwObjects;
+                    ctrlvm.SelectedItems = selectedItemsCopy;
                 }
                 SetSpinner(true);
                 // Checked again after SetSpinner; RunWorkerAsync throws if the worker is still

@@ -69,11 +69,11 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
                 SelectedItems = new List<IAdvancedSearchMultiSelectWndwRecordModel>();
                 // From a list, only the first record is kept. An empty list gives null; for
                 // example, three records keep the first one.
-                if (value is List<IAdvancedSearchMultiSelectWndwRecordModel> record)
-                    _selectedValue = record.Count == 0 ? null : record[0] ;
+                if (value is List<IAdvancedSearchMultiSelectWndwRecordModel> records)
+                    _selectedValue = records.Count == 0 ? null : records[0] ;
 
-                else if (value is IAdvancedSearchMultiSelectWndwRecordModel record1)
-                    _selectedValue = record1;
+                else if (value is IAdvancedSearchMultiSelectWndwRecordModel record)
+                    _selectedValue = record;
                 else
                     _selectedValue = null;
             }
@@ -83,8 +83,8 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
                 _selectedValue = null;
                 // Any IList is taken by reference, so later changes to the caller's list show up
                 // here.
-                if (value is IList record)
-                    SelectedItems = record;
+                if (value is IList records)
+                    SelectedItems = records;
 
                 else
                     SelectedItems = new List<IAdvancedSearchMultiSelectWndwRecordModel>();

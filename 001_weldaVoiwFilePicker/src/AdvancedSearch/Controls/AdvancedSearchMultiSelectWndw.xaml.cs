@@ -95,14 +95,14 @@ namespace weldaVo.iwFilePicker.AdvancedSearch.Controls
         {
             _originalSelectedItems = new List<IAdvancedSearchMultiSelectWndwRecordModel>();
             InitializeComponent();
-            ((INotifyCollectionChanged)RecordsListBox.Items).CollectionChanged += AdvancedSearchMultiSelectWndw_CollectionChanged1;
+            ((INotifyCollectionChanged)RecordsListBox.Items).CollectionChanged += RecordsListBoxItems_CollectionChanged;
         }
 
         /// <summary>
         /// Only Reset matters here. When the list's items are replaced, for example by a new
         /// search, the saved selection is applied again to the new records.
         /// </summary>
-        private void AdvancedSearchMultiSelectWndw_CollectionChanged1(object sender, NotifyCollectionChangedEventArgs e)
+        private void RecordsListBoxItems_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             if(e.Action != NotifyCollectionChangedAction.Reset || _dialogClosed) return; 
 
