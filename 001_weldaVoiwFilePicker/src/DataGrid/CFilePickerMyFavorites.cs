@@ -175,24 +175,19 @@ namespace weldaVo.iwFilePicker.DataGrid
                 {
                     if (objectArray[i] is IWWorkspaceShortcut)
                     {
-                        var iWWorkspaceShortcut = objectArray[i] as IWWorkspaceShortcut;
-                        var w = new CFilePickerWorkspace(_serverInstance, iWWorkspaceShortcut);
-                        this._listItems.Add(w);
+                        this._listItems.Add(new CFilePickerWorkspace(_serverInstance, objectArray[i] as IWWorkspaceShortcut));
                     }
                     else if (objectArray[i] is IWFolder && ((IWFolder)objectArray[i]).WSType == WSTypes.kWSCATEGORY)
                     {
-                        var w = new CFilePickerMyFavoritesCategory(_agency, _serverInstance, objectArray[i] as IWFolder);
-                        this._listItems.Add(w);
+                        this._listItems.Add(new CFilePickerMyFavoritesCategory(_agency, _serverInstance, objectArray[i] as IWFolder));
                     }
                     else if (objectArray[i] is IWFolder)
                     {
-                        var w = new CFilePickerFolder(_agency, _serverInstance, objectArray[i] as IWFolder);
-                        this._listItems.Add(w);
+                        this._listItems.Add(new CFilePickerFolder(_agency, _serverInstance, objectArray[i] as IWFolder));
                     }
                     else if (objectArray[i] is IWDocument)
                     {
-                        var w = new CFilePickerDocument(_serverInstance, objectArray[i] as IWDocument);
-                        this._listItems.Add(w);
+                        this._listItems.Add(new CFilePickerDocument(_serverInstance, objectArray[i] as IWDocument));
                     }
                 }
             }

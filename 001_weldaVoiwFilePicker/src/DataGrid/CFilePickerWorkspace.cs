@@ -176,8 +176,7 @@ namespace weldaVo.iwFilePicker.DataGrid
             ws.SetAttributeByID(WSProfileAttributeID.imProfileVersion, portableWs.version);
             // Cached entries are always typed as plain workspaces, never as shortcuts.
             ws.WSType = WSTypes.WST_WORKSPACE;
-            var child = new CFilePickerPortableWorkspace(server, service, ws);
-            return child;
+            return new CFilePickerPortableWorkspace(server, service, ws);
         }
 
      }

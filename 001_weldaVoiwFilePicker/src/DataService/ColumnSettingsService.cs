@@ -141,8 +141,7 @@ namespace weldaVo.iwFilePicker.DataService
         {
             // A missing Captions object leaves the display name null rather than failing.
             var displayName = _serverInstance.Captions?.GetLabelByID(col.ID);
-            var restrictedColumn = new FilePickerAddRemoveColumnDialogViewModel.Column() { ColumnId = col.ID, ColumnValue = col.Name, ColumnDisplayName = displayName };
-            return restrictedColumn;
+            return new FilePickerAddRemoveColumnDialogViewModel.Column() { ColumnId = col.ID, ColumnValue = col.Name, ColumnDisplayName = displayName };
         }
 
         /// <summary>
