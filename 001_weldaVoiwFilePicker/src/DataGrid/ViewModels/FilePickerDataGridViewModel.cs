@@ -539,8 +539,8 @@ namespace weldaVo.iwFilePicker.DataGrid.ViewModels
 
 
         /// <summary>
-        /// Per-grid overrides are applied to the shared master record itself, so the changed header
-        /// or binding is visible wherever that record is used.
+        /// Per-grid overrides are applied to the record passed in, which callers take from
+        /// GetColumnConfigurationRecord as a copy of the shared master record.
         /// </summary>
         private IFilePickerDataGridColumnModel FinalizeDataGridColumn(string gridConfigurationId, IFilePickerDataGridColumnModel dataGridColumn)
         {
