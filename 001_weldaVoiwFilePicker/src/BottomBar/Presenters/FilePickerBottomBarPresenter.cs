@@ -2809,9 +2809,9 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             switch (propertyItem.ProfileAttributeId)
             {
                 case WSProfileAttributeID.imProfileCustom3:
-                    // Custom3 displays by a localized member path, while the other custom
-                    // attributes display their Description.
-                    propertyItem.ControlDisplayMemberPath = LocalizableResources.NATIVE_FILE_PICKER_NAMELABEL;
+                    // Custom3 displays its Name, while the other custom attributes display
+                    // their Description.
+                    propertyItem.ControlDisplayMemberPath = "Name";
                     break;
                 
                 case WSProfileAttributeID.imProfileCustom1:
@@ -3012,7 +3012,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
             switch (propertyItem.ProfileAttributeId)
             {
                 case WSProfileAttributeID.imProfileCustom3:
-                    propertyItem.ControlDisplayMemberPath = LocalizableResources.NATIVE_FILE_PICKER_NAMELABEL;
+                    propertyItem.ControlDisplayMemberPath = "Name";
                     break;
                 
                 case WSProfileAttributeID.imProfileCustom1:
