@@ -25,8 +25,8 @@ namespace weldaVo.iwFilePicker.Analytics
 
             // Search mode and the navigation-menu cases take priority over the plain location-type
             // mapping below. The helper is called twice, so it must stay free of side effects.
-            if (!string.IsNullOrEmpty(GetActiveView2(_navBarPresenter.MenuIdSelected, _toolBarPresenter.InSearchMode, _toolBarPresenter.Location)))
-                return GetActiveView2(_navBarPresenter.MenuIdSelected, _toolBarPresenter.InSearchMode, _toolBarPresenter.Location);
+            if (!string.IsNullOrEmpty(GetPriorityActiveView(_navBarPresenter.MenuIdSelected, _toolBarPresenter.InSearchMode, _toolBarPresenter.Location)))
+                return GetPriorityActiveView(_navBarPresenter.MenuIdSelected, _toolBarPresenter.InSearchMode, _toolBarPresenter.Location);
 
             switch (_toolBarPresenter.Location)
             {
@@ -55,7 +55,7 @@ namespace weldaVo.iwFilePicker.Analytics
         /// Search mode overrides every location. A null location gives an empty string, which sends
         /// GetActiveView to its location switch, and that also yields an empty string for null.
         /// </summary>
-        private static string GetActiveView2(string navBarMenuId, bool inSearchMode, IFilePickerContainer location)
+        private static string GetPriorityActiveView(string navBarMenuId, bool inSearchMode, IFilePickerContainer location)
         {
             if (inSearchMode)
                 return "Search Results";
