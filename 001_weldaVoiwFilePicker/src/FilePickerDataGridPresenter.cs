@@ -334,10 +334,10 @@ namespace weldaVo.iwFilePicker
                 return;
             }
 
-            var selectedItem1 = GetFirstSelectedItem(selectedItems);
-            if (selectedItem1 != null)
+            var firstSelectedItem = GetFirstSelectedItem(selectedItems);
+            if (firstSelectedItem != null)
             {
-                Selected?.Invoke(sender, selectedItem1);
+                Selected?.Invoke(sender, firstSelectedItem);
             }
         }
 
@@ -746,7 +746,7 @@ namespace weldaVo.iwFilePicker
                 searchItemsSource = TabBar.TabBarSearchItemsSource.Client;
             }
 
-            var searchTerm1 = new SearchItem(searchType, string.Empty)
+            var searchItem = new SearchItem(searchType, string.Empty)
             {
                 ContainerId = id,
                 ContainerName = name,
@@ -755,7 +755,7 @@ namespace weldaVo.iwFilePicker
                 SelectedContainerDatabase = GetContainerDatabase(e.WObject)
             };
 
-            return searchTerm1;
+            return searchItem;
         }
 
         #region IDisposable Implementation
