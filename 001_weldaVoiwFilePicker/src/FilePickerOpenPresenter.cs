@@ -489,8 +489,7 @@ namespace weldaVo.iwFilePicker
             }
             else
             {
-                var container1 = container.WObject;
-                switch (container1)
+                switch (container.WObject)
                 {
                     case IWWorkspace workspace:
                         location = $"{WSTypes.WST_WORKSPACE}\t{workspace.ID}\t{searchType}";

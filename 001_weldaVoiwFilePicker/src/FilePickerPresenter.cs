@@ -616,11 +616,11 @@ namespace weldaVo.iwFilePicker
 
                 if (e is IFilePickerDocument document)
                 {
-                    IWObject wObject1 = document.WObject;
+
                     // A full document is fetched only when browsing inside a folder and the
                     // document has no workspace id yet, which avoids a REST call for every other
                     // selection.
-                    if (wObject1 is IWDocument iwDocument && ToolbarPresenter.Current is IFilePickerFolder && string.IsNullOrEmpty(iwDocument.workspace_id))
+                    if (document.WObject is IWDocument iwDocument && ToolbarPresenter.Current is IFilePickerFolder && string.IsNullOrEmpty(iwDocument.workspace_id))
                     {
                         // The document fetch runs on the thread pool under the current token, so a
                         // newer selection cancels it and the TaskCanceledException below ends this
