@@ -108,8 +108,8 @@ namespace weldaVo.iwFilePicker.TabBar
         {
             // Copies the handler first so an unsubscribe between the null check and the call
             // cannot cause a null invocation.
-            RoutedEventHandler temporaryVariable = UserControlUserTabSelectionChanged;
-            temporaryVariable?.Invoke(this, e);
+            RoutedEventHandler userControlUserTabSelectionChanged = UserControlUserTabSelectionChanged;
+            userControlUserTabSelectionChanged?.Invoke(this, e);
         }
 
         public event RoutedEventHandler UserControlUserTabAddItemClick;
