@@ -1273,7 +1273,7 @@ namespace weldaVo.iwFilePicker
             var description = GetCustomTabFieldDescription(workspace, this._customTabMetadataFieldWSProfile);
 
             // Uses the description when it has a value, and the id otherwise.
-            var wClient = new WClient { Database = ((IWObject)workspace).Database, ID = id, Description = string.IsNullOrEmpty(description) ? id : description };
+            var wClient = new WClient { Database = workspace.Database, ID = id, Description = string.IsNullOrEmpty(description) ? id : description };
             CFilePickerClient filePickerClient = new CFilePickerClient(this.ServerInstance.RestAgency, this.ServerInstance, wClient);
             this.AddBreadCrumbRecord(filePickerClient);
         }

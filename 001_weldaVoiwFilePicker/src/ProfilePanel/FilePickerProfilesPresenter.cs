@@ -105,10 +105,10 @@ namespace weldaVo.iwFilePicker.ProfilePanel
                 // The checkout location is missing from the document, so it is fetched and written
                 // back; a null result clears both attributes.
                 var checkoutInfo = await Task.Run(() =>
-                    ((IWObject) document).Server.RestAgency.DocumentAgent.GetDocumentCheckoutInfo(new WDocument
+                    document.Server.RestAgency.DocumentAgent.GetDocumentCheckoutInfo(new WDocument
                     {
-                        Database = ((IWObject) document).Database,
-                        ID = ((IWObject) document).ID
+                        Database = document.Database,
+                        ID = document.ID
                     }), token);
 
                 document.SetAttributeByID(WSProfileAttributeID.imProfileCheckoutPath, checkoutInfo?.checkout_path);
