@@ -965,7 +965,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				SaveAsUI = SaveAsUI ? 1 : 0
 			};
 
-			appContext.OnAction(action, eventArgs);
+			appContext?.OnAction(action, eventArgs);
 			Cancel = eventArgs.Cancel;
 		}
 
@@ -1605,7 +1605,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
                             OnOnlineProtectedViewWindowBeforeClose(Wb, fileFullName, ref Cancel);
                             break;
                         case weldaVo.IWInterfaces.EnumFileType.Drive:
-                            AddDocumentToPostProtected(fileFullName);
+                            if (Reason == XlProtectedViewCloseReason.xlProtectedViewCloseEdit)
+                                AddDocumentToPostProtected(fileFullName);
                             break;
                     }
                 }
