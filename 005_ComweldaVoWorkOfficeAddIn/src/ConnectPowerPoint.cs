@@ -1099,7 +1099,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             };
 
             // Fire before save event
-            WPlugInHost.ThisHost.OnAction(PowerPointPlugInHost.SupportedActions.BeforeSave, wOfficeBeforeSaveEventArgs);
+            WPlugInHost.ThisHost?.OnAction(PowerPointPlugInHost.SupportedActions.BeforeSave, wOfficeBeforeSaveEventArgs);
             // Plug-ins can only set Cancel to true; a false from them never clears a cancel
             // already set.
             if (wOfficeBeforeSaveEventArgs.Cancel)
@@ -1971,6 +1971,10 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     if (OfficeFileInspector.GetFileType(_pptThisAddin.Application, pres, filename) == EnumFileType.Online)
                     {
                         OnOnlineProtectedViewWindowBeforeClose(pres, filename, ref Cancel);
+                        if (ProtectedViewCloseReason != PowerPoint.PpProtectedViewCloseReason.ppProtectedViewCloseEdit)
+                        {
+                            RemoveDocumentFromPostProtected(pres);
+                        }
                     }
                 }
                 Log.TraceExit();
