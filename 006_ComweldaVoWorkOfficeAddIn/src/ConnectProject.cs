@@ -46,10 +46,10 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			}
 			bool locked = this._wsCmdMgr.EnterOfficeEventHandling() > 0;
 			this.SetLastActiveFile(activatedWindow.Application.ActiveProject);
-			pRibbon umipwprojectRibbon = this._pjThisAddIn.Ribbon;
-			if (umipwprojectRibbon != null)
+			pRibbon projectRibbon = this._pjThisAddIn.Ribbon;
+			if (projectRibbon != null)
 			{
-				umipwprojectRibbon.UpdateCustomTaskPane(activatedWindow.Application.ActiveProject);
+				projectRibbon.UpdateCustomTaskPane(activatedWindow.Application.ActiveProject);
 			}
 			ComUtil.ComRelease(activatedWindow);
 			this._updateUITimer.Start();
@@ -1197,10 +1197,10 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			// cleared.
 			if (this._newpj != null)
 			{
-				pRibbon umipwprojectRibbon = this._pjThisAddIn.Ribbon;
-				if (umipwprojectRibbon != null)
+				pRibbon projectRibbon = this._pjThisAddIn.Ribbon;
+				if (projectRibbon != null)
 				{
-					umipwprojectRibbon.UpdateCustomTaskPane(this._newpj);
+					projectRibbon.UpdateCustomTaskPane(this._newpj);
 				}
 				ComUtil.ComRelease(this._newpj);
 				this._newpj = null;
