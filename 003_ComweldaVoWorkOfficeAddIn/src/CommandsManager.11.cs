@@ -135,13 +135,13 @@ namespace Com.weldaVo.WorkOfficeAddIn
 		/// Call CommandManager to handle save a online virtual document to WorkSite.
 		/// </summary>
 		/// <param name="save2Server"></param>
-		/// <param name="wFile1"></param>
-		/// <param name="wFile2"></param>
+		/// <param name="preSaveFile"></param>
+		/// <param name="currentFile"></param>
 		/// <param name="exportAsFixedFormatParameters"></param>
 		/// <param name="cancel"></param>
-		private void SavenUploadVirtualDocument(IWAddinSaveDocument save2Server, IWAddinFile wFile1, IWAddinFile wFile2, IExportAsFixedFormatParams exportAsFixedFormatParameters, ref bool cancel)//1/12/2019 TL18885
+		private void SavenUploadVirtualDocument(IWAddinSaveDocument save2Server, IWAddinFile preSaveFile, IWAddinFile currentFile, IExportAsFixedFormatParams exportAsFixedFormatParameters, ref bool cancel)//1/12/2019 TL18885
 		{
-			this._fileSaveManager.SavenUploadVirtualDocument(save2Server, wFile1, wFile2, exportAsFixedFormatParameters, ref cancel);
+			this._fileSaveManager.SavenUploadVirtualDocument(save2Server, preSaveFile, currentFile, exportAsFixedFormatParameters, ref cancel);
 		}
 		#endregion
 
@@ -910,16 +910,16 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			{
 				return;
 			}
-			IWDocument iwDocument1 = wsFile.WDocument;
+			IWDocument iwDocument = wsFile.WDocument;
 
-			if (WPortableManager.IsPortableDocument(iwDocument1) == false)
+			if (WPortableManager.IsPortableDocument(iwDocument) == false)
 			{
 				return;
 			}
 
 			// An upload is offered when the document's server or the preferred server was last
 			// seen online.
-			if (((IWObject)iwDocument1).Server?.LastReachableStatus == IWEnumLastReachableStatus.IW_REACH_SERVER_LAST_ONLINE || ServerMgr.PreferredServer.LastReachableStatus == IWEnumLastReachableStatus.IW_REACH_SERVER_LAST_ONLINE)
+			if (iwDocument.Server?.LastReachableStatus == IWEnumLastReachableStatus.IW_REACH_SERVER_LAST_ONLINE || ServerMgr.PreferredServer.LastReachableStatus == IWEnumLastReachableStatus.IW_REACH_SERVER_LAST_ONLINE)
 			{
 				DialogResult result = DialogResult.Yes;
 				// Without UI, or under a unit test, the answer is Yes and the upload goes ahead.
