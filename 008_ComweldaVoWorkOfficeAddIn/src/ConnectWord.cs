@@ -2667,8 +2667,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 {
                     // The value defaults to 1 when absent, so the result is false only when the
                     // user has turned the option off by setting it to 0.
-                    object result1 = keyWord.GetValue("KeepUnsavedChanges", 1); // REG_DWORD = 1
-                    if (result1 != null && (int)Convert.ChangeType(result1, typeof(int)) == 0)
+                    object keepUnsavedChanges = keyWord.GetValue("KeepUnsavedChanges", 1); // REG_DWORD = 1
+                    if (keepUnsavedChanges != null && (int)Convert.ChangeType(keepUnsavedChanges, typeof(int)) == 0)
                     {
                         result = false;
                     }
