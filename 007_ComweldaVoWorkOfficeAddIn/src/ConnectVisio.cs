@@ -69,7 +69,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 		{
 			Log.Info(string.Format("On Startup, PID {0}", Process.GetCurrentProcess().Id));
 			Log.TraceEnter();
-			var t1 = DateTime.Now;
+			var startTime = DateTime.Now;
 
 			if (_wsCmdMgr == null)
 			{
@@ -126,7 +126,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			}
 
 			new WStartupRegKeyHandlerCmd().Execute();
-			Log.TraceExit(string.Format("Automation: OnStartup, time : {0} ms", (DateTime.Now - t1).TotalMilliseconds));
+			Log.TraceExit(string.Format("Automation: OnStartup, time : {0} ms", (DateTime.Now - startTime).TotalMilliseconds));
 		}
 
         private void RaiseOfficeFileOpenEvent(IWAddinFile newAddinFile)
