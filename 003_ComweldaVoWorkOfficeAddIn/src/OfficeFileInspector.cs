@@ -22,11 +22,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
 		public static EnumFileType GetFileType(object oApp, object oDocument, string fullFileName)
 		{
-			string unused0;
-			IWDocument unused1;
-			IWDriveDocument driveDoc;
-			IWNgcFile ngcFile;
-			return GetFileType(oApp, oDocument, fullFileName, false, out unused0, out unused1, out driveDoc, out ngcFile);
+			return GetFileType(oApp, oDocument, fullFileName, false, out _, out _, out _, out _);
 		}
 
 		public static EnumFileType GetFileType(object oApp, object oDocument, string fullFileName,
