@@ -26,7 +26,7 @@ namespace TORDETOR
         /// </summary>
         public static int Add(IConnection connection, Hashtable MarkingRequest)
         {
-            var changes = -1;
+            var nSID = -1;
             if (connection != null && MarkingRequest != null)
             {
                 var input = new InputParserMarkingRequests(MarkingRequest);
@@ -36,12 +36,12 @@ namespace TORDETOR
                     {
                         if (Table.MarkingRequests.Insert(connection, input, 1) == 1)
                         {
-                            changes = Table.MarkingRequests.GetSID(connection, input);
+                            nSID = Table.MarkingRequests.GetSID(connection, input);
                         }
                     }
                 }
             }
-            return changes;
+            return nSID;
         }
 
         public static int Add(IConnection connection, List<Hashtable> listMarkingRequests)
