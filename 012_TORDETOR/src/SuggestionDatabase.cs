@@ -60,7 +60,7 @@ namespace TORDETOR
 
                             // A new database gets a random 32-character password, which is stored
                             // in both password locations below.
-                            sPassword = PasswordProtection.CryptoPassword.CreateRandomPassword(32);
+                            sPassword = PasswordProtection.CryptoPassword.CreateRandomPassword(Constants.MAX_PASSWORD_LENGTH);
                             m_oConnection = base.CreateNewDatabase(sPassword);
 
                             //create the tables

@@ -43,7 +43,7 @@ namespace TORDETOR
                         Log.Debug($@"Creating new WCS database: {dbPath}");
                         // A new database gets a random password of 32 characters, which is stored
                         // in both password managers below.
-                        sPassword = PasswordProtection.CryptoPassword.CreateRandomPassword(32);
+                        sPassword = PasswordProtection.CryptoPassword.CreateRandomPassword(Constants.MAX_PASSWORD_LENGTH);
                         m_oConnection = CreateNewDatabase(sPassword);
                         if (!SchemaManager.CreateWCSDbTables(m_oConnection))
                         {
