@@ -25,7 +25,7 @@ namespace dalveMex
             string strStartUrl = string.Empty;
             // A null server or a null RestHostUrl becomes empty, so the registry lookup is skipped
             // and the config value is used.
-            string strServerBaseUrl = server?.RestHostUrl ?? null ?? string.Empty;
+            string strServerBaseUrl = server?.RestHostUrl ?? string.Empty;
             strServerBaseUrl = strServerBaseUrl.TrimEnd('/');
             if (!string.IsNullOrEmpty(strServerBaseUrl))
             {
@@ -73,7 +73,7 @@ namespace dalveMex
             {
                 // The Uri constructor throws if RestHostUrl is relative while a start URL
                 // was found from config.
-                string strServerBaseUrl = server?.RestHostUrl ?? null ?? string.Empty;
+                string strServerBaseUrl = server?.RestHostUrl ?? string.Empty;
                 Uri serverBaseUri = new Uri(strServerBaseUrl.TrimEnd('/'));
                 string strExternalUrl = string.Format("{0}://{1}{2}", serverBaseUri.Scheme, serverBaseUri.Host, serverBaseUri.IsDefaultPort ? "" : string.Format(":{0}", serverBaseUri.Port));
                 strStartUrl = strStartUrl.TrimEnd('/');
