@@ -495,11 +495,11 @@ namespace WeldaVo.Server.Rest.Service
                     {
                         // File.Create truncates an existing file, so no stale trailing bytes from
                         // the old content remain.
-                        using (Stream responstream = File.Create(path))
+                        using (Stream fileStream = File.Create(path))
                         {
-                            using (Stream file = response.GetResponseStream())
+                            using (Stream responseStream = response.GetResponseStream())
                             {
-                                file.CopyTo(responstream);
+                                responseStream.CopyTo(fileStream);
                             }
                         }
                     }
@@ -508,11 +508,11 @@ namespace WeldaVo.Server.Rest.Service
                         // With no declared length, the stream may still carry chunked data, so it
                         // is copied whenever it exists. The file is created even when the body is
                         // empty.
-                        using (Stream responstream = File.Create(path))
+                        using (Stream fileStream = File.Create(path))
                         {
-                            using (Stream file = response.GetResponseStream())
+                            using (Stream responseStream = response.GetResponseStream())
                             {
-                                file?.CopyTo(responstream);
+                                responseStream?.CopyTo(fileStream);
                             }
                         }
                     }
