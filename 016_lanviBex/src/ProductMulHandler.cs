@@ -389,21 +389,21 @@ namespace lanviBex
 
             for (var i = 0; i < _runningApps.Count; i++)
             {
-                var imng = _runningApps[i];
+                var runningApp = _runningApps[i];
                 // Entries without an install location can never be matched as in use.
                 if (string.IsNullOrEmpty(appInfo.InstallLocation)) { continue; }
 
-                if (string.IsNullOrEmpty(imng.RunningLocation))
+                if (string.IsNullOrEmpty(runningApp.RunningLocation))
                 {
                     //// When there is install location, the process location will be empty if the process is a 32bit process on a x64 system.
                     if (!appInfo.InstallLocation.ToLowerInvariant().Contains(@"weldavo\work10"))
                     {
-                        return imng;
+                        return runningApp;
                     }
                 }
-                else if (string.Compare(appInfo.InstallLocation, imng.RunningLocation, StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(appInfo.InstallLocation, runningApp.RunningLocation, StringComparison.OrdinalIgnoreCase) == 0)
                 {
-                    return imng;
+                    return runningApp;
                 }
             }
 

@@ -49,9 +49,9 @@ namespace lanviBex
         {
             bool ret = false;
             appList = new List<IWRunningApp>();
-            var getWPP_5 = OfficeExes.Select((m) => new { m, ps = WProcess.GetProcessesByName(m) })
+            var runningProcesses = OfficeExes.Select((m) => new { m, ps = WProcess.GetProcessesByName(m) })
                                   .Select((a) => a.ps);
-            foreach (var ps in getWPP_5)
+            foreach (var ps in runningProcesses)
             {
                 if (ps != null && ps.Any())
                 {
@@ -77,10 +77,10 @@ namespace lanviBex
         private bool ShouldNotCleanWithRunningAcrobat(ref List<IWRunningApp> appList)
         {
             bool ret = false;
-            var getWPP_5 = AcrobatExes.Cast<string>().Select((m) => new { m, pname = WProcess.GetProcessesByName(m) })
+            var runningProcesses = AcrobatExes.Cast<string>().Select((m) => new { m, pname = WProcess.GetProcessesByName(m) })
                       .Select((a) => a.pname);
 
-            foreach (var ps in getWPP_5)
+            foreach (var ps in runningProcesses)
             {
                 if (ps != null && ps.Any())
                 {
@@ -245,9 +245,9 @@ namespace lanviBex
             var appName = Path.GetFileNameWithoutExtension(markFile.FullName);
             // This keeps the text before the first dot, e.g. "winword.1234.json" gives "winword".
             // Names without a dot stay as they are, and a match over 100 ms throws.
-            var test = Regex.Match(appName, @"(.+?)\.", RegexOptions.None, TimeSpan.FromMilliseconds(100));
-            if (test.Success)
-                appName = test.Groups[test.Groups.Count - 1].ToString();
+            var match = Regex.Match(appName, @"(.+?)\.", RegexOptions.None, TimeSpan.FromMilliseconds(100));
+            if (match.Success)
+                appName = match.Groups[match.Groups.Count - 1].ToString();
             return appName;
         }
 
@@ -266,9 +266,9 @@ namespace lanviBex
                 Work10Apps.AddRange(OtherExes);
             }
 
-            var getWPP_5 = Work10Apps.Select((m) => new { m, ps = WProcess.GetProcessesByName(m) })
+            var runningProcesses = Work10Apps.Select((m) => new { m, ps = WProcess.GetProcessesByName(m) })
                                   .Select((a) => a.ps);
-            foreach (var ps in getWPP_5)
+            foreach (var ps in runningProcesses)
             {
                 if (ps != null && ps.Any())
                 {
