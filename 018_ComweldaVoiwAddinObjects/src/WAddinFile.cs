@@ -348,10 +348,10 @@ namespace Com.weldaVo.iwAddinObjects
                 // the file changes or the timeout passes.
                 _lstWriteUtcTime = fileInfo.LastWriteTimeUtc;
                 _lstCachedUtcTime = DateTime.UtcNow;
-                string path1 = System.IO.Path.GetDirectoryName(path);
+                string folder = System.IO.Path.GetDirectoryName(path);
                 // Files under a folder named nrportbl keep the old profile; the match ignores
                 // case.
-                if (!string.IsNullOrEmpty(path1) && !path1.ToLowerInvariant().Contains(@"\nrportbl\"))
+                if (!string.IsNullOrEmpty(folder) && !folder.ToLowerInvariant().Contains(@"\nrportbl\"))
                 {
                     _wDocument = WDocumentManager.GetWObjectFromPath(path);
                 }
