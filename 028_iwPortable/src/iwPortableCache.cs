@@ -17,8 +17,8 @@ namespace iwPortable
     /// </summary>
     public class iwPortableCache : iwLoader, IDisposable
     {
-        private Thread backgroundThread;
-        private Thread backgroundThread2;
+        private Thread documentsThread;
+        private Thread mattersThread;
         protected bool _disposed = false;
         private static iwPortableCache _cache;
         public static iwPortableCache GetInstance()
@@ -39,8 +39,8 @@ namespace iwPortable
         }
 
         private readonly string _rootPath = SysWorkFolder.DocumentRoot;
-        private readonly iwRecentDocumentsLoader loader = new iwRecentDocumentsLoader();
-        private readonly iwAllDocumentsLoader loader2 = new iwAllDocumentsLoader();
+        private readonly iwRecentDocumentsLoader recentDocumentsLoader = new iwRecentDocumentsLoader();
+        private readonly iwAllDocumentsLoader allDocumentsLoader = new iwAllDocumentsLoader();
 
         private iwThreadSafeList<iwPortableDocument> _recentDocuments = new iwThreadSafeList<iwPortableDocument>();
         private iwThreadSafeResultCache _matterDocumentCache = new iwThreadSafeResultCache();
@@ -57,14 +57,14 @@ namespace iwPortable
         {
             _rootPath = SysWorkFolder.DocumentRoot;
             EnsureDirectoryExists(_rootPath);
-            backgroundThread = new Thread(
+            documentsThread = new Thread(
                 () => { populateDocumentsAsyc(); }
             );
-            backgroundThread.Start();
-            backgroundThread2 = new Thread(
+            documentsThread.Start();
+            mattersThread = new Thread(
                 () => { populateMattersAsyc(); }
             );
-            backgroundThread2.Start();
+            mattersThread.Start();
         }
 
         /// <summary>
@@ -93,8 +93,8 @@ namespace iwPortable
 
         private void StopBackgroundThreads()
         {
-            this.loader.Stop();
-            this.loader2.Stop();
+            this.recentDocumentsLoader.Stop();
+            this.allDocumentsLoader.Stop();
         }
 
         private static void EnsureDirectoryExists(string path)
@@ -125,9 +125,9 @@ namespace iwPortable
         {
             Log.TraceEnter();
             // Recent documents load first so their paths can be excluded from the full load.
-            List<string> files_to_skip = loader.scanForRecentDocuments(_rootPath, ref _recentDocuments);
+            List<string> files_to_skip = recentDocumentsLoader.scanForRecentDocuments(_rootPath, ref _recentDocuments);
             _recentDocumentsLoaded = true;
-            loader2.loadAllDocumentsForSearch(_rootPath, files_to_skip, ref _matterDocumentCache, ref _searchDocumentCache, ref _olderDocuments);
+            allDocumentsLoader.loadAllDocumentsForSearch(_rootPath, files_to_skip, ref _matterDocumentCache, ref _searchDocumentCache, ref _olderDocuments);
             Log.Debug("iwPortable Document load background thread exiting");
             Log.TraceExit();
         }
