@@ -109,9 +109,9 @@ namespace weldaVo.iwFilePicker.DataGrid
             try
             {
                 var wsAgent = _serverInstance.RestAgency.WorkspaceAgent;
-                // A shortcut lists the children of the workspace it points to, not of its own ID.
+                // A shortcut lists the children of the workspace it points to, in that workspace's database, not its own.
                 var id = _oWSShortcut != null ? _oWSShortcut.TargetID : _oWs?.ID;
-                var children = wsAgent.GetWorkspaceChildren(WObject.Database, id, Limit, out var overflow);
+                var children = wsAgent.GetWorkspaceChildren(_oWSShortcut != null ? _oWSShortcut.TargetDatabase : WObject.Database, id, Limit, out var overflow);
                 Overflow = overflow;
                 _listItems = FilePickerContainerCommon.GetFolderListItems(children, _serverInstance);
             }
