@@ -45,8 +45,11 @@ namespace weldaVo.iwAgent
 					return;
 				}
 			}
-			catch
-			{ }
+			catch (Exception ex)
+			{
+				// A failed check is logged and does not stop the start.
+				Log.Warn("startup checks failed, the agent starts anyway", ex);
+			}
 
 			if (_mutex.WaitOne(TimeSpan.Zero, true) && !VelveMexProcess.RunsAlready())
 			{
