@@ -50,9 +50,10 @@ namespace weldaVo.iwlBackground
                     return;
                 }
             }
-            catch
+            catch (Exception ex)
             {
                 // privilege related exceptions do not affect the main functionality flow
+                Log.Warn("startup checks failed, the service starts anyway", ex);
             }
 
             if (_mutex.WaitOne(TimeSpan.Zero, true) && !VelveMexProcess.RunsAlready())
