@@ -268,6 +268,10 @@ namespace weldaVo.iwlnrl
 				{
 					db = result.TargetDatabase;
 					folderId = result.TargetNumber.ToString();
+					if (!string.IsNullOrEmpty(result.TargetServer))
+					{
+						Server = result.TargetServer;
+					}
 				}
 				LinkTarget = ELinkTargetType.Folder;
 				LinkTargetObjects.AddItem(new WObject(db, $"{db}!{folderId}"));
