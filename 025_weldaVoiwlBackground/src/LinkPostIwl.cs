@@ -79,7 +79,7 @@ namespace weldaVo.iwlBackground
         // verb
         if (!string.IsNullOrEmpty(iwlContract.Verb))
         {
-            Verb = iwlContract.Verb.Contains(".") ? iwlContract.Verb : "weldaVo.iwCommands." + iwlContract.Verb;
+            Verb = iwlContract.Verb.Contains(".") ? iwlContract.Verb : COMMAND_NAMESPACE + iwlContract.Verb;
         }
 
         // validate input
@@ -116,10 +116,10 @@ namespace weldaVo.iwlBackground
 
         if (string.IsNullOrEmpty(ManagedCommand))
         {
-            ManagedCommand = ProtectedByDefault ? "weldaVo.iwCommands.WProtectedFileOpenCmd" : "weldaVo.iwCommands.WShellFileOpenCmd";
+            ManagedCommand = ProtectedByDefault ? FILE_OPEN_PROTECTED_COMMAND : FILE_OPEN_COMMAND;
         }
 
-        if ((null != ManagedCommand) && (ManagedCommand.Equals("weldaVo.iwCommands.WShellFileOpenCmd", StringComparison.OrdinalIgnoreCase)))
+        if ((null != ManagedCommand) && (ManagedCommand.Equals(FILE_OPEN_COMMAND, StringComparison.OrdinalIgnoreCase)))
         {
             iwlContract.CustomProperties.Add("weldaVo.ShellFileOpenCommandOrigin", "weldaVo.CalledFromZipHttpServer");
         }
