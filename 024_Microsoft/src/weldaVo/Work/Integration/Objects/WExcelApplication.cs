@@ -1020,7 +1020,7 @@ namespace weldaVo.Work.Integration.Objects
                 }
 
                 // ReadOnly is passed to Workbooks.Open as a boxed bool.
-                object officeReadOnly = Convert.ChangeType(readOnly, typeof(object));
+                object officeReadOnly = readOnly;
                 object loadOption = XlCorruptLoad.xlNormalLoad;
                 object openReadWrite = Type.Missing;
 
