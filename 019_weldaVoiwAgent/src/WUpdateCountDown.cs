@@ -34,7 +34,7 @@ namespace weldaVo.iwAgent
                 if ((false == string.IsNullOrEmpty(utcUpdateDueDate)) && (GetDateTime(currentDate, DateTimeStrFormat) < GetDateTime(utcUpdateDueDate, DateTimeStrFormat)))
                 {
                     ret = true;
-                    IsHourDifference = GetDateTime(utcUpdateDueDate, DateTimeStrFormat).Subtract(GetDateTime(currentDate, DateTimeStrFormat)).TotalDays < 2 ? true : false;
+                    IsHourDifference = GetDateTime(utcUpdateDueDate, DateTimeStrFormat).Subtract(GetDateTime(currentDate, DateTimeStrFormat)).TotalDays < 2;
                     Log.Info($"IsHourDifference: {IsHourDifference}");
                 }
             }
