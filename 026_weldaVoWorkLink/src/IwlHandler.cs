@@ -166,9 +166,9 @@ namespace weldaVo.Work.Link
         /// </summary>
         private bool IsProhibitedCommand(string managedCommand)
         {
-            foreach (var supportedCommand in this.ProhibitedCommands)
+            foreach (var prohibitedCommand in this.ProhibitedCommands)
             {
-                if (managedCommand != null && supportedCommand.EndsWith(managedCommand))
+                if (managedCommand != null && prohibitedCommand.EndsWith(managedCommand))
                 {
                     return true;
                 }
