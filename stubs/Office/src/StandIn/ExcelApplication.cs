@@ -62,7 +62,7 @@ namespace OfficeStandIn
 		{
 			if (_active != null && String.Replace(" ", "").Equals("GET.DOCUMENT(50)", StringComparison.OrdinalIgnoreCase))
 				return (double)FixedFormat.Paginate(_active.TextLines).Count;
-			throw new COMException("The macro cannot be run: " + String, HostDocument.E_FAIL);
+			throw new COMException("The macro cannot be run: " + String, HostDocument.HostErrorCode);
 		}
 
 		/// <summary>Raises SheetBeforeDoubleClick as a double click on a cell does; true when no handler cancelled it.</summary>

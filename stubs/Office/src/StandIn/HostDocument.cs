@@ -16,7 +16,7 @@ namespace OfficeStandIn
 	public abstract class HostDocument
 	{
 		/// <summary>HRESULT the hosts give when a file cannot be opened or written.</summary>
-		public const int E_FAIL = unchecked((int)0x800A03EC);
+		public const int HostErrorCode = unchecked((int)0x800A03EC);
 		private static readonly System.Collections.Generic.Dictionary<string, int> Untitled = new System.Collections.Generic.Dictionary<string, int>();
 		protected XElement Root;
 		protected bool IsReadOnly;
@@ -33,7 +33,7 @@ namespace OfficeStandIn
 			{
 				FullName = System.IO.Path.GetFullPath(fullName);
 				if (!File.Exists(FullName))
-					throw new COMException("The file could not be found: " + FullName, E_FAIL);
+					throw new COMException("The file could not be found: " + FullName, HostErrorCode);
 				Root = Read(FullName);
 				IsReadOnly = readOnly || (File.GetAttributes(FullName) & FileAttributes.ReadOnly) != 0;
 			}
@@ -70,9 +70,9 @@ namespace OfficeStandIn
 		internal void WriteTo(string path, bool asText = false)
 		{
 			if (string.IsNullOrEmpty(path) || !System.IO.Path.IsPathRooted(path))
-				throw new COMException("The document has no file name: " + path, E_FAIL);
+				throw new COMException("The document has no file name: " + path, HostErrorCode);
 			if (IsReadOnly && string.Equals(path, FullName, StringComparison.OrdinalIgnoreCase))
-				throw new COMException("The file is read-only: " + path, E_FAIL);
+				throw new COMException("The file is read-only: " + path, HostErrorCode);
 			Store();
 			Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
 			if (asText)

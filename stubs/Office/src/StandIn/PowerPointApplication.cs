@@ -49,7 +49,7 @@ namespace OfficeStandIn
 		public CommandBars CommandBars { get; }
 		public Presentations Presentations => new PresentationList(this);
 		public ProtectedViewWindows ProtectedViewWindows => new ProtectedViewList(this);
-		public Presentation ActivePresentation => _active ?? throw new COMException("No presentation is open.", HostDocument.E_FAIL);
+		public Presentation ActivePresentation => _active ?? throw new COMException("No presentation is open.", HostDocument.HostErrorCode);
 		public DocumentWindow ActiveWindow => _active?.Window;
 		public DocumentWindows Windows => new WindowList(_presentations.Select(p => p.Window).ToList());
 

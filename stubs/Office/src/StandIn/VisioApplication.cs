@@ -190,7 +190,7 @@ namespace OfficeStandIn
 		public IEnumerator GetEnumerator() => _children.ToList().GetEnumerator();
 
 		public Microsoft.Office.Interop.Visio.Window this[object Index] => Index is string caption
-			? _children.FirstOrDefault(w => w.Caption == caption) ?? throw new COMException("No window with caption " + caption, HostDocument.E_FAIL)
+			? _children.FirstOrDefault(w => w.Caption == caption) ?? throw new COMException("No window with caption " + caption, HostDocument.HostErrorCode)
 			: _children[HostDocument.Arg(Index, 1) - 1];
 
 		public Microsoft.Office.Interop.Visio.Window Add(object Caption, object nFlags = null, object nType = null, object nLeft = null, object nTop = null,

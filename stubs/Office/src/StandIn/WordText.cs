@@ -584,7 +584,7 @@ namespace OfficeStandIn
 		{
 			string file = HostDocument.Arg(FileName, "");
 			if (!System.IO.File.Exists(file))
-				throw new COMException("The file could not be found: " + file, HostDocument.E_FAIL);
+				throw new COMException("The file could not be found: " + file, HostDocument.HostErrorCode);
 			return Place(new ShapeRun(null, false, HostDocument.Arg(LinkToFile, false), file)
 			{
 				ClassType = HostDocument.Arg(ClassType, ""),
@@ -712,7 +712,7 @@ namespace OfficeStandIn
 		public void InsertFile(string FileName, in object Range = null, in object ConfirmConversions = null, in object Link = null, in object Attachment = null)
 		{
 			if (!System.IO.File.Exists(FileName))
-				throw new COMException("The file could not be found: " + FileName, HostDocument.E_FAIL);
+				throw new COMException("The file could not be found: " + FileName, HostDocument.HostErrorCode);
 			if (HostDocument.Arg(Link, false))
 			{
 				Para.Insert(_start, FieldRun.Create(Para, WdFieldType.wdFieldIncludeText, "\"" + FileName + "\"", false));
