@@ -90,11 +90,11 @@ namespace telveTo
                     return -101;
                 }
 
-                var report2 = new ProgressReport
+                var report = new ProgressReport
                 {
                     Status = EStatus.started,
                 };
-                progress.Report(report2);
+                progress.Report(report);
                 Status = EStatus.started;
 
                 // Without a current bundle, the package that depends on the product is used.
@@ -109,7 +109,7 @@ namespace telveTo
                 // Throws when the response file is missing; the catch below then returns -1.
                 GetIssFiles();
 
-                return await UninstallAsync(report2, progress);
+                return await UninstallAsync(report, progress);
             }
             catch (Exception ex)
             {
