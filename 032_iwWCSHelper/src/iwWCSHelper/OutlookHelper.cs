@@ -23,10 +23,8 @@ namespace iwWCSHelper
 
         public OutlookHelper()
         {
-            Application app = new Application();                                                                                   // create a new outlook instance
-            NameSpace outlookNs = app.GetNamespace("MAPI");  //Returns a NameSpace object of the specified type. Takes a namespace as an argument
-            outlookApp = app;
-            outlookNamespace = outlookNs;
+            outlookApp = new Application();                                                                                   // create a new outlook instance
+            outlookNamespace = outlookApp.GetNamespace("MAPI");  //Returns a NameSpace object of the specified type. Takes a namespace as an argument
         }
 
         /// <summary>
@@ -75,11 +73,9 @@ namespace iwWCSHelper
             // long; "AB" becomes "A\0B\0".
             StringBuilder retVal = new StringBuilder();
 
-            var inputString = name;
-
-            for (int i = 0; i < inputString.Length; i++)
+            for (int i = 0; i < name.Length; i++)
             {
-                var character = inputString[i];
+                var character = name[i];
                 // folders are stored as Unicode (each char is 2 bytes)
                 byte lowOrder = (byte)(character & 0xFF);
                 // The high byte is kept even when zero, so plain text gains a null char after

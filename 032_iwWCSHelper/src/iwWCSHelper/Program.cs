@@ -76,9 +76,8 @@ namespace iwWCSHelper
                 {
                     var correctedname = outlookHelper.GetCorrectFolderName(folder.Name);
                     Log.Info("Removing name: " + folder.Name + " - decoded name: " + correctedname + " with id: " + folder.EntryID);
-                    var retVal = false;
                     // First try to remove it using OUtlook object model 
-                    retVal = outlookHelper.DeleteFolder(folder);
+                    var retVal = outlookHelper.DeleteFolder(folder);
                     if (retVal)
                     {
                         count++;
