@@ -1484,7 +1484,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 {
                     foreach (CustomTaskPane tp in taskpaneCollection)
                     {
-                        bool x = false;
+                        bool shownInAppWindow = false;
                         try
                         {
                             // Fallback for a workbook with no cached pane: the first visible pane
@@ -1492,14 +1492,14 @@ namespace Com.weldaVo.WorkOfficeAddIn
                             // pane rather than a per-document one.
                             if (tp.Visible && tp.Window is Window w && w?.Hwnd == app.Hwnd)
                             {
-                                x = true;
+                                shownInAppWindow = true;
                             }
                         }
                         catch
                         {
                         }
 
-                        if (x)
+                        if (shownInAppWindow)
                         {
                             curTaskPane = tp;
                             break;
