@@ -2383,7 +2383,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			weldaVo.Utilities.Log.TraceEnter();
 
 			bool result = false;
-			bool tmpBool = false;
+			bool handleOnEmbeddedStatus = false;
 
 			try
 			{
@@ -2435,12 +2435,12 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				// container and embedded handling is turned off.
 				if (!BaseOfficeAppPatcher.IsApplicationVisible(appXl) || (_wsCmdMgr.OfficeApplication.IsOperatingInsideOtherContainer() && _EnableEventsWhenEmbedded == false))
 				{
-					weldaVo.Utilities.Log.TraceExit($@"return: {result}, enableEventsWhenEmbedded: {_EnableEventsWhenEmbedded}, isEmbedded: {tmpBool} for file: {BaseOfficeAppPatcher.GetDocumentFullName(appXl, null, Wb)}");
+					weldaVo.Utilities.Log.TraceExit($@"return: {result}, enableEventsWhenEmbedded: {_EnableEventsWhenEmbedded}, isEmbedded: {handleOnEmbeddedStatus} for file: {BaseOfficeAppPatcher.GetDocumentFullName(appXl, null, Wb)}");
 					return result;
 				}
                 // Bug 2826143 - Excel - The automation handler with Embed Objects in Work(Every Close events), non-embedded/embedded excel's sheet/chart handled.
-                tmpBool = HandleWorkbookOnEmbeddedStatus(Wb);
-                if (tmpBool)
+                handleOnEmbeddedStatus = HandleWorkbookOnEmbeddedStatus(Wb);
+                if (handleOnEmbeddedStatus)
                 {
 					result = true;
 				}
@@ -2449,7 +2449,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 			{
 				weldaVo.iwObjects.WProdCloudLog.PublishException(weldaVo.Utilities.ExceptionType.Critical, e);
 			}
-			weldaVo.Utilities.Log.TraceExit($@"return: {result}, enableEventsWhenEmbedded: {_EnableEventsWhenEmbedded}, isEmbedded: {tmpBool} for file: {BaseOfficeAppPatcher.GetDocumentFullName(_xlThisAddin.Application, null, Wb)}");
+			weldaVo.Utilities.Log.TraceExit($@"return: {result}, enableEventsWhenEmbedded: {_EnableEventsWhenEmbedded}, isEmbedded: {handleOnEmbeddedStatus} for file: {BaseOfficeAppPatcher.GetDocumentFullName(_xlThisAddin.Application, null, Wb)}");
 			return result;
 		}
 
