@@ -231,7 +231,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             // whether to release it.
             WindowHooking.SetHook.Invoke(_pptThisAddin.Application);
             _isWinHook = true;
-            Log.Debug(string.Format("PowerPoint WinHook is set"));
+            Log.Debug("PowerPoint WinHook is set");
 
             Log.TraceExit(string.Format("Automation: OnStartup, time : {0} ms", (DateTime.Now - preTime).TotalMilliseconds));
         }
@@ -295,7 +295,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             {
                 // Errors are logged and swallowed so one bad presentation does not stop start-up
                 // or the open handler.
-                WProdCloudLog.PublishException(ExceptionType.Critical, exc, string.Concat("HandleOpenedPresentation"));
+                WProdCloudLog.PublishException(ExceptionType.Critical, exc, "HandleOpenedPresentation");
             }
             finally
             {
@@ -1736,7 +1736,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.Critical, exc, string.Concat("Application_ProtectedViewWindowOpen"));
+                WProdCloudLog.PublishException(ExceptionType.Critical, exc, "Application_ProtectedViewWindowOpen");
             }
             finally
             {
@@ -2013,7 +2013,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             }
             catch (Exception exc)
             {
-                WProdCloudLog.PublishException(ExceptionType.Critical, exc, string.Concat("OnOnlineProtectedViewWindowBeforeClose"));
+                WProdCloudLog.PublishException(ExceptionType.Critical, exc, "OnOnlineProtectedViewWindowBeforeClose");
             }
         }
 
@@ -2871,7 +2871,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 }
                 catch (Exception exc)
                 {
-                    WProdCloudLog.PublishException(ExceptionType.Critical, exc, string.Concat("_sdTimer_Tick"));
+                    WProdCloudLog.PublishException(ExceptionType.Critical, exc, "_sdTimer_Tick");
                 }
             }
             Log.TraceExit();
