@@ -189,7 +189,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 pvw = application.ActiveProtectedViewWindow;
                 if (pvw != null && pvw.Visible)
                 {
-                    currentWb = (Workbook)pvw.Workbook;
+                    currentWb = pvw.Workbook;
                     if (currentWb != null)
                     {
 	                    var wAddinFile = _wsCmdMgr.GetOrAddWAddinFile(currentWb, currentWb.FullName, false);
@@ -206,7 +206,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				// smart document.
 				if (!result)
 				{
-                    currentWb = (Workbook)application.ActiveWorkbook;
+                    currentWb = application.ActiveWorkbook;
 					if (currentWb != null)
 					{
 						var wAddinFile = _wsCmdMgr.GetOrAddWAddinFile(currentWb, currentWb.FullName);
@@ -621,7 +621,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 				}
 
 				//  plugin OnOpen callback
-				OnOfficeFileOpened?.Invoke(this, new OfficeDocumentCallbackEventArgs((object)Wb, openFileName));
+				OnOfficeFileOpened?.Invoke(this, new OfficeDocumentCallbackEventArgs(Wb, openFileName));
 				//
 				// Automation cannot open two files with the same name 
 				// even if there are 2 separate directories
@@ -1311,7 +1311,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             Microsoft.Office.Interop.Excel.Workbook Wb = null;
             try
             {
-                Wb = (Microsoft.Office.Interop.Excel.Workbook)Pvw.Workbook;
+                Wb = Pvw.Workbook;
                 weldaVo.Utilities.ComUtil.PushCheckpoint(Wb);
                 if (Wb == null)
                 {
@@ -1433,7 +1433,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             IWAddinFile wAddinFile = null;
             try
             {
-                Wb = (Microsoft.Office.Interop.Excel.Workbook)Pvw.Workbook;
+                Wb = Pvw.Workbook;
                 //358885: Excel - MemOptx issue2 - Release Wb - out of try scope to dec Ref - when pvw opens, until pvw is closed.
                 weldaVo.Utilities.ComUtil.PushCheckpoint(Wb);
                 // A cancel already requested by another handler is logged and left as it is, and
@@ -1512,7 +1512,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
             if (wb == null)
             {
-                wb = (Microsoft.Office.Interop.Excel.Workbook)pvw.Workbook;
+                wb = pvw.Workbook;
             }
 
             if (wb == null)
@@ -1547,7 +1547,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 }
                 handlingEntered = _wsCmdMgr.EnterOfficeEventHandling() > 0;
 
-                Wb = (Microsoft.Office.Interop.Excel.Workbook)Pvw.Workbook;
+                Wb = Pvw.Workbook;
                 //358885: Excel - MemOptx issue2 - Release Wb - out of try scope to dec Ref - when pvw opens, until pvw is closed.
                 weldaVo.Utilities.ComUtil.PushCheckpoint(Wb);
                 if (Wb == null)

@@ -572,7 +572,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             {
                 GetCommandsManager();
                 _wsWrpCmdMgr = new WrapCommandsManager(_wsCmdMgr);
-                _wsWrpCmdMgr.CalledRibbon = (WRibbonBase)this;
+                _wsWrpCmdMgr.CalledRibbon = this;
             }
             return _wsWrpCmdMgr;
         }

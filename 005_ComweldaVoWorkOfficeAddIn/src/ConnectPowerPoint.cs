@@ -1268,7 +1268,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 }
 
                 //InternalPresentationBeforeClose() is handling internally as it has condition to check whether the latest version is being linked or not.
-                if (!IsNewPresentation(Pres) && ((PowerPoint.Presentation)Pres).Saved == Microsoft.Office.Core.MsoTriState.msoTrue && wAddinFile.FileType != EnumFileType.Drive)
+                if (!IsNewPresentation(Pres) && Pres.Saved == Microsoft.Office.Core.MsoTriState.msoTrue && wAddinFile.FileType != EnumFileType.Drive)
                 {
                     _wsCmdMgr.UpdateLinkStreamInfo(wAddinFile);
                 }
@@ -1283,7 +1283,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 // Only for debug logging; its result does not affect the close.
                 if (Log.IsDebugEnabled && (!IsNewPresentation(Pres)))
                 {
-                    bool isDocModified = ((PowerPoint.Presentation)Pres).Saved == Microsoft.Office.Core.MsoTriState.msoFalse;
+                    bool isDocModified = Pres.Saved == Microsoft.Office.Core.MsoTriState.msoFalse;
                     if (!isDocModified)
                     {
                         isDocModified = WDocumentManager.IsWorkSiteFileModified(fileName, _wsCmdMgr.WOptions, false);
@@ -1432,7 +1432,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 // New presentations are ignored in passive mode, and also when unmodified in any
                 // mode.
                 if (IsNewPresentation(Pres) && _wsCmdMgr.IsPassiveMode() ||
-                    (IsNewPresentation(Pres) && ((PowerPoint.Presentation)Pres).Saved == Microsoft.Office.Core.MsoTriState.msoTrue))
+                    (IsNewPresentation(Pres) && Pres.Saved == Microsoft.Office.Core.MsoTriState.msoTrue))
                 {
                     Log.TraceExit();
                     return;
@@ -1447,7 +1447,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     return;
                 }
                 // Link stream info is refreshed only for existing, saved, non-drive files.
-                if (!IsNewPresentation(Pres) && ((PowerPoint.Presentation)Pres).Saved == Microsoft.Office.Core.MsoTriState.msoTrue)
+                if (!IsNewPresentation(Pres) && Pres.Saved == Microsoft.Office.Core.MsoTriState.msoTrue)
                 {
                     if (wAddin?.FileType != EnumFileType.Drive)
                     {
@@ -2106,7 +2106,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     Pres.Saved = Microsoft.Office.Core.MsoTriState.msoTrue;
                     return;
                 }
-                bool isFileSaved = ((PowerPoint.Presentation)Pres).Saved == Microsoft.Office.Core.MsoTriState.msoTrue;
+                bool isFileSaved = Pres.Saved == Microsoft.Office.Core.MsoTriState.msoTrue;
                 fileName = BaseOfficeAppPatcher.GetDocumentFullName(_pptThisAddin.Application, null, Pres);
 
                 // Saved files with no profile need no prompt and no auto-versioning.
@@ -2115,7 +2115,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     Log.TraceExit(string.Concat("fileName: ", fileName));
                     return;
                 }
-                Log.Debug(string.Format("file : {0}, isSaved : {1}", fileName, ((PowerPoint.Presentation)Pres).Saved));
+                Log.Debug(string.Format("file : {0}, isSaved : {1}", fileName, Pres.Saved));
                 // Cancel stays true if the helper below finishes the close itself; it is cleared
                 // only when the helper leaves the decision here.
                 Cancel = true;//initial cancel flag to true
@@ -2139,7 +2139,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     bool contains = true;
                     // Presentation objects already in the monitored set are not added again, since
                     // Hashtable.Add throws on a duplicate key.
-                    if (((PowerPoint.Presentation)Pres).Saved == Microsoft.Office.Core.MsoTriState.msoFalse && (_arMonitorMarkedSavedDocuments.Count > 0 && _arMonitorMarkedSavedDocumentsHash.ContainsKey(fileName)))
+                    if (Pres.Saved == Microsoft.Office.Core.MsoTriState.msoFalse && (_arMonitorMarkedSavedDocuments.Count > 0 && _arMonitorMarkedSavedDocumentsHash.ContainsKey(fileName)))
                     {
                         try
                         {
@@ -2155,7 +2155,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     }
                     // Unsaved presentations allowed to close are recorded so their Saved flag can
                     // be reset if a later close is refused.
-                    if (contains && ((PowerPoint.Presentation)Pres).Saved == Microsoft.Office.Core.MsoTriState.msoFalse)
+                    if (contains && Pres.Saved == Microsoft.Office.Core.MsoTriState.msoFalse)
                     {
                         try
                         {
@@ -2171,7 +2171,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                     // includes discarding changes), so PowerPoint does not prompt again.
                     if (isFileSaved)
                     {
-                        ((PowerPoint.Presentation)Pres).Saved = Microsoft.Office.Core.MsoTriState.msoTrue;
+                        Pres.Saved = Microsoft.Office.Core.MsoTriState.msoTrue;
                     }
                     Cancel = false;//{Can file close, cancel = false}, {file is saved, cancel = false}
                 }

@@ -63,7 +63,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 if (global::weldaVo.Work.Tools.WPlugInHost.ThisHost != null &&
                     global::weldaVo.Work.Tools.WPlugInHost.ThisHost is PowerPointPlugInHost)
                     ((PowerPointPlugInHost) global::weldaVo.Work.Tools.WPlugInHost.ThisHost).PowerPointRibbon =
-                        (IPowerPointRibbon) _ribbon;
+                        _ribbon;
             }
             catch (Exception ex)
             {
@@ -105,7 +105,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 WPlugInHostFactory.CreatePowerPointPlugInHost(_addinCmdMgr.getWOptions(), true);
                 if (_ribbon != null)
                     ((PowerPointPlugInHost) global::weldaVo.Work.Tools.WPlugInHost.ThisHost).PowerPointRibbon =
-                        (IPowerPointRibbon) _ribbon;
+                        _ribbon;
             }
 
             return _addinCmdMgr;
