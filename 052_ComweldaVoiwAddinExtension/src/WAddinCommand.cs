@@ -98,7 +98,7 @@ namespace Com.weldaVo.iwAddinExtension
                 IWWeldaVoServer server = Server;
                 Connect(server);
                 IFiwFilePickerOpen picker = WFilePickers.CreateOpen(server);
-                if (picker.ShowDialog((IntPtr)(ContextItems?.ObjectByName("ActiveWindowHWnd") as IntPtr? ?? IntPtr.Zero)) != true)
+                if (picker.ShowDialog(ContextItems?.ObjectByName("ActiveWindowHWnd") as IntPtr? ?? IntPtr.Zero) != true)
                 {
                     return null;
                 }

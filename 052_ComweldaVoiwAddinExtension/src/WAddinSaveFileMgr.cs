@@ -138,7 +138,7 @@ namespace Com.weldaVo.iwAddinExtension
             else if (IsUIVisible)
             {
                 IFiwFilePickerSave picker = WFilePickers.CreateSave(server);
-                if (picker.ShowDialog((IntPtr)(ContextItems.ObjectByName("ActiveWindowHWnd") as IntPtr? ?? IntPtr.Zero)) != true)
+                if (picker.ShowDialog(ContextItems.ObjectByName("ActiveWindowHWnd") as IntPtr? ?? IntPtr.Zero) != true)
                 {
                     return null;
                 }
