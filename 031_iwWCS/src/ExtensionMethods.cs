@@ -46,7 +46,7 @@ namespace iwWCS
       }
       catch (Exception ex)
       {
-        WProdCloudLog.PublishException((ExceptionType) 4, ex, (object) ("Requesting MAPIExStore type threw exception: " + ex.Message));
+        WProdCloudLog.PublishException(ExceptionType.Error, ex, "Requesting MAPIExStore type threw exception: " + ex.Message);
       }
       return false;
     }
@@ -70,7 +70,7 @@ namespace iwWCS
     /// </summary>
     public static IFilingTask GetLatestTaskByRequestTime(this IFilingTasks filingTasks)
     {
-      IFilingTask taskByRequestTime = (IFilingTask) null;
+      IFilingTask taskByRequestTime = null;
       List<IFilingTask> tasks = filingTasks.GetTasks();
       if (tasks.Count > 0)
         taskByRequestTime = tasks[0];
@@ -90,9 +90,9 @@ namespace iwWCS
     public static string SubDomain(this IWWeldaVoServer server)
     {
       IWOptionKeys sysConfigurations = server?.SysConfigurations;
-      string subDomain = sysConfigurations != null ? sysConfigurations.ValueByName("im.email.domain")?.ToString() : (string) null;
+      string subDomain = sysConfigurations != null ? sysConfigurations.ValueByName("im.email.domain")?.ToString() : null;
       if (string.IsNullOrEmpty(subDomain))
-        subDomain = sysConfigurations != null ? sysConfigurations.ValueByName("Email Domain")?.ToString() : (string) null;
+        subDomain = sysConfigurations != null ? sysConfigurations.ValueByName("Email Domain")?.ToString() : null;
       return subDomain;
     }
 
@@ -124,28 +124,28 @@ namespace iwWCS
 
     public static object SafeGetItemsForRetryFiling(this IMAPIExFolder oFolder, int nItemsToFetch)
     {
-      object itemsForRetryFiling = (object) null;
+      object itemsForRetryFiling = null;
       try
       {
         itemsForRetryFiling = oFolder.GetItemsForRetryFiling(nItemsToFetch);
       }
       catch (Exception ex)
       {
-        weldaVo.Utilities.Log.PublishException((ExceptionType) 4, ex, (object) ex.Message, 0);
+        weldaVo.Utilities.Log.PublishException(ExceptionType.Error, ex, ex.Message, 0);
       }
       return itemsForRetryFiling;
     }
 
     public static MAPIExMessage SafeOpenMessageFromOnline(this IMAPIExStore oStore, string sEntryId)
     {
-      MAPIExMessage messageFromOnline = (MAPIExMessage) null;
+      MAPIExMessage messageFromOnline = null;
       try
       {
         messageFromOnline = oStore?.OpenMessageFromOnline(sEntryId);
       }
       catch (Exception ex)
       {
-        weldaVo.Utilities.Log.PublishException((ExceptionType) 4, ex, (object) ex.Message, 0);
+        weldaVo.Utilities.Log.PublishException(ExceptionType.Error, ex, ex.Message, 0);
       }
       return messageFromOnline;
     }
@@ -160,7 +160,7 @@ namespace iwWCS
       }
       catch (Exception ex)
       {
-        WProdCloudLog.PublishException((ExceptionType) 4, ex, (object) ex.Message);
+        WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message);
       }
     }
 
@@ -173,7 +173,7 @@ namespace iwWCS
       IWFilingFolder oFilingFolder,
       bool bPrimaryMailBox)
     {
-      IMAPIExFolder mapiFolder = (IMAPIExFolder) null;
+      IMAPIExFolder mapiFolder = null;
       try
       {
         if (oSession != null && oFilingFolder != null && !string.IsNullOrEmpty(oFilingFolder.folder_entryid))
@@ -194,7 +194,7 @@ namespace iwWCS
       }
       catch (Exception ex)
       {
-        WProdCloudLog.PublishException((ExceptionType) 4, ex, (object) ex.Message);
+        WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message);
       }
       return mapiFolder;
     }
@@ -208,7 +208,7 @@ namespace iwWCS
       string sStoreID,
       bool bFromPrimaryStore)
     {
-      IMAPIExFolder defaultFolder = (IMAPIExFolder) null;
+      IMAPIExFolder defaultFolder = null;
       try
       {
         if (oSession != null && !string.IsNullOrEmpty(sStoreID))
@@ -242,7 +242,7 @@ namespace iwWCS
       }
       catch (Exception ex)
       {
-        WProdCloudLog.PublishException((ExceptionType) 4, ex, (object) ex.Message);
+        WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message);
       }
       return defaultFolder;
     }
@@ -252,14 +252,14 @@ namespace iwWCS
     /// </summary>
     public static IMAPIExFolder SafeGetDefaultFolderFromStore(this IMAPIExStore oStore)
     {
-      IMAPIExFolder defaultFolderFromStore = (IMAPIExFolder) null;
+      IMAPIExFolder defaultFolderFromStore = null;
       try
       {
         defaultFolderFromStore = oStore?.GetDefaultFolder((MAPIExDefaultFolders) 4);
       }
       catch (Exception ex)
       {
-        Log.PublishException((ExceptionType) 4, ex, (object) ex.Message, 0);
+        Log.PublishException(ExceptionType.Error, ex, ex.Message, 0);
       }
       if (defaultFolderFromStore == null)
         Log.Warn("Unable to get default MAPIFolder  from store " + oStore?.EntryId);
@@ -268,14 +268,14 @@ namespace iwWCS
 
     public static IMAPIExStore SafeGetDefaultStore(this IMAPIExSession oSession)
     {
-      IMAPIExStore defaultStore = (IMAPIExStore) null;
+      IMAPIExStore defaultStore = null;
       try
       {
         defaultStore = oSession.DefaultStore;
       }
       catch (Exception ex)
       {
-        WProdCloudLog.PublishException((ExceptionType) 4, ex, (object) ex.Message);
+        WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message);
       }
       if (defaultStore == null)
         Log.Warn("DefaultStore is null");
@@ -286,14 +286,14 @@ namespace iwWCS
       this IMAPIExStore oStore,
       string sMapiFolderEntryId)
     {
-      IMAPIExFolder mapiFolderFromStore = (IMAPIExFolder) null;
+      IMAPIExFolder mapiFolderFromStore = null;
       try
       {
         mapiFolderFromStore = oStore?.OpenFolder(sMapiFolderEntryId);
       }
       catch (Exception ex)
       {
-        Log.PublishException((ExceptionType) 4, ex, (object) ex.Message, 0);
+        Log.PublishException(ExceptionType.Error, ex, ex.Message, 0);
       }
       if (mapiFolderFromStore == null)
         Log.Warn("Unable to get MAPIFolder Folder EntryID:: " + sMapiFolderEntryId + " from store " + oStore?.EntryId);
@@ -302,21 +302,21 @@ namespace iwWCS
 
     public static IMAPIExStore SafeGetStore(this IMAPIExSession oSession, string sMapiStoreEntryId)
     {
-      IMAPIExStore store = (IMAPIExStore) null;
+      IMAPIExStore store = null;
       try
       {
         store = oSession?.OpenStore(sMapiStoreEntryId);
       }
       catch (Exception ex)
       {
-        Log.PublishException((ExceptionType) 4, ex, (object) ex.Message, 0);
+        Log.PublishException(ExceptionType.Error, ex, ex.Message, 0);
       }
       return store;
     }
 
     public static IMAPIExMessage SafeOpenMessage(this IMAPIExStore oStore, string sMessageEntryId)
     {
-      IMAPIExMessage iMapiExMessage = (IMAPIExMessage) null;
+      IMAPIExMessage iMapiExMessage = null;
       try
       {
         iMapiExMessage = oStore?.OpenMessage(sMessageEntryId);
@@ -337,7 +337,7 @@ namespace iwWCS
       string sMessageEntryId,
       string sStoreEntryId)
     {
-      IMAPIExMessage iMapiExMessage = (IMAPIExMessage) null;
+      IMAPIExMessage iMapiExMessage = null;
       try
       {
         if (oSession != null && !string.IsNullOrEmpty(sMessageEntryId))
@@ -372,7 +372,7 @@ namespace iwWCS
       }
       catch (Exception ex)
       {
-        WProdCloudLog.PublishException((ExceptionType) 4, ex, (object) ex.Message);
+        WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message);
       }
     }
 
@@ -386,7 +386,7 @@ namespace iwWCS
       }
       catch (Exception ex)
       {
-        WProdCloudLog.PublishException((ExceptionType) 4, ex, (object) ex.Message);
+        WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message);
       }
     }
 
@@ -426,7 +426,7 @@ namespace iwWCS
       }
       catch (Exception ex)
       {
-        Log.PublishException((ExceptionType) 4, ex, (object) ex.Message, 0);
+        Log.PublishException(ExceptionType.Error, ex, ex.Message, 0);
       }
       if (string.IsNullOrEmpty(fullFolderPath))
         Log.Error("Unable to get Mapi folder FullFolderPath");
@@ -447,7 +447,7 @@ namespace iwWCS
       }
       catch (Exception ex)
       {
-        Log.PublishException((ExceptionType) 4, ex, (object) ex.Message, 0);
+        Log.PublishException(ExceptionType.Error, ex, ex.Message, 0);
       }
       return name ?? "";
     }
@@ -461,7 +461,7 @@ namespace iwWCS
       }
       catch (Exception ex)
       {
-        WProdCloudLog.PublishException((ExceptionType) 4, ex, (object) ex.Message);
+        WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message);
       }
       return subject ?? "";
     }
@@ -484,20 +484,20 @@ namespace iwWCS
       }
       catch (Exception ex)
       {
-        Log.PublishException((ExceptionType) 4, ex, (object) ex.Message, 0);
+        Log.PublishException(ExceptionType.Error, ex, ex.Message, 0);
       }
     }
 
     /// <summary>
-    /// Only effective rights values 2 and 3 count as sufficient.
+    /// Only read_write and full_access count as sufficient.
     /// </summary>
-    public static bool HasSufficientRights(this IWFolder oWorkFolder) => oWorkFolder.EffectiveRights == (WSAccessRights) 2 || oWorkFolder.EffectiveRights == (WSAccessRights) 3;
+    public static bool HasSufficientRights(this IWFolder oWorkFolder) => oWorkFolder.EffectiveRights == WSAccessRights.read_write || oWorkFolder.EffectiveRights == WSAccessRights.full_access;
 
     public static object SafeGetCustomProp(
       this IMAPIExMessage MXMessage,
       string sPropName)
     {
-      object mvData = (object) null;
+      object mvData = null;
       try
       {
         MXMessage.GetCustomProp(sPropName, (PropertySetId) 3, (MAPIExDataType) 12, ref mvData);

@@ -66,7 +66,7 @@ namespace iwWCS
       }
       catch (Exception ex)
       {
-        WProdCloudLog.PublishException((ExceptionType) 4, ex, (object) string.Empty);
+        WProdCloudLog.PublishException(ExceptionType.Error, ex, string.Empty);
       }
       finally
       {

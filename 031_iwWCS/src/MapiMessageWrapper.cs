@@ -27,7 +27,7 @@ namespace iwWCS
       this.m_sStoreId = sStoreId;
     }
 
-    public static IMapiMessageWrapper GetInstance(MAPIExMessage message, string sStoreId) => (IMapiMessageWrapper) new MapiMessageWrapper(message, sStoreId);
+    public static IMapiMessageWrapper GetInstance(MAPIExMessage message, string sStoreId) => new MapiMessageWrapper(message, sStoreId);
 
     /// <summary>
     /// Messages with no readable send time are processed at once; others wait until
@@ -44,7 +44,7 @@ namespace iwWCS
       dateTime2 = dateTime2.AddMinutes((double) (-ConfigFileReader.OutlookSyncWaitInterval));
       int num = DateTime.Compare(dateTime2, dateTime1);
       if (num >= 0)
-        Log.Debug(string.Format("Email is not synched from last {0} mins, it will be processed :  ", (object) ConfigFileReader.OutlookSyncWaitInterval) + this.Subject, 0);
+        Log.Debug(string.Format("Email is not synched from last {0} mins, it will be processed :  ", ConfigFileReader.OutlookSyncWaitInterval) + this.Subject, 0);
       return num >= 0;
     }
 
@@ -77,7 +77,7 @@ namespace iwWCS
             }
       catch (Exception ex)
       {
-        WProdCloudLog.PublishException((ExceptionType) 4, ex, (object) ex.Message);
+        WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message);
       }
       return result;
     }
@@ -87,7 +87,7 @@ namespace iwWCS
     /// </summary>
     protected string GetCustomProfileJsonString()
     {
-      object mvData = (object) null;
+      object mvData = null;
       try
       {
         ((IMAPIExMessage) this.m_oMapiMessage).GetCustomProp("CustomProfile", (PropertySetId) 1, (MAPIExDataType) 12, ref mvData);
@@ -95,7 +95,7 @@ namespace iwWCS
       catch
       {
       }
-      return mvData == null ? (string) null : mvData.ToString();
+      return mvData == null ? null : mvData.ToString();
     }
 
     /// <summary>
@@ -119,7 +119,7 @@ namespace iwWCS
       }
       catch (Exception ex)
       {
-        Log.PublishException((ExceptionType) 4, ex, (object) ex.Message, 0);
+        Log.PublishException(ExceptionType.Error, ex, ex.Message, 0);
         throw;
       }
       Log.TraceExit(0);
@@ -148,7 +148,7 @@ namespace iwWCS
       }
       catch (Exception ex)
       {
-        WProdCloudLog.PublishException((ExceptionType) 4, ex, (object) ex.Message);
+        WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message);
         throw;
       }
       Log.TraceExit(0);
@@ -216,7 +216,7 @@ namespace iwWCS
     private List<MAPIExRecipient> GetRecipientsAsList()
     {
       List<MAPIExRecipient> recipientsAsList = (List<MAPIExRecipient>) null;
-      object message = (object) null;
+      object message = null;
       try
       {
         message = ((IMAPIExMessage) this.m_oMapiMessage).GetRecipients();
@@ -250,7 +250,7 @@ namespace iwWCS
           }
           catch (Exception ex)
           {
-            WProdCloudLog.PublishException((ExceptionType) 4, ex, (object) ex.Message);
+            WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message);
           }
         }
         return this.m_sSubject ?? "";
@@ -259,7 +259,7 @@ namespace iwWCS
 
     public string StoreId => this.m_sStoreId;
 
-    public void Upload(List<string> listSubdomains, out bool bNetWorkError) => MessageUploader.DoMessageUpload((IMapiMessageWrapper) this, listSubdomains, out bNetWorkError);
+    public void Upload(List<string> listSubdomains, out bool bNetWorkError) => MessageUploader.DoMessageUpload(this, listSubdomains, out bNetWorkError);
 
     /// <summary>
     /// Swaps in the online copy only when it has all properties, then reparents it to the inbox
@@ -267,21 +267,21 @@ namespace iwWCS
     /// </summary>
     public MAPIExMessage OpenMessageUsingOnline()
     {
-      MAPIExMessage mxMessage = (MAPIExMessage) null;
+      MAPIExMessage mxMessage = null;
       try
       {
         Scheduler scheduler = Scheduler.Instance;
         MAPIExMessage messageFromOnline;
         if (scheduler == null)
         {
-          messageFromOnline = (MAPIExMessage) null;
+          messageFromOnline = null;
         }
         else
         {
           MAPIExFolder inboxFilerFolder = scheduler.m_MXInboxFilerFolder;
           if (inboxFilerFolder == null)
           {
-            messageFromOnline = (MAPIExMessage) null;
+            messageFromOnline = null;
           }
           else
           {
@@ -306,7 +306,7 @@ namespace iwWCS
       }
       catch (Exception ex)
       {
-        WProdCloudLog.PublishException((ExceptionType) 4, ex, (object) "TryGetMessage");
+        WProdCloudLog.PublishException(ExceptionType.Error, ex, "TryGetMessage");
       }
       return mxMessage;
     }
