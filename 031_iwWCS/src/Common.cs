@@ -44,7 +44,7 @@ namespace iwWCS
 
     public interface IMailboxList
     {
-        Dictionary<string, string> GetListOfMailBoxes(FILER_TYPE eFilterType, IWWeldaVoServers servers);
+        Dictionary<string, string> GetListOfMailBoxes(FILER_TYPE eFilerType, IWWeldaVoServers servers);
         void AddToReprocess(bool bProcessDirtyFolders, string sStoreID);
         bool IsAnyStoreNeedsToReProcess(bool bDirtyFolder);
         ISharedMailboxUsersList GetSharedMailboxUsersList();

@@ -77,7 +77,7 @@ namespace iwWCS
         }
         
         //this function is called from file scavenge thread only, hence this code is not thread safe
-        public Dictionary<string, string> GetListOfMailBoxes(FILER_TYPE eFilterType, IWWeldaVoServers servers)
+        public Dictionary<string, string> GetListOfMailBoxes(FILER_TYPE eFilerType, IWWeldaVoServers servers)
         {
             Log.TraceEnter();
             Dictionary<string, string> dicMailBoxes = new Dictionary<string, string>();
@@ -85,7 +85,7 @@ namespace iwWCS
             {
                 // Each branch replaces the empty dictionary, so an unknown filter type that falls
                 // to the default branch and matches neither condition returns an empty list.
-                switch (eFilterType)
+                switch (eFilerType)
                 {
                     case FILER_TYPE.REPROCESS_MAPPEDFOLDER:
                         dicMailBoxes = GetMappedFoldersStoresForReprocessing();
@@ -99,11 +99,11 @@ namespace iwWCS
                         // Reached for every filter type not handled above; a non-dirty type falls
                         // into the next branch only when ProcessOtherMailboxLinkedFolders is
                         // false.
-                        if (eFilterType == FILER_TYPE.REPROCESS_DIRTYFOLDER)
+                        if (eFilerType == FILER_TYPE.REPROCESS_DIRTYFOLDER)
                         {
                             dicMailBoxes = GetDirtyFoldersStoresForReprocessing();
                         }
-                        else if (eFilterType == FILER_TYPE.DIRTY_FOLDER || ConfigFileReader.ProcessOtherMailboxLinkedFolders == false)
+                        else if (eFilerType == FILER_TYPE.DIRTY_FOLDER || ConfigFileReader.ProcessOtherMailboxLinkedFolders == false)
                         {
                             //If the filter type is FILER_TYPE.DIRTY_FOLDER - do the dirty folders only on the defaule store
                             //It could be that the config file indicates to not process the message in other mailboxes...
@@ -181,7 +181,7 @@ namespace iwWCS
             return dicMailBoxes;
         }
 
-        protected void UpdateSharedMailboxUsersList(string sStoreOwnerWorkUserID, IMAPIExStore oStore2)
+        protected void UpdateSharedMailboxUsersList(string sStoreOwnerWorkUserID, IMAPIExStore oStore)
         {
             try
             {
@@ -189,11 +189,11 @@ namespace iwWCS
                 // then are shared and shared-archive stores passed on.
                 if (string.IsNullOrEmpty(sStoreOwnerWorkUserID))
                 {
-                    if (oStore2 != null)
+                    if (oStore != null)
                     {
-                        if (oStore2.StoreType == MXStoreTypes.MX_SHARED_STORE || oStore2.StoreType == MXStoreTypes.MX_SHARED_STORE_ARCHIVE)
+                        if (oStore.StoreType == MXStoreTypes.MX_SHARED_STORE || oStore.StoreType == MXStoreTypes.MX_SHARED_STORE_ARCHIVE)
                         {
-                            _oSharedMailboxUsersList.UpdateSharedMailboxUsersLists(oStore2);
+                            _oSharedMailboxUsersList.UpdateSharedMailboxUsersLists(oStore);
                         }
                     }
                 }

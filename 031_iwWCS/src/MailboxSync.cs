@@ -117,14 +117,14 @@ namespace iwWCS
                                         }
                                     }
 
-                                    IWEmailProfile[] uploadCandidates = ProcessCandidates(server, database, candidates);
-                                    Log.Info($"{database}: {uploadCandidates.Length} of {candidates.Length} Mailbox sync candidates processed");
+                                    IWEmailProfile[] processedCandidates = ProcessCandidates(server, database, candidates);
+                                    Log.Info($"{database}: {processedCandidates.Length} of {candidates.Length} Mailbox sync candidates processed");
 
                                     if (backlog != null)
                                     {
                                         // Only the items matched and marked in the mailbox leave
                                         // the backlog. The rest stay there to be retried.
-                                        backlog.Remove(server.Display_name, uploadCandidates);
+                                        backlog.Remove(server.Display_name, processedCandidates);
                                     }
                                 }
                                 else
@@ -368,8 +368,8 @@ namespace iwWCS
                         // processedCandidates accumulates across batches. The Contains check
                         // therefore excludes anything matched in earlier batches too. Candidates
                         // not matched by message id fall through to the subject and sender search.
-                        var copyButtonNotPressed = batch.Where(x => !processedCandidates.Contains(x)).ToArray();
-                        processedCandidates.AddRange(ProcessCandidatesWithSubjectAndSender(server, database, copyButtonNotPressed));
+                        var unmatchedCandidates = batch.Where(x => !processedCandidates.Contains(x)).ToArray();
+                        processedCandidates.AddRange(ProcessCandidatesWithSubjectAndSender(server, database, unmatchedCandidates));
 
                     }
                 }

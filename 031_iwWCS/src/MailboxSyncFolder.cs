@@ -20,13 +20,13 @@ namespace iwWCS
         private const string KEY_WCS_CONFIG = @"SOFTWARE\weldaVo\Work\10.0\WCS\Config";
         private const string KEY_SEARCH_CRITERIA = @"MailboxSyncSearchCriteria";
         private MAPIExFolder InternalMapiFolder { get; set; }
-        private string ScopeFolderEntryiId { get; set; }
+        private string ScopeFolderEntryId { get; set; }
         private SearchCriteria CurrentSearchCriteria { get; set; }
 
         private MailboxSyncFolder(MAPIExFolder folder, MAPIExFolder scope)
         {
             InternalMapiFolder = folder ?? throw new ArgumentNullException(nameof(folder));
-            ScopeFolderEntryiId = scope?.EntryId ?? throw new ArgumentNullException(nameof(scope));
+            ScopeFolderEntryId = scope?.EntryId ?? throw new ArgumentNullException(nameof(scope));
         }
 
         /// <summary>
@@ -128,7 +128,7 @@ namespace iwWCS
             {
                 if (input is SearchCriteria sc)
                 {
-                    InternalMapiFolder.SetMailboxSyncSearchCriteria(sc.DaysToRgrss, ScopeFolderEntryiId);
+                    InternalMapiFolder.SetMailboxSyncSearchCriteria(sc.DaysToRgrss, ScopeFolderEntryId);
                     WriteSearchCriteria(sc);
                     CurrentSearchCriteria = sc;
                 }

@@ -34,12 +34,12 @@ namespace iwWCS
         protected static IEFSWrapper m_oWCSDB { get; set; } = null;
         private static bool IsProcessing { get; set; } = false;
         public IWServerMgr m_serverMgr;
-        private FILER_TYPE _eFilterType = FILER_TYPE.MAPPED_FOLDER;
+        private FILER_TYPE _eFilerType = FILER_TYPE.MAPPED_FOLDER;
         internal bool ProcessAllFolders { get; set; }
         private static IMailboxHelper _oSMBHelper = CMailboxHelper.GetInstance();
         private static IMailboxList _oMailboxList = MailboxList.GetInstance();
         private static bool _PrimaryMailBox = true;
-        public virtual bool Invoke(FILER_TYPE eFilterType = FILER_TYPE.MAPPED_FOLDER)
+        public virtual bool Invoke(FILER_TYPE eFilerType = FILER_TYPE.MAPPED_FOLDER)
         {
             Log.TraceEnter();
             bool bSucceeded = false;
@@ -52,7 +52,7 @@ namespace iwWCS
             }
 
             IsProcessing = true;
-            _eFilterType = eFilterType;
+            _eFilerType = eFilerType;
             try
             {
                 if (!Scheduler.Instance.IsOutlookShutdownEventRaised())
@@ -94,7 +94,7 @@ namespace iwWCS
 
                                     IWWeldaVoServers oListOfServers =
                                         m_serverMgr.AllServers as IWWeldaVoServers;
-                                    var listMailBoxes = _oMailboxList.GetListOfMailBoxes(_eFilterType, oListOfServers);
+                                    var listMailBoxes = _oMailboxList.GetListOfMailBoxes(_eFilerType, oListOfServers);
                                     bSuccess = true;
 
 

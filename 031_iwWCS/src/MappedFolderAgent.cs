@@ -73,9 +73,9 @@ namespace iwWCS {
                 m_oTimer.Interval = TimerIntervals.GetDefaultServiceInterval(FILER_TYPE.MAPPED_FOLDER);
             }
 
-            Scheduler x = Scheduler.Instance;
-            if (x != null) {
-                x.AddItemToFilerQueue(FILER_TYPE.MAPPED_FOLDER);
+            Scheduler scheduler = Scheduler.Instance;
+            if (scheduler != null) {
+                scheduler.AddItemToFilerQueue(FILER_TYPE.MAPPED_FOLDER);
             } else {
                 Log.Debug("Failed to create Scheduler");
             }
