@@ -28,7 +28,7 @@ namespace lordeTo.TextBox
         /// First non-null Background seen in OnPropertyChanged; SetMultiLineTextBoxWaterMark puts
         /// it back when the watermark is removed.
         /// </summary>
-        private Brush _multiLineTextboxOriginalBackgroundBursh;
+        private Brush _multiLineTextboxOriginalBackgroundBrush;
 
         /// <summary>
         /// Gets or sets the enum for border radius of the control.
@@ -305,9 +305,9 @@ namespace lordeTo.TextBox
                 _multiLineTextboxOriginalBrush = e.NewValue as Brush;
             }
 
-            if (e.Property.Name == "Background" && (_multiLineTextboxOriginalBackgroundBursh == null))
+            if (e.Property.Name == "Background" && (_multiLineTextboxOriginalBackgroundBrush == null))
             {
-                _multiLineTextboxOriginalBackgroundBursh = e.NewValue as Brush;
+                _multiLineTextboxOriginalBackgroundBrush = e.NewValue as Brush;
             }
 
             // The match is by name string, so renaming the property without changing this literal
@@ -380,7 +380,7 @@ namespace lordeTo.TextBox
                 {
                     // This restores the outer control's Background, which may be set to null if no
                     // background was ever captured, and clears the inner box's watermark background.
-                    Background = _multiLineTextboxOriginalBackgroundBursh;
+                    Background = _multiLineTextboxOriginalBackgroundBrush;
                     textBox.ClearValue(Control.BackgroundProperty);
                     textBox.Foreground = Foreground;
                 }
