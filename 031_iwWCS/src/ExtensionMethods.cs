@@ -248,14 +248,14 @@ namespace iwWCS
     }
 
     /// <summary>
-    /// Default folder kind 4 is requested; null is logged as a warning rather than thrown.
+    /// The Inbox (default folder kind 4) is requested; null is logged as a warning rather than thrown.
     /// </summary>
     public static IMAPIExFolder SafeGetDefaultFolderFromStore(this IMAPIExStore oStore)
     {
       IMAPIExFolder defaultFolderFromStore = null;
       try
       {
-        defaultFolderFromStore = oStore?.GetDefaultFolder((MAPIExDefaultFolders) 4);
+        defaultFolderFromStore = oStore?.GetDefaultFolder(MAPIExDefaultFolders.Inbox);
       }
       catch (Exception ex)
       {
@@ -396,16 +396,16 @@ namespace iwWCS
     /// </summary>
     public static bool SafeDelete(this MAPIExMessage mxMessage)
     {
-      bool flag = false;
+      bool deleted = false;
       try
       {
         ((IMAPIExMessage) mxMessage).Delete(ConfigFileReader.DeletePermanently == 1);
-        flag = true;
+        deleted = true;
       }
       catch (Exception)
       {
       }
-      return flag;
+      return deleted;
     }
 
     /// <summary>

@@ -273,7 +273,7 @@ namespace iwWCS
         {
             Log.TraceEnter();
             IWRestEmailAgent emailAgent = server.RestAgency.EmailAgent;
-            IWEmailProfile[] results = emailAgent.GetMailboxSyncCandidates(database, after, before, recipients.ToString(), batchSize, out bool overflow);
+            IWEmailProfile[] results = emailAgent.GetMailboxSyncCandidates(database, after, before, recipients, batchSize, out bool overflow);
             // ServerName is stamped on each result so that backlog entries can later be grouped by
             // server.
             Array.ForEach(results, e => e.ServerName = server.Display_name);
@@ -523,7 +523,7 @@ namespace iwWCS
                         // A backlog batch can hold the same document more than once. Only the
                         // first entry per server, database and ID is processed.
                         IWEmailProfile[] candidates = batch.GroupBy(x => new { x.ServerName, x.Database, x.ID }).Select(y => y.First()).ToArray();
-                        processedCandidates.AddRange(ProcessCandidates(server, database, candidates.ToArray()));
+                        processedCandidates.AddRange(ProcessCandidates(server, database, candidates));
                         Log.Info($"{database}: {processedCandidates.Count} of {candidates.Length} Mailbox sync candidates processed");
 
                         // processedCandidates is never cleared between databases, so everything

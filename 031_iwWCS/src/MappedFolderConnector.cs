@@ -47,16 +47,14 @@ namespace iwWCS
 
                 if (_mapMappedFoldersForUser.ContainsKey(sKey))
                 {
-                    IWObjects value = null;
-                    value = _mapMappedFoldersForUser[sKey];
                     // Callers get copies from the cache, so appending to the result does not
                     // change the cached list.
-                    mappedFolders = CopyMappedFolders(value);
+                    mappedFolders = CopyMappedFolders(_mapMappedFoldersForUser[sKey]);
                     Log.TraceExit();
                     return mappedFolders;
                 }
 
-                IiClientV2 rest = ((IiClientV2)oServer.RestService);
+                IiClientV2 rest = oServer.RestService;
                 if (rest == null)
                 {
                     Log.Debug("ReST service is null");
