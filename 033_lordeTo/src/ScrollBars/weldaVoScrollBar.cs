@@ -62,11 +62,11 @@ namespace lordeTo.ScrollBars
                 }
             }
 
-            if (Template.FindName("VerticalTrack", this) is Track track1)
+            if (Template.FindName("VerticalTrack", this) is Track verticalTrack)
             {
-                if (track1.Thumb is Thumb thumb1)
+                if (verticalTrack.Thumb is Thumb verticalThumb)
                 {
-                    thumb1.DragDelta += VerticalThumb_DragDelta;
+                    verticalThumb.DragDelta += VerticalThumb_DragDelta;
                 }
             }
 
