@@ -554,15 +554,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					_strOldfilename = null;
 				}
 
-				if (bKeepDoc)
-				{
-					if (bEventHandling)
-						_wsCmdMgr.LeaveOfficeEventHandling();
-				}
-				else
-				{
-					End_Document(doc, bEventHandling);
-				}
+				// A drawing kept for the timer is released there, after its task pane is updated.
+				End_Document(bKeepDoc ? null : doc, bEventHandling);
 			}
 		}
 
