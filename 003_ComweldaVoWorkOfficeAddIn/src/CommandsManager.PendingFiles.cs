@@ -416,13 +416,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					}
 
 					Log.Debug("OnHandlingPendingFiles: '" + addinFile.FullName + "'");
-					// officeObject is cleared so the document is looked up again for each delete
-					// item.
-					officeObject = null;
-					if (officeObject == null)
-					{
-						officeObject = OfficeApplication.GetOfficeDocument(addinFile.FullName, true);
-					}
+					// The document is looked up again for each delete item.
+					officeObject = OfficeApplication.GetOfficeDocument(addinFile.FullName, true);
 
 					// represent a physical file
 					if (FileUtil.FileExists(addinFile.FullName) ==
