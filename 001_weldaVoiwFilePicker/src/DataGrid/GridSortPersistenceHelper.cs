@@ -56,6 +56,13 @@ namespace weldaVo.iwFilePicker.DataGrid
             return (string)element.GetValue(SettingsKeyProperty);
         }
 
+        // The ItemsSource change has no CLR event, so a property descriptor is used; it holds
+        // a strong reference to the grid until RemoveValueChanged runs.
+        private static readonly DependencyPropertyDescriptor itemsSourcePropertyDescriptor =
+            DependencyPropertyDescriptor.FromProperty(
+                System.Windows.Controls.ItemsControl.ItemsSourceProperty,
+                typeof(System.Windows.Controls.DataGrid));
+
         /// <summary>
         /// Turning PersistSort off removes exactly the handlers added when it was turned on, so
         /// toggling it repeatedly never stacks duplicate subscriptions.
@@ -64,13 +71,6 @@ namespace weldaVo.iwFilePicker.DataGrid
         {
             if (!(d is System.Windows.Controls.DataGrid grid))
                 return;
-
-            // The ItemsSource change has no CLR event, so a property descriptor is used; it holds
-            // a strong reference to the grid until RemoveValueChanged runs.
-            var itemsSourcePropertyDescriptor =
-                DependencyPropertyDescriptor.FromProperty(
-                    System.Windows.Controls.ItemsControl.ItemsSourceProperty,
-                    typeof(System.Windows.Controls.DataGrid));
 
             if ((bool)e.NewValue)
             {
@@ -105,10 +105,6 @@ namespace weldaVo.iwFilePicker.DataGrid
         {
             if (!(sender is System.Windows.Controls.DataGrid grid))
                 return;
-            var itemsSourcePropertyDescriptor =
-                DependencyPropertyDescriptor.FromProperty(
-                    System.Windows.Controls.ItemsControl.ItemsSourceProperty,
-                    typeof(System.Windows.Controls.DataGrid));
             itemsSourcePropertyDescriptor.RemoveValueChanged(grid, OnGridItemsSourceChanged);
             itemsSourcePropertyDescriptor.AddValueChanged(grid, OnGridItemsSourceChanged);
             ApplySavedSort(grid);
@@ -117,10 +113,7 @@ namespace weldaVo.iwFilePicker.DataGrid
         {
             if (!(sender is System.Windows.Controls.DataGrid grid))
                 return;
-            DependencyPropertyDescriptor.FromProperty(
-                    System.Windows.Controls.ItemsControl.ItemsSourceProperty,
-                    typeof(System.Windows.Controls.DataGrid))
-                .RemoveValueChanged(grid, OnGridItemsSourceChanged);
+            itemsSourcePropertyDescriptor.RemoveValueChanged(grid, OnGridItemsSourceChanged);
         }
         private static void OnGridItemsSourceChanged(object sender, System.EventArgs e)
         {
