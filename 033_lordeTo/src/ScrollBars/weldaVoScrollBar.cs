@@ -169,6 +169,12 @@ namespace lordeTo.ScrollBars
             return track.ValueFromDistance(e.HorizontalChange, e.VerticalChange);
         }
 
+        // A ListBox scrolled by pixels, whose offsets are pixels rather than item counts.
+        private static bool IsPixelScrolledListBox(ItemsControl itemsControl)
+        {
+            return itemsControl is ListBox && VirtualizingPanel.GetScrollUnit(itemsControl) == ScrollUnit.Pixel;
+        }
+
         // Respond to some extra expected functionality
 
         private void LineUpButton_Click(object sender, RoutedEventArgs e)
@@ -195,7 +201,7 @@ namespace lordeTo.ScrollBars
                     return;
                 }
 
-                if (itemsControl is ListBox && VirtualizingPanel.GetScrollUnit(itemsControl) == ScrollUnit.Pixel)
+                if (IsPixelScrolledListBox(itemsControl))
                 {
                     double? step = GetAverageItemHeight(itemsControl);
                     // A missing or non-positive average returns before Handled is touched, so the
@@ -255,7 +261,7 @@ namespace lordeTo.ScrollBars
                     return;
                 }
 
-                if (itemsControl is ListBox && VirtualizingPanel.GetScrollUnit(itemsControl) == ScrollUnit.Pixel)
+                if (IsPixelScrolledListBox(itemsControl))
                 {
                     double? step = GetAverageItemHeight(itemsControl);
                     if (!step.HasValue || step.Value <= 0)
@@ -333,7 +339,7 @@ namespace lordeTo.ScrollBars
                     return;
                 }
 
-                bool pixelUnit = itemsControl is ListBox && VirtualizingPanel.GetScrollUnit(itemsControl) == ScrollUnit.Pixel;
+                bool pixelUnit = IsPixelScrolledListBox(itemsControl);
                 double change = GetValueChange(sender, e);
                 // Math.Round uses banker's rounding. Example: a drag of 50 with step 20 gives 2.5,
                 // which rounds to 2 rows.
