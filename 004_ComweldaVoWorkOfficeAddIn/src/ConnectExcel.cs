@@ -798,8 +798,8 @@ namespace Com.weldaVo.WorkOfficeAddIn
             if (oPrintOption != null)
             {
                 string printOption = (string)Convert.ChangeType(oPrintOption, typeof(string));
-                // "All", the qualified form "IWEnumAuditPrintPageType.All", and the Current value
-                // all select full-print auditing. The Current value is compared case-sensitively.
+                // "All", the qualified form "IWEnumAuditPrintPageType.All", and the AllPages name
+                // all select full-print auditing. The AllPages name is compared case-sensitively.
                 if (string.Compare(printOption, "All", StringComparison.OrdinalIgnoreCase) == 0
                     || string.Compare(printOption, "IWEnumAuditPrintPageType.All", StringComparison.OrdinalIgnoreCase) == 0 // for servers cached e.g. by WC
                     || string.Compare(printOption, weldaVo.IWInterfaces.IWEnumAuditPrintPageType.AllPages.ToString(), StringComparison.Ordinal) == 0)
@@ -1090,7 +1090,6 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
 				weldaVo.Utilities.ComUtil.PopCheckpoint(Wb);
 				(wAddinFile as IWAddinFileCache)?.Dispose();
-				EndHandlingWorkbook(Wb, handlingEntered);
 
 				// Once the saved path no longer exists locally, the last-active file and the
 				// ribbon controls are refreshed, so commands reflect the new location.
@@ -1099,6 +1098,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
 					SetLastActiveFile(Wb);
 					_wsCmdMgr.InvalidateweldaVoRibbonControls();
 				}
+				EndHandlingWorkbook(Wb, handlingEntered);
 			}
 		}
 
