@@ -481,6 +481,9 @@ namespace Com.weldaVo.WorkOfficeAddIn
             catch (Exception exc)
             {
                 WProdCloudLog.PublishException(ExceptionType.Critical, exc, string.Empty);
+                (wAddin as IWAddinFileCache)?.Dispose();
+                ComUtil.PopCheckpoint(Pres);
+                EndHandlingPresentation(Pres, locked);
                 return;
             }
 
@@ -597,13 +600,13 @@ namespace Com.weldaVo.WorkOfficeAddIn
 
         private void End_PresentationOpen(PowerPoint.Presentation Pres, bool locked)
         {
-            // The lock and COM reference are released before the ribbon and task pane are touched.
-            EndHandlingPresentation(Pres, locked);
-
             // The ribbon tab and task pane are set only for opens that went through full handling.
             _wsCmdMgr.SetDefaultRibbonTab();
 
             _pptThisAddin.Ribbon.CreateDocWebCustomTaskPaneFromOpen(Pres);
+
+            // The lock and COM reference are released once the task pane has read the presentation.
+            EndHandlingPresentation(Pres, locked);
 
             //trigger UI update which calls RefreshRibbonState
             _updateUITimer.Start();
@@ -1154,6 +1157,9 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 {
                     Raise_PluginSaveEvent(Pres, null);
                 }
+                // Uses the name saved in BeforeSave; if Save fires without a BeforeSave the old
+                // name is stale.
+                _pptThisAddin.Ribbon.ReplaceTaskPaneWithNewFileName(_strOldSaveAsFilename, Pres.FullName);
                 Log.TraceExit();
             }
             finally
@@ -1163,9 +1169,6 @@ namespace Com.weldaVo.WorkOfficeAddIn
                 // is released.
                 EndHandlingPresentation(Pres, false);
             }
-            // Runs after finally has released Pres and uses the name saved in BeforeSave; if Save
-            // fires without a BeforeSave the old name is stale.
-            _pptThisAddin.Ribbon.ReplaceTaskPaneWithNewFileName(_strOldSaveAsFilename, Pres.FullName);
         }
         private static void Raise_PluginSaveEvent(PowerPoint.Presentation Pres, IWDocument wDoc)
         {
@@ -3169,6 +3172,7 @@ namespace Com.weldaVo.WorkOfficeAddIn
             {
                 _aPostProtectedDocument.Add(Pres.FullName);
             }
+            _postProtectedTimer.Start();
         }
 
         private void RemoveDocumentFromPostProtected(PowerPoint.Presentation Pres)

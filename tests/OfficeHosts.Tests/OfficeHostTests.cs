@@ -4,10 +4,13 @@ using System.Linq;
 using Com.weldaVo.iwCommandUtilities;
 using Com.weldaVo.iwCommandUtilities.Tests;
 using Com.weldaVo.WorkOfficeAddIn.Patcher.Tests;
+using Microsoft.Office.Core;
 using OfficeHost;
 using weldaVo.IWInterfaces;
 using weldaVo.iwObjects;
+using weldaVo.Work.Tools;
 using Xunit;
+using PowerPoint = Microsoft.Office.Interop.PowerPoint;
 
 namespace OfficeHosts.Tests
 {
@@ -102,6 +105,36 @@ namespace OfficeHosts.Tests
                 Assert.EndsWith($"({local.DocNum}.{local.VersionNumber}).txt", run.ActiveDocumentName);
                 Assert.Empty(dialogs.Captions);
             }
+        }
+
+        [Fact]
+        public void AfterPowerPointFailedToHandleAnOpenCtrlSStillSavesTheNextPresentation()
+        {
+            string hidden = Path.Combine(Path.GetTempPath(), "Hidden deck.txt");
+            File.WriteAllText(hidden, "Opened in the background");
+            Action<object, WNotificationArgs> failing = (action, args) =>
+            {
+                if (Equals(action, PowerPointPlugInHost.SupportedActions.Open))
+                    throw new InvalidOperationException("The plug-in failed.");
+            };
+            using (new DialogCloser())
+            using (var run = new OfficeHostRun("powerpoint") { ChosenDocument = _server.NewDocument("Deck", "First slide") })
+            {
+                run.Load();
+                var app = (PowerPoint.Application)run.Application;
+                app.Visible = MsoTriState.msoFalse;
+                WPlugInHost.ThisHost.Acted += failing;
+                app.Presentations.Open(hidden);
+                WPlugInHost.ThisHost.Acted -= failing;
+                app.Visible = MsoTriState.msoTrue;
+
+                run.Press("weldaVo.WorkSiteOpen");
+                run.Save();
+                run.Close();
+                run.Idle();
+                Assert.Equal(2, Versions(run.ChosenDocument).Length);
+            }
+            File.Delete(hidden);
         }
 
         [Theory]
