@@ -1,8 +1,12 @@
 using System.Linq;
+using weldaVo.Common.Properties;
 using weldaVo.iwFilePicker;
 using weldaVo.iwFilePicker.DataGrid;
 using weldaVo.iwFilePicker.DataService;
+using weldaVo.iwFilePicker.DataService.ConstructorParameters;
 using weldaVo.iwFilePicker.SearchPanel;
+using weldaVo.iwObjects;
+using weldaVo.IWInterfaces;
 using Xunit;
 
 namespace iwFilePicker.Tests
@@ -35,6 +39,33 @@ namespace iwFilePicker.Tests
             new FilePickerFilterMenuService(_standIn.Server).Dispose();
 
             Assert.Contains("DB1", kept.GetDatabaseList());
+        }
+
+        [Fact]
+        public void RecentClientsWithoutSavedColumnsStillGetColumns()
+        {
+            IFilePickerGridColumn[] columns = new RecentClients(_standIn.Server).GetColumns();
+
+            Assert.Contains(columns, column => column.Name == "name");
+        }
+
+        [Fact]
+        public void WorkspaceColumnsShowEachFieldOnce()
+        {
+            var workspace = new CFilePickerWorkspace(_standIn.Server, new WWorkspace { ID = "DB1!1", Database = "DB1", Name = "Acme" });
+
+            IFilePickerGridColumn[] columns = CFilePickerGridColumns.CreateInstance(_standIn.Server).GetColumns(workspace);
+
+            Assert.Equal(columns.Select(column => column.Name).Distinct(), columns.Select(column => column.Name));
+            Assert.Equal("custom1", columns.Single(column => column.Header == LocalizableResources.NATIVE_FILE_PICKER_CLIENT_ID).Name);
+        }
+
+        private sealed class RecentClients : CFilePickerClients, IFilePickerRecentClients
+        {
+            public RecentClients(IWWeldaVoServer server)
+                : base(new ClientConstructorParameters { WeldaVoServer = server, Recent = true, SelectedFilterRestQuery = new WRestQuery() })
+            {
+            }
         }
     }
 }

@@ -408,8 +408,8 @@ namespace weldaVo.iwFilePicker.DataGrid
                     new List<IFilePickerGridColumn>(5)
                     {
                         new CFilePickerGridColumn(@"ImageKey", @"ImageKey", DataGridColumnType.Image),
-                        new CFilePickerGridColumn(LocalRes.NATIVE_FILE_PICKER_CLIENT_ID, "name", DataGridColumnType.Text),
-                        new CFilePickerGridColumn(LocalRes.NATIVE_FILE_PICKER_MATTER_ID, "client", DataGridColumnType.Text),
+                        new CFilePickerGridColumn(LocalRes.NATIVE_FILE_PICKER_CLIENT_ID, "custom1", DataGridColumnType.Text),
+                        new CFilePickerGridColumn(LocalRes.NATIVE_FILE_PICKER_MATTER_ID, "custom2", DataGridColumnType.Text),
                         new CFilePickerGridColumn(LocalRes.NATIVE_FILE_PICKER_NAMELABEL, "name", DataGridColumnType.Text),
                         new CFilePickerGridColumn(LocalRes.TOOLTIP_CLIENT, "client", DataGridColumnType.Text),
                         new CFilePickerGridColumn(LocalRes.labelMatterNoHotKey, "matter", DataGridColumnType.Text),
@@ -469,7 +469,7 @@ namespace weldaVo.iwFilePicker.DataGrid
                     gridColumns = DtColumns[_sMyFavorites];
                 }
 
-                else if (oContainer is IFilePickerRecentClients)
+                else if (oContainer is IFilePickerRecentClients && DtColumns.ContainsKey(_sCustom1))
                 {
                     gridColumns = DtColumns[_sCustom1];
                 }
