@@ -301,7 +301,7 @@ namespace weldaVo.iwFilePicker.ProfilePanel
                 // "PROFILE_VISIBLE" is not displayed for client and personal/dedicated workspace
                 if (field == WSProfileAttributeID.PROFILE_VISIBLE && targetWObject is IWFolder folder && folder.WSType == WSTypes.WST_Client)
                 {
-                    break;
+                    continue;
                 }
 
                 var ctrl = CreateProfileCtrl(field);
