@@ -158,8 +158,14 @@ namespace weldaVo.iwFilePicker.TabBar
                 case Key.Delete:
                     {
                         // Delete raises the same close event as the close button, with the key
-                        // event as the argument. Focus then moves to the item that is selected
-                        // after handlers have closed the tab.
+                        // event as the argument, but not for a tab whose close button is hidden.
+                        // Focus then moves to the item that is selected after handlers have
+                        // closed the tab.
+                        if (((ListBoxItem)e.OriginalSource).DataContext is TabBarUserItem userItem && userItem.weldaVoCloseButtonVisible != Visibility.Visible)
+                        {
+                            break;
+                        }
+
                         UserControlUserTabItemCloseClick?.Invoke(sender, e);
                         var focusedItem = UserTab.GetContainerListBoxItemFromIndex(UserTab.SelectedIndex);
                         if (focusedItem != null)
