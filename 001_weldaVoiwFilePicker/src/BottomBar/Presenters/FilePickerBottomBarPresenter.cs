@@ -868,9 +868,9 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
         {
             string queryText = "*";
             List<object> sourceList = new List<object>();
-            // The cast to IEnumerable<object> throws if the lookup returns null, which can happen
-            // for Custom2 and Custom30 without a parent alias.
-            sourceList.AddRange((IEnumerable<object>)GetBottomBarPropertyDropDownData(queryText, filePickerBottomBarPropertyModel.ProfileAttributeId, ServerInstance.RestAgency, GetParentId(filePickerBottomBarPropertyModel.ProfileAttributeId), GetCustomAttributeType(filePickerBottomBarPropertyModel.ProfileAttributeId), GetParentAlias(filePickerBottomBarPropertyModel.ProfileAttributeId)));
+            // A lookup that returns null, as Custom2 and Custom30 do without a parent alias, adds
+            // nothing, so the list is empty as on the other lookup paths.
+            sourceList.AddRange((IEnumerable<object>)GetBottomBarPropertyDropDownData(queryText, filePickerBottomBarPropertyModel.ProfileAttributeId, ServerInstance.RestAgency, GetParentId(filePickerBottomBarPropertyModel.ProfileAttributeId), GetCustomAttributeType(filePickerBottomBarPropertyModel.ProfileAttributeId), GetParentAlias(filePickerBottomBarPropertyModel.ProfileAttributeId)) ?? Array.Empty<object>());
 
             if (filePickerBottomBarPropertyModel.TempControlSelectedValue == null)
             {
@@ -3575,8 +3575,7 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
                 return;
             }
 
-            // This path never calls ClearWDocumentRequiredProperties. When a subclass resolves,
-            // nothing collected is actually cleared.
+            // The subclass's required fields are cleared along with those collected above.
             foreach (WSProfileAttributeID item in ((IWDocumentSubClass)controlSelectedSubClassValue).RequiredFields)
             {
                 toClearDocumentProperties.Add(item);
@@ -3596,6 +3595,8 @@ namespace weldaVo.iwFilePicker.BottomBar.Presenters
                         break;
                 }
             }
+
+            ClearWDocumentRequiredProperties(toClearDocumentProperties);
         }
         
         private void UpdateDocumentProperty()
