@@ -6,8 +6,8 @@ using System.Data.SQLite;
 namespace TORDETOR
 {
     /// <summary>
-    /// Wraps a SQLite transaction so that disposing it without a Commit rolls it back, and Commit
-    /// or Rollback failures are logged instead of thrown.
+    /// Wraps a SQLite transaction so that disposing it without a Commit rolls it back. Rollback
+    /// failures are logged instead of thrown; Commit failures are logged and thrown.
     /// </summary>
     public class TransactionWrapper : ITransaction, IDisposable
     {
@@ -46,9 +46,9 @@ namespace TORDETOR
             catch (System.Exception ex)
             {
                 WProdCloudLog.PublishException(ExceptionType.Error, ex, ex.Message);
+                throw;
             }
-            // Set even when the commit threw; Dispose then skips the rollback and only disposes
-            // the transaction.
+            // Set only when the commit succeeded; after a failed one Dispose rolls back.
             bCommitted = true;
         }
 

@@ -317,6 +317,28 @@ namespace TORDETOR.Tests
 			Assert.Equal(2, Wcs().MarkingRequests.Add(new List<Hashtable> { Request("M1"), Request("M2") }));
 		}
 
+		/// <summary>A reader keeps the commit from getting its lock, so nothing is stored and nothing may be counted.</summary>
+		[Fact]
+		public void MarkingRequestsWhoseCommitFailsAreNotCounted()
+		{
+			var wcs = Open(DatabaseFactory.GetWCSDatabase());
+			var handler = ConnectionHandler.GetInstance(new SQLiteConnection("Data Source=" + wcs.DBFilePath + "; Default Timeout=1"));
+			_open.Add(handler);
+			var other = new SQLiteConnection("Data Source=" + wcs.DBFilePath);
+			other.Open();
+			SQLiteCommand read = other.CreateCommand();
+			read.CommandText = "SELECT name FROM sqlite_master";
+			SQLiteDataReader reading = read.ExecuteReader();
+			Assert.True(reading.Read());
+
+			int added = HandlerMarkingRequests.GetInstance(handler).Add(new List<Hashtable> { new Hashtable { { "StoreEntryId", "S" }, { "FolderEntryId", "F" }, { "MessageEntryId", "M" }, { "WorkServerName", "srv" }, { "WorkDatabaseName", "DB1" } } });
+			reading.Dispose();
+			other.Dispose();
+
+			var search = new Hashtable { { "StoreEntryId", "S" }, { "FolderEntryId", "F" }, { "WorkServerName", "srv" }, { "WorkDatabaseName", "DB1" } };
+			Assert.Equal(((WCSQueryAgent)wcs.Agent).MarkingRequests.Select(search).Count, added);
+		}
+
 		[Fact]
 		public void MailboxSyncBacklogAndCatchUpKeepTheirEntries()
 		{
