@@ -383,7 +383,7 @@ namespace telveTo
                         }
                         else
                         {
-                            WLogger.Error($"Uninstall ended unexpectedly. EndTime: {myProcess.ExitTime}, waitResult: {waitForExit.Result}, exitCode: {myProcess.ExitCode}");
+                            WLogger.Error($"Uninstall ended unexpectedly. EndTime: {(myProcess.HasExited ? $"{myProcess.ExitTime}" : "running")}, waitResult: {(waitForExit.Status == TaskStatus.RanToCompletion ? $"{waitForExit.Result}" : $"{waitForExit.Status}")}, exitCode: {(myProcess.HasExited ? $"{myProcess.ExitCode}" : "running")}");
                             try
                             {
                                 report.Status = EStatus.failed;
@@ -608,7 +608,7 @@ namespace telveTo
                         {
                             try
                             {
-                                WLogger.Error($"Cleanup ended unexpectedly. EndTime: {cleanProcess.ExitTime}, waitResult: {waitForExit.Result}, exitCode: {cleanProcess.ExitCode}");
+                                WLogger.Error($"Cleanup ended unexpectedly. EndTime: {(cleanProcess.HasExited ? $"{cleanProcess.ExitTime}" : "running")}, waitResult: {(waitForExit.Status == TaskStatus.RanToCompletion ? $"{waitForExit.Result}" : $"{waitForExit.Status}")}, exitCode: {(cleanProcess.HasExited ? $"{cleanProcess.ExitCode}" : "running")}");
                                 Status = EStatus.cleanFailed;
                                 report.Status = Status;
                                 report.Output = "Time Out. Aborting Task";
