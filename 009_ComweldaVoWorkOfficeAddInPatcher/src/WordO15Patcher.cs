@@ -957,7 +957,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                 int iRealTotalPages;
                 if (sPos >= 0)
                 {
-                    iRealTotalPages = GetAvailablePages(wdApp, (int)Convert.ChangeType(sPrintRange, typeof(int)), TotalPages, pageFrom, (int)Convert.ChangeType(pagesRange.Substring(sPos), typeof(int)));
+                    iRealTotalPages = GetAvailablePages(wdApp, (int)Convert.ChangeType(sPrintRange, typeof(int)), TotalPages, pageFrom, (int)Convert.ChangeType(pagesRange.Substring(sPos + 1), typeof(int)));
                 }
                 else //default section:1
                 {
@@ -1068,7 +1068,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                 }
                 else
                 {
-                    if (dashPos < strRange.Length)
+                    if (dashPos < strRange.Length - 1)
                     {
 
                         //calculate end pages
@@ -1098,7 +1098,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                             }
                         }
                     }
-                    else if (dashPos == strRange.Length)
+                    else if (dashPos == strRange.Length - 1)
                     {// Page2- : begin from page2
                         int nSPos = strRange.ToLowerInvariant().IndexOf("s");
                         int nPPos = strRange.ToLowerInvariant().IndexOf("p");
@@ -1141,8 +1141,9 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                                     ComUtil.ComRelease(sectionDoc);
                                 }
                             }
-                            // Example: 10 pages numbered from 5 gives an end of 14.
-                            pageNum = TotalPages + nStartingNumber - 1;
+                            // Example: 10 pages numbered from 5 gives an end of 14. A starting
+                            // number of 0 continues the numbering, so the first page is 1.
+                            pageNum = TotalPages + Math.Max(nStartingNumber, 1) - 1;
                         }
                     }
                 }

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Com.weldaVo.iwAddinObjects;
 using Com.weldaVo.WorkOfficeAddIn.Patcher;
 using Microsoft.Office.Interop.Word;
@@ -102,6 +104,21 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher.Tests
             Assert.Equal(1, doc.Hyperlinks.Count);
             Assert.Contains("Document 1", doc.StoryRanges[WdStoryType.wdMainTextStory].Text);
             Assert.False(BaseOfficeAppPatcher.InsertFile(new ExcelApplication(), new WAddinFile { FullName = clause }, IWEnumAttemptFileOperation.IW_ATTEMPT_FILE_INSERTFILE));
+        }
+
+        [Fact]
+        public void PrintRangesCountAPageOfASectionAndPagesToTheEnd()
+        {
+            var word = new WordApplication();
+            string lines = string.Join("\n", Enumerable.Repeat("Clause", 200));
+            Document doc = word.Documents.Open(NewFile("brief.docx", "<document><text>" + lines + "</text><section /><section /></document>"));
+            var count = (Func<Application, string, int, int>)Delegate.CreateDelegate(typeof(Func<Application, string, int, int>),
+                typeof(BaseOfficeAppPatcher).Assembly.GetType("Com.weldaVo.WorkOfficeAddIn.Patcher.WordO15Patcher").GetMethod("GetPrintedPages", BindingFlags.NonPublic | BindingFlags.Static));
+
+            Assert.Equal(4, BaseOfficeAppPatcher.GetTotalPrintedPages(word, doc));
+            Assert.Equal(1, count(word, "p3s2", 0));
+            Assert.Equal(3, count(word, "2-", 0));
+            Assert.Equal(4, count(word, "1,2-", 0));
         }
     }
 }
