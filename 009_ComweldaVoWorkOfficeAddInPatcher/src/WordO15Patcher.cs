@@ -2013,10 +2013,9 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                                             {
                                                 continue;
                                             }
-                                            // The field source is upper-cased before the substring
-                                            // test, so this only matches when strPath is already
-                                            // upper case.
-                                            if (oLinkFormat.SourceFullName.ToUpperInvariant().IndexOf(strPath) >= 0)
+                                            // The field source must contain strPath, whatever
+                                            // the case of either.
+                                            if (FileUtil.StringExists(oLinkFormat.SourceFullName, strPath))
                                             {
                                                 bFlag = true;
                                                 ComUtil.ComRelease(oLinkFormat);

@@ -107,6 +107,18 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher.Tests
         }
 
         [Fact]
+        public void LinkEntriesStayForTheFilesAnIncludeFieldStillLinks()
+        {
+            var word = new WordApplication();
+            Document doc = word.Documents.Open(NewFile("memo.docx", "Intro"));
+            string exhibit = NewFile("Exhibit A.docx", "Exhibit text"), gone = Path.Combine(_root, "Exhibit B.docx");
+            word.Selection.InsertFile(exhibit, Link: true);
+            string kept = exhibit + "?!nrtdms:0:!session:srv.example:!database:DB1:!document:12,3:?Y*";
+
+            Assert.Equal(kept, BaseOfficeAppPatcher.BuildweldaVoStream(word, doc, doc.FullName, kept + gone + "?!nrtdms:0:!session:srv.example:!database:DB1:!document:15,1:?N*"));
+        }
+
+        [Fact]
         public void PrintRangesCountAPageOfASectionAndPagesToTheEnd()
         {
             var word = new WordApplication();
