@@ -74,7 +74,8 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                 checkBoxHidden.Checked = (m_exportParameters.PrintHiddenSlides == MsoTriState.msoTrue);
                 checkBoxBitmapText.Checked = m_exportParameters.BitmapMissingFonts;
 
-                // Each range radio button is enabled only when it matches the saved range type.
+                // Each range radio button is enabled only when it matches the saved range type;
+                // a saved Selection only when the window has a selection, else All stays ticked.
                 // Selection is also enabled further down when the window has a non-empty
                 // selection. Any other unlisted type leaves the buttons as the designer set them.
                 switch (m_exportParameters.RangeType)
@@ -90,8 +91,8 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                         break;
 
                     case PpPrintRangeType.ppPrintSelection:
-                        radioButtonSelection.Enabled = true;
-                        radioButtonSelection.Checked = true;
+                        radioButtonSelection.Enabled = (GetCurrentSelection()?.Type ?? PpSelectionType.ppSelectionNone) != PpSelectionType.ppSelectionNone;
+                        radioButtonSelection.Checked = radioButtonSelection.Enabled;
                         break;
 
                     case PpPrintRangeType.ppPrintNamedSlideShow:
@@ -359,8 +360,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                 // including 3 and 4.
                 var pOpts = m_Doc2Convert.PrintOptions;
                 pOpts.RangeType = PpPrintRangeType.ppPrintSlideRange;
-                // The Selection radio button is enabled in Load only when a selection existed, but
-                // a null Selection or an empty SlideRange here would throw.
+                // The Selection radio button is enabled in Load only when a selection existed.
                 var slideRange = GetCurrentSelection().SlideRange;
                 PrintRange pRange = pOpts.Ranges.Add(slideRange[1].SlideIndex, slideRange[slideRange.Count].SlideIndex);
                 m_exportParameters.Range = pRange;

@@ -100,6 +100,32 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher.Tests
         }
 
         [Fact]
+        public void ASavedSelectionRangeIsTakenOnlyWhileSlidesAreSelected()
+        {
+            var ppt = new PowerPointApplication();
+            var pres = ppt.Presentations.Open(NewFile("deck.pptx", "<document><slide><text>One</text></slide><slide><text>Two</text></slide><slide><text>Three</text></slide></document>"));
+            new ExportPowerPointParameters { RangeType = Microsoft.Office.Interop.PowerPoint.PpPrintRangeType.ppPrintSelection }.Persist();
+
+            using (var form = (Form)BaseOfficeAppPatcher.GetExportOptionsControl(ppt))
+            {
+                form.Show();
+                ((IExportOptionsControl)form).OnOk();
+            }
+            Assert.True(BaseOfficeAppPatcher.SaveAsFixedFormatDocument(ppt, pres, new FixedFormatOptions { OutputFileName = Out("all.pdf") }));
+            Assert.Equal(3, Pages(Out("all.pdf")));
+
+            new ExportPowerPointParameters { RangeType = Microsoft.Office.Interop.PowerPoint.PpPrintRangeType.ppPrintSelection }.Persist();
+            ((PowerPointWindow)ppt.ActiveWindow).Select(2);
+            using (var form = (Form)BaseOfficeAppPatcher.GetExportOptionsControl(ppt))
+            {
+                form.Show();
+                ((IExportOptionsControl)form).OnOk();
+            }
+            Assert.True(BaseOfficeAppPatcher.SaveAsFixedFormatDocument(ppt, pres, new FixedFormatOptions { OutputFileName = Out("selected.pdf") }));
+            Assert.Equal(1, Pages(Out("selected.pdf")));
+        }
+
+        [Fact]
         public void WordOptionsChosenInTheControlAreKept()
         {
             using (var control = (UserControl)BaseOfficeAppPatcher.GetExportOptionsControl(new WordApplication()))
