@@ -563,7 +563,7 @@ namespace Com.weldaVo.iwCommandUtilities
                     ComTypes.IStream imunfile = null;
                     try
                     {
-                        storage.OpenStream(IMFile_LINKS, IntPtr.Zero, (uint)(NativeMethods.STGM.READ | NativeMethods.STGM.SHARE_EXCLUSIVE), 0, out imunfile);
+                        storage.OpenStream(IMFile_LINKS, IntPtr.Zero, (uint)(NativeMethods.STGM.READWRITE | NativeMethods.STGM.SHARE_EXCLUSIVE), 0, out imunfile);
                     }
                     catch
                     {
@@ -578,30 +578,29 @@ namespace Com.weldaVo.iwCommandUtilities
                         storage.CreateStream(IMFile_LINKS,
                             (uint)(NativeMethods.STGM.READWRITE | NativeMethods.STGM.SHARE_EXCLUSIVE),
                             0, 0, out imunfile);
-
-                        // Save weldaVoLink in Unicode encoding
-                        if (imunfile != null)
-                        {
-                            byte[] buffer2 = System.Text.Encoding.Unicode.GetBytes(linkString);
-                            imunfile.Write(buffer2, buffer2.Length, IntPtr.Zero);
-                        }
-
-                        //
-                        // Commit changes:
-                        // Modification made to the storage object can be committed from time to time via the Commit method. 
-                        // Although most changes are transacted, there are exceptions. For example, for conventional files 
-                        // opened using STGM_DIRECT, writes can occur directly to the file without transactions.
-                        //
-                        // factor: 0 -> STGC
-                        //
-                        storage.Commit(0);
                     }
+
+                    // Save weldaVoLink in Unicode encoding, over the old link of an existing stream
+                    if (imunfile != null)
+                    {
+                        byte[] buffer2 = System.Text.Encoding.Unicode.GetBytes(linkString);
+                        imunfile.SetSize(buffer2.Length);
+                        imunfile.Write(buffer2, buffer2.Length, IntPtr.Zero);
+                    }
+
+                    //
+                    // Commit changes:
+                    // Modification made to the storage object can be committed from time to time via the Commit method. 
+                    // Although most changes are transacted, there are exceptions. For example, for conventional files 
+                    // opened using STGM_DIRECT, writes can occur directly to the file without transactions.
+                    //
+                    // factor: 0 -> STGC
+                    //
+                    storage.Commit(0);
 
                     ComUtil.ComRelease(imunfile);
                     ComUtil.ComRelease(storage);
 
-                    // Reaching this point counts as success even when the stream already existed
-                    // and nothing was written.
                     retVal = true;
                 }
             }

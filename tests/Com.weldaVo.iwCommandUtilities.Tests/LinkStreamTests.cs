@@ -104,6 +104,23 @@ namespace Com.weldaVo.iwCommandUtilities.Tests
         }
 
         [Fact]
+        public void AChangedLinkIsWrittenOverTheOldLinkOfACompoundFile()
+        {
+            string path = Path.Combine(_folder, "relinked.doc");
+            using (RootStorage root = RootStorage.Create(path, OpenMcdf.Version.V3, StorageModeFlags.None))
+            using (CfbStream links = root.CreateStream("weldaVo_FileLinks"))
+            {
+                byte[] old = System.Text.Encoding.Unicode.GetBytes(Link + "Exhibit C NetRight?!nrtdms:0:!session:srv.example:!database:DB:!document:16,1:?N*");
+                links.Write(old, 0, old.Length);
+            }
+
+            var manager = new WOLELinkManager(LinkedDocument(true), path);
+            Assert.True(manager.ShouldUpdateLinks());
+
+            AssertLinkedDocuments(manager);
+        }
+
+        [Fact]
         public void ReadOnlyFileIsNotWrittenAndOtherFormatsHaveNoLinks()
         {
             string path = Path.Combine(_folder, "readonly.doc");
