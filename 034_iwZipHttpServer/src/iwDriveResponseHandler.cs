@@ -105,20 +105,22 @@ namespace iwZipHttpServer
                         }
                         return GetProxiedResponse(DRIVE_URL_PREFIX + weldaVoEndpoint + @"workspaces/recent");
                     case @"^work\/api\/v2\/customers\/[^\/]+?\/libraries\/[^\/]+?\/workspaces\/search":
+                    case @"^work\/api\/v2\/customers\/[^\/]+?\/workspaces\/search":
                         string libraryID = GetIDBetween(filename, "/libraries/", "/workspaces");
                         if (request.HttpMethod == "POST")
                         {
                             Convert.GetQueryParamsFromBody(queryParameters, request.InputStream);
                         }
-                        string redirectURL = DRIVE_URL_PREFIX + weldaVoEndpoint + "libraries/" + libraryID + "/workspaces/search" + queryParameters.ToQueryString();
+                        string redirectURL = DRIVE_URL_PREFIX + weldaVoEndpoint + (libraryID.Length > 0 ? "libraries/" + libraryID + "/" : string.Empty) + "workspaces/search" + queryParameters.ToQueryString();
                         return GetProxiedResponse(redirectURL);
                     case @"^work\/api\/v2\/customers\/[^\/]+?\/libraries\/.+?\/documents\/search":
+                    case @"^work\/api\/v2\/customers\/[^\/]+?\/documents\/search":
                         libraryID = GetIDBetween(filename, "/libraries/", "/documents");
                         if (request.HttpMethod == "POST")
                         {
                             Convert.GetQueryParamsFromBody(queryParameters, request.InputStream);
                         }
-                        redirectURL = DRIVE_URL_PREFIX + weldaVoEndpoint + "libraries/" + libraryID + "/documents/search" + queryParameters.ToQueryString();
+                        redirectURL = DRIVE_URL_PREFIX + weldaVoEndpoint + (libraryID.Length > 0 ? "libraries/" + libraryID + "/" : string.Empty) + "documents/search" + queryParameters.ToQueryString();
                         return GetProxiedResponse(redirectURL);
                     case @"^work\/api\/v2\/customers\/[^\/]+?\/libraries\/[^\/]+?\/workspaces":
                         return GetResponseForFacetsCall(queryParameters);// If it is an empty facets call then facets is empty. If is has some key string then it should return one with no facet values
