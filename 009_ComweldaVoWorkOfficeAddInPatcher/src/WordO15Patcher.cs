@@ -2539,9 +2539,8 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                     int nFormat = doc.SaveFormat;
                     nOpenType = GetOpenDocumentType(wdApp, nFormat);
                     string strActiveDocumentFullName = doc.FullName;
-                    // The active document is the one closed. The reopened file is the named
-                    // document's path, so this assumes the two are the same.
-                    Document wordDocument = GetActiveDocument(wdApp);
+                    // The named document is closed and its file opened again.
+                    Document wordDocument = doc as Document;
                     if (wordDocument != null)
                     {
                         wordDocument.Close(ref missing, ref missing, ref missing);
@@ -2554,7 +2553,6 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                         newdoc.Saved = true;
                         ComUtil.ComRelease(newdoc);
                     }
-                    ComUtil.ComRelease(wordDocument);
 
                 }
                 ComUtil.ComRelease(doc);

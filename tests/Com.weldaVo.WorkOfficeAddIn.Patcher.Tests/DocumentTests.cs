@@ -91,6 +91,21 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher.Tests
         }
 
         [Fact]
+        public void ResettingANamedDocumentReopensItAndLeavesTheActiveOneOpen()
+        {
+            var word = new WordApplication();
+            string memo = NewFile("memo.docx", "Hello");
+            Document doc = word.Documents.Open(memo), other = word.Documents.Open(NewFile("other.docx", "Other"));
+            var reset = (Func<Application, string, bool>)Delegate.CreateDelegate(typeof(Func<Application, string, bool>),
+                typeof(BaseOfficeAppPatcher).Assembly.GetType("Com.weldaVo.WorkOfficeAddIn.Patcher.WordO15Patcher").GetMethod("RequestResetClipboardOnFileClose", BindingFlags.NonPublic | BindingFlags.Static));
+
+            Assert.True(reset(word, memo));
+            Assert.Equal(2, word.Documents.Count);
+            Assert.Contains(other, word.Documents.Cast<Document>());
+            Assert.DoesNotContain(doc, word.Documents.Cast<Document>());
+        }
+
+        [Fact]
         public void FilesAndLinksAreInsertedAtTheSelection()
         {
             var word = new WordApplication();
