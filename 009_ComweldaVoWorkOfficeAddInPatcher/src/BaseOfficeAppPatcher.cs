@@ -504,7 +504,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
 
         /// <summary>
         /// Saves the document (the active one when null) as a file of the given save format
-        /// (-1: its own, else fileFormat when that is one); true when the file exists after.
+        /// (-1: its own, else fileFormat when that is one); true when it saved and the file exists after.
         /// </summary>
         public static bool SaveDocumentWatchFormatInstalled(object app, object doc, string newFileName, int fileSaveAsType, object fileFormat)
         {
@@ -530,6 +530,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                 WProdCloudLog.PublishException(ExceptionType.Error, ex, nameof(SaveDocumentWatchFormatInstalled));
                 using (new EnableThemingInScope(true))
                     iwErrorBox.Show(string.Format(LocalizableResources.ERROR_DOCSAVE, newFileName), ex);
+                return false;
             }
             return FileUtil.FileExists(newFileName) == 1;
         }

@@ -2669,13 +2669,12 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
         /// <returns>True if saved successfully, otherwise false.</returns>
         internal static bool SaveWordDocumentWatchFormatInstalled(Word.Application wdApp, object objDocument, string newFileName, int fileFormat, bool uiVisible = true)
         {
-            // Success is judged by whether newFileName exists at the end, not by whether the
-            // SaveAs call succeeded.
+            // Success needs the SaveAs call to succeed and newFileName to exist at the end.
             Log.TraceEnter("new file name: " + newFileName);
             object oConfirmFlag = true;
+            bool saved = false;
             int iFileExists = FileUtil.FileExists(newFileName);
-            // Paths longer than 255 characters are not attempted. Only the file-existence check
-            // below decides the result.
+            // Paths longer than 255 characters are not attempted and fail.
             if (newFileName.Length > 255)
             {
                 Log.Debug("*** New file name is longer than 255 characters, aborting.");
@@ -2753,6 +2752,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                             ref missing, ref missing, ref missing,
                             ref missing, ref missing);
                     }
+                    saved = true;
                     if (needReleaseObj)
                     {
                         ComUtil.ComRelease(doc);
@@ -2767,14 +2767,13 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                     }
                 }
             }
-            // The path is checked again only if it did not exist before. A file that already
-            // existed counts as success.
+            // The path is checked again only if it did not exist before.
             if (0 == iFileExists)
             {
                 iFileExists = FileUtil.FileExists(newFileName);
                 Log.Info(String.Format("New file created at {0}", newFileName));
             }
-            bool ret = (1 == iFileExists);
+            bool ret = saved && (1 == iFileExists);
             Log.TraceExit(string.Format("NewFileName : {0} , return : {1}", newFileName, ret ? "succeeded" : "failed"));
             return ret;
         }

@@ -91,6 +91,27 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher.Tests
         }
 
         [Fact]
+        public void ASaveThatFailsOverAnExistingFileIsNoSuccess()
+        {
+            var word = new WordApplication();
+            string memo = NewFile("memo.docx", "Hello"), book = NewFile("book.xlsx", "1");
+            Document doc = word.Documents.Open(memo, ReadOnly: true);
+            var excel = new ExcelApplication();
+            var workbook = excel.Workbooks.Open(book, ReadOnly: true);
+            string tooLong = Path.Combine(_root, new string('d', 200), new string('f', 60) + ".docx");
+            Directory.CreateDirectory(Path.GetDirectoryName(tooLong));
+            File.WriteAllText(tooLong, "Kept");
+
+            using (var dialogs = new DialogCloser())
+            {
+                Assert.False(BaseOfficeAppPatcher.SaveDocumentWatchFormatInstalled(word, doc, memo, -1, null));
+                Assert.False(BaseOfficeAppPatcher.SaveDocumentWatchFormatInstalled(excel, workbook, book, -1, null));
+                Assert.Equal(2, dialogs.Captions.Count);
+            }
+            Assert.False(BaseOfficeAppPatcher.SaveDocumentWatchFormatInstalled(word, doc, tooLong, -1, null));
+        }
+
+        [Fact]
         public void ResettingANamedDocumentReopensItAndLeavesTheActiveOneOpen()
         {
             var word = new WordApplication();
