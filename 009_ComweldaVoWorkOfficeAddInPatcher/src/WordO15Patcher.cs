@@ -3832,7 +3832,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                 WDocProfileManager.WriteDocumentProfile(wDoc, doc.FullName);
             }
             // The add-in file now points at the new path. The old name is then removed from the
-            // recent list and deleted from disk if still present.
+            // recent list and, when deleteOldFile is set, deleted from disk if still present.
             addinFile.FullName = doc.FullName;
             addinFile.Extension = Path.GetExtension(doc.FullName);
             addinFile.Name = Path.GetFileName(doc.FullName);
@@ -3843,7 +3843,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
             }
 
             // delete the old binary file.
-            if (1 == FileUtil.FileExists(oldFullName) && !FileUtil.DeleteFile(oldFullName))
+            if (deleteOldFile && 1 == FileUtil.FileExists(oldFullName) && !FileUtil.DeleteFile(oldFullName))
             {
                 Log.Warn("'" + oldFullName + "' was not removed");
             }
