@@ -8,7 +8,7 @@ namespace weldaVo.iwFilePicker
 	/// <summary>
 	/// Search tab bar view; PressButtonOverlayClicked passes the search type chosen.
 	/// </summary>
-	public interface IFilePickerSearchTabBarView: IFilePickerCtrl
+	public partial interface IFilePickerSearchTabBarView: IFilePickerCtrl
     {
 		event EventHandler CloseSearchClick;
         object DataContext { get; set; }

@@ -7,7 +7,7 @@ namespace weldaVo.iwFilePicker
     /// <summary>
     /// Tab bar view; FindResource looks up the image for a tab by its key.
     /// </summary>
-    public interface IFilePickerSearchTabBarView : IFilePickerCtrl
+    public partial interface IFilePickerSearchTabBarView : IFilePickerCtrl
     {
         event EventHandler ControlLoaded;
 

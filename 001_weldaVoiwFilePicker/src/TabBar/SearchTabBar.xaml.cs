@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using lordeTo.Tab;
+using weldaVo.iwFilePicker.SearchPanel;
 
 namespace weldaVo.iwFilePicker.TabBar
 {
@@ -30,6 +31,12 @@ namespace weldaVo.iwFilePicker.TabBar
 		public event RoutedEventHandler UserControlSearchTabAddItemClick;
 
 		public event RoutedEventHandler UserControlSearchTabItemCloseClick;
+
+		public event EventHandler CloseSearchClick;
+
+		public event EventHandler<SearchType> PressButtonOverlayClicked;
+
+		public SearchItem SearchItem { get; set; }
 
 		public IEnumerable ItemsSource
 		{
