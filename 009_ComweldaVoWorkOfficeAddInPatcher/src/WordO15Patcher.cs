@@ -2540,11 +2540,7 @@ namespace Com.weldaVo.WorkOfficeAddIn.Patcher
                     nOpenType = GetOpenDocumentType(wdApp, nFormat);
                     string strActiveDocumentFullName = doc.FullName;
                     // The named document is closed and its file opened again.
-                    Document wordDocument = doc as Document;
-                    if (wordDocument != null)
-                    {
-                        wordDocument.Close(ref missing, ref missing, ref missing);
-                    }
+                    doc.Close(ref missing, ref missing, ref missing);
                     Word.Document newdoc = OpenPreserveConfirmConversions(wdApp, strActiveDocumentFullName, nOpenType) as Word.Document;
                     if (newdoc != null)
                     {
